@@ -1,0 +1,32 @@
+// The host's part: what the Unity player does with a scene. `start admin` or `start game` creates
+// the root objects that program's scene held, then runs the frame loop, paced on the wall clock,
+// until stopped or for the number of seconds given after the name.
+using System;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+
+static class Program
+{
+	static int Main(string[] args) {
+		if (args.Length == 0 || (args[0] != "admin" && args[0] != "game")) {
+			Console.Error.WriteLine("usage: start admin|game [seconds]");
+			return 2;
+		}
+		float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : float.PositiveInfinity;
+		if (args[0] == "admin") {
+			Scenes.Administration();
+		} else {
+			Scenes.Game();
+		}
+		DateTime begun = DateTime.UtcNow;
+		while (Time.time < seconds) {
+			EngineLoop.Frame();
+			TimeSpan ahead = TimeSpan.FromSeconds(Time.realtimeSinceStartup) - (DateTime.UtcNow - begun);
+			if (ahead > TimeSpan.Zero) {
+				Thread.Sleep(ahead);
+			}
+		}
+		return 0;
+	}
+}
