@@ -1276,7 +1276,7 @@ public class AdministrationManager : MonoBehaviour
 
     public void sendSetShowFlag(string userId, bool value)
     {
-        pioconnection.Send("setDailyRewardClaimed", userId, value);
+        pioconnection.Send("setShowFlag", userId, value);
     }
 
     public void sendSetBonusMedals(string userId, int value)

@@ -67,7 +67,7 @@ public class BoatsManager : MonoBehaviour
 		// Allies use the alliance colour only when the player is in an alliance other than
 		// newPlayersArchipel, that alliance has a colour, and forceFaction is off. While visiting
 		// a friend with a known alliance, the friend's colour is used instead.
-		if(team==TeamLayerManager.Hostility.Ally){
+		if(team==TeamLayerManager.Hostility.Friendly){
 			if(!string.IsNullOrEmpty(Player.instance.userData.allianceId) && !Player.instance.userData.allianceId.Equals("newPlayersArchipel") && AllianceManager.instance.alliance!=null && !string.IsNullOrEmpty(AllianceManager.instance.alliance.colorHexa) && !forceFaction){			
 				if(SocialManager.instance.isVisitingFriend && SocialManager.instance.friendAlliance !=null){
 					return AllianceManager.instance.getAvailableColorByHexCode(SocialManager.instance.friendAlliance.colorHexa);
@@ -102,7 +102,7 @@ public class BoatsManager : MonoBehaviour
 	}
 
 	public Color getLifeBarColor(TeamLayerManager.Hostility team){
-		if(team==TeamLayerManager.Hostility.Ally){
+		if(team==TeamLayerManager.Hostility.Friendly){
 			return AllyLifeBarColor;
 		}else{
 			if(team==TeamLayerManager.Hostility.Enemy){

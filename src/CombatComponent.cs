@@ -104,7 +104,7 @@ public class CombatComponent : MonoBehaviour {
 
 		mana = maxMana;
 
-		if( team == TeamLayerManager.Hostility.player && type == Ship.ShipType.allKing){
+		if( team == TeamLayerManager.Hostility.Friendly && type == Ship.ShipType.hero){
             isAllowedToRegen = true;
             applyManaCost(0);
         }
@@ -142,7 +142,7 @@ public class CombatComponent : MonoBehaviour {
 				// efficientHeals bonus.
 				heal(healthRegenPerSecond * Time.deltaTime);
 			}
-            if (type == Ship.ShipType.allKing && mana < maxMana && canRecover)
+            if (type == Ship.ShipType.hero && mana < maxMana && canRecover)
 			{
                 applyManaCost(-manaRegenPerSecond * Time.deltaTime);
 			}
@@ -187,13 +187,13 @@ public class CombatComponent : MonoBehaviour {
 				{
 					// A one-shot kills any ship but allKing. allKing instead takes damage
 					// multiplied by criticalDamageFactor unless the hit is already critical.
-					if (proj.mustKill && type != Ship.ShipType.allKing) {
+					if (proj.mustKill && type != Ship.ShipType.hero) {
 						TestCombatLogger.instance.logAction(proj.launcher,proj,this,health,"killed by a One Shot");
 						kill ();
 					} else 
 					{
 
-						if(proj.mustKill && type == Ship.ShipType.allKing && !proj.isCriticalHit)
+						if(proj.mustKill && type == Ship.ShipType.hero && !proj.isCriticalHit)
 							proj.damage *= proj.criticalDamageFactor;
 
 						// This lowers the projectile's own damage value before it is logged or
@@ -242,7 +242,7 @@ public class CombatComponent : MonoBehaviour {
 						//ONELASTCHANCE
 						if(health <= 0 || isUnderBravery)
 						{
-							if(type == Ship.ShipType.allKing)
+							if(type == Ship.ShipType.hero)
 							{
 								ResearchesEffectManager.instance.callPassiveResearch(ResearchesEffectManager.Researches.onelastchance,team,proj.gameObject);
 
@@ -257,7 +257,7 @@ public class CombatComponent : MonoBehaviour {
 
 							if(health <= 0 || isUnderBravery)
 							{
-								if(proj.launcher != null && proj.launcher.type ==  Ship.ShipType.allKing)
+								if(proj.launcher != null && proj.launcher.type ==  Ship.ShipType.hero)
 								{
 									ResearchesEffectManager.instance.callPassiveResearch(ResearchesEffectManager.Researches.isawanangel,TeamLayerManager.getOpponentToThisTeam(team),null);
 								}
@@ -270,7 +270,7 @@ public class CombatComponent : MonoBehaviour {
 						{
 							// Special training fires at most once per ship, until isSpecialTrained
 							// is set.
-							if(type != Ship.ShipType.kamikaze && type != Ship.ShipType.allKing && !isSpecialTrained())
+							if(type != Ship.ShipType.kamikaze && type != Ship.ShipType.hero && !isSpecialTrained())
 							{
 								ResearchesEffectManager.instance.callPassiveResearch(ResearchesEffectManager.Researches.specialtraining,team,this.gameObject);
 							}
@@ -544,7 +544,7 @@ public class CombatComponent : MonoBehaviour {
 				return;            
 			}
 			
-			if(health <= -finalDamage && !isUnderBravery && !isBrave && type != Ship.ShipType.allKing && type != Ship.ShipType.kamikaze && !isUnaffectedByBuffs)
+			if(health <= -finalDamage && !isUnderBravery && !isBrave && type != Ship.ShipType.hero && type != Ship.ShipType.kamikaze && !isUnaffectedByBuffs)
 			{
 				// Clemency comes from the opposing team's research level.
 				Research clemency = ResearchesEffectManager.instance.getResearch(ResearchesEffectManager.Researches.clemency,TeamLayerManager.getOpponentToThisTeam(team),true);
@@ -565,7 +565,7 @@ public class CombatComponent : MonoBehaviour {
 		modifyHealth(finalDamage);
         
         // Set once, the first time the player's king falls below half health.
-        if (team == TeamLayerManager.Hostility.player && type == Ship.ShipType.allKing && BattleBoatsManager.instance != null && !BattleBoatsManager.instance.kingUnderMidLife && health < maxHealth / 2) {
+        if (team == TeamLayerManager.Hostility.Friendly && type == Ship.ShipType.hero && BattleBoatsManager.instance != null && !BattleBoatsManager.instance.kingUnderMidLife && health < maxHealth / 2) {
             BattleBoatsManager.instance.kingUnderMidLife = true;
         }
         

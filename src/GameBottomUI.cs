@@ -45,7 +45,7 @@ public class GameBottomUI : MonoBehaviour {
 		// was never added.
 		if (Player.instance.dateShieldDown.Year == 1980) {
 			shieldObject.SetActive(false);
-			Events.instance.ShieldTimeChangedEvent += new ShieldTimeChangedHandler(onShieldTimeChanged);		
+			Events.instance.ShieldTimeChangedEvent += new Events.ShieldTimeChangedHandler(onShieldTimeChanged);		
 		}
 	}
 
@@ -92,7 +92,7 @@ public class GameBottomUI : MonoBehaviour {
 		refreshCountNotification ();
 		refreshCurrentBundle();
 
-		Events.instance.ActiveMissionReceivedEvent += new ActiveMissionReceivedHandler(onActiveMissionReceived);
+		Events.instance.ActiveMissionReceivedEvent += new Events.ActiveMissionReceivedHandler(onActiveMissionReceived);
 
 		// MISSION
 		if(!string.IsNullOrEmpty(Player.instance.userData.allianceId) && !Player.instance.userData.allianceId.Equals("newPlayersArchipel")) {
@@ -105,8 +105,8 @@ public class GameBottomUI : MonoBehaviour {
 
 
 	void OnDestroy() {
-		Events.instance.ActiveMissionReceivedEvent -= new ActiveMissionReceivedHandler(onActiveMissionReceived);
-		Events.instance.ShieldTimeChangedEvent -= new ShieldTimeChangedHandler(onShieldTimeChanged);
+		Events.instance.ActiveMissionReceivedEvent -= new Events.ActiveMissionReceivedHandler(onActiveMissionReceived);
+		Events.instance.ShieldTimeChangedEvent -= new Events.ShieldTimeChangedHandler(onShieldTimeChanged);
 	}
 
 	// NOTIFICATION 

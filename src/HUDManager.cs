@@ -22,19 +22,19 @@ public class HUDManager : MonoBehaviour {
 			// debug skips the wait.
 			canvasGroup.alpha = 0;
 
-			Events.instance.IslandPropertiesReadyEvent += new IslandPropertiesReadyHandler(onIslandPropertiesReady);
+			Events.instance.IslandPropertiesReadyEvent += new Events.IslandPropertiesReadyHandler(onIslandPropertiesReady);
 		} else {
 			canvasGroup.alpha = 1;
 		}
 	}
 
 	void OnDestroy() {
-		Events.instance.IslandPropertiesReadyEvent -= new IslandPropertiesReadyHandler(onIslandPropertiesReady);
+		Events.instance.IslandPropertiesReadyEvent -= new Events.IslandPropertiesReadyHandler(onIslandPropertiesReady);
 	}
 
 	public void onIslandPropertiesReady() {
 		// Unsubscribes itself so the animation plays only once.
-		Events.instance.IslandPropertiesReadyEvent -= new IslandPropertiesReadyHandler(onIslandPropertiesReady);
+		Events.instance.IslandPropertiesReadyEvent -= new Events.IslandPropertiesReadyHandler(onIslandPropertiesReady);
 
 		animation.Play("AppearLegacy");
 	}

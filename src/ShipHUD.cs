@@ -222,7 +222,7 @@ public class ShipHUD : MonoBehaviour {
 			this.team = team;
 			return;
 		}
-		activeLifebar.lifebar.fillRect.GetComponent<Image>().sprite = team == TeamLayerManager.Hostility.ally ? allyLifebar : enemyLifebar;
+		activeLifebar.lifebar.fillRect.GetComponent<Image>().sprite = team == TeamLayerManager.Hostility.Friendly ? allyLifebar : enemyLifebar;
 	}
 
 	public void displayShield(bool active) {

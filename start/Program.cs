@@ -2,6 +2,7 @@
 // the root objects that program's scene held, then runs the frame loop, paced on the wall clock,
 // until stopped or for the number of seconds given after the name.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using UnityEngine;
@@ -14,13 +15,15 @@ static class Program
 			return 2;
 		}
 		float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : float.PositiveInfinity;
+		Application.levels.Add(new KeyValuePair<string, Action>("Administration", Scenes.Administration));
 		if (args[0] == "admin") {
+			Application.loadedLevelName = "Administration";
 			Scenes.Administration();
 		} else {
 			Scenes.Game();
 		}
 		DateTime begun = DateTime.UtcNow;
-		while (Time.time < seconds) {
+		while (Time.time < seconds && !Application.quitting) {
 			EngineLoop.Frame();
 			TimeSpan ahead = TimeSpan.FromSeconds(Time.realtimeSinceStartup) - (DateTime.UtcNow - begun);
 			if (ahead > TimeSpan.Zero) {

@@ -1,5 +1,6 @@
 // Stand-in for the PlayerIO client SDK (no PlayerIO service here): a BigDB object, named properties holding values, arrays and nested objects.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
@@ -12,7 +13,7 @@ namespace PlayerIOClient
 	/// GetArray and GetObject, which return null (callers test the result for null). Numeric getters
 	/// convert between numeric types; other getters need the stored type.
 	/// </summary>
-	public class DatabaseObject
+	public class DatabaseObject : IEnumerable<KeyValuePair<string, object>>
 	{
 		readonly List<string> names = new List<string>();
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
@@ -39,6 +40,19 @@ namespace PlayerIOClient
 		public ICollection<string> Properties
 		{
 			get { return new List<string>(names).AsReadOnly(); }
+		}
+
+		public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
+		{
+			foreach (string name in new List<string>(names))
+			{
+				yield return new KeyValuePair<string, object>(name, values[name]);
+			}
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 
 		public bool Contains(string propertyName)

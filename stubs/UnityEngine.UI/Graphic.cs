@@ -21,5 +21,12 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
+		public Sprite sprite;
+		public float fillAmount = 1f;
+	}
+
+	public class RawImage : Graphic
+	{
+		public Texture texture;
 	}
 }

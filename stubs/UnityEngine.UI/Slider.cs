@@ -8,6 +8,8 @@ namespace UnityEngine.UI
 	{
 		public float minValue = 0f;
 		public float maxValue = 1f;
+		public RectTransform fillRect;
+		public RectTransform handleRect;
 		float current;
 
 		public float value {

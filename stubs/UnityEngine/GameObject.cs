@@ -108,6 +108,7 @@ namespace UnityEngine
 				return ownTransform;
 			}
 			var c = (Component)Activator.CreateInstance(type, true);
+			SerializerDefaults(c);
 			c.gameObject = this;
 			components.Add(c);
 			if (activeInHierarchy) {

@@ -195,6 +195,28 @@ namespace UnityEngine
 			}
 		}
 
+		// As Unity's serializer leaves them: a script's serialized strings, lists, arrays and
+		// [Serializable] objects are never null.
+		internal static void SerializerDefaults(object target) {
+			for (Type type = target.GetType(); type.Assembly != standIn && type != typeof(object); type = type.BaseType) {
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.GetValue(target) != null || f.IsInitOnly || !((f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), true))) {
+						continue;
+					}
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) {
+						f.SetValue(target, string.Empty);
+					} else if (ft.IsArray && ft.GetArrayRank() == 1) {
+						f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					} else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) {
+						f.SetValue(target, Activator.CreateInstance(ft));
+					} else if (ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.Assembly != typeof(object).Assembly && ft.GetConstructor(Type.EmptyTypes) != null) {
+						f.SetValue(target, Activator.CreateInstance(ft));
+					}
+				}
+			}
+		}
+
 		static object CopyValue(object value, Dictionary<Object, Object> map) {
 			if (value == null || value is string || value.GetType().IsValueType && value.GetType().IsPrimitive) {
 				return value;

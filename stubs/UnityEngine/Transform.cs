@@ -6,6 +6,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	public enum Space { World, Self }
+
 	public class Transform : Component, IEnumerable
 	{
 		Transform parentTransform;
@@ -138,6 +140,23 @@ namespace UnityEngine
 			set { localRotation = Quaternion.Euler(value); }
 		}
 
+		public Vector3 forward {
+			get { return rotation * Vector3.forward; }
+		}
+
+		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
+			Quaternion turn = Quaternion.Euler(eulers);
+			if (relativeTo == Space.Self) {
+				localRotation = localRotation * turn;
+			} else {
+				rotation = turn * rotation;
+			}
+		}
+
+		public void Translate(Vector3 translation, Space relativeTo = Space.Self) {
+			position = position + (relativeTo == Space.Self ? rotation * translation : translation);
+		}
+
 		public Vector3 TransformPoint(Vector3 point) {
 			return position + rotation * Vector3.Scale(lossyScale, point);
 		}
@@ -152,6 +171,7 @@ namespace UnityEngine
 	public sealed class RectTransform : Transform
 	{
 		public Vector2 sizeDelta;
+		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 		public Vector2 anchoredPosition;
 	}
 }

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays the clips of a model's Animation by name.
+/// </summary>
+public class AnimationManager : MonoBehaviour
+{
+	// The model's Animation; the first one in this object's children when not set.
+	public Animation anim;
+
+	void Awake()
+	{
+		if (anim == null)
+			anim = GetComponentInChildren<Animation>();
+	}
+
+	/// <summary>
+	/// Plays the clip over and over until another clip is asked for.
+	/// </summary>
+	public void playLoop(string clip)
+	{
+		anim.wrapMode = WrapMode.Loop;
+		anim.Play(clip);
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A notice shown to the player, identified by its type ("GOLDReceived", "MANAReceived", ...),
+/// with the data that goes with it. It counts as new until the player opens it.
+/// </summary>
+public class Notification
+{
+	public string typeId;
+	public string data;
+	public bool opened;
+
+	public Notification(string typeId, string data)
+	{
+		this.typeId = typeId;
+		this.data = data;
+	}
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Sounds of the island's objects: a building plays its own sound when the player selects it. As
+/// elsewhere in the game, a sound is a prefab that plays when it is instantiated.
+/// </summary>
+public class ObjectSoundManager : MonoBehaviour
+{
+	[Serializable]
+	public class ObjectSound
+	{
+		// The building id ("goldMine", "harbour", ...).
+		public string id;
+		public GameObject sound;
+	}
+
+	public static ObjectSoundManager instance;
+
+	public List<ObjectSound> sounds = new List<ObjectSound>();
+
+	void Awake()
+	{
+		if (instance == null) {
+			instance = this;
+		}
+	}
+
+	/// <summary>
+	/// A building with no sound plays nothing.
+	/// </summary>
+	public void playSound(Affectable affectable)
+	{
+		if (affectable == null) {
+			return;
+		}
+		ObjectSound objectSound = sounds.Find(s => s != null && s.id == affectable.buildingId);
+		if (objectSound != null && objectSound.sound != null) {
+			Instantiate(objectSound.sound);
+		}
+	}
+}

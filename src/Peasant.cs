@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+using PlayerIOClient;
+
+/// <summary>
+/// A worker of the player's island, as stored in the island document's "peasants" entries.
+/// </summary>
+public class Peasant
+{
+	public string id;
+	public string name;
+	public float energy;
+	// Extra energy, as a fraction of the maximum energy.
+	public float bonusEnergy;
+	// Id of the building the worker is assigned to; empty when idle.
+	public string affectation;
+
+	public Peasant(DatabaseObject dbo)
+	{
+		id = dbo.GetString("id", dbo.Key);
+		name = dbo.GetString("name", string.Empty);
+		energy = dbo.GetFloat("energy", 0f);
+		bonusEnergy = dbo.GetFloat("bonusEnergy", 0f);
+		affectation = dbo.GetString("affectation", string.Empty);
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+public static class PriceShortener
+{
+	private static readonly string[] suffixes = { "K", "M", "B" };
+
+	/// <summary>
+	/// Prices under 1000 are shown whole ("950"). Larger ones are divided by 1000 as often as needed
+	/// and get K, M or B: 1500 gives "1.5K" with withDecimal, "1K" without. Values are cut down, not
+	/// rounded, so 1590 gives "1.5K" and a price is never shown above what it is.
+	/// </summary>
+	public static string shortenPrice(float price, bool withDecimal)
+	{
+		string sign = price < 0 ? "-" : string.Empty;
+		double value = Math.Abs((double)price);
+		if (value < 1000) {
+			return sign + Math.Floor(value).ToString("0", CultureInfo.InvariantCulture);
+		}
+		int unit = -1;
+		while (value >= 1000 && unit < suffixes.Length - 1) {
+			value /= 1000;
+			unit++;
+		}
+		double shown = withDecimal ? Math.Floor(value * 10) / 10 : Math.Floor(value);
+		return sign + shown.ToString(withDecimal ? "0.#" : "0", CultureInfo.InvariantCulture) + suffixes[unit];
+	}
+}

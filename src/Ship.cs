@@ -1,0 +1,40 @@
+using System;
+using UnityEngine;
+using PlayerIOClient;
+
+/// <summary>
+/// A boat of the player, as stored in the player's "Boats" document.
+/// </summary>
+public class Ship
+{
+	// hero is the king; values 1 to 10 are the harbour's boats in the order the harbour unlocks them.
+	public enum ShipType { hero, light, gunner, artillerie, support, iceCube, flamer, rocketer, kamikaze, sniper, lazer, tower, freighter, submarine, ally }
+
+	public string id;
+	// Empty when the player never renamed it.
+	public string name;
+	public ShipType type;
+	public int level;
+	// Grid slot of the boat.
+	public int position;
+	public bool alive;
+	// A sunk boat can be repaired or rescued for a while after this date.
+	public DateTime lastFight;
+	// Diamonds to rescue the boat once sunk.
+	public int rezCost;
+
+	/// <summary>
+	/// type is stored as the ShipType name ("gunner"), as the server's ship messages send it.
+	/// </summary>
+	public Ship(DatabaseObject dbo)
+	{
+		id = dbo.GetString("id", dbo.Key);
+		name = dbo.GetString("name", string.Empty);
+		type = (ShipType)Enum.Parse(typeof(ShipType), dbo.GetString("type"));
+		level = dbo.GetInt("level");
+		position = dbo.GetInt("position", 0);
+		alive = dbo.GetBool("alive", true);
+		lastFight = dbo.GetDateTime("lastFight", DateTime.MinValue);
+		rezCost = dbo.GetInt("rezCost", 0);
+	}
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+
+/// <summary>
+/// The team of one boat, and the physics layers that follow from it. The project's layer table
+/// makes a team's projectiles and weapon ranges meet the opponent's boats only:
+/// FriendlyProjectile and FriendlyWeaponRange meet EnemyBoat; EnemyProjectile and EnemyWeaponRange
+/// meet FriendlyBoat; the heal projectile layers meet their own team's boats.
+/// </summary>
+public class TeamLayerManager : MonoBehaviour
+{
+	// Friendly is the player's side, team 0.
+	public enum Hostility { Friendly, Enemy }
+
+	public Hostility team;
+
+	/// <summary>
+	/// Layer of this team's hit colliders (the CombatComponent's "CombatCollider").
+	/// </summary>
+	public string getCombatBoatLayer()
+	{
+		return team == Hostility.Friendly ? "FriendlyBoat" : "EnemyBoat";
+	}
+
+	/// <summary>
+	/// Layer of this team's weapon range spheres, which see the opponent's boats.
+	/// </summary>
+	public string getWeaponRangeLayer()
+	{
+		return team == Hostility.Friendly ? "FriendlyWeaponRange" : "EnemyWeaponRange";
+	}
+
+	/// <summary>
+	/// Layer number for this team's projectiles. They hit the opponent's boats, or with
+	/// towardOwnTeam (heal shots) the team's own boats.
+	/// </summary>
+	public int getProjectileLayer(bool towardOwnTeam)
+	{
+		string layer;
+		if (team == Hostility.Friendly)
+			layer = towardOwnTeam ? "FriendlyHealProjectile" : "FriendlyProjectile";
+		else
+			layer = towardOwnTeam ? "EnemyHealProjectile" : "EnemyProjectile";
+		return LayerMask.NameToLayer(layer);
+	}
+
+	public static Hostility getOpponentToThisTeam(Hostility team)
+	{
+		return team == Hostility.Friendly ? Hostility.Enemy : Hostility.Friendly;
+	}
+}
