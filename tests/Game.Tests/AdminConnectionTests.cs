@@ -134,5 +134,7 @@ public class AdminConnectionTests : Scene
 		Assert.Equal(5, Routines(c).Length);
 		tasks.startStopRoutines();
 		Assert.Equal(6, Routines(c).Length);
+		AdminMainUIManager ui = AdminMainUIManager.instance;
+		Assert.Equal(("Routines running", "highFrequency", "doNothing", "3"), (ui.routineStatus.text, ui.routineFrequency.text, ui.lastRoutine.text, ui.routineCallsCount.text));
 	}
 }
