@@ -18,7 +18,7 @@ using UnityEngine;
 /// instantBuyResearch(researchId, buildingId, diamonds), renovateMarket(diamonds),
 /// unaffectPeasant(peasantId), wakeUpAllPeasantsInBuilding(buildingId), emptyAllPeasant(buildingId),
 /// rescueShip(shipId, diamonds), gatherResource(resourceId, amount), getGeneralChat(language),
-/// changeUserSponsor(name), connectedQuickConnectAccount(name).
+/// changeUserSponsor(name), connectedQuickConnectAccount(name), changeUserDisplayName(name).
 ///
 /// Messages handled: see OnMessage.
 /// </summary>
@@ -401,6 +401,23 @@ public class ServerManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The name the player chose; the server answers userDisplayNameChanged, or a ServerMessage
+	/// when it is taken.
+	/// </summary>
+	public void sendChangeUserDisplayName(string name)
+	{
+		send("changeUserDisplayName", name);
+	}
+
+	/// <summary>
+	/// Any room message, typed by hand: the parameters are separated by commas.
+	/// </summary>
+	public void sendMethod(string method, string param)
+	{
+		send(method, string.IsNullOrEmpty(param) ? new object[0] : param.Split(','));
+	}
+
+	/// <summary>
 	/// Tells the server which simple account this player now uses; empty for none.
 	/// </summary>
 	public void sendConnectedQuickConnectAccount(string accountName)
@@ -417,7 +434,7 @@ public class ServerManager : MonoBehaviour
 	/// researchBoosted(researchId, toProd); shipCreated(shipId, type, position); shipRescued(shipId);
 	/// boatNameChanged(shipId, name); peasantUnaffected(peasantId); peasantEnergySet(peasantId,
 	/// energy); shieldChanged(DateTime dateShieldDown); consumableChanged(type, value, DateTime
-	/// dateEnd); ServerMessage(id, text); ServerError(text).
+	/// dateEnd); ServerMessage(id, text); ServerError(text); userDisplayNameChanged(name).
 	/// </summary>
 	void OnMessage(object sender, Message m)
 	{
@@ -517,6 +534,10 @@ public class ServerManager : MonoBehaviour
 			}
 		case "ServerMessage":
 			Events.instance.FireServerMessageReceivedEvent(m.GetInt(0), m.GetString(1));
+			break;
+		case "userDisplayNameChanged":
+			player.userData.userDisplayName = m.GetString(0);
+			Events.instance.FireUserDisplayNameChangedEvent(m.GetString(0));
 			break;
 		case "ServerError":
 			Debug.LogError("Server Error : " + m.GetString(0));

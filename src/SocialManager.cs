@@ -101,4 +101,12 @@ public class SocialManager : MonoBehaviour
 	{
 		achievementsAsked = true;
 	}
+
+	/// <summary>
+	/// The platform's name for the player, once signed in to Game Center or Google Play.
+	/// </summary>
+	public string getSocialUsername()
+	{
+		return Social.localUser.authenticated ? Social.localUser.userName : string.Empty;
+	}
 }

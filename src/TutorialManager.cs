@@ -180,6 +180,14 @@ public class TutorialManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Papy scolds a player who chose a name with a bad word in it, each time.
+	/// </summary>
+	public void askProfanity()
+	{
+		showPapyHelp(NPCDisplay.OLD_ANGRY, "Papy_AskProfanity_", 1, true, false);
+	}
+
+	/// <summary>
 	/// Once the backpack is ordered, Papy explains the workers.
 	/// </summary>
 	public void askForWorkers()
