@@ -119,6 +119,14 @@ public class GUIManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Removes the element at once, with no close animation; the elements below it stay open.
+	/// </summary>
+	public void deleteUIElement(string elementName)
+	{
+		hideUIElement(elementName, false, false);
+	}
+
+	/// <summary>
 	/// Closes every open element at once.
 	/// </summary>
 	public void clearUI()

@@ -18,15 +18,25 @@ public class GameManager : MonoBehaviour
 
 	// Where the player picks (or is given) an opponent to attack.
 	public string selectOpponentLevelName = "SelectOpponent";
+	// The campaign map, the battle levels (goToBattle takes the index of one) and the training.
+	public string selectMissionLevelName = "SelectMission";
+	public string[] battleLevelNames = { "Battle" };
+	public string demoBattleLevelName = "IntroBattle";
 
 	// Shown during a transition until the player's data is ready and the island loaded.
 	public GameObject animLoading;
 
-	// The battle being fought is a campaign level.
+	// The battle being fought is a campaign level: levelAsked, in battleScene.
 	public bool campaignMode;
+	public int levelAsked;
+	public BattleScene battleScene;
 	// The player asked to fight this user (a duel, a revenge); empty for an opponent found by the
-	// server.
+	// server. A revenge names the combat it answers.
 	public string opponentIdAsked = string.Empty;
+	public string revengeCombatId = string.Empty;
+	public bool isAllianceRevenge;
+	// The next move shows the loading animation until its level is loaded.
+	public bool showLoading;
 
 	public Color diamondColor = new Color(0.27f, 0.85f, 1f, 1f);
 	public Color goldColor = new Color(1f, 0.82f, 0.15f, 1f);
@@ -55,7 +65,7 @@ public class GameManager : MonoBehaviour
 		if (instance != this) {
 			return;
 		}
-		showLoading(true);
+		displayLoading(true);
 		ServerManager.instance.connect();
 		transition = StartCoroutine(goToGameWhenReady());
 	}
@@ -76,7 +86,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public void gotoTransition(bool reconnect)
 	{
-		showLoading(true);
+		displayLoading(true);
 		if (reconnect) {
 			ServerManager.instance.reconnect();
 		}
@@ -96,17 +106,58 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// To the opponent selection, for a fight against this user.
+	/// To the opponent selection: an opponent found by the server, this user (a duel), or the
+	/// attacker of this combat (a revenge).
 	/// </summary>
-	public void goToSelectOpponent(string opponentUserId)
+	public void goToSelectOpponent(string opponentUserId = "", string combatId = "")
+	{
+		campaignMode = false;
+		opponentIdAsked = opponentUserId;
+		revengeCombatId = combatId;
+		loadLevel(selectOpponentLevelName);
+	}
+
+	/// <summary>
+	/// To the campaign map.
+	/// </summary>
+	public void goToSelectMission()
+	{
+		loadLevel(selectMissionLevelName);
+	}
+
+	/// <summary>
+	/// To the battle level of that index, for the battle set up before (campaignMode, levelAsked,
+	/// battleScene, or the opponent asked).
+	/// </summary>
+	public void goToBattle(int battleLevel)
+	{
+		loadLevel(battleLevelNames[battleLevel]);
+	}
+
+	/// <summary>
+	/// To the training battle.
+	/// </summary>
+	public void goToDemoBattle()
+	{
+		loadLevel(demoBattleLevelName);
+	}
+
+	void loadLevel(string levelName)
 	{
 		if (transition != null) {
 			StopCoroutine(transition);
 			transition = null;
 		}
-		campaignMode = false;
-		opponentIdAsked = opponentUserId;
-		Application.LoadLevel(selectOpponentLevelName);
+		displayLoading(showLoading);
+		Application.LoadLevel(levelName);
+	}
+
+	void OnLevelWasLoaded(int level)
+	{
+		if (transition == null && showLoading) {
+			showLoading = false;
+			displayLoading(false);
+		}
 	}
 
 	IEnumerator goToGameWhenReady()
@@ -117,14 +168,15 @@ public class GameManager : MonoBehaviour
 			yield return 0;
 		}
 		if (AssetBundleLoader.instance.loadedLevelName != gameLevelName) {
+			Debug.Log("Player's data ready: loading the island");
 			Application.LoadLevel(gameLevelName);
 			yield return 0;
 		}
-		showLoading(false);
+		displayLoading(false);
 		transition = null;
 	}
 
-	void showLoading(bool show)
+	void displayLoading(bool show)
 	{
 		if (animLoading != null) {
 			animLoading.SetActive(show);

@@ -145,7 +145,9 @@ public class ServerManager : MonoBehaviour
 	{
 		pioclient = client;
 		string userId = client.ConnectUserId;
+		Debug.Log("Signed in to Player.IO as " + userId);
 		client.Multiplayer.CreateJoinRoom(userId, roomType, false, null, null, connection => {
+			Debug.Log("Joined room " + connection.RoomId);
 			pioconnection = connection;
 			connected = true;
 			pioconnection.OnMessage += OnMessage;
@@ -220,6 +222,7 @@ public class ServerManager : MonoBehaviour
 						}
 						Player.instance.setIsland(island, researchReferences);
 						Player.instance.setIslandProperties(properties);
+						Debug.Log("Island loaded: " + Player.instance.researches.Count + " researches, " + Player.instance.peasants.Count + " workers");
 						islandPropertiesReady = true;
 						Events.instance.FireIslandPropertiesReadyEvent();
 						islandReady = true;
@@ -239,6 +242,7 @@ public class ServerManager : MonoBehaviour
 				return;
 			}
 			Player.instance.ships = new UserBoats(boats).ships;
+			Debug.Log("Boats loaded: " + Player.instance.ships.Count);
 			boatsReady = true;
 			Events.instance.FireBoatsReadyEvent();
 			loadActiveMission(userId);

@@ -2,7 +2,6 @@
 // the root objects that program's scene held, then runs the frame loop, paced on the wall clock,
 // until stopped or for the number of seconds given after the name.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using UnityEngine;
@@ -15,11 +14,12 @@ static class Program
 			return 2;
 		}
 		float seconds = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : float.PositiveInfinity;
-		Application.levels.Add(new KeyValuePair<string, Action>("Administration", Scenes.Administration));
+		Scenes.RegisterLevels();
 		if (args[0] == "admin") {
 			Application.loadedLevelName = "Administration";
 			Scenes.Administration();
 		} else {
+			Scenes.SeedPlayer(PlayerIOClient.PlayerIO.SharedBigDB, "player1", "secret");
 			Scenes.Game();
 		}
 		DateTime begun = DateTime.UtcNow;

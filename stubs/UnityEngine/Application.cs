@@ -38,6 +38,14 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void Reset() {
+			levels.Clear();
+			loadedLevelName = string.Empty;
+			loadedLevel = 0;
+			quitting = false;
+			openedURL = null;
+		}
+
 		public static void Quit() {
 			quitting = true;
 		}

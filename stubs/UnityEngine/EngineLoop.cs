@@ -26,6 +26,15 @@ namespace UnityEngine
 		// Runs at the very end of a frame: a level load asked during the frame.
 		internal static Action endOfFrame;
 
+		// A prefab, as the project's assets hold them: an object outside the scene, active but never
+		// run, that Instantiate copies into the scene.
+		public static GameObject Prefab(string name) {
+			var go = new GameObject(name);
+			go.asset = true;
+			go.wasActive = false;
+			return go;
+		}
+
 		// Runs the action at the start of the next frame, never at once.
 		public static void Later(Action action) {
 			lock (later) {
@@ -44,6 +53,12 @@ namespace UnityEngine
 		}
 
 		public static void Frame() {
+			// A level asked for between frames loads before this one, as if asked in the last.
+			Action pending = endOfFrame;
+			endOfFrame = null;
+			if (pending != null) {
+				Guard(pending);
+			}
 			Time.Advance(frameStep);
 			List<Action> actions;
 			lock (later) {
@@ -98,6 +113,8 @@ namespace UnityEngine
 			endOfFrame = null;
 			fixedTime = 0f;
 			Time.Reset();
+			Application.Reset();
+			Input.Reset();
 			PlayerPrefs.DeleteAll();
 		}
 

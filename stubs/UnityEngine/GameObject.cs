@@ -14,6 +14,8 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeState = true;
 		internal bool keptOnLoad;
+		// A prefab: an asset outside the scene, which never runs; its copies do.
+		internal bool asset;
 		// What activeInHierarchy was when the life cycle last saw it.
 		internal bool wasActive;
 		readonly Transform ownTransform;
@@ -67,7 +69,7 @@ namespace UnityEngine
 					return false;
 				}
 				Transform parent = ownTransform.parent;
-				return parent == null || parent.gameObject.activeInHierarchy;
+				return parent == null ? !asset : parent.gameObject.activeInHierarchy;
 			}
 		}
 

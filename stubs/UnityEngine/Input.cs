@@ -31,6 +31,10 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void Reset() {
+			frame = -1;
+		}
+
 		public static bool GetKeyDown(KeyCode key) {
 			return frame == Time.frameCount && pressed.Contains(key);
 		}
