@@ -22,7 +22,7 @@ namespace UnityEngine
 
 		static void Load(string name) {
 			List<GameObject> kept = EngineLoop.Objects.Where(go => go.transform.parent == null && go.keptOnLoad).ToList();
-			foreach (GameObject go in EngineLoop.Objects.Where(go => go.transform.parent == null && !go.keptOnLoad).ToList()) {
+			foreach (GameObject go in EngineLoop.Objects.Where(go => go.transform.parent == null && !go.keptOnLoad && !go.asset).ToList()) {
 				EngineLoop.DestroyNow(go);
 			}
 			loadedLevelName = name;

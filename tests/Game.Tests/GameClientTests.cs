@@ -123,6 +123,7 @@ public class GameClientTests : Scene
 			TipPopup prefab = Scenes.Panel<TipPopup>("Tip" + type, true);
 			prefab.type = type;
 			Transform layout = new GameObject("Layout" + type).transform;
+			layout.SetParent(tips.transform);
 			if (type == TipPopupManager.TypeTip.NOTIFICATION) {
 				tips.tipNotifObject = prefab.gameObject;
 				tips.layoutNotif = layout;
@@ -241,5 +242,28 @@ public class GameClientTests : Scene
 		names.playerName.text = "simpleking";
 		names.OnSubmit();
 		Assert.Equal("A name may not start with \"simple\".", names.callback.text);
+	}
+
+	[Fact]
+	public void QueuedTipsAndLatePopupsShowOnTheIslandsNextLoad() {
+		TipPopupManager tips = TipPopupManager.instance;
+		BuildTips(tips);
+		GUIManager.instance.uiElements.Add(EngineLoop.Prefab("MarchandPopup"));
+		tips.callHelpTipLater(TipPopupManager.TypeTip.HELP, "NewWorker");
+		tips.addCustomNotifToQueue(new CustomTip("icongold", "Gold", "Gold gathered"));
+		tips.addCustomNotifToQueue(new CustomTip("icongold", "Gold", "Gold gathered"));
+		tips.addLatePopup("MarchandPopup", 12);
+		Assert.Equal("MarchandPopup", tips.popupToCall[9]);
+
+		GameManager.instance.goToGame();
+		EngineLoop.Seconds(1f);
+		Assert.Equal("Tips_NewWorker_Title", tips.layoutHelp.GetChild(0).GetComponent<TipPopup>().title.text);
+		Assert.Equal(1, tips.layoutNotif.childCount);
+		Assert.False(GUIManager.instance.isUIDisplayed("MarchandPopup"));
+
+		tips.layoutHelp.GetChild(0).GetComponent<TipPopup>().closeFromButton();
+		EngineLoop.Seconds(6f);
+		Assert.True(GUIManager.instance.isUIDisplayed("MarchandPopup"));
+		Assert.Equal(string.Empty, tips.popupToCall[9]);
 	}
 }
