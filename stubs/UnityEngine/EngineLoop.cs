@@ -115,6 +115,7 @@ namespace UnityEngine
 			Time.Reset();
 			Application.Reset();
 			Input.Reset();
+			WebServices.Services.Clear();
 			PlayerPrefs.DeleteAll();
 		}
 
