@@ -19,6 +19,33 @@ public class ActionFeedbackManager : MonoBehaviour
 			instance = this;
 	}
 
+	// Gold shown when an enemy boat sinks, by Ship.ShipType number (the sunk boat's loot).
+	public int[] goldByShipType = new int[0];
+
+	/// <summary>
+	/// "+gold" over a sunk enemy boat (where: its agent), in its HUD layer.
+	/// </summary>
+	public void callGoldFeedback(Ship.ShipType type, Transform where)
+	{
+		int gold = (int)type < goldByShipType.Length ? goldByShipType[(int)type] : 0;
+		BoatUnit boat = where.parent != null ? where.parent.GetComponent<BoatUnit>() : null;
+		HUDMaster46 hud = boat != null ? boat.hudMaster : null;
+		if (gold <= 0 || hud == null || hud.manager == null)
+			return;
+
+		GameObject feedback = Instantiate(feedbackPrefab);
+		feedback.transform.SetParent(hud.manager.HUDRoot);
+		feedback.transform.localScale = Vector3.one;
+		feedback.GetComponentInChildren<Text>().text = "+" + gold;
+		FollowObject46 follow = feedback.GetComponent<FollowObject46>();
+		if (follow != null) {
+			follow.gameCamera = hud.manager.gameCamera;
+			follow.canvas = hud.manager.rootFollowing;
+			follow.followed = where;
+		}
+		Destroy(feedback, feedbackDuration);
+	}
+
 	/// <summary>
 	/// A boat without a HUD shows no text.
 	/// </summary>

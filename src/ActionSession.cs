@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PlayerIOClient;
 
 /// <summary>
@@ -58,6 +59,8 @@ public class ActionSession
 	}
 
 	public Actions action;
+	// The action's details, as text (an ItemBought holds the item id then the quantity).
+	public List<string> actionValues = new List<string>();
 
 	/// <summary>
 	/// An entry of a session's "actions" array; its "action" property holds the action's name.
@@ -65,5 +68,9 @@ public class ActionSession
 	public ActionSession(DatabaseObject dbo)
 	{
 		this.action = (Actions)Enum.Parse(typeof(Actions), dbo.GetString("action"));
+		DatabaseArray values = dbo.GetArray("actionValues");
+		for (int i = 0; values != null && i < values.Count; i++) {
+			this.actionValues.Add(values.GetString(i));
+		}
 	}
 }

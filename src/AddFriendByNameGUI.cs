@@ -30,8 +30,8 @@ public class AddFriendByNameGUI : MonoBehaviour
   {
     // These handlers are removed in OnDestroy. Keep the two lists matched so events never reach a
     // destroyed screen.
-    Events.instance.ServerMessageReceivedEvent += new ServerMessageReceivedHandler(this.onServerMsg);
-    Events.instance.FriendAddedEvent += new FriendAddedHandler(this.onFriendAdded);
+    Events.instance.ServerMessageReceivedEvent += new Events.ServerMessageReceivedHandler(this.onServerMsg);
+    Events.instance.FriendAddedEvent += new Events.FriendAddedHandler(this.onFriendAdded);
     if (this.startWithAutoName)
       this.friendName.text = this.autoName;
     this.resetMessages();
@@ -79,8 +79,8 @@ public class AddFriendByNameGUI : MonoBehaviour
 
   private void OnDestroy()
   {
-    Events.instance.ServerMessageReceivedEvent -= new ServerMessageReceivedHandler(this.onServerMsg);
-    Events.instance.FriendAddedEvent -= new FriendAddedHandler(this.onFriendAdded);
+    Events.instance.ServerMessageReceivedEvent -= new Events.ServerMessageReceivedHandler(this.onServerMsg);
+    Events.instance.FriendAddedEvent -= new Events.FriendAddedHandler(this.onFriendAdded);
   }
 
   public void OnSubmit()

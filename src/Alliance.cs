@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PlayerIOClient;
 
 /// <summary>
@@ -6,9 +7,12 @@ using PlayerIOClient;
 /// </summary>
 public class Alliance
 {
+	public string id;
 	public string name;
 	public string colorHexa;
 	public int pictoIndex;
+	// The members' user ids.
+	public List<string> players = new List<string>();
 
 	/// <summary>
 	/// "name" is what the byName index sorts on. A missing colour is empty (callers then fall back
@@ -19,5 +23,12 @@ public class Alliance
 		this.name = dbo.GetString("name");
 		this.colorHexa = dbo.GetString("colorHexa", string.Empty);
 		this.pictoIndex = dbo.GetInt("pictoIndex", -1);
+		this.id = dbo.Key;
+		DatabaseArray members = dbo.GetArray("players");
+		if (members != null) {
+			for (int i = 0; i < members.Count; i++) {
+				this.players.Add(members.GetString(i));
+			}
+		}
 	}
 }

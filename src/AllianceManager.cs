@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -11,6 +12,13 @@ public class AllianceManager : MonoBehaviour
 
 	public Alliance alliance;
 	public Color[] availableColors = new Color[0];
+	// The flags an alliance can pick, by picto index; neutralFlag stands for no alliance.
+	public Sprite[] availableFlags = new Sprite[0];
+	public Sprite neutralFlag;
+
+	// The alliance's members (the player too) and the user ids of those online now.
+	public List<User> allies = new List<User>();
+	public List<string> connectedUsers = new List<string>();
 
 	// The daily challenge popup is shown once per run, not on every return to the island.
 	public bool missionPopupDisplayed;
@@ -36,6 +44,37 @@ public class AllianceManager : MonoBehaviour
 			}
 		}
 		return new Color(channel(code, 0), channel(code, 2), channel(code, 4), 1f);
+	}
+
+	public bool playerHasAnAlliance()
+	{
+		return alliance != null;
+	}
+
+	/// <summary>
+	/// The player's alliance and its members, as loaded (null for none). The online list starts
+	/// again: the server tells who connects.
+	/// </summary>
+	public void setAlliance(Alliance playerAlliance, List<User> members)
+	{
+		alliance = playerAlliance;
+		allies = members;
+		connectedUsers.Clear();
+		Events.instance.FireAllianceChangedEvent();
+	}
+
+	/// <summary>
+	/// The colour a hex code ("RRGGBB", a leading '#' ignored) spells.
+	/// </summary>
+	public Color getColorFromHexCode(string hexCode)
+	{
+		string code = hexCode.TrimStart('#');
+		return new Color(channel(code, 0), channel(code, 2), channel(code, 4), 1f);
+	}
+
+	public Sprite getSpriteAvailableFlag(int pictoIndex)
+	{
+		return availableFlags[pictoIndex];
 	}
 
 	private static float channel(string code, int start)

@@ -7,4 +7,11 @@ public class AllianceTodayMission
 {
 	public string idMission;
 	public int worldRecord;
+	// The alliance (id) first to each medal today; empty while nobody reached it.
+	public string firstBronze = string.Empty;
+	public string firstSilver = string.Empty;
+	public string firstGold = string.Empty;
+	// The alliance holding the world record (its id and name); null while there is no record.
+	public string idWorldRecord;
+	public string allianceWorldRecord;
 }

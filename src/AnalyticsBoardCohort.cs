@@ -602,6 +602,7 @@ public class AnalyticsBoardCohort : MonoBehaviour {
 		cohortInfos.FirstPaymentMaxDateMonth.text = AnalyticsEngine.instance.cohortDefinition.endFirstPurchase.Month.ToString();
 		cohortInfos.FirstPaymentMaxDateYear.text = AnalyticsEngine.instance.cohortDefinition.endFirstPurchase.Year.ToString();
 
+		cohortInfos.useDevice.isOn = AnalyticsEngine.instance.cohortDefinition.devices;
 		cohortInfos.Ios.isOn = AnalyticsEngine.instance.cohortDefinition.iOSDevice;
 		cohortInfos.Android.isOn = AnalyticsEngine.instance.cohortDefinition.androidDevice;
 

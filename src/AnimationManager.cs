@@ -15,6 +15,24 @@ public class AnimationManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Plays the clip once.
+	/// </summary>
+	public void playOnce(string clip)
+	{
+		anim.wrapMode = WrapMode.Once;
+		anim.Play(clip);
+	}
+
+	/// <summary>
+	/// Plays the clip once from its start, even if it is playing.
+	/// </summary>
+	public void playOnceEnforce(string clip)
+	{
+		anim.wrapMode = WrapMode.Once;
+		anim.Play(clip);
+	}
+
+	/// <summary>
 	/// Plays the clip over and over until another clip is asked for.
 	/// </summary>
 	public void playLoop(string clip)

@@ -57,11 +57,11 @@ public class AttackSpell : Spell
                     // mana.
                     if (manager.canBeLaunched(manaCost, team))
                     {
-                        buttonAssociated.unblock();
+                        buttonAssociated.unblock(true);
                     }
                     else
                     {
-                        buttonAssociated.block();
+                        buttonAssociated.block(true);
                     }
 
                     onCooldown = false;

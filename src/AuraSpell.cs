@@ -88,11 +88,11 @@ public class AuraSpell : Spell {
                     onCooldown = false;
                     if (!manager.canBeLaunched(manaCost, team))
                     {
-                        buttonAssociated.block();
+                        buttonAssociated.block(true);
                     }
                     else
                     {
-                        buttonAssociated.unblock();
+                        buttonAssociated.unblock(true);
                     }
                     BattleUI.instance.closeAuraGrid();
 

@@ -63,17 +63,18 @@ public class BDDPompageManager : MonoBehaviour
 	/// <summary>
 	/// Pages down a descending date index, each page starting at the previous page's last date.
 	/// Bounds are inclusive, so objects on that date come back and are skipped by key; paging stops
-	/// when a page brings nothing new. A load error ends the walk with what was gathered.
+	/// when a page brings nothing new. A load error ends the walk with what was gathered. start and
+	/// stop bound the walk (null: open), as BDDPompageManager2's extraction windows do.
 	/// </summary>
-	IEnumerator loadByDate(Client client, string table, string index, string dateProperty, object[] indexPath, Dictionary<string, DatabaseObject> found)
+	public IEnumerator loadByDate(Client client, string table, string index, string dateProperty, object[] indexPath, Dictionary<string, DatabaseObject> found, object start = null, object stop = null)
 	{
-		object cursor = null;
+		object cursor = start;
 		bool more = true;
 		while (more)
 		{
 			DatabaseObject[] page = null;
 			bool done = false;
-			client.BigDB.LoadRange(table, index, indexPath, cursor, null, pageSize, results =>
+			client.BigDB.LoadRange(table, index, indexPath, cursor, stop, pageSize, results =>
 			{
 				page = results;
 				done = true;
@@ -103,7 +104,7 @@ public class BDDPompageManager : MonoBehaviour
 	/// <summary>
 	/// Loads the given keys, a page at a time; missing keys are skipped.
 	/// </summary>
-	IEnumerator loadByKeys(Client client, string table, string[] keys, Dictionary<string, DatabaseObject> found)
+	public IEnumerator loadByKeys(Client client, string table, string[] keys, Dictionary<string, DatabaseObject> found)
 	{
 		for (int start = 0; start < keys.Length; start += pageSize)
 		{
@@ -127,6 +128,15 @@ public class BDDPompageManager : MonoBehaviour
 
 	void writeTable(string table, Dictionary<string, DatabaseObject> objects)
 	{
+		writeJson(Path.Combine(fileDirectory, table + ".json"), objects);
+		Debug.Log(table + " : " + objects.Count + " objects written");
+	}
+
+	/// <summary>
+	/// Writes the objects to path as one JSON object, key -> document.
+	/// </summary>
+	public void writeJson(string path, Dictionary<string, DatabaseObject> objects)
+	{
 		StringBuilder json = new StringBuilder();
 		json.Append("{");
 		bool first = true;
@@ -140,8 +150,7 @@ public class BDDPompageManager : MonoBehaviour
 			appendValue(json, entry.Value);
 		}
 		json.Append("\n}\n");
-		File.WriteAllText(Path.Combine(fileDirectory, table + ".json"), json.ToString());
-		Debug.Log(table + " : " + objects.Count + " objects written");
+		File.WriteAllText(path, json.ToString());
 	}
 
 	/// <summary>

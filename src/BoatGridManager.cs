@@ -14,6 +14,9 @@ public class BoatGridManager : MonoBehaviour
 	// Icon of each special spot: entry i for GridPower.GridPowerId i.
 	public Texture2D[] specialTextures = new Texture2D[0];
 	public List<ShipData> harbourBoats = new List<ShipData>();
+	// The boats the player placed on the battle grid for the next fight, each on its cell (the friend's
+	// lent boat in its own slot); the battle spawns its fleet from them.
+	public List<MoveableGridElement> currentElements = new List<MoveableGridElement>();
 
 	void Awake() {
 		if (instance == null) {
@@ -23,6 +26,10 @@ public class BoatGridManager : MonoBehaviour
 	}
 
 	void Start() {
+		if (instance != this) {
+			return;
+		}
+		Events.instance.RefreshBoatGridEvent += onRefreshBoatGrid;
 		if (ServerManager.instance.boatsReady) {
 			fillHarbour();
 		} else {
@@ -31,8 +38,9 @@ public class BoatGridManager : MonoBehaviour
 	}
 
 	void OnDestroy() {
-		if (Events.instance != null) {
+		if (instance == this && Events.instance != null) {
 			Events.instance.BoatsReadyEvent -= fillHarbour;
+			Events.instance.RefreshBoatGridEvent -= onRefreshBoatGrid;
 		}
 	}
 
@@ -72,6 +80,29 @@ public class BoatGridManager : MonoBehaviour
 		boat.ship = ship;
 		if (notify) {
 			Events.instance.FireAddBoatToHarbourEvent(ship.id);
+			Events.instance.FireBoatGridRefreshedEvent();
+		}
+	}
+
+	/// <summary>
+	/// The harbour follows the player's boats: a boat no longer afloat (sunk, given up) leaves it, a
+	/// boat afloat that has no harbour boat gets one. fireRefreshed tells the grid's listeners.
+	/// </summary>
+	public void onRefreshBoatGrid(bool fireRefreshed) {
+		foreach (ShipData boat in harbourBoats.ToArray()) {
+			if (boat == null || !boat.ship.alive || !Player.instance.ships.Contains(boat.ship)) {
+				harbourBoats.Remove(boat);
+				if (boat != null) {
+					Destroy(boat.gameObject);
+				}
+			}
+		}
+		foreach (Ship ship in Player.instance.ships) {
+			if (ship.alive && !harbourBoats.Exists(b => b.ship.id == ship.id)) {
+				addBoatToHarbour(ship, ship.position, false);
+			}
+		}
+		if (fireRefreshed) {
 			Events.instance.FireBoatGridRefreshedEvent();
 		}
 	}

@@ -56,4 +56,28 @@ public class BoatModel : MonoBehaviour
 			sail.material.color = color;
 		}
 	}
+
+	/// <summary>
+	/// An opponent's boat with sails of its own (a campaign level's enemy sail).
+	/// </summary>
+	public void setForceEnemySails(Color color, int sailIndex, bool allianceSails)
+	{
+		setForceSails(color, sailIndex, allianceSails);
+	}
+
+	/// <summary>
+	/// A rival in an alliance (or a bot): the alliance's flag and colour.
+	/// </summary>
+	public void setEnemySailsByAlliance(Color color, int pictoIndex, bool allianceSails)
+	{
+		setForceSails(color, pictoIndex, allianceSails);
+	}
+
+	/// <summary>
+	/// A rival in no alliance: the default sail of its faction (-1 - factionId), in the neutral colour.
+	/// </summary>
+	public void setEnemySailsByFaction(int factionId, bool allianceSails)
+	{
+		setForceSails(BoatsManager.instance.NeutralColor, -1 * (factionId + 1), allianceSails);
+	}
 }

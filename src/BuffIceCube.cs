@@ -28,9 +28,9 @@ public class BuffIceCube : Buff {
 		agent.agent.updatePosition = false;
 		agent.agent.updateRotation = false;
 
-		if (newTarget.type == CombatComponent.Type.Hero) {
+		if (newTarget.type == Ship.ShipType.hero) {
 			SpellManager.instance.stunHero (newTarget.team);
-			if(newTarget.team == TeamLayerManager.Team.Mine) BattleUI.instance.activePassiveFeedback("iconcancel", buffLenght, true);
+			if(newTarget.team == TeamLayerManager.Hostility.Friendly) BattleUI.instance.activePassiveFeedback("iconcancel", buffLenght, true);
 		}
 
 		// The weapon stays off until removeBuff enables it again, alongside ending the hero stun.
@@ -44,7 +44,7 @@ public class BuffIceCube : Buff {
 
 		target.boatUnit.getWeapon().enabled = true;
 
-		if (target.type == CombatComponent.Type.Hero) {
+		if (target.type == Ship.ShipType.hero) {
 			SpellManager.instance.exitStunHero (target.team);
 		}
 

@@ -77,7 +77,7 @@ public class BuffInvisibility : Buff {
 		boatModel.transform.localScale= unitBoat.model.transform.localScale;
 		
 		// The clone's selection collider is enabled only for the player's team.
-		if(unitBoat.GetComponent<TeamLayerManager>().team == TeamLayerManager.Team.Mine){
+		if(unitBoat.GetComponent<TeamLayerManager>().team == TeamLayerManager.Hostility.Friendly){
 			unitLeurre.GetComponent<BoatUnit>().selectionCollider.GetComponent<SphereCollider>().enabled = true;
 		}
 

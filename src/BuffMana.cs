@@ -18,7 +18,7 @@ public class BuffMana : Buff {
 		target.energyPercentRecover(mana*Time.deltaTime/buffLenght);
 
 		timePassed += Time.deltaTime;
-		if( target != null && target.team == TeamLayerManager.Team.Mine){
+		if( target != null && target.team == TeamLayerManager.Hostility.Friendly){
 			// For the player's team, the channel slider shows elapsed time over buffLenght,
 			// clamped to 0..1.
 			BattleUI.instance.canalisationSlider.value = Mathf.Clamp(timePassed/buffLenght,0f,1f);
@@ -29,7 +29,7 @@ public class BuffMana : Buff {
 	
 	public override void applyBuff (CombatComponent newTarget) {
 		base.applyBuff (newTarget);
-		if(newTarget.team == TeamLayerManager.Team.Mine) BattleUI.instance.canalisation.SetActive(true);
+		if(newTarget.team == TeamLayerManager.Hostility.Friendly) BattleUI.instance.canalisation.SetActive(true);
 		// Normal recovery is paused while channelling. removeBuff restarts it and ends the
 		// channelling.
 		SpellManager.instance.stopRecover (newTarget.team);
@@ -40,7 +40,7 @@ public class BuffMana : Buff {
 		TestCombatLogger.instance.logAction(null,null,target, manacumulate, "receive mana from buff " + name);
 		SpellManager.instance.exitheroCanalising (target.team);
 		SpellManager.instance.startRecover (target.team);
-		if(target.team == TeamLayerManager.Team.Mine) BattleUI.instance.canalisation.SetActive(false);
+		if(target.team == TeamLayerManager.Hostility.Friendly) BattleUI.instance.canalisation.SetActive(false);
 		base.removeBuff ();
 	}
 }

@@ -68,14 +68,14 @@ public class CSVBDDParser : MonoBehaviour
             {
 
                 // Slot i - 1 holds the count for ship type value i, so type 1 goes to column 0.
-                // Ten slots fit type values 1 to 10. A ShipType enum with more than eleven names
-                // would index past the array.
+                // Ten slots fit type values 1 to 10, the harbour's boats (light to lazer); the
+                // types after them have no column.
                 var usedShips = new int[10];
                 var defenderShips = new int[10];
                 // When no used ships were recorded, the attacker's alive ships stand in, and their
                 // total is written as the ship count.
                 var shipArray = c.outcome.shipsUsed.Count == 0 ? c.attackerShips.Where(shp => { return shp.alive; }).ToList() : c.outcome.shipsUsed;
-                for (int i = 1; i < Enum.GetNames(typeof(Ship.ShipType)).Length; i++)
+                for (int i = 1; i <= usedShips.Length; i++)
                 {
                     usedShips[i - 1] = shipArray.Count(shp => { return (int)shp.type == i; });
                     // Defender counts include only ships that are still alive, while the defender
@@ -139,7 +139,7 @@ public class CSVBDDParser : MonoBehaviour
         {
             foreach (var peasant in UI.peasants)
             {
-                this.addCSVLine(UI.userId, peasant.id, peasant.energy, peasant.energyBonus, peasant.affectation, peasant.lastAffectation);
+                this.addCSVLine(UI.userId, peasant.id, peasant.energy, peasant.bonusEnergy, peasant.affectation, peasant.lastAffectation);
             }
         }
         this.closeFile();

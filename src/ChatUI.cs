@@ -678,7 +678,7 @@ public class ChatUI : MonoBehaviour
 			allianceName = names[3];
 		}
 
-		GameObject generalMessage = createChatObject((username.Equals(Player.instance.userData.userDisplayName))? ChatTypeAction.ChatType.SELF : ChatTypeAction.ChatType.USER, date, username, message, false,idFanion, colorFanion, allianceName);
+		GameObject generalMessage = createChatObject((username.Equals(Player.instance.userData.userDisplayName))? ChatTypeAction.ChatType.SELF : ChatTypeAction.ChatType.NORMAL, date, username, message, false,idFanion, colorFanion, allianceName);
 		insertChatObject(generalMessage.gameObject, false);
 	}
 
@@ -689,7 +689,7 @@ public class ChatUI : MonoBehaviour
 			return;
 		}
 
-		GameObject actionAlliance = createChatObject((name.Equals(Player.instance.userData.userDisplayName))? ChatTypeAction.ChatType.SELF : ChatTypeAction.ChatType.USER, date, name, message, true);
+		GameObject actionAlliance = createChatObject((name.Equals(Player.instance.userData.userDisplayName))? ChatTypeAction.ChatType.SELF : ChatTypeAction.ChatType.NORMAL, date, name, message, true);
 		insertChatObject(actionAlliance.gameObject, true);
 
 		//bulleNotif pour le chat d'alliance

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PlayerIOClient;
 
 /// <summary>
@@ -6,6 +7,8 @@ using PlayerIOClient;
 /// </summary>
 public class Combat
 {
+	// The combat's key in the Combats table.
+	public string combatId;
 	public DateTime combatDate;
 
 	/// <summary>
@@ -13,13 +16,39 @@ public class Combat
 	/// player's combats by attacker), false for one where the player was attacked.
 	/// </summary>
 	public bool isMyAttack;
+	public string attacker;
+	public string attackerName;
+	public string defender;
+	public string defenderName;
+	// Hero templates of the two sides.
+	public string attackerTemplate;
+	public string defenderTemplate;
+	public List<Ship> attackerShips;
+	public List<Ship> defenderShips;
+	public float goldSteal;
+	public float manaSteal;
+	// null while the fight was not played out.
+	public CombatOutcome outcome;
 
 	/// <summary>
 	/// "date" is the combat's date (the byAttackerDate index sorts on it).
 	/// </summary>
 	public Combat(DatabaseObject dbo, bool isMyAttack)
 	{
+		this.combatId = dbo.Key;
 		this.combatDate = dbo.GetDateTime("date");
 		this.isMyAttack = isMyAttack;
+		this.attacker = dbo.GetString("attacker", string.Empty);
+		this.attackerName = dbo.GetString("attackerName", string.Empty);
+		this.defender = dbo.GetString("defender", string.Empty);
+		this.defenderName = dbo.GetString("defenderName", string.Empty);
+		this.attackerTemplate = dbo.GetString("attackerTemplate", string.Empty);
+		this.defenderTemplate = dbo.GetString("defenderTemplate", string.Empty);
+		this.attackerShips = CampainResults.Ships(dbo.GetArray("attackerShips"));
+		this.defenderShips = CampainResults.Ships(dbo.GetArray("defenderShips"));
+		this.goldSteal = dbo.GetFloat("goldSteal", 0f);
+		this.manaSteal = dbo.GetFloat("manaSteal", 0f);
+		DatabaseObject result = dbo.GetObject("outcome");
+		this.outcome = result != null ? new CombatOutcome(result) : null;
 	}
 }

@@ -94,7 +94,7 @@ public class CombatComponent : MonoBehaviour {
 		if(BattleBoatsManager.instance.isTutorial)
 			type = Ship.ShipType.lazer;
 
-		researchesTriggers = new ReserchesTriggers();
+		researchesTriggers = new ReserchesTriggers(team);
 
 		// A hpAtStart of zero or less means the ship starts at full health.
 		if (hpAtStart <= 0)
@@ -525,8 +525,9 @@ public class CombatComponent : MonoBehaviour {
         }
         
         if(intoVoudou && voudou != null) {
-			TestCombatLogger.instance.logAction(null,null,this,voudou.GetComponent<VoudouShield>().giveDamage(finalDamage),"... but Voudou Puppet blocks");
-            finalDamage =  voudou.GetComponent<VoudouShield>().giveDamage(finalDamage);
+            float throughVoudou = voudou.GetComponent<VoudouShield>().giveDamage(finalDamage);
+			TestCombatLogger.instance.logAction(null,null,this,throughVoudou,"... but Voudou Puppet blocks");
+            finalDamage =  throughVoudou;
         }
 
 		// Courage and clemency apply only while the team cannot resurrect.

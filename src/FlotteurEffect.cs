@@ -12,7 +12,7 @@ public class FlotteurEffect : MonoBehaviour {
 	/// </summary>
 	public void init (TeamLayerManager.Hostility team, BoatModel model)
 	{
-		if(team == TeamLayerManager.Hostility.player || GameManager.instance.campaignMode)
+		if(team == TeamLayerManager.Hostility.Friendly || GameManager.instance.campaignMode)
 		{
 			model.setSails(team);
 		}

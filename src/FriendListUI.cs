@@ -40,8 +40,8 @@ public class FriendListUI : MonoBehaviour {
 			
 		// A freshly built delegate still unsubscribes in OnDestroy, because delegate equality
 		// compares target and method.
-		Events.instance.RefreshFriendListEvent			+= new RefreshFriendListHandler(refreshFriendshipsList);
-		Events.instance.FriendAddedEvent				+= new FriendAddedHandler(refreshFriendshipsList);
+		Events.instance.RefreshFriendListEvent			+= new Events.RefreshFriendListHandler(refreshFriendshipsList);
+		Events.instance.FriendAddedEvent				+= new Events.FriendAddedHandler(refreshFriendshipsList);
 
 		if(!TutorialManager.instance.isInTutorial()) {
 			TipPopupReceiver.instance.helpPapyIfFirstTime(TutorialManager.NPCDisplay.OLD_DOIGT, "FriendPopup", 5, false, false);
@@ -52,18 +52,18 @@ public class FriendListUI : MonoBehaviour {
 			onglets.gameObject.SetActive (false);
 		}
 
-		Events.instance.OngletChangedEvent += new OngletChangedHandler(onOngletChanged);
+		Events.instance.OngletChangedEvent += new Events.OngletChangedHandler(onOngletChanged);
 
-		Events.instance.BoatGiftCreatedEvent += new BoatGiftCreatedHandler(onBoatGiftCreated);
-		Events.instance.BoatGiftRewardClaimedEvent += new BoatGiftRewardClaimedHandler(onBoatGiftRewardClaimed);
+		Events.instance.BoatGiftCreatedEvent += new Events.BoatGiftCreatedHandler(onBoatGiftCreated);
+		Events.instance.BoatGiftRewardClaimedEvent += new Events.BoatGiftRewardClaimedHandler(onBoatGiftRewardClaimed);
 	}
 
 	void OnDestroy() {
-		Events.instance.RefreshFriendListEvent			-= new RefreshFriendListHandler(refreshFriendshipsList);
-		Events.instance.FriendAddedEvent				-= new FriendAddedHandler(refreshFriendshipsList);
-		Events.instance.OngletChangedEvent 				-= new OngletChangedHandler(onOngletChanged);
-		Events.instance.BoatGiftCreatedEvent			-= new BoatGiftCreatedHandler(onBoatGiftCreated);
-		Events.instance.BoatGiftRewardClaimedEvent		-= new BoatGiftRewardClaimedHandler(onBoatGiftRewardClaimed);
+		Events.instance.RefreshFriendListEvent			-= new Events.RefreshFriendListHandler(refreshFriendshipsList);
+		Events.instance.FriendAddedEvent				-= new Events.FriendAddedHandler(refreshFriendshipsList);
+		Events.instance.OngletChangedEvent 				-= new Events.OngletChangedHandler(onOngletChanged);
+		Events.instance.BoatGiftCreatedEvent			-= new Events.BoatGiftCreatedHandler(onBoatGiftCreated);
+		Events.instance.BoatGiftRewardClaimedEvent		-= new Events.BoatGiftRewardClaimedHandler(onBoatGiftRewardClaimed);
 	}
 
 	public void onOngletChanged() {

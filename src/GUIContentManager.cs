@@ -16,6 +16,8 @@ public class GUIContentManager : MonoBehaviour
 	public List<Sprite> boatSprites = new List<Sprite>();      // by Ship.ShipType name
 	public List<Sprite> rewardSprites = new List<Sprite>();    // by name ("icondiamond64")
 	public List<Sprite> markSprites = new List<Sprite>();      // by GridPower.GridPowerId name
+	public List<Sprite> pictoSprites = new List<Sprite>();     // small pictograms by name ("noalliance")
+	public List<Sprite> cupSprites = new List<Sprite>();       // the leagues' cups, by league id
 
 	void Awake()
 	{
@@ -52,6 +54,21 @@ public class GUIContentManager : MonoBehaviour
 	public Sprite getRewardSprite(string spriteName)
 	{
 		return find(rewardSprites, spriteName) ?? placeholder(spriteName);
+	}
+
+	public Sprite getBoatSprite(string shipType)
+	{
+		return find(boatSprites, shipType) ?? placeholder(shipType);
+	}
+
+	public Sprite getCupSprites(int leagueID)
+	{
+		return leagueID >= 0 && leagueID < cupSprites.Count && cupSprites[leagueID] != null ? cupSprites[leagueID] : placeholder("cup" + leagueID);
+	}
+
+	public Sprite getPictoSprite(string pictoName)
+	{
+		return find(pictoSprites, pictoName) ?? placeholder(pictoName);
 	}
 
 	public Sprite getMarkSprite(string markName)

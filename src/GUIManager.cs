@@ -96,7 +96,7 @@ public class GUIManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Closes the top element of that name, with the elements stacked on it. With closeParent the
+	/// Closes the top element of that name; the elements stacked on it stay open. With closeParent the
 	/// elements it was stacked on are closed too, down the stack. With animate, an element that has
 	/// an Animator plays "close" and is destroyed closeAnimationTime later; it is no longer counted
 	/// as displayed from now on.
@@ -181,10 +181,11 @@ public class GUIManager : MonoBehaviour
 		currentElements.Remove(element);
 		parents.Remove(element);
 
-		// What was stacked on it goes with it.
+		// What was stacked on it stays open, on nothing now: a popup may open another (the diamond
+		// shop when diamonds are missing) and close itself.
 		foreach (KeyValuePair<GameObject, GameObject> pair in new List<KeyValuePair<GameObject, GameObject>>(parents)) {
-			if (pair.Value == element && currentElements.Contains(pair.Key)) {
-				close(pair.Key, false);
+			if (pair.Value == element) {
+				parents.Remove(pair.Key);
 			}
 		}
 

@@ -186,8 +186,8 @@ public class GameBottomUI : MonoBehaviour {
 
 	public void goMessage() {
 		GameObject go = GUIManager.instance.displayUIElement ("MessagePopup", false);
-		go.GetComponent<WriteOrReadMessagePopup> ().init (Player.instance.userData.userDisplayName, Player.instance.userData.userId, 
-			SocialManager.instance.playerName, SocialManager.instance.playerId, false, string.Empty);
+		go.GetComponent<WriteOrReadMessagePopup> ().init (SocialManager.instance.playerName, SocialManager.instance.playerId,
+			Player.instance.userData.userDisplayName, Player.instance.userData.userId, false, string.Empty);
 	}
 
 	public void onShieldTimeChanged() {

@@ -27,6 +27,24 @@ public class ObjectSoundManager : MonoBehaviour
 		}
 	}
 
+	private Dictionary<string, GameObject> playing = new Dictionary<string, GameObject>();
+
+	/// <summary>
+	/// The sound of this id (a boat type's, lower-cased); with oneAtATime it does not start again
+	/// while the last one is still playing (its object not yet destroyed).
+	/// </summary>
+	public void playSound(string id, bool oneAtATime)
+	{
+		GameObject last;
+		if (oneAtATime && playing.TryGetValue(id, out last) && last != null) {
+			return;
+		}
+		ObjectSound objectSound = sounds.Find(s => s != null && s.id == id);
+		if (objectSound != null && objectSound.sound != null) {
+			playing[id] = Instantiate(objectSound.sound);
+		}
+	}
+
 	/// <summary>
 	/// A building with no sound plays nothing.
 	/// </summary>

@@ -14,6 +14,8 @@ public class Peasant
 	public float bonusEnergy;
 	// Id of the building the worker is assigned to; empty when idle.
 	public string affectation;
+	// When the worker was last assigned.
+	public DateTime lastAffectation;
 
 	public Peasant(DatabaseObject dbo)
 	{
@@ -22,5 +24,6 @@ public class Peasant
 		energy = dbo.GetFloat("energy", 0f);
 		bonusEnergy = dbo.GetFloat("bonusEnergy", 0f);
 		affectation = dbo.GetString("affectation", string.Empty);
+		lastAffectation = dbo.GetDateTime("lastAffectation", DateTime.MinValue);
 	}
 }

@@ -29,6 +29,23 @@ public class Player : MonoBehaviour
 	// From the boats document.
 	public List<Ship> ships = new List<Ship>();
 
+	// Lent ships (BoatGifts), as ServerManager last loaded them: received from friends, lent by the
+	// player and not fought with yet, lent and fought with (their reward to claim or claimed).
+	public List<BoatGift> giftsFromMyFriends = new List<BoatGift>();
+	public List<BoatGift> myDailyGifts = new List<BoatGift>();
+	public List<BoatGift> myGiftsDone = new List<BoatGift>();
+	// From the Buoy document.
+	public BuoysManager buoysManager = new BuoysManager();
+	// The hero and his spell template, from the boats document.
+	public Hero hero;
+	// From the DailyRewards document; null until it is read.
+	public DailyRewards dailyRewards;
+	// The player's league and ranking score (PlayerRankings/{userId}); null until read.
+	public PlayerRanking currentLeague;
+	public int actualRankingCombat;
+	// The shop items the player holds, from the island document.
+	public List<PlayerItem> items = new List<PlayerItem>();
+
 	// Null until the active missions are loaded.
 	public List<Mission> activeMission;
 	public List<AllianceMission> allianceMissions = new List<AllianceMission>();
@@ -67,6 +84,33 @@ public class Player : MonoBehaviour
 	public int challengeId;
 	public DateTime dateStartAllianceMission;
 	public int lenghtChallengeInHour;
+	// How long a lent ship stays with the friend.
+	public float boatGiftDurationInMinutes;
+	// Share of an ally's stolen loot that a revenge wins back.
+	public float allianceRevengeRatio;
+	// Cups a challenge medal gives (bronze, silver, gold), then the bonus for the alliance first
+	// to bronze, silver, gold.
+	public int[] resultForMedals = new int[0];
+	public int leaveFactionDiamondCost;
+	// Diamonds for the next worker (lifeguard), by workers (lifeguards) held; how many the island
+	// takes.
+	public int[] workerPrices = new int[0];
+	public int maxWorkersCount;
+	public int[] lifeguardPrices = new int[0];
+	public int maxLifeguard;
+	// A bonus medal costs medalDiamondBasePrice x medalDiamondCoef ^ bonus medals already bought.
+	public float medalDiamondBasePrice;
+	public float medalDiamondCoef;
+	// The shield bought with diamonds lasts shieldBaseDurationInMinutes, at this price a minute.
+	public float shieldBasePricePerMinute;
+	public float shieldBaseDurationInMinutes;
+	// Minutes between two rewarded videos.
+	public float timeBetweenVideos;
+	// XP a boat needs to pass each level.
+	public int[] shipXpSteps = new int[0];
+	// A lifeguard makes a buoy in this many minutes; buoys a player may give friends in a day.
+	public float baseBuoyDurationInMinutes;
+	public int maxBuoyPerDay;
 
 	// Children of the player object that describe how researches without a formula show their
 	// effect.
@@ -144,6 +188,22 @@ public class Player : MonoBehaviour
 		challengeId = dbo.GetInt("challengeId", 0);
 		dateStartAllianceMission = dbo.GetDateTime("dateStartAllianceMission", DateTime.MinValue);
 		lenghtChallengeInHour = dbo.GetInt("lenghtChallengeInHour", 0);
+		boatGiftDurationInMinutes = dbo.GetFloat("boatGiftDurationInMinutes", 0f);
+		allianceRevengeRatio = dbo.GetFloat("allianceRevengeRatio", 0f);
+		resultForMedals = readInts(dbo, "resultForMedals");
+		leaveFactionDiamondCost = dbo.GetInt("leaveFactionDiamondCost", 0);
+		workerPrices = readInts(dbo, "workerPrices");
+		maxWorkersCount = dbo.GetInt("maxWorkersCount", 0);
+		lifeguardPrices = readInts(dbo, "lifeguardPrices");
+		maxLifeguard = dbo.GetInt("maxLifeguard", 0);
+		medalDiamondBasePrice = dbo.GetFloat("medalDiamondBasePrice", 0f);
+		medalDiamondCoef = dbo.GetFloat("medalDiamondCoef", 1f);
+		shieldBasePricePerMinute = dbo.GetFloat("shieldBasePricePerMinute", 0f);
+		shieldBaseDurationInMinutes = dbo.GetFloat("shieldBaseDurationInMinutes", 0f);
+		timeBetweenVideos = dbo.GetFloat("timeBetweenVideos", 0f);
+		shipXpSteps = readInts(dbo, "shipXpSteps");
+		baseBuoyDurationInMinutes = dbo.GetFloat("baseBuoyDurationInMinutes", 0f);
+		maxBuoyPerDay = dbo.GetInt("maxBuoyPerDay", 0);
 
 		gridPowers.Clear();
 		DatabaseArray powers = dbo.GetArray("gridPowers");
@@ -212,6 +272,13 @@ public class Player : MonoBehaviour
 		}
 
 		dateShieldDown = island.GetDateTime("dateShieldDown", new DateTime(1980, 1, 1));
+		items.Clear();
+		DatabaseObject held = island.GetObject("items");
+		if (held != null) {
+			foreach (string id in held.Properties) {
+				items.Add(new PlayerItem(id, held.GetFloat(id)));
+			}
+		}
 		currentChallengeResult = (AllianceRewardMission.RewardType)Enum.Parse(typeof(AllianceRewardMission.RewardType),
 			island.GetString("currentChallengeResult", AllianceRewardMission.RewardType.NOTHING.ToString()));
 	}
@@ -267,6 +334,27 @@ public class Player : MonoBehaviour
 		return building;
 	}
 
+	/// <summary>
+	/// Null when the player has no such resource.
+	/// </summary>
+	public Resource getResourceById(string id)
+	{
+		return resources.Find(c => c.id == id);
+	}
+
+	/// <summary>
+	/// An item the player never had is held 0 times.
+	/// </summary>
+	public PlayerItem getItem(string id)
+	{
+		PlayerItem item = items.Find(i => i.id == id);
+		if (item == null) {
+			item = new PlayerItem(id, 0f);
+			items.Add(item);
+		}
+		return item;
+	}
+
 	public float getResourceQuantity(string id)
 	{
 		Resource res = resources.Find(c => c.id == id);
@@ -276,11 +364,33 @@ public class Player : MonoBehaviour
 	/// <summary>
 	/// The bonus of the running consumable of this type, or defaultValue when none runs.
 	/// </summary>
+	public bool hasConsumable(Consumable.ConsumableType type, bool includeExpired)
+	{
+		DateTime now = getServerTime();
+		return consumables.Exists(c => c.type == type && (includeExpired || c.isActive(now)));
+	}
+
 	public float getConsumableValue(Consumable.ConsumableType type, float defaultValue)
 	{
 		DateTime now = getServerTime();
 		Consumable consumable = consumables.Find(c => c.type == type && c.isActive(now));
 		return consumable != null ? consumable.value : defaultValue;
+	}
+	#endregion
+
+	#region buoys
+	/// <summary>
+	/// Each lifeguard holds at most one buoy: the buoys held and those being made fit the
+	/// lifeguards.
+	/// </summary>
+	public int getMaxBuoys()
+	{
+		return buoysManager.lifeguards.Count;
+	}
+
+	public float getBaseBuoyDurationInMinutes()
+	{
+		return baseBuoyDurationInMinutes;
 	}
 	#endregion
 
@@ -322,6 +432,14 @@ public class Player : MonoBehaviour
 	#endregion
 
 	#region fleet
+	/// <summary>
+	/// XP a boat of this level needs for the next one; a level past the table takes its last entry.
+	/// </summary>
+	public int getXpStepForLevel(int level)
+	{
+		return byLevel(shipXpSteps, level);
+	}
+
 	/// <summary>
 	/// Boats the fleet may hold, hero included, at the shipyard's level.
 	/// </summary>

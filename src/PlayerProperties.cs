@@ -34,6 +34,10 @@ public class PlayerProperties
 	// missions make a challenge.
 	public int[] missionScore = new int[3];
 
+	// The player rated the game; otherwise the rate popup comes back after this many battles.
+	public bool hasRatedTheApp;
+	public int battleBeforeRatePopup;
+
 	public PlayerProperties()
 	{
 		allowSpecificNotifications = new bool[Enum.GetValues(typeof(NotificationManager.NotificationType)).Length];
@@ -58,6 +62,8 @@ public class PlayerProperties
 		graphicsQualityIndex = PlayerPrefs.GetInt("graphicsQualityIndex", QualitySettings.GetQualityLevel());
 		language = PlayerPrefs.GetString("language", language);
 		lastChallengeId = PlayerPrefs.GetInt("lastChallengeId", lastChallengeId);
+		hasRatedTheApp = PlayerPrefs.GetInt("hasRatedTheApp", 0) == 1;
+		battleBeforeRatePopup = PlayerPrefs.GetInt("battleBeforeRatePopup", battleBeforeRatePopup);
 		string scores = PlayerPrefs.GetString("missionScore", string.Empty);
 		if (!string.IsNullOrEmpty(scores)) {
 			string[] parts = scores.Split(',');
@@ -85,6 +91,27 @@ public class PlayerProperties
 	public void unlinkQuickConnect()
 	{
 		saveQuickCOnnect(string.Empty, string.Empty, false);
+	}
+
+	public void saveFacebookId(string id)
+	{
+		facebookId = id;
+		PlayerPrefs.SetString("facebookId", facebookId);
+		PlayerPrefs.Save();
+	}
+
+	public void rateTheApp()
+	{
+		hasRatedTheApp = true;
+		PlayerPrefs.SetInt("hasRatedTheApp", 1);
+		PlayerPrefs.Save();
+	}
+
+	public void refillBattleBeforeRatePopup(int battles)
+	{
+		battleBeforeRatePopup = battles;
+		PlayerPrefs.SetInt("battleBeforeRatePopup", battles);
+		PlayerPrefs.Save();
 	}
 
 	public void unlinkFacebook()

@@ -7,6 +7,17 @@ public static class PriceShortener
 	private static readonly string[] suffixes = { "K", "M", "B" };
 
 	/// <summary>
+	/// As shortenPrice, but numbers under 10 000 stay whole: 9500 gives "9500", 12500 "12.5K".
+	/// </summary>
+	public static string smallShortenPrice(float price, bool withDecimal)
+	{
+		if (Math.Abs(price) < 10000) {
+			return (price < 0 ? "-" : string.Empty) + Math.Floor(Math.Abs((double)price)).ToString("0", CultureInfo.InvariantCulture);
+		}
+		return shortenPrice(price, withDecimal);
+	}
+
+	/// <summary>
 	/// Prices under 1000 are shown whole ("950"). Larger ones are divided by 1000 as often as needed
 	/// and get K, M or B: 1500 gives "1.5K" with withDecimal, "1K" without. Values are cut down, not
 	/// rounded, so 1590 gives "1.5K" and a price is never shown above what it is.

@@ -68,6 +68,62 @@ public class Projectile : MonoBehaviour
 	// Buff prefabs applied to the boat hit.
 	public GameObject[] buffs = new GameObject[0];
 
+	// Flies through obstacles (DestroyProjectiles) instead of being stopped.
+	public bool ignoreObstacle;
+	// A shot that meets nothing is gone after lifeTime seconds, or once it falls under the sea.
+	public float lifeTime = 10f;
+	public float destroyUnder = -20f;
+
+	private float timeStart;
+
+	/// <summary>
+	/// A shot takes its launcher's projectile layer, which meets the opponent's boats only (heal
+	/// shots: the launcher's own boats). Set before the shot's first physics step.
+	/// </summary>
+	protected void Start()
+	{
+		timeStart = Time.time;
+		if (launcher != null)
+			gameObject.layer = TeamLayerManager.getProjectileLayerOfTeam(launcher.team, isHeal);
+	}
+
+	protected void Update()
+	{
+		if (Time.time - timeStart > lifeTime || transform.position.y < destroyUnder)
+			destroyMe();
+	}
+
+	/// <summary>
+	/// Turns the flight (transform and velocity) by a random angle up to maxAngle degrees around
+	/// its direction.
+	/// </summary>
+	public void applyConeDispersion(float maxAngle)
+	{
+		if (maxAngle <= 0f)
+			return;
+		Quaternion turn = Quaternion.AngleAxis(Random.Range(0f, 360f), transform.forward) * Quaternion.AngleAxis(Random.Range(0f, maxAngle), transform.right);
+		turnFlight(turn);
+	}
+
+	/// <summary>
+	/// Turns the flight by a random angle of up to maxAngle degrees to either side, on the sea's
+	/// plane only.
+	/// </summary>
+	public void applyPlaneDispersion(float maxAngle)
+	{
+		if (maxAngle <= 0f)
+			return;
+		turnFlight(Quaternion.AngleAxis(Random.Range(-maxAngle, maxAngle), Vector3.up));
+	}
+
+	private void turnFlight(Quaternion turn)
+	{
+		transform.rotation = turn * transform.rotation;
+		Rigidbody body = GetComponent<Rigidbody>();
+		if (body != null)
+			body.velocity = turn * body.velocity;
+	}
+
 	public virtual void destroyMe()
 	{
 		Destroy(gameObject);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using PlayerIOClient;
@@ -20,7 +21,9 @@ public class ResearchesEffectManager : MonoBehaviour
 		allhailtheking, leadership, solucky,
 		// Chances rolled by the boats and their weapons (ReserchesTriggers).
 		deflect, blind, lastwish, shrink, iceberg, freezezone, shield, boost, fragmentation, twins,
-		explosion, oneshot, reload, pierce
+		explosion, oneshot, reload, pierce,
+		// The chance that a spell is cast one level higher (AttackSpell.setAdjustedLevel).
+		whereismymana
 	}
 
 	/// <summary>
@@ -121,6 +124,18 @@ public class ResearchesEffectManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The percent a grid spot gives (bonus) or takes (malus) of the boat standing on it, from the
+	/// player's grid powers; 0 for a spot he does not have.
+	/// </summary>
+	public float giveBonusValue(GridPower.GridPowerId spot, bool bonus)
+	{
+		GridPower power = Player.instance.gridPowers.Find(p => p.id == spot);
+		if (power == null)
+			return 0f;
+		return bonus ? power.bonus : power.malus;
+	}
+
+	/// <summary>
 	/// A research's value at the level the player has it.
 	/// </summary>
 	public float getVariable(string id, string var)
@@ -201,6 +216,30 @@ public class ResearchesEffectManager : MonoBehaviour
 				teamBoat.applyBuff(passive.buff);
 			}
 		}
+	}
+
+	/// <summary>
+	/// The side's chance, in percent, that a spell is cast one level higher (whereismymana); -1 when
+	/// the side has not learned it.
+	/// </summary>
+	public float getChanceWhereIsMyMana(TeamLayerManager.Hostility team)
+	{
+		Research learned = getResearch(Researches.whereismymana, team, true);
+		return learned == null ? -1f : getVariable(learned.id, "chance", learned.researchLevel);
+	}
+
+	/// <summary>
+	/// Shows a rival boat's grid mark on its HUD, once the HUD is made, without the mark's effect
+	/// (the rival's marks do not act on the player's battle).
+	/// </summary>
+	public IEnumerator setGridPowerMarkWithoutApply(BoatUnit boat)
+	{
+		yield return null;
+		if (boat == null)
+			yield break;
+		ShipHUD hud = boat.getLifebar();
+		if (hud != null)
+			hud.displayMark(boat.GetComponent<ShipData>().currentPower);
 	}
 
 	private IEnumerable<CombatComponent> teamBoats(TeamLayerManager.Hostility team)

@@ -32,4 +32,18 @@ public class ReserchesTriggers
 		float chance = ResearchesEffectManager.instance.getVariable(learned.id, "chance" + char.ToUpper(name[0]) + name.Substring(1), learned.researchLevel);
 		return UnityEngine.Random.Range(0f, 100f) < chance;
 	}
+
+	/// <summary>
+	/// A value of the research at the side's level, raised by the boat's intelligence bonus (in
+	/// percent): damage 40 with a bonus of 25 gives 50. 0 when the side has not learned it.
+	/// </summary>
+	public float getVariable(ResearchesEffectManager.Researches research, string var, float bonusIntelPercent)
+	{
+		if (ResearchesEffectManager.instance == null)
+			return 0f;
+		Research learned = ResearchesEffectManager.instance.getResearch(research, team, true);
+		if (learned == null)
+			return 0f;
+		return ResearchesEffectManager.instance.getVariable(learned.id, var, learned.researchLevel) * (1f + bonusIntelPercent / 100f);
+	}
 }

@@ -8,4 +8,7 @@ public class SelectableBoat : MonoBehaviour
 {
 	[HideInInspector]
 	public BoatUnit boatUnit;
+	// A boat of the player's side that the player cannot command (campaign allies, VIP, buildings).
+	[HideInInspector]
+	public bool uncontrolable;
 }

@@ -18,7 +18,23 @@ using UnityEngine;
 /// instantBuyResearch(researchId, buildingId, diamonds), renovateMarket(diamonds),
 /// unaffectPeasant(peasantId), wakeUpAllPeasantsInBuilding(buildingId), emptyAllPeasant(buildingId),
 /// rescueShip(shipId, diamonds), gatherResource(resourceId, amount), getGeneralChat(language),
-/// changeUserSponsor(name), connectedQuickConnectAccount(name), changeUserDisplayName(name).
+/// changeUserSponsor(name), connectedQuickConnectAccount(name), changeUserDisplayName(name),
+/// allianceChat(message), generalChat(language, message), allianceAction(action, data),
+/// tribunalRequest(name, message), mailRead(mailKey), addFriendshipFromDisplayName(name),
+/// deleteFriendship(friendId), askHelp(friendId), claimBoatGiftReward(giftId),
+/// changePlayerFaction(factionId), leavePlayerFaction(), answerAllianceInvite(allianceId, accept).
+///
+/// Social documents read: Friendships (byPlayerId, byFriendId), Alliances/{allianceId},
+/// Buoy/{userId}, BoatGifts (byReciever, byGiver, or by gift id), Factions (byFactionId).
+///
+/// Economy messages sent: buyShopItem(itemId, quantity), buyMedal(), buyResource(resourceId, amount,
+/// diamonds, expectedTotal), buyShield(), buyPeasant(), recruitLifeguard(),
+/// startResearchWithDiamond(researchId, buildingId, diamonds), purchaseCompleted(productId,
+/// allianceBonus), rescueShipGold(shipId, gold), rescueWithBuoy(shipId), rescueWithVideo(shipId),
+/// abandonShip(shipId), changeShipName(shipId, name), changeHeroTemplate(spellIds, spellLevels),
+/// claimEventReward(), giveBoatToFriend(shipId, friendId), giveBuoy(friendId), addBuoy(lifeguardId).
+/// Economy documents read: DailyRewards/{userId}, PlayerRankings/{userId}, Boats/{userId} of others
+/// and their Islands/{userId}; the boats document's heroSpellIds and heroSpellLevels.
 ///
 /// Messages handled: see OnMessage.
 /// </summary>
@@ -209,6 +225,12 @@ public class ServerManager : MonoBehaviour
 	{
 		loadUser(userId, user => {
 			Player.instance.userData = user;
+			loadSocial(user);
+			loadDailyRewards(user.userId);
+			loadRankingData(user.userId, ranking => {
+				Player.instance.currentLeague = ranking;
+				Player.instance.actualRankingCombat = ranking.totalScore;
+			});
 			pioclient.BigDB.Load("References", "IslandProperties", properties => {
 				if (properties == null) {
 					Debug.LogError("error loading island References");
@@ -242,6 +264,8 @@ public class ServerManager : MonoBehaviour
 				return;
 			}
 			Player.instance.ships = new UserBoats(boats).ships;
+			Player.instance.hero = new Hero(Player.instance.ships.Find(s => s.type == Ship.ShipType.hero),
+				boats.GetString("heroSpellIds", string.Empty), boats.GetString("heroSpellLevels", string.Empty));
 			Debug.Log("Boats loaded: " + Player.instance.ships.Count);
 			boatsReady = true;
 			Events.instance.FireBoatsReadyEvent();
@@ -270,6 +294,37 @@ public class ServerManager : MonoBehaviour
 	/// <summary>
 	/// response is not called when there is no such user.
 	/// </summary>
+	/// <summary>
+	/// The campaign's levels, from the reference document References/CampaignLevels ("levels": one
+	/// object per level, as CampainLevel reads it); an empty list when there is none.
+	/// </summary>
+	public void loadCampainLevels(Action<List<CampainLevel>> response)
+	{
+		pioclient.BigDB.Load("References", "CampaignLevels", dbo => {
+			List<CampainLevel> levels = new List<CampainLevel>();
+			DatabaseArray array = dbo != null ? dbo.GetArray("levels") : null;
+			for (int i = 0; array != null && i < array.Count; i++) {
+				levels.Add(new CampainLevel(array.GetObject(i)));
+			}
+			response(levels);
+		}, logError);
+	}
+
+	/// <summary>
+	/// The campaign map's doors, from References/CampaignDoors ("doors").
+	/// </summary>
+	public void loadCampaignDoors(Action<List<CampaignDoors>> response)
+	{
+		pioclient.BigDB.Load("References", "CampaignDoors", dbo => {
+			List<CampaignDoors> doors = new List<CampaignDoors>();
+			DatabaseArray array = dbo != null ? dbo.GetArray("doors") : null;
+			for (int i = 0; array != null && i < array.Count; i++) {
+				doors.Add(new CampaignDoors(array.GetObject(i)));
+			}
+			response(doors);
+		}, logError);
+	}
+
 	public void loadUser(string userId, Callback<User> response)
 	{
 		pioclient.BigDB.Load("Users", userId, dbo => {
@@ -430,6 +485,493 @@ public class ServerManager : MonoBehaviour
 	}
 	#endregion
 
+	#region social
+	/// <summary>
+	/// The player's friends, alliance and buoys, and the factions one can join, read beside the
+	/// island.
+	/// </summary>
+	void loadSocial(User user)
+	{
+		loadFriendships(user.userId, null);
+		loadAlliance(user.allianceId);
+		loadFactionData(1);
+		pioclient.BigDB.Load("Buoy", user.userId, dbo => {
+			Player.instance.buoysManager = dbo != null ? new BuoysManager(dbo) : new BuoysManager();
+		}, logError);
+	}
+
+	/// <summary>
+	/// SocialManager.friendships from the player's rows of the Friendships table (index byPlayerId:
+	/// playerId, friendDisplayName), then done; the friends' connections and alliances follow.
+	/// </summary>
+	public void loadFriendships(string userId, Callback done)
+	{
+		pioclient.BigDB.LoadRange("Friendships", "byPlayerId", new object[] { userId }, null, null, 1000, rows => {
+			List<Friendship> friendships = new List<Friendship>();
+			foreach (DatabaseObject row in rows) {
+				friendships.Add(new Friendship(row));
+			}
+			SocialManager.instance.friendships = friendships;
+			if (done != null) {
+				done();
+			}
+			refreshFriendshipConnection();
+		}, logError);
+	}
+
+	/// <summary>
+	/// A friendship is mutual when the friend has the player among his friends too (index
+	/// Friendships/byFriendId: friendId).
+	/// </summary>
+	public void refreshMutualityVerification()
+	{
+		pioclient.BigDB.LoadRange("Friendships", "byFriendId", new object[] { Player.instance.userData.userId }, null, null, 1000, rows => {
+			HashSet<string> friendOf = new HashSet<string>();
+			foreach (DatabaseObject row in rows) {
+				friendOf.Add(row.GetString("playerId"));
+			}
+			foreach (Friendship friendship in SocialManager.instance.friendships) {
+				friendship.mutual = friendOf.Contains(friendship.friendId);
+			}
+			Events.instance.FireFriendshipRefreshedEvent();
+		}, logError);
+	}
+
+	/// <summary>
+	/// The friends' last connection and disconnection, from their user records, then their
+	/// alliance's flag and colour; each part fires its event.
+	/// </summary>
+	public void refreshFriendshipConnection()
+	{
+		List<Friendship> friendships = SocialManager.instance.friendships;
+		pioclient.BigDB.LoadKeys("Users", friendships.ConvertAll(f => f.friendId).ToArray(), users => {
+			Dictionary<string, string> allianceOf = new Dictionary<string, string>();
+			foreach (DatabaseObject dbo in users) {
+				if (dbo == null) {
+					continue;
+				}
+				User friend = new User(dbo);
+				foreach (Friendship friendship in friendships.FindAll(f => f.friendId == friend.userId)) {
+					friendship.lastConnection = friend.lastConnection;
+					friendship.lastDeconnection = friend.lastDisconnect;
+				}
+				if (!string.IsNullOrEmpty(friend.allianceId)) {
+					allianceOf[friend.userId] = friend.allianceId;
+				}
+			}
+			Events.instance.FireFriendshipConnectionRefreshedEvent();
+
+			List<string> allianceIds = new List<string>(new HashSet<string>(allianceOf.Values));
+			pioclient.BigDB.LoadKeys("Alliances", allianceIds.ToArray(), alliances => {
+				foreach (DatabaseObject dbo in alliances) {
+					if (dbo == null) {
+						continue;
+					}
+					Alliance alliance = new Alliance(dbo);
+					foreach (Friendship friendship in friendships.FindAll(f => allianceOf.ContainsKey(f.friendId) && allianceOf[f.friendId] == alliance.id)) {
+						friendship.pictoIndex = alliance.pictoIndex;
+						if (!string.IsNullOrEmpty(alliance.colorHexa)) {
+							friendship.allianceColor = AllianceManager.instance.getColorFromHexCode(alliance.colorHexa);
+						}
+					}
+				}
+				Events.instance.FireFriendshipAllianceRefreshedEvent();
+			}, logError);
+		}, logError);
+	}
+
+	/// <summary>
+	/// The player's alliance (Alliances/{allianceId}) with its members' user records, into
+	/// AllianceManager; none when allianceId is empty.
+	/// </summary>
+	public void loadAlliance(string allianceId)
+	{
+		if (string.IsNullOrEmpty(allianceId)) {
+			AllianceManager.instance.setAlliance(null, new List<User>());
+			return;
+		}
+		pioclient.BigDB.Load("Alliances", allianceId, dbo => {
+			if (dbo == null) {
+				Debug.LogWarning("Alliance does not exist : " + allianceId);
+				AllianceManager.instance.setAlliance(null, new List<User>());
+				return;
+			}
+			Alliance alliance = new Alliance(dbo);
+			pioclient.BigDB.LoadKeys("Users", alliance.players.ToArray(), users => {
+				List<User> members = new List<User>();
+				foreach (DatabaseObject member in users) {
+					if (member != null) {
+						members.Add(new User(member));
+					}
+				}
+				AllianceManager.instance.setAlliance(alliance, members);
+			}, logError);
+		}, logError);
+	}
+
+	// Lent ships are rows of the BoatGifts table, keyed by gift id, with the indexes byReciever
+	// (recieverUserId, giftDate descending) and byGiver (giverUserId, giftDate descending).
+	static List<BoatGift> toGifts(DatabaseObject[] rows)
+	{
+		List<BoatGift> gifts = new List<BoatGift>();
+		foreach (DatabaseObject row in rows) {
+			gifts.Add(new BoatGift(row));
+		}
+		return gifts;
+	}
+
+	// Gifts made since then are still lent.
+	DateTime giftsLentSince()
+	{
+		return Player.instance.getServerTime().AddMinutes(-Player.instance.boatGiftDurationInMinutes);
+	}
+
+	/// <summary>
+	/// Ships lent to userId and still with him: Player.giftsFromMyFriends.
+	/// </summary>
+	public void loadGiftsFromMyFriends(string userId, Callback<List<BoatGift>> response)
+	{
+		pioclient.BigDB.LoadRange("BoatGifts", "byReciever", new object[] { userId }, null, giftsLentSince(), 1000, rows => {
+			Player.instance.giftsFromMyFriends = toGifts(rows);
+			response(Player.instance.giftsFromMyFriends);
+		}, logError);
+	}
+
+	/// <summary>
+	/// Ships userId lent that are still lent and were not fought with yet: Player.myDailyGifts.
+	/// </summary>
+	public void loadMyDailyGift(string userId, Callback<List<BoatGift>> response)
+	{
+		pioclient.BigDB.LoadRange("BoatGifts", "byGiver", new object[] { userId }, null, giftsLentSince(), 1000, rows => {
+			Player.instance.myDailyGifts = toGifts(rows).FindAll(g => !g.combatDone);
+			response(Player.instance.myDailyGifts);
+		}, logError);
+	}
+
+	/// <summary>
+	/// Ships userId lent that were fought with, while their reward is not claimed or they are still
+	/// lent: Player.myGiftsDone. forCurrentFriendId keeps those lent to the friend being visited.
+	/// </summary>
+	public void loadMyGiftsThatAreDone(string userId, Callback<List<BoatGift>> response, bool forCurrentFriendId)
+	{
+		DateTime since = giftsLentSince();
+		pioclient.BigDB.LoadRange("BoatGifts", "byGiver", new object[] { userId }, null, null, 1000, rows => {
+			Player.instance.myGiftsDone = toGifts(rows).FindAll(g => g.combatDone && (!g.isRewarded || g.giftDate >= since)
+				&& (!forCurrentFriendId || g.recieverUserId == SocialManager.instance.playerId));
+			response(Player.instance.myGiftsDone);
+		}, logError);
+	}
+
+	/// <summary>
+	/// response is not called when there is no such gift.
+	/// </summary>
+	public void loadSpecificGift(string giftId, Callback<BoatGift> response)
+	{
+		pioclient.BigDB.Load("BoatGifts", giftId, dbo => {
+			if (dbo != null) {
+				response(new BoatGift(dbo));
+			}
+		}, logError);
+	}
+
+	/// <summary>
+	/// FactionManager.factions from the Factions table, from this faction id up (index byFactionId),
+	/// then FactionDataLoaded.
+	/// </summary>
+	public void loadFactionData(int fromFactionId)
+	{
+		pioclient.BigDB.LoadRange("Factions", "byFactionId", null, fromFactionId, null, 100, rows => {
+			FactionManager.instance.factions.Clear();
+			foreach (DatabaseObject row in rows) {
+				FactionManager.instance.factions.Add(new Faction(row));
+			}
+			Events.instance.FireFactionDataLoadedEvent();
+		}, logError);
+	}
+
+	/// <summary>
+	/// The alliance chat; the server sends the message to every member (allianceChat).
+	/// </summary>
+	public void SendChat(string message)
+	{
+		send("allianceChat", message);
+	}
+
+	/// <summary>
+	/// The general chat of the player's language.
+	/// </summary>
+	public void sendGeneralChat(string message)
+	{
+		send("generalChat", Player.instance.properties.language, message);
+	}
+
+	/// <summary>
+	/// Asks the general chat's last messages (the server answers generalChat).
+	/// </summary>
+	public void refreshGeneralChat()
+	{
+		sendGetGeneralChat();
+	}
+
+	public void sendChatAction(string action, string data)
+	{
+		send("allianceAction", action, data);
+	}
+
+	/// <summary>
+	/// Reports a player's chat message.
+	/// </summary>
+	public void sendTribunalRequest(string userName, string message)
+	{
+		send("tribunalRequest", userName, message);
+	}
+
+	public void sendMailRead(string mailKey)
+	{
+		send("mailRead", mailKey);
+	}
+
+	/// <summary>
+	/// The server answers friendAdded, or a ServerMessage (15 to 17) when it cannot.
+	/// </summary>
+	public void sendAddFriendshipFromDisplayName(string name)
+	{
+		send("addFriendshipFromDisplayName", name);
+	}
+
+	public void sendDeleteFriendship(string friendId)
+	{
+		send("deleteFriendship", friendId);
+	}
+
+	public void sendAskHelp(string friendId)
+	{
+		send("askHelp", friendId);
+	}
+
+	/// <summary>
+	/// The server answers boatGiftRewardClaimed.
+	/// </summary>
+	public void sendClaimBoatGiftReward(string giftId)
+	{
+		send("claimBoatGiftReward", giftId);
+	}
+
+	/// <summary>
+	/// The server answers factionChanged.
+	/// </summary>
+	public void sendChangePlayerFaction(int factionId)
+	{
+		send("changePlayerFaction", factionId);
+	}
+
+	public void sendLeavePlayerFaction()
+	{
+		send("leavePlayerFaction");
+	}
+
+	public void sendAnswerAllianceInvite(string allianceId, bool accept)
+	{
+		send("answerAllianceInvite", allianceId, accept);
+	}
+	#endregion
+
+	#region economy
+	/// <summary>
+	/// Player.dailyRewards from DailyRewards/{userId}; no document means no reward waiting.
+	/// </summary>
+	void loadDailyRewards(string userId)
+	{
+		pioclient.BigDB.Load("DailyRewards", userId, dbo => {
+			Player.instance.dailyRewards = new DailyRewards(dbo);
+		}, logError);
+	}
+
+	/// <summary>
+	/// The researches of another player (Islands/{userId} with the reference rows); response is not
+	/// called when he has no island.
+	/// </summary>
+	public void loadUserResearches(string userId, Callback<List<Research>> response)
+	{
+		pioclient.BigDB.LoadRange("Researches", "id", null, "aaaaaaaa", "zzzzzzz", 1000, references => {
+			pioclient.BigDB.Load("Islands", userId, island => {
+				if (island == null) {
+					Debug.LogWarning("Island does not exist : " + userId);
+					return;
+				}
+				Dictionary<string, DatabaseObject> states = new Dictionary<string, DatabaseObject>();
+				DatabaseArray stateArray = island.GetArray("researches");
+				for (int i = 0; stateArray != null && i < stateArray.Count; i++) {
+					states[stateArray.GetObject(i).GetString("id")] = stateArray.GetObject(i);
+				}
+				List<Research> researches = new List<Research>();
+				foreach (DatabaseObject reference in references) {
+					DatabaseObject state;
+					states.TryGetValue(reference.GetString("id", reference.Key), out state);
+					researches.Add(new Research(state, reference));
+				}
+				response(researches);
+			}, logError);
+		}, logError);
+	}
+
+	/// <summary>
+	/// PlayerRankings/{userId}; response is not called when the player has no ranking.
+	/// </summary>
+	public void loadRankingData(string userId, Callback<PlayerRanking> response)
+	{
+		pioclient.BigDB.Load("PlayerRankings", userId, dbo => {
+			if (dbo != null) {
+				response(new PlayerRanking(dbo));
+			}
+		}, logError);
+	}
+
+	/// <summary>
+	/// Any alliance, by id; notFound (when given) is called when there is no such alliance.
+	/// </summary>
+	public void loadAlliance(string allianceId, Callback<Alliance> response, Callback notFound = null)
+	{
+		pioclient.BigDB.Load("Alliances", allianceId, dbo => {
+			if (dbo != null) {
+				response(new Alliance(dbo));
+			} else if (notFound != null) {
+				notFound();
+			}
+		}, logError);
+	}
+
+	/// <summary>
+	/// Another player's buoys (Buoy/{userId}); none when he has no buoy document.
+	/// </summary>
+	public void loadFriendBuoys(string userId, Callback<BuoysManager> response)
+	{
+		pioclient.BigDB.Load("Buoy", userId, dbo => {
+			response(dbo != null ? new BuoysManager(dbo) : new BuoysManager());
+		}, logError);
+	}
+
+	/// <summary>
+	/// Another player's boats (Boats/{userId}); none when he has no boats document.
+	/// </summary>
+	public void loadFriendShips(string userId, Callback<List<Ship>> response)
+	{
+		pioclient.BigDB.Load("Boats", userId, dbo => {
+			response(dbo != null ? new UserBoats(dbo).ships : new List<Ship>());
+		}, logError);
+	}
+
+	// The purchases: the server checks the price against the player's stock and takes it.
+	public void sendBuyShopItem(string itemId, int quantity)
+	{
+		send("buyShopItem", itemId, quantity);
+	}
+
+	public void sendBuyMedal()
+	{
+		send("buyMedal");
+	}
+
+	/// <summary>
+	/// expectedTotal is the stock the player should hold once the amount is added.
+	/// </summary>
+	public void sendBuyResource(string resourceId, int amount, int diamonds, int expectedTotal)
+	{
+		send("buyResource", resourceId, amount, diamonds, expectedTotal);
+	}
+
+	public void sendBuyShield()
+	{
+		send("buyShield");
+	}
+
+	public void sendBuyPeasant()
+	{
+		send("buyPeasant");
+	}
+
+	public void sendRecruitLifeguard()
+	{
+		send("recruitLifeguard");
+	}
+
+	/// <summary>
+	/// Starts the research, paying the gold and mana the player lacks with these diamonds.
+	/// </summary>
+	public void sendStartResearchWithDiamond(string researchId, string buildingId, int diamonds)
+	{
+		send("startResearchWithDiamond", researchId, buildingId, diamonds);
+	}
+
+	/// <summary>
+	/// A store purchase the store reported paid; the server credits it.
+	/// </summary>
+	public void sendPurchaseCompleted(string productId, bool allianceBonus)
+	{
+		send("purchaseCompleted", productId, allianceBonus);
+	}
+
+	// The sunk boats: rescued for gold, a buoy or a watched video, or given up.
+	public void sendRescueShipGold(string shipId, int gold)
+	{
+		send("rescueShipGold", shipId, gold);
+	}
+
+	public void sendRescueWithBuoy(string shipId)
+	{
+		send("rescueWithBuoy", shipId);
+	}
+
+	public void sendRescueWithVideo(string shipId)
+	{
+		send("rescueWithVideo", shipId);
+	}
+
+	public void sendAbandonShip(string shipId)
+	{
+		send("abandonShip", shipId);
+	}
+
+	public void sendChangeShipName(string shipId, string name)
+	{
+		send("changeShipName", shipId, name);
+	}
+
+	/// <summary>
+	/// The hero's spells and their levels, comma-separated, in the same order.
+	/// </summary>
+	public void sendChangeHeroTemplate(string spellIds, string spellLevels)
+	{
+		send("changeHeroTemplate", spellIds, spellLevels);
+	}
+
+	public void sendClaimEventReward()
+	{
+		send("claimEventReward");
+	}
+
+	public void sendGiveBoatToFriend(string shipId, string friendId)
+	{
+		send("giveBoatToFriend", shipId, friendId);
+	}
+
+	/// <summary>
+	/// A buoy given to the visited friend.
+	/// </summary>
+	public void sendGiveBuoy()
+	{
+		send("giveBuoy", SocialManager.instance.playerId);
+	}
+
+	/// <summary>
+	/// The buoy this lifeguard made is taken.
+	/// </summary>
+	public void sendAddBuoy(int lifeguardId)
+	{
+		send("addBuoy", lifeguardId);
+	}
+	#endregion
+
 	#region replies
 	/// <summary>
 	/// serverTime(DateTime now); ressourceChanged(gold, mana, diamond);
@@ -438,7 +980,12 @@ public class ServerManager : MonoBehaviour
 	/// researchBoosted(researchId, toProd); shipCreated(shipId, type, position); shipRescued(shipId);
 	/// boatNameChanged(shipId, name); peasantUnaffected(peasantId); peasantEnergySet(peasantId,
 	/// energy); shieldChanged(DateTime dateShieldDown); consumableChanged(type, value, DateTime
-	/// dateEnd); ServerMessage(id, text); ServerError(text); userDisplayNameChanged(name).
+	/// dateEnd); ServerMessage(id, text); ServerError(text); userDisplayNameChanged(name);
+	/// allianceChat(name, message, date); allianceAction(action, data, date); userConnected(userId,
+	/// name, date); userDisconnected(userId, name, date); generalChat(name, message, date, ...) with
+	/// each name as "name|flagId|colorHex|allianceName"; friendAdded(name); boatGiftCreated(giftId,
+	/// friendId); boatGiftRewardClaimed(giftId, goldBonus, manaBonus); factionChanged(factionId).
+	/// bonusMedalsChanged(medals); itemQuantityChanged(itemId, quantity).
 	/// </summary>
 	void OnMessage(object sender, Message m)
 	{
@@ -543,8 +1090,60 @@ public class ServerManager : MonoBehaviour
 			player.userData.userDisplayName = m.GetString(0);
 			Events.instance.FireUserDisplayNameChangedEvent(m.GetString(0));
 			break;
+		case "bonusMedalsChanged":
+			player.userData.bonusMedals = m.GetInt(0);
+			Events.instance.FireBonusMedalsChangedEvent(m.GetInt(0));
+			break;
+		case "itemQuantityChanged":
+			player.getItem(m.GetString(0)).quantity = m.GetInt(1);
+			Events.instance.FireShopItemQuantityModifiedEvent(m.GetString(0), m.GetInt(1));
+			break;
 		case "ServerError":
 			Debug.LogError("Server Error : " + m.GetString(0));
+			break;
+		case "allianceChat":
+			Events.instance.FireChatReceived(m.GetString(0), m.GetString(1), m.GetDateTime(2).ToBinary().ToString());
+			break;
+		case "allianceAction": {
+				// The action as ChatReceiver.ChatActions names it, whatever the case it comes in.
+				ChatReceiver.ChatActions action;
+				if (Enum.TryParse(m.GetString(0), true, out action)) {
+					Events.instance.FireActionChatReceived(action.ToString(), m.GetString(1), m.GetDateTime(2).ToBinary().ToString());
+				} else {
+					Debug.LogWarning("Unknown chat action : " + m.GetString(0));
+				}
+				break;
+			}
+		case "userConnected":
+			AllianceManager.instance.connectedUsers.Add(m.GetString(0));
+			Events.instance.FireUserConnected(m.GetString(1), m.GetDateTime(2).ToBinary().ToString());
+			break;
+		case "userDisconnected":
+			AllianceManager.instance.connectedUsers.Remove(m.GetString(0));
+			Events.instance.FireUserDisconnected(m.GetString(1), m.GetDateTime(2).ToBinary().ToString());
+			break;
+		case "generalChat": {
+				List<string[]> messages = new List<string[]>();
+				for (int i = 0; i + 2 < m.Count; i += 3) {
+					messages.Add(new[] { "chat", m.GetString(i), m.GetString(i + 1), m.GetDateTime(i + 2).ToBinary().ToString() });
+				}
+				ChatReceiver.instance.setGeneralChat(messages);
+				break;
+			}
+		case "friendAdded": {
+				string name = m.GetString(0);
+				loadFriendships(player.userData.userId, () => Events.instance.FireFriendAddedEvent(name));
+				break;
+			}
+		case "boatGiftCreated":
+			Events.instance.FireBoatGiftCreatedEvent(m.GetString(0), m.GetString(1));
+			break;
+		case "boatGiftRewardClaimed":
+			Events.instance.FireBoatGiftRewardClaimedEvent(m.GetString(0), m.GetInt(1), m.GetInt(2));
+			break;
+		case "factionChanged":
+			player.userData.factionId = m.GetInt(0);
+			Events.instance.FireUserFactionChangedEvent();
 			break;
 		}
 	}

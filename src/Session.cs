@@ -9,6 +9,19 @@ public class Session
 {
 	public DateTime date;
 	public List<ActionSession> actionsSession = new List<ActionSession>();
+	// The document's key.
+	public string sessionId;
+	public string userId;
+	// Model of the device played on.
+	public string deviceModel;
+	// Version of the game played, as a whole number.
+	public int gameVersion;
+	// Country of the session's IP, written by the server from the admin tool's "sessionLocalisation"
+	// uploads; empty until then.
+	public string countryCode;
+	// IP address the session was played from, and when the session ended (the byEndDate index).
+	public string ipAdress;
+	public DateTime endDate;
 
 	/// <summary>
 	/// "date" is the session start (the byDate and byUserIdbyDate indexes sort on it). "actions" is
@@ -17,6 +30,13 @@ public class Session
 	public Session(DatabaseObject dbo)
 	{
 		this.date = dbo.GetDateTime("date");
+		this.sessionId = dbo.Key;
+		this.userId = dbo.GetString("userId", string.Empty);
+		this.deviceModel = dbo.GetString("deviceModel", string.Empty);
+		this.gameVersion = dbo.GetInt("gameVersion", 0);
+		this.countryCode = dbo.GetString("countryCode", string.Empty);
+		this.ipAdress = dbo.GetString("ipAdress", string.Empty);
+		this.endDate = dbo.GetDateTime("endDate", this.date);
 		DatabaseArray actions = dbo.GetArray("actions");
 		if (actions != null)
 		{

@@ -5,6 +5,7 @@ using PlayerIOClient;
 /// <summary>
 /// A boat of the player, as stored in the player's "Boats" document.
 /// </summary>
+[Serializable]
 public class Ship
 {
 	// hero is the king; values 1 to 10 are the harbour's boats in the order the harbour unlocks them.
@@ -22,6 +23,26 @@ public class Ship
 	public DateTime lastFight;
 	// Diamonds to rescue the boat once sunk.
 	public int rezCost;
+	public int xp;
+	// Fights the boat took part in, and times it was rescued.
+	public int fights;
+	public int rezCounter;
+
+	// A boat made by a level or a prefab (ShipData, CampaignShipBuilder).
+	public Ship()
+	{
+		name = string.Empty;
+		alive = true;
+	}
+
+	/// <summary>
+	/// A copy of this record: the battle's boat gets its own, so the battle does not change the
+	/// player's fleet.
+	/// </summary>
+	public Ship clone()
+	{
+		return (Ship)MemberwiseClone();
+	}
 
 	/// <summary>
 	/// type is stored as the ShipType name ("gunner"), as the server's ship messages send it.
@@ -36,5 +57,8 @@ public class Ship
 		alive = dbo.GetBool("alive", true);
 		lastFight = dbo.GetDateTime("lastFight", DateTime.MinValue);
 		rezCost = dbo.GetInt("rezCost", 0);
+		xp = dbo.GetInt("xp", 0);
+		fights = dbo.GetInt("fights", 0);
+		rezCounter = dbo.GetInt("rezCounter", 0);
 	}
 }

@@ -15,6 +15,30 @@ public class ShipData : MonoBehaviour
 	[HideInInspector]
 	public GridPower.GridPowerId currentPower = GridPower.GridPowerId.none;
 
+	// The battle grid: the depth of the boat's row (-1 off the grid) and the index of its cell.
+	[HideInInspector]
+	public int positionGrid = -1;
+	[HideInInspector]
+	public int realPosition;
+	// A boat taken out of the battle: it no longer counts for its team and is not resurrected.
+	[HideInInspector]
+	public bool removedFromFight;
+
+	public void setPositionGrid(int depth)
+	{
+		positionGrid = depth;
+	}
+
+	public void setRealPosition(int cellIndex)
+	{
+		realPosition = cellIndex;
+	}
+
+	public bool isRemoveFromFight()
+	{
+		return removedFromFight;
+	}
+
 	/// <summary>
 	/// Takes the look of a boat prefab's data (icon and menu size); the ship stays this one's.
 	/// </summary>

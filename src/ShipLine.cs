@@ -203,7 +203,7 @@ public class ShipLine : MonoBehaviour
 		}
 
 		// ========================
-		if (shipUnit.ship.type == Ship.ShipType.player)
+		if (shipUnit.ship.type == Ship.ShipType.hero)
 		{
 			//disable stuff on king stat display
 			if (decorationLevel != null)
@@ -626,7 +626,7 @@ public class ShipLine : MonoBehaviour
 	/// </summary>
 	private void deleteBoat()
 	{
-		if(shipUnit.ship.type != Ship.ShipType.player) {
+		if(shipUnit.ship.type != Ship.ShipType.hero) {
 			GameObject DeleteConfirmPopup = GUIManager.instance.displayUIElement("ConfirmPopup");
 			DeleteConfirmPopup.GetComponent<ConfirmMessagePopup>().reciever = gameObject;
 			DeleteConfirmPopup.GetComponent<ConfirmMessagePopup>().confirmationTitle = GameLocalization.instance.Get("Warning");

@@ -53,6 +53,7 @@ public class TaskLocalisation : LocalTask
 
 				// The first window ends at midnight UTC today.
 				this.dateLastSession = new DateTime(DateTime.UtcNow.Year, DateTime.UtcNow.Month, DateTime.UtcNow.Day);
+				this.nextDateLastSession = this.dateLastSession;
 		}
 	
 		// Update is called once per frame
@@ -73,7 +74,7 @@ public class TaskLocalisation : LocalTask
 
 							taskBegun ();
 							this.timeStart = Time.time;				
-							this.currentDateMax = new DateTime(2020, 1, 1);
+							this.currentDateMax = DateTime.MaxValue;
 							
 							this.sessionToArchive.Clear();
 							

@@ -59,6 +59,7 @@ public class TaskSlackCashNotifier : LocalTask
 			sessionToArchive = new List<Session>();
 
 			this.dateLastSession = new DateTime(DateTime.UtcNow.Year, DateTime.UtcNow.Month, DateTime.UtcNow.Day);
+			this.nextDateLastSession = this.dateLastSession;
 	}
 
 	// Update is called once per frame
@@ -77,7 +78,7 @@ public class TaskSlackCashNotifier : LocalTask
 
 						taskBegun ();
 						this.timeStart = Time.time;				
-						this.currentDateMax = new DateTime(2020, 1, 1);
+						this.currentDateMax = DateTime.MaxValue;
 						
 						this.sessionToArchive.Clear();
 						

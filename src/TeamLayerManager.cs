@@ -18,7 +18,7 @@ public class TeamLayerManager : MonoBehaviour
 	/// </summary>
 	public string getCombatBoatLayer()
 	{
-		return team == Hostility.Friendly ? "FriendlyBoat" : "EnemyBoat";
+		return getCombatBoatLayerOfTeam(team);
 	}
 
 	/// <summary>
@@ -35,6 +35,11 @@ public class TeamLayerManager : MonoBehaviour
 	/// </summary>
 	public int getProjectileLayer(bool towardOwnTeam)
 	{
+		return getProjectileLayerOfTeam(team, towardOwnTeam);
+	}
+
+	public static int getProjectileLayerOfTeam(Hostility team, bool towardOwnTeam)
+	{
 		string layer;
 		if (team == Hostility.Friendly)
 			layer = towardOwnTeam ? "FriendlyHealProjectile" : "FriendlyProjectile";
@@ -43,8 +48,39 @@ public class TeamLayerManager : MonoBehaviour
 		return LayerMask.NameToLayer(layer);
 	}
 
+	/// <summary>
+	/// Layer of the opponent's hit colliders: what this team's weapons and bombs look for.
+	/// </summary>
+	public string getEnemiesCombatBoatLayer()
+	{
+		return getEnemiesCombatBoatLayerToThis(team);
+	}
+
+	public string getCombatBoatEnemyLayer()
+	{
+		return getEnemiesCombatBoatLayer();
+	}
+
+	public Hostility getOpponentToTeam()
+	{
+		return getOpponentToThisTeam(team);
+	}
+
 	public static Hostility getOpponentToThisTeam(Hostility team)
 	{
 		return team == Hostility.Friendly ? Hostility.Enemy : Hostility.Friendly;
+	}
+
+	public static string getCombatBoatLayerOfTeam(Hostility team)
+	{
+		return team == Hostility.Friendly ? "FriendlyBoat" : "EnemyBoat";
+	}
+
+	/// <summary>
+	/// Layer of the hit colliders of team's opponent.
+	/// </summary>
+	public static string getEnemiesCombatBoatLayerToThis(Hostility team)
+	{
+		return getCombatBoatLayerOfTeam(getOpponentToThisTeam(team));
 	}
 }

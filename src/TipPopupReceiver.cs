@@ -44,12 +44,9 @@ public class TipPopupReceiver : MonoBehaviour
 			GUIManager.instance.displayUIElement("ShopDiamondPopup", true, true);
 		} else if (goldMissing > 0 || manaMissing > 0) {
 			GameObject popup = GUIManager.instance.displayUIElement("CompleteResourcePopup", true, true);
-#if COMPLETE_RESOURCE_POPUP
-			// CompleteResourcePopup.cs is not in the build yet: remove this #if when it is.
 			if (popup != null) {
 				popup.GetComponent<CompleteResourcePopup>().init(affectable, research, goldMissing, manaMissing, addGoldOnly);
 			}
-#endif
 		}
 	}
 
@@ -100,6 +97,15 @@ public class TipPopupReceiver : MonoBehaviour
 			GameLocalization.instance.Get("Tips_SponsorShare_Desc").Replace("_NAME", StringUtils.UppercaseFirst(sponsorName)));
 	}
 
+	/// <summary>
+	/// An ally came online: a notification names him.
+	/// </summary>
+	public void onFriendJoin(string name)
+	{
+		TipPopupManager.instance.callCustomTip(TipPopupManager.TypeTip.NOTIFICATION, "iconfriendlytrade",
+			GameLocalization.instance.Get("UserConnected").Replace("_USERNAME", StringUtils.UppercaseFirst(name)), string.Empty);
+	}
+
 	private void helpPapyIfFirstTime(TutorialManager.NPCDisplay npc, string id, string keyPrefix, int pageCount, bool modal, bool stockElement)
 	{
 		if (SocialManager.instance.isVisitingFriend || Player.instance.properties.playerPrefsHasPinsKey(id)) {
@@ -107,6 +113,20 @@ public class TipPopupReceiver : MonoBehaviour
 		}
 		Player.instance.properties.setPinsKey(id);
 		TutorialManager.instance.showPapyHelp(npc, keyPrefix, pageCount, modal, stockElement);
+	}
+
+	/// <summary>
+	/// Shows the help tip the first time and tells whether it showed. While visiting a friend it is
+	/// shown only when ownIslandOnly is false (and TipPopupManager lets a popup through).
+	/// </summary>
+	public bool helpPopupIfFirstTime(bool ownIslandOnly, string tipId)
+	{
+		if ((ownIslandOnly && SocialManager.instance.isVisitingFriend) || Player.instance.properties.playerPrefsHasPinsKey(tipId)) {
+			return false;
+		}
+		Player.instance.properties.setPinsKey(tipId);
+		TipPopupManager.instance.callTip(TipPopupManager.TypeTip.HELP, tipId);
+		return true;
 	}
 
 	private void helpTipIfFirstTime(string tipId)

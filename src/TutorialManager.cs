@@ -29,10 +29,12 @@ public class TutorialManager : MonoBehaviour
 	// Tap arrows, by name ("ArrowTapTuto46"), and the arrow that stands over a building.
 	public List<GameObject> arrowPrefabs = new List<GameObject>();
 	public string tapArrowName = "ArrowTapTuto46";
+	public string swipeArrowName = "ArrowSwipeTuto46";
 	public GameObject missionArrowPrefab;
 	public Vector3 missionArrowOffset = new Vector3(0f, 3f, 0f);
 
 	private GameObject currentArrow;
+	private GameObject lastInfoPopup;
 	private Dictionary<string, GameObject> missionArrows = new Dictionary<string, GameObject>();
 
 	private class PapyHelp
@@ -233,6 +235,50 @@ public class TutorialManager : MonoBehaviour
 		currentArrow.transform.position = target.position + new Vector3(offset.x, offset.y, 0f);
 		currentArrow.transform.localEulerAngles = new Vector3(0f, 0f, angle);
 		currentArrow.transform.SetAsLastSibling();
+	}
+
+	/// <summary>
+	/// The swipe arrow of a battle's tutorial: from a boat towards where to send it, turned by angle
+	/// degrees. It goes with closeArrowTuto.
+	/// </summary>
+	public void setArrowSwipeTuto(Transform from, Transform to, int angle)
+	{
+		closeArrowTuto();
+		GameObject prefab = arrowPrefabs.Find(a => a != null && a.name == swipeArrowName);
+		if (prefab == null || from == null || to == null) {
+			return;
+		}
+		currentArrow = Instantiate(prefab, from.position, Quaternion.identity) as GameObject;
+		currentArrow.transform.LookAt(to.position);
+		currentArrow.transform.Rotate(Vector3.up * angle);
+	}
+
+	/// <summary>
+	/// Papy's dialog of a battle's tutorial (the text of key), waited for until the player closes it.
+	/// </summary>
+	public IEnumerator showIntroDialog(NPCDisplay npc, string key, bool modal, bool stockElement)
+	{
+		GameObject dialog = GUIManager.instance.displayNPCDialogUILocalized(getNPC(npc), GameLocalization.instance.Get(key), modal, stockElement, true);
+		while (dialog != null && GUIManager.instance.currentElements.Contains(dialog)) {
+			yield return null;
+		}
+	}
+
+	/// <summary>
+	/// An already localized tip shown during a battle, until closeLastInfoPopup; a new one replaces it.
+	/// </summary>
+	public void displayInfoTuto(string text, bool modal, bool stockElement)
+	{
+		closeLastInfoPopup();
+		lastInfoPopup = GUIManager.instance.displayNPCDialogUILocalized(getNPC(NPCDisplay.OLD_MESSAGE), text, modal, stockElement, true);
+	}
+
+	public void closeLastInfoPopup()
+	{
+		if (lastInfoPopup != null) {
+			GUIManager.instance.hideUIElement(lastInfoPopup.name, false, true);
+		}
+		lastInfoPopup = null;
 	}
 
 	public void closeArrowTuto()

@@ -90,7 +90,7 @@ public class WeaponDanny : Weapon {
 			// Holds normal fire while the dialogs are open.
 			lastShot = Time.time + 9999999;
 
-			ShipData sdHero= BattleBoatsManager.instance.allInstantiateBoats.Find(c=> c.ship.type == BoatType.BoatTypeEnum.HERO && 
+			ShipData sdHero= BattleBoatsManager.instance.allInstantiateBoats.Find(c=> c.ship.type == Ship.ShipType.hero && 
 			                                                                       c.GetComponent<TeamLayerManager>().team == TeamLayerManager.Hostility.Friendly);
 			if(sdHero!=null){
 				((BoatUnit)sdHero.GetComponent<BoatUnit>()).getWeapon().enabled = false;

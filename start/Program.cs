@@ -18,6 +18,11 @@ static class Program
 		if (args[0] == "admin") {
 			Application.loadedLevelName = "Administration";
 			Scenes.Administration();
+			// The outside services the admin tasks call, in-process at the addresses the tool
+			// uses: geolocation (no location known), the Slack webhook and the push API.
+			new WebServices.GeoIpService().Register("http://geoip.nekudo.com/api/");
+			new WebServices.SlackWebhook().Register(SlackPoster.instance.webhookUrl);
+			new WebServices.PushApi().Register(PlayhavenPushAPIPoster.instance.pushApiUrl);
 		} else {
 			Scenes.SeedPlayer(PlayerIOClient.PlayerIO.SharedBigDB, "player1", "secret");
 			Scenes.Game();

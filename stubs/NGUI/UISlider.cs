@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class UISlider : MonoBehaviour
 {
+	public int numberOfSteps;
+	public Transform foreground;
 	float current;
 
 	public float sliderValue {

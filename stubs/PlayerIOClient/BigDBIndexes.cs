@@ -38,6 +38,16 @@ namespace PlayerIOClient
 			// AdministrationManager.LoadCombatsForPlayer: LoadRange("Combats", "byAttackerDate", [playerId], lastCombatDateTime (UtcNow), combatLiveMinimumDate (2010-01-01), 1000).
 			// Property names follow Combat's fields (attacker, and the CSV export's "date" column for combatDate).
 			{ "Combats/byAttackerDate", new[] { Ascending("attacker"), Descending("date") } },
+			// ServerManager's friends, gifts and factions loads.
+			{ "Friendships/byPlayerId", new[] { Ascending("playerId"), Ascending("friendDisplayName") } },
+			{ "Friendships/byFriendId", new[] { Ascending("friendId") } },
+			{ "BoatGifts/byReciever", new[] { Ascending("recieverUserId"), Descending("giftDate") } },
+			{ "BoatGifts/byGiver", new[] { Ascending("giverUserId"), Descending("giftDate") } },
+			{ "Factions/byFactionId", new[] { Ascending("factionId") } },
+			// The admin tool's push routine and extraction.
+			{ "PushMessages/byDate", new[] { Ascending("date") } },
+			{ "CampainResults/byDate", new[] { Descending("date") } },
+			{ "RandomCampainLevels/byCombatDate", new[] { Descending("combatDate") } },
 		};
 
 		public static (string Property, bool Descending) Ascending(string property)

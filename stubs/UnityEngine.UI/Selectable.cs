@@ -7,6 +7,11 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable = true;
+
+		// The graphic the control tints: the Image on its own object.
+		public Image image {
+			get { return GetComponent<Image>(); }
+		}
 	}
 
 	public class Button : Selectable

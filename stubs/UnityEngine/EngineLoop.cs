@@ -116,6 +116,7 @@ namespace UnityEngine
 			Application.Reset();
 			Input.Reset();
 			WebServices.Services.Clear();
+			FB.Reset();
 			PlayerPrefs.DeleteAll();
 		}
 

@@ -6,6 +6,7 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public Texture mainTexture;
 		public Vector2 mainTextureOffset;
+		public Vector2 mainTextureScale = new Vector2(1f, 1f);
 		public Shader shader;
 		public readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
 

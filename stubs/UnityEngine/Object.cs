@@ -181,9 +181,10 @@ namespace UnityEngine
 		static readonly Assembly standIn = typeof(Object).Assembly;
 
 		// A script's public and [SerializeField] fields are copied, as Unity serializes them; a
-		// stand-in component copies all its state. The engine's own bookkeeping is not copied.
+		// stand-in component copies all its state. The engine's own bookkeeping, and the Transform's
+		// place in the hierarchy (CloneTree sets it), are not copied.
 		static void CopyFields(object from, object to, Dictionary<Object, Object> map) {
-			for (Type type = from.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component) && type != typeof(Object) && type != typeof(object); type = type.BaseType) {
+			for (Type type = from.GetType(); type != null && type != typeof(Transform) && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component) && type != typeof(Object) && type != typeof(object); type = type.BaseType) {
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					bool serialized = type.Assembly == standIn
 						|| (f.IsPublic && !f.IsNotSerialized)

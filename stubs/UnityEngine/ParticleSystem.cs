@@ -5,7 +5,18 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public float emissionRate;
+		public bool enableEmission = true;
+		public float startSpeed = 5f;
 		public int emitted;
+		public bool isPlaying;
+
+		public void Play() {
+			isPlaying = true;
+		}
+
+		public void Stop() {
+			isPlaying = false;
+		}
 
 		public void Emit(int count) {
 			emitted += count;

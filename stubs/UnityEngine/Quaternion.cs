@@ -186,6 +186,15 @@ namespace UnityEngine
 			return Euler(euler.x, euler.y, euler.z);
 		}
 
+		// A turn of angle degrees about axis.
+		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		{
+			Vector3 n = Vector3.Normalize(axis);
+			double h = angle * Rad * 0.5;
+			float s = (float)Math.Sin(h);
+			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
+		}
+
 		// Degrees, each in 0..360.
 		public Vector3 eulerAngles
 		{

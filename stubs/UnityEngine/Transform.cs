@@ -142,6 +142,33 @@ namespace UnityEngine
 
 		public Vector3 forward {
 			get { return rotation * Vector3.forward; }
+			set { rotation = Quaternion.LookRotation(value); }
+		}
+
+		public Vector3 right {
+			get { return rotation * Vector3.right; }
+		}
+
+		public Vector3 up {
+			get { return rotation * Vector3.up; }
+		}
+
+		public void LookAt(Vector3 worldPosition) {
+			Vector3 direction = worldPosition - position;
+			if (direction != Vector3.zero) {
+				rotation = Quaternion.LookRotation(direction);
+			}
+		}
+
+		public void LookAt(Transform target) {
+			LookAt(target.position);
+		}
+
+		// Turns about the axis through point, by angle degrees: position and rotation.
+		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
+			Quaternion turn = Quaternion.AngleAxis(angle, axis);
+			position = point + turn * (position - point);
+			rotation = turn * rotation;
 		}
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {

@@ -31,7 +31,35 @@ namespace UnityEngine
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
 
+		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
+		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
+		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
+
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+		public Vector3 normalized { get { return Normalize(this); } }
+
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+		{
+			t = Math.Max(0f, Math.Min(1f, t));
+			return a + (b - a) * t;
+		}
+
+		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+		{
+			Vector3 toGo = target - current;
+			float d = toGo.magnitude;
+			return d <= maxDistanceDelta || d == 0f ? target : current + toGo / d * maxDistanceDelta;
+		}
+
+		public static float Angle(Vector3 from, Vector3 to)
+		{
+			float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+			if (d < 1e-15f)
+				return 0f;
+			float cos = Math.Max(-1f, Math.Min(1f, Dot(from, to) / d));
+			return (float)(Math.Acos(cos) * 180.0 / Math.PI);
+		}
 
 		// Vectors shorter than 1e-5 normalise to zero.
 		public static Vector3 Normalize(Vector3 value)

@@ -108,7 +108,7 @@ public class AdminConnectionTests : Scene
 		ServerTasksManager tasks = ServerTasksManager.instance;
 		tasks.MiddleFrequencyToHFRatio = 2;
 		tasks.LowFrequencyToMFRatio = 2;
-		tasks.addRoutine("cleanSales", ServerTasksManager.RoutineFrequency.mediumFrequency);
+		// The scene's SalesManager adds "cleanSales" at medium frequency.
 		EngineLoop.Seconds(5.1f);
 		Connection c = admin.pioconnection;
 		Assert.Equal(new[] { "doNothing" }, Routines(c));

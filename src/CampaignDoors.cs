@@ -1,0 +1,22 @@
+using System;
+using PlayerIOClient;
+
+/// <summary>
+/// A door of the campaign map: the level it closes and what opens it (the stars won so far).
+/// </summary>
+[Serializable]
+public class CampaignDoors
+{
+	public int level;
+	public int starsNeeded;
+
+	public CampaignDoors()
+	{
+	}
+
+	public CampaignDoors(DatabaseObject dbo)
+	{
+		level = dbo.GetInt("level");
+		starsNeeded = dbo.GetInt("starsNeeded", 0);
+	}
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// The level frame of a boat in the NGUI menus: one decoration per level tier, and only the tier
+/// the level has reached is shown (as DecorationController46 does in the uGUI menus).
+/// </summary>
+public class DecorationController : MonoBehaviour
+{
+	public GameObject[] decorations = new GameObject[0];
+	// Lowest level of each decoration's tier, in rising order (same length as decorations).
+	public int[] minLevels = new int[0];
+
+	public void updateDecoration(int level)
+	{
+		int shown = -1;
+		for (int i = 0; i < minLevels.Length && i < decorations.Length; i++) {
+			if (level >= minLevels[i]) {
+				shown = i;
+			}
+		}
+		for (int i = 0; i < decorations.Length; i++) {
+			if (decorations[i] != null) {
+				decorations[i].SetActive(i == shown);
+			}
+		}
+	}
+}
