@@ -61,6 +61,13 @@ public class ActionSession
 	public Actions action;
 	// The action's details, as text (an ItemBought holds the item id then the quantity).
 	public List<string> actionValues = new List<string>();
+	// Seconds from the session's start.
+	public float time;
+
+	// An action made by the tool itself (the boards rebuild one from its name to show it).
+	public ActionSession()
+	{
+	}
 
 	/// <summary>
 	/// An entry of a session's "actions" array; its "action" property holds the action's name.
@@ -68,6 +75,7 @@ public class ActionSession
 	public ActionSession(DatabaseObject dbo)
 	{
 		this.action = (Actions)Enum.Parse(typeof(Actions), dbo.GetString("action"));
+		this.time = dbo.GetFloat("time", 0f);
 		DatabaseArray values = dbo.GetArray("actionValues");
 		for (int i = 0; values != null && i < values.Count; i++) {
 			this.actionValues.Add(values.GetString(i));

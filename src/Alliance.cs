@@ -13,6 +13,8 @@ public class Alliance
 	public int pictoIndex;
 	// The members' user ids.
 	public List<string> players = new List<string>();
+	// The alliance's place in the ranking of alliances by power.
+	public int powerRank;
 
 	/// <summary>
 	/// "name" is what the byName index sorts on. A missing colour is empty (callers then fall back
@@ -24,6 +26,7 @@ public class Alliance
 		this.colorHexa = dbo.GetString("colorHexa", string.Empty);
 		this.pictoIndex = dbo.GetInt("pictoIndex", -1);
 		this.id = dbo.Key;
+		this.powerRank = dbo.GetInt("powerRank", 0);
 		DatabaseArray members = dbo.GetArray("players");
 		if (members != null) {
 			for (int i = 0; i < members.Count; i++) {

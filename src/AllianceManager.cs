@@ -15,6 +15,8 @@ public class AllianceManager : MonoBehaviour
 	// The flags an alliance can pick, by picto index; neutralFlag stands for no alliance.
 	public Sprite[] availableFlags = new Sprite[0];
 	public Sprite neutralFlag;
+	// The flag of the computer's opponents (the training's trainer).
+	public Sprite pirateFlag;
 
 	// The alliance's members (the player too) and the user ids of those online now.
 	public List<User> allies = new List<User>();

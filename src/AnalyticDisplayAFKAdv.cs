@@ -144,7 +144,7 @@ public class AnalyticDisplayAFKAdv : AnalyticsBoardResult {
         // maxUserCount is the highest cohort index, not a number of users.
         int maxUserCount = userCount.Keys.Max(c => c);
 
-        for(int i = 0; i < maxUserCount; i++)
+        for(int i = 0; i <= maxUserCount; i++)
         {
             if (userCount.ContainsKey(i))
             {
@@ -225,7 +225,7 @@ public class AnalyticDisplayAFKAdv : AnalyticsBoardResult {
             // The average pools every cohort whose checked day has elapsed and weights it by
             // cohort size. 3 of 10 and 6 of 30 give 9/40 = 22.5 %, not 20 %, the mean of the two
             // ratios. Cohorts that have not elapsed add neither returns nor users.
-            for(int j = 0; j < maxUserCount; j++)
+            for(int j = 0; j <= maxUserCount; j++)
             {
                 if (DateTime.Compare(dateUserStart.AddDays(j + daysToCheck[i]), dateUserEnd) < 0)
                 {

@@ -15,8 +15,7 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
     string username = "General Average";
 
     /// <summary>
-    /// An empty name reverts to the default label, which is also the attackerName matched in
-    /// reloadBattle.
+    /// An empty name reverts to the default label, which takes every attacker in reloadBattle.
     /// </summary>
     public void OnUserNameChange(string user)
     {
@@ -36,7 +35,9 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
     }
 
     public override IEnumerator reload () {
+	    yield return StartCoroutine(base.reload());
 	    yield return StartCoroutine(reloadBattle());
+	    loaded = true;
 	}
 
     public IEnumerator reloadBattle()
@@ -58,9 +59,8 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
         Dictionary<int, float> manpowerGraph = new Dictionary<int, float>();
         Dictionary<int, float> GooGraph = new Dictionary<int, float>();
 
-        // The name is compared literally with attackerName, so the default selects only combats
-        // stored under that same label.
-        foreach (Combat combat in AnalyticsEngine.instance.combats.Where(c => username == c.attackerName).ToList())
+        // The default label takes every combat; a name, the combats of that attacker.
+        foreach (Combat combat in AnalyticsEngine.instance.combats.Where(c => username == "General Average" || username == c.attackerName).ToList())
         {
 
             int winnerLevel = combat.heroAttackerLevel;

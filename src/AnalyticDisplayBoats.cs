@@ -100,6 +100,29 @@ public class AnalyticDisplayBoats : AnalyticsBoardResult {
         Invoke("displayGraphHarbourRecorded", 0.1f);
     }
 
+    // The harbour view: for the level chosen, one gauge row per boat type that level unlocks
+    // (types 1 to the level), the average alive boats of the type among the players at that level.
+    public void displayGraphHarbourRecorded()
+    {
+        List<AnalyticsBoats> players = AnalyticsEngine.instance.boats.Where(c =>
+            AnalyticsEngine.instance.userIslands.FirstOrDefault(d => d.userId == c.user) != null &&
+            AnalyticsEngine.instance.userIslands.First(d => d.userId == c.user).researches.First(d => d.id == "harbour").researchLevel == levelDisplayed).ToList();
+        peopleFound.text = players.Count.ToString();
+        for (int type = 1; type <= levelDisplayed; ++type)
+        {
+            float average = players.Count > 0 ? players.Sum(b => b.ships.Count(c => (int)c.type == type && c.alive)) / (float)players.Count : 0;
+            GameObject row = Instantiate(graphObjectArmy, Vector3.zero, Quaternion.identity) as GameObject;
+            row.name = (type - 1).ToString();
+            row.transform.Find("boat").GetComponent<Image>().sprite = boatManager.getGameboatByType((Ship.ShipType)type).GetComponent<ShipData>().shipIcon;
+            row.GetComponent<AnalyticsJaugeColored>().init();
+            row.GetComponent<AnalyticsJaugeColored>().setValue(Mathf.Clamp(average / 10f, 0.0001f, 1));
+            row.transform.SetParent(tableGraphHarbour.transform, false);
+            row.transform.FindChild("Note").GetChild(0).GetComponent<Text>().text = average.ToString();
+            row.SetActive(true);
+            listGraphObjectHarbour.Add(row);
+        }
+    }
+
     public void displayGraph(GameObject caller)
     {
         foreach (GameObject go in listGraphObject)

@@ -227,7 +227,8 @@ public class AnalyticDisplayCheating : AnalyticsBoardResult {
                 trash.Add(co);
             }
         }
-        // Applies the current mode and flips hidden, the same as a press on the toggle button.
+        // Applies the current mode: showhideSeen flips it, so it is flipped first.
+        hidden = !hidden;
         showhideSeen(null);
         loaded = true;
     }
@@ -275,7 +276,7 @@ public class AnalyticDisplayCheating : AnalyticsBoardResult {
             case SUSPICIOUS.DIAMONDS:
                 return "<color=#ff9900ff>- Gets more than 1000 diamonds without a buy</color>" + "\n";
             case SUSPICIOUS.LOSECAMPAIGN:
-                return "<color=#ff9900ff>- Won a battle under 15 secondes</color>" + "\n";
+                return "<color=#ff9900ff>- Lost a campaign level more than 10 times without losing a ship</color>" + "\n";
             case SUSPICIOUS.FASTVICTORY:
                 return "<color=#ff9900ff>- Won a battle under 15 secondes</color>" + "\n";
             default:

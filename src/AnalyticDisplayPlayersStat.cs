@@ -130,8 +130,8 @@ public class AnalyticDisplayPlayersStat : MonoBehaviour
         GameObject line = Instantiate(graphObject, graphObject.transform.localPosition, graphObject.transform.rotation) as GameObject;
         line.transform.parent = graphObject.transform.parent;
         line.transform.localScale = Vector3.one;
-        line.transform.Find("MaxY").GetComponent<UILabel>().text = (maxX - 1).ToString();
-        line.transform.Find("MaxX").GetComponent<UILabel>().text = (maxY - 1).ToString();
+        line.transform.Find("MaxY").GetComponent<UILabel>().text = (maxY - 1).ToString();
+        line.transform.Find("MaxX").GetComponent<UILabel>().text = (maxX - 1).ToString();
         line.transform.Find("Name").GetComponent<UILabel>().text = name.ToString();
         line.transform.Find("XSprite").GetComponent<UISprite>().spriteName = xSpriteName;
         line.transform.Find("YSprite").GetComponent<UISprite>().spriteName = ySpriteName;

@@ -214,11 +214,11 @@ public class AnalyticDisplayRandomBattle : AnalyticsBoardResult
                 winLoseRatioPerPowerForceHard.Add(new Vector2(result.Key, (float)wonHardBattleOrdered[result.Key] / (float)result.Value));
             }
             if (winLoseRatioPerPowerForceEasy.Count > 0)
-                trash.Add(constructGraph(winLoseRatioPerPowerForceEasy, (int)winLoseRatioPerPowerForceEasy.Max(c => c.x), (int)winLoseRatioPerPowerForceEasy.Max(c => c.y), "Easy win ratio per power force", string.Empty, "iconmap", "Power force", "win ratio", 0));
+                trash.Add(constructGraph(winLoseRatioPerPowerForceEasy, (int)winLoseRatioPerPowerForceEasy.Max(c => c.x), Mathf.CeilToInt(winLoseRatioPerPowerForceEasy.Max(c => c.y)), "Easy win ratio per power force", string.Empty, "iconmap", "Power force", "win ratio", 0));
             if (winLoseRatioPerPowerForceMedium.Count > 0)
-                trash.Add(constructGraph(winLoseRatioPerPowerForceMedium, (int)winLoseRatioPerPowerForceMedium.Max(c => c.x), (int)winLoseRatioPerPowerForceMedium.Max(c => c.y), "Medium win ratio per power force", string.Empty, "iconmap", "Power force", "win ratio", 0));
+                trash.Add(constructGraph(winLoseRatioPerPowerForceMedium, (int)winLoseRatioPerPowerForceMedium.Max(c => c.x), Mathf.CeilToInt(winLoseRatioPerPowerForceMedium.Max(c => c.y)), "Medium win ratio per power force", string.Empty, "iconmap", "Power force", "win ratio", 0));
             if (winLoseRatioPerPowerForceHard.Count > 0)
-                trash.Add(constructGraph(winLoseRatioPerPowerForceHard, (int)winLoseRatioPerPowerForceHard.Max(c => c.x), (int)winLoseRatioPerPowerForceHard.Max(c => c.y), "Hard win ratio per power force", string.Empty, "iconmap", "Power force", "win ratio", 0));
+                trash.Add(constructGraph(winLoseRatioPerPowerForceHard, (int)winLoseRatioPerPowerForceHard.Max(c => c.x), Mathf.CeilToInt(winLoseRatioPerPowerForceHard.Max(c => c.y)), "Hard win ratio per power force", string.Empty, "iconmap", "Power force", "win ratio", 0));
         }
         // With no matching battles, the old graphs are already destroyed, but the count texts keep
         // their previous values.

@@ -127,7 +127,7 @@ public class AnalyticDisplaySpell : AnalyticsBoardResult
                 // The row name is the spell's unlock level minus one.
                 spellLevel.name = (spell.availableAt - 1).ToString();
 
-                if (spell.category == SpellManager.SpellCategory.offensive)
+                if (spell.category == Spell.SpellCategory.Offensive)
                 {
                     spellLevel.transform.SetParent(tableOffensive.transform, false);
                 }

@@ -75,7 +75,8 @@ public class AnalyticDisplayTechStatus : AnalyticsBoardResult
 
 		foreach(User u in AnalyticsEngine.instance.users)
 		{
-			// Every user must have an entry in sessionsPerUser, or the lookup throws.
+			// A user without sessions has no entry.
+			if(!AnalyticsEngine.instance.sessionsPerUser.ContainsKey(u.userId)) continue;
 			List<Session> ses = AnalyticsEngine.instance.sessionsPerUser[u.userId];
 			foreach(Session s in ses)
 			{

@@ -3,14 +3,15 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The analytics tool's controller: the loading overlay, and the boards, which it draws again when
-/// the cohort panel closes on a new cohort.
+/// The analytics tool's controller: the loading overlay, the menu with its tooltips, and the boards,
+/// which it draws again when the cohort panel closes on a new cohort.
 /// </summary>
 public class AnalyticsBoardManager : MonoBehaviour {
 
 	public static AnalyticsBoardManager instance;
 
 	public AnalyticsPanelLoading panelLoading;
+	public AnalyticsPanelMenu panelMenu;
 	public List<AnalyticsBoardResult> boards = new List<AnalyticsBoardResult>();
 
 	void Awake() {

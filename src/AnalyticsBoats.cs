@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using PlayerIOClient;
 
 /// <summary>
@@ -10,7 +12,13 @@ public class AnalyticsBoats : UserBoats
 		get { return userId; }
 	}
 
+	// The hero's spells as a template of one level per SpellName, in their order ("0,2,1,...",
+	// read with Hero.parseSpellString), from the document's spell ids and their levels.
+	public string heroTemplate;
+
 	public AnalyticsBoats(DatabaseObject dbo) : base(dbo)
 	{
+		Hero hero = new Hero(null, dbo.GetString("heroSpellIds", string.Empty), dbo.GetString("heroSpellLevels", string.Empty));
+		heroTemplate = string.Join(",", Enum.GetValues(typeof(SpellManager.SpellName)).Cast<int>().Select(spell => hero.getSpellLevel(spell).ToString()));
 	}
 }

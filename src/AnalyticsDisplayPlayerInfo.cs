@@ -110,7 +110,7 @@ public class AnalyticsDisplayPlayerInfo : AnalyticsBoardResult
             setDescText("CityLevel", user.playerLevel.ToString());
             setDescText("PlayerLevel", user.playerRank.ToString());
             setDescText("PVP", user.winPvpCombatCount + " / " + user.pvpCombatCount);
-            setDescText("Friends", "<color=#ffffffff><color=#ffff00>00" + user.friendCount + " </color> / <color=#00ff00ff>" + user.boatGivenCount + "</color> / <color=#ff0000ff>" + user.winWithGift + "</color></color>");
+            setDescText("Friends", "<color=#ffffffff><color=#ffff00ff>" + user.friendCount + " </color> / <color=#00ff00ff>" + user.boatGivenCount + "</color> / <color=#ff0000ff>" + user.winWithGift + "</color></color>");
 
             setDescText("AccountDate", user.accountCreationDate.ToString());
             setDescText("TotalPlay", TimeFormatter.formatTime(user.connectionTime));

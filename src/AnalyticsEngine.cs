@@ -40,6 +40,8 @@ public class AnalyticsEngine : MonoBehaviour
 	public List<AnalyticsBoats> boats = new List<AnalyticsBoats>();
 	public List<Combat> combats = new List<Combat>();
 	public List<CampainResults> campainResults = new List<CampainResults>();
+	// Battles against generated opponents (the RandomCampainLevels table).
+	public List<RandomCampainLevel> randomCampainLevels = new List<RandomCampainLevel>();
 	// When the data was taken: the extraction's time, or the load's when read from BigDB.
 	public DateTime dataDay = DateTime.Now;
 
@@ -57,8 +59,8 @@ public class AnalyticsEngine : MonoBehaviour
 	// ---- data ----
 
 	/// <summary>
-	/// Loads one table ("Users", "Islands", "Sessions", "Boats", "Combats", "CampainResults") in
-	/// place of what was loaded of it.
+	/// Loads one table ("Users", "Islands", "Sessions", "Boats", "Combats", "CampainResults",
+	/// "RandomCampainLevels") in place of what was loaded of it.
 	/// </summary>
 	public IEnumerator LoadTableByName(string table)
 	{
@@ -94,13 +96,46 @@ public class AnalyticsEngine : MonoBehaviour
 				boats = documents.Select(d => { AnalyticsBoats b = new AnalyticsBoats(d.Value); b.userId = d.Key; return b; }).ToList();
 				break;
 			case "Combats":
-				combats = documents.Values.Select(d => new Combat(d, true)).ToList();
+				// A document read from a file has no key: the ids are the table's keys.
+				combats = documents.Select(d => { Combat c = new Combat(d.Value, true); c.combatId = d.Key; return c; }).ToList();
 				break;
 			case "CampainResults":
-				campainResults = documents.Values.Select(d => new CampainResults(d)).ToList();
+				campainResults = documents.Select(d => { CampainResults r = new CampainResults(d.Value); r.campainResultId = d.Key; return r; }).ToList();
+				break;
+			case "RandomCampainLevels":
+				randomCampainLevels = documents.Values.Select(d => new RandomCampainLevel(d)).ToList();
 				break;
 		}
 		Debug.Log(table + " : " + documents.Count + " loaded");
+	}
+
+	/// <summary>
+	/// Puts all the sessions of one user in sessionsPerUser (the cohort may have loaded none): from
+	/// the extracted Sessions table, or from BigDB by user when it was not extracted. Nothing found
+	/// leaves what was there.
+	/// </summary>
+	public IEnumerator LoadUserSessionById(string userId)
+	{
+		Dictionary<string, DatabaseObject> documents = GetComponent<JSONBDDParser>().loadTable("Sessions");
+		if (documents == null) {
+			documents = new Dictionary<string, DatabaseObject>();
+			AdministrationManager admin = AdministrationManager.instance;
+			if (admin != null && admin.pioclient != null) {
+				BDDPompageManager reader = admin.transform.FindChild("BDDWrapper").GetComponent<BDDPompageManager>();
+				yield return StartCoroutine(reader.loadByDate(admin.pioclient, "Sessions", "byUserIdbyDate", "date", new object[] { userId }, documents));
+			}
+		}
+		List<Session> sessions = new List<Session>();
+		foreach (KeyValuePair<string, DatabaseObject> d in documents) {
+			if (d.Value.GetString("userId", string.Empty) == userId) {
+				Session session = new Session(d.Value);
+				session.sessionId = d.Key;
+				sessions.Add(session);
+			}
+		}
+		if (sessions.Count > 0) {
+			sessionsPerUser[userId] = sessions;
+		}
 	}
 
 	/// <summary>
@@ -147,6 +182,7 @@ public class AnalyticsEngine : MonoBehaviour
 		boats = new List<AnalyticsBoats>();
 		combats = new List<Combat>();
 		campainResults = new List<CampainResults>();
+		randomCampainLevels = new List<RandomCampainLevel>();
 	}
 
 	/// <summary>

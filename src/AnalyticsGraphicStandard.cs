@@ -15,13 +15,15 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 		MinIsBest,
 		PositiveNegative,
 		Graph3D,
-		NoRed
+		NoRed,
+		GREEN_RED_PYRAMIDAL, RedIsBest, Upgrade
 	}
 
 	public enum AnalyticsGraphicCompressMethod {
 		NONE,
 		ADDITION,
-		AVERAGE
+		AVERAGE,
+		None = NONE
 	}
 
 	public GameObject buttonPopupInfo;

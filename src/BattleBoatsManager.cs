@@ -8,7 +8,8 @@ using UnityEngine;
 /// and runs the battle: at Start it has the fleets spawned (CombatCreatorManager), gives the teams
 /// their spells, brings the boats into the fight (weapons mounted, stats and level boosts set, one
 /// BoatStatistic each) and fires the battle's start; each sunk boat is noted and the battle's mode
-/// (gameMode) says when it is over and who won.
+/// (gameMode) says when it is over and who won. At the end the result goes to the server and the
+/// end of battle report (EndBattlePopup) opens; the server's outcome comes later (combatOutcomeReceive).
 /// </summary>
 public class BattleBoatsManager : MonoBehaviour
 {
@@ -65,10 +66,29 @@ public class BattleBoatsManager : MonoBehaviour
 	[HideInInspector]
 	public bool invokeGameOverDone;
 	[HideInInspector]
-	public bool playerWon;
+	public bool gameIsWin;
+	// The server's outcome of this battle is in Player.currentCombat; the boat it promoted (a trading
+	// pact), if any.
+	[HideInInspector]
+	public bool combatOutcomeReceive;
+	[HideInInspector]
+	public string boatPromoted = string.Empty;
+	// A PvP battle: the players of the player's league (PlayerRankings of his leagueKey) and his
+	// points before the fight.
+	[HideInInspector]
+	public List<PlayerRanking> currentRankings = new List<PlayerRanking>();
+	[HideInInspector]
+	public int oldCombatRanking;
+	// How long the fight lasted, in seconds, once it is over.
+	[HideInInspector]
+	public float battleDuration;
+	// Seconds between the end of the fight and the report.
+	public float endPopupDelay = 2f;
 
 	// Boats on a false retreat (BuffRetreat): back to their start point, left alone by the opponent.
 	private List<ShipData> retreating = new List<ShipData>();
+	// The player's boats sunk in this battle, by ship id.
+	private List<string> lostShips = new List<string>();
 
 	void Awake()
 	{
@@ -101,6 +121,11 @@ public class BattleBoatsManager : MonoBehaviour
 				Debug.LogError("No campaign level " + levelNumber);
 				yield break;
 			}
+		}
+
+		if (level == null && !intro && Player.instance.currentLeague != null) {
+			oldCombatRanking = Player.instance.actualRankingCombat;
+			ServerManager.instance.loadLeagueRankings(Player.instance.currentLeague.leagueKey, rankings => currentRankings = rankings);
 		}
 
 		GameMode.MODE mode = level != null ? level.mode : GameMode.MODE.ATTACK;
@@ -247,6 +272,8 @@ public class BattleBoatsManager : MonoBehaviour
 		}
 		boat.ship.alive = false;
 		TeamLayerManager.Hostility team = boat.GetComponent<TeamLayerManager>().team;
+		if (team == TeamLayerManager.Hostility.Friendly)
+			lostShips.Add(boat.ship.id);
 		refreshEnemiesList(TeamLayerManager.getOpponentToThisTeam(team));
 		if (gameMode != null)
 			gameMode.checkGameOver();
@@ -260,15 +287,31 @@ public class BattleBoatsManager : MonoBehaviour
 		if (invokeGameOverDone)
 			return;
 		invokeGameOverDone = true;
-		playerWon = win;
+		gameIsWin = win;
+		battleDuration = Time.time - timeStart;
+		float healthLeft = 0f, maxHealth = 0f;
 		foreach (BoatStatistic record in boatStatistics) {
 			BoatUnit unit = record.reference != null ? record.reference.GetComponent<BoatUnit>() : null;
 			if (unit != null && unit.combatComponent != null && !record.isDead)
 				record.endHealth = unit.combatComponent.health;
 			if (unit != null && unit.getWeapon() != null)
 				unit.getWeapon().enabled = false;
+			if (record.team == TeamLayerManager.Hostility.Friendly) {
+				healthLeft += record.endHealth;
+				maxHealth += record.maxHealth;
+			}
 		}
+		// The server rates the fight and gives its loot from what the player's fleet kept.
+		ServerManager.instance.sendEndCombat(win, battleDuration, maxHealth > 0f ? healthLeft / maxHealth : 0f, string.Join(",", lostShips.ToArray()),
+			GameManager.instance.campaignMode ? levelNumber : 0);
+		StartCoroutine(showEndBattle());
 		TestCombatLogger.instance.logAction(null, null, null, win ? 1f : 0f, win ? "battle won" : "battle lost");
+	}
+
+	private IEnumerator showEndBattle()
+	{
+		yield return new WaitForSeconds(endPopupDelay);
+		GUIManager.instance.displayUIElement("EndBattlePopup");
 	}
 
 	/// <summary>

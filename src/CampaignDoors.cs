@@ -9,6 +9,8 @@ public class CampaignDoors
 {
 	public int level;
 	public int starsNeeded;
+	// The island level (Player.userData.playerLevel) the door also asks for.
+	public int levelIslandRequired;
 
 	public CampaignDoors()
 	{
@@ -18,5 +20,6 @@ public class CampaignDoors
 	{
 		level = dbo.GetInt("level");
 		starsNeeded = dbo.GetInt("starsNeeded", 0);
+		levelIslandRequired = dbo.GetInt("levelIslandRequired", 0);
 	}
 }

@@ -65,6 +65,21 @@ public class CampainLevel
 	}
 
 	/// <summary>
+	/// The stars the player won on each level, by index (level 1 first), from his record
+	/// (User.campainLevelStars, "3,2,0"), as long as the campaign at least: 0 for a level not won.
+	/// </summary>
+	public static int[] getActualTemplate()
+	{
+		string[] won = Player.instance.userData.campainLevelStars.Split(',');
+		int levels = CombatCreatorManager.instance.campainLevels.FindAll(l => l.levelNum < 9990).Count;
+		int[] stars = new int[Math.Max(won.Length, levels)];
+		for (int i = 0; i < won.Length; i++) {
+			int.TryParse(won[i], out stars[i]);
+		}
+		return stars;
+	}
+
+	/// <summary>
 	/// "(x, y, z)", as the levels store positions.
 	/// </summary>
 	public static Vector3 parsePosition(string text)

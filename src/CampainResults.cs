@@ -9,18 +9,24 @@ using PlayerIOClient;
 /// </summary>
 public class CampainResults
 {
+	// The result's key in the CampainResults table (a session's Campain action names it).
+	public string campainResultId;
 	public string playerId;
 	public int level;
 	public bool win;
 	public float rating;
 	public DateTime date;
 	public int xpWon;
+	// Power force of the fleet the player fought with.
+	public float powerForce;
 	public List<Ship> shipsUsed = new List<Ship>();
 	public List<Ship> shipsLost = new List<Ship>();
 
 	public CampainResults(DatabaseObject dbo)
 	{
+		campainResultId = dbo.Key;
 		playerId = dbo.GetString("playerId", string.Empty);
+		powerForce = dbo.GetFloat("powerForce", 0f);
 		level = dbo.GetInt("level", 0);
 		win = dbo.GetBool("win", false);
 		rating = dbo.GetFloat("rating", 0f);

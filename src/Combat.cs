@@ -29,6 +29,34 @@ public class Combat
 	public float manaSteal;
 	// null while the fight was not played out.
 	public CombatOutcome outcome;
+	// The defender took his revenge already; the fight was a duel between friends (no loot).
+	public bool revengeDone;
+	public bool wasDuel;
+	// The id of the fight's recorded video, 0 when none was recorded.
+	public int video;
+
+	// Won by the player the combat was loaded for: the attacker's win, or the defender's.
+	public bool victory {
+		get { return outcome != null && outcome.win == isMyAttack; }
+	}
+
+	// Level of the attacking hero (the king's level); 0 without a hero.
+	public int heroAttackerLevel {
+		get {
+			Ship hero = attackerShips.Find(s => s.type == Ship.ShipType.hero);
+			return hero != null ? hero.level : 0;
+		}
+	}
+
+	// What the attacker took: the gold and mana stolen.
+	public List<Resource> updateResources {
+		get {
+			return new List<Resource> {
+				new Resource("gold", goldSteal) { delta = (int)goldSteal },
+				new Resource("mana", manaSteal) { delta = (int)manaSteal }
+			};
+		}
+	}
 
 	/// <summary>
 	/// "date" is the combat's date (the byAttackerDate index sorts on it).
@@ -50,5 +78,8 @@ public class Combat
 		this.manaSteal = dbo.GetFloat("manaSteal", 0f);
 		DatabaseObject result = dbo.GetObject("outcome");
 		this.outcome = result != null ? new CombatOutcome(result) : null;
+		this.revengeDone = dbo.GetBool("revengeDone", false);
+		this.wasDuel = dbo.GetBool("wasDuel", false);
+		this.video = dbo.GetInt("video", 0);
 	}
 }

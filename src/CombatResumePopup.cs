@@ -31,7 +31,7 @@ public class CombatResumePopup : MonoBehaviour
         ServerManager.instance.loadSpecificCombat(combatID);
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         Events.instance.CombatLoadedEvent -= onCombatReceive;
     }

@@ -129,6 +129,107 @@ public class EndBattlePopup : MonoBehaviour
 		SocialManager.instance.currentShareType = SocialManager.ShareMessageTypes.battleWon;
 		victoryPanel.SetActive(true);
 	}
+
+	/// <summary>
+	/// The report, in turn: the result and the fight's facts; once the server's outcome is in, the
+	/// stars, the boat rows (the hero's, then one a boat of the army) and the loot and XP counts, the
+	/// league points of a PvP fight, the roulette's offer and the buttons; the roulette's rewards
+	/// once its reels have stopped.
+	/// </summary>
+	IEnumerator popupEndBattle_Coroutine ()
+	{
+		bool win = BattleBoatsManager.instance.gameIsWin;
+		bool campaign = GameManager.instance.campaignMode;
+		bool pvp = !campaign && !CombatCreatorManager.instance.isRandomCampaign;
+
+		labelVictory.text = GameLocalization.instance.Get (win ? "Popup_EndBattle_Victory" : "Popup_EndBattle_Defeat");
+		Instantiate (win ? victoryMusic : defeatMusic);
+		infosPanel.SetActive (true);
+		if (campaign) {
+			opponentName.text = GameLocalization.instance.Get ("level") + " " + GameManager.instance.levelAsked;
+		} else if (!pvp) {
+			opponentName.text = CombatCreatorManager.instance.randomHeroName;
+		} else {
+			opponentName.text = CombatCreatorManager.instance.bot.user.userDisplayName;
+		}
+		timeBattle.text = TimeFormatter.formatTime (BattleBoatsManager.instance.battleDuration);
+		BoatStatistic enemyKing = BoatStatistic.getHero (TeamLayerManager.Hostility.Enemy);
+		opKingBattle.text = enemyKing != null ? enemyKing.level.ToString () : "-";
+
+		// The player's place among his league's players before the fight (-1: unranked).
+		int oldPoints = BattleBoatsManager.instance.oldCombatRanking;
+		int oldRank = BattleBoatsManager.instance.currentRankings.FindAll (c => c.totalScore > oldPoints).Count + 1;
+		if (oldPoints < 0) {
+			oldRank = -1;
+		}
+		leagueRank.SetActive (pvp);
+		if (pvp) {
+			cupImage.sprite = GUIContentManager.instance.getCupSprites (Player.instance.currentLeague.leagueID);
+			leagueRankText.text = oldRank == -1 ? "-" : oldRank.ToString ("0") + ".";
+			leaguePointText.text = PriceShortener.smallShortenPrice (Mathf.Max (0, oldPoints), false) + " " + GameLocalization.instance.Get ("pts");
+		}
+
+		while (!outcomeUpdated) {
+			yield return 0;
+		}
+		CombatOutcome outcome = Player.instance.currentCombat.outcome;
+
+		float[] starRatings = { 0.33f, 0.66f, 1f };
+		for (int i = 0; i < stars.Count && i < starRatings.Length; i++) {
+			stars [i].SetActive (outcome.rating >= starRatings [i]);
+		}
+		if (win && outcome.rating >= 1f) {
+			Instantiate (successSound);
+		}
+
+		// A boat the player does not own (an ally, a friend's lent boat) has no row.
+		foreach (BoatStatistic stat in stats) {
+			Ship ship = Player.instance.ships.Find (s => s.id == stat.reference.GetComponent<ShipData> ().ship.id);
+			if (ship == null) {
+				continue;
+			}
+			EndBattleBoatObject row = heroBoatObject;
+			if (stat.shipType != Ship.ShipType.hero) {
+				row = (Instantiate (armyModelObject) as GameObject).GetComponent<EndBattleBoatObject> ();
+				row.transform.SetParent (armyRoot, false);
+				row.gameObject.SetActive (true);
+			}
+			row.init (stat, calcXP (ship, stat));
+			boatObjects.Add (row);
+		}
+		emptyObject.SetActive (!boatObjects.Exists (b => b.boatStatistics.shipType != Ship.ShipType.hero));
+
+		lootPanel.SetActive (true);
+		lootReady = true;
+		kingPanel.SetActive (true);
+		boatxpPanel.SetActive (true);
+		xpReady = true;
+		// In the tutorial, Papy explains the XP before it counts.
+		if (TutorialManager.instance.isInTutorial ()) {
+			yield return StartCoroutine (TutorialManager.instance.showIntroDialog (TutorialManager.NPCDisplay.OLD_DOIGT, "Tuto_EndBattle_XP", true));
+		}
+		launchXPReady ();
+
+		if (pvp) {
+			StartCoroutine (animRankLeague (oldRank, oldPoints));
+		}
+
+		bonusPanel.SetActive (rouletteUpdated);
+		if (rouletteUpdated && firstVictory && !helpRouletteInvoked) {
+			helpRouletteInvoked = true;
+			TipPopupReceiver.instance.helpPapyIfFirstTime (TutorialManager.NPCDisplay.OLD_DOIGT, "Roulette", 1);
+		}
+		socialPanel.SetActive (win);
+		shareButton.SetActive (win);
+		videoButton.SetActive (EveryplayManager.instance.everyplayEnabled && EveryplayManager.instance.isReadyForRecording);
+		backPanel.SetActive (true);
+		continuePanel.SetActive (pvp);
+
+		while (!roulette.isFinished ()) {
+			yield return 0;
+		}
+		rewardRouletteToDisplay = true;
+	}
 	
 	/// <summary>
 	/// Adds up XP across level boundaries: what remained in the starting level, every full step in
@@ -546,14 +647,14 @@ public class EndBattlePopup : MonoBehaviour
 		
 		
 		int newRank = -1;
-		BattleBoatsManager.instance.currentRankings = BattleBoatsManager.instance.currentRankings.OrderByDescending (c => c.currentPoints).ToList ();
+		BattleBoatsManager.instance.currentRankings = BattleBoatsManager.instance.currentRankings.OrderByDescending (c => c.totalScore).ToList ();
 		
 		int i = 0;
 		while (i < BattleBoatsManager.instance.currentRankings.Count) {
 			
 			// Rankings are sorted by points, highest first. The first entry the new total reaches
 			// gives the rank, and i = 1000 ends the loop.
-			if (BattleBoatsManager.instance.oldCombatRanking + pointWon >= BattleBoatsManager.instance.currentRankings [i].currentPoints) {
+			if (BattleBoatsManager.instance.oldCombatRanking + pointWon >= BattleBoatsManager.instance.currentRankings [i].totalScore) {
 				newRank = i + 1;
 				i = 1000;
 			}

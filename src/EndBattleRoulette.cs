@@ -1,16 +1,61 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The reward roulette at the end of a battle: reels (CallTurnEnd) that scroll. Each reel stops at
 /// the end of its turnsBeforeStop-th turn (the reel of index i turns i more times, so they stop one
-/// after the other).
+/// after the other). The reel of ID i reveals the reward of slot i - 1: the server drew the three
+/// rewards with the outcome (EndBattlePopup copies them into rouletteReward and isDoubled, and claims
+/// the roulette once: rouletteReady). Once the report's counts are done the popup shows each revealed
+/// reward and has it applied (displayReward).
 /// </summary>
 public class EndBattleRoulette : MonoBehaviour
 {
+	// AllDouble and AllQuintuple multiply the loot and mana, DoubleGold/QuintupleGold/Gold1000 (+10%)
+	// the gold, the Mana ones the mana; DoubleXP doubles the XP won, GradeBoat gives a boat a level,
+	// RezBoat revives a sunk boat, RezAllBoats every sunk boat but the hero.
+	public enum ItemRoulette { None, AllDouble, AllQuintuple, DoubleGold, QuintupleGold, Gold1000, DoubleMana, QuintupleMana, Mana1000, DoubleXP, GradeBoat, RezBoat, RezAllBoats }
+
 	public int turnsBeforeStop = 3;
 
+	// The three slots' rewards; a doubled slot gives its reward twice over.
+	public ItemRoulette[] rouletteReward = new ItemRoulette[3];
+	public bool[] isDoubled = new bool[3];
+	// The roulette is claimed from the server, and the number of reels stopped on their reward.
+	public bool rouletteReady;
+	public int rouletteAsked;
+
+	// The roulette's sounds, by name.
+	public List<GameObject> sounds = new List<GameObject>();
+
 	private Dictionary<CallTurnEnd, int> turns = new Dictionary<CallTurnEnd, int>();
+	// The boat each slot's reward applies to (GradeBoat, RezBoat), as the server's answer names them.
+	private string[] rewardShips = new string[3];
+	private GameObject lastSound;
+
+	void Awake()
+	{
+		Events.instance.RouletteReceiveEvent += onRouletteReceive;
+	}
+
+	void OnDestroy()
+	{
+		if (Events.instance != null) {
+			Events.instance.RouletteReceiveEvent -= onRouletteReceive;
+		}
+	}
+
+	/// <summary>
+	/// The server's answer to the claim: content holds a ship id a slot ("s1,,s2").
+	/// </summary>
+	void onRouletteReceive(string content, int idRoulette)
+	{
+		string[] ships = content.Split(',');
+		for (int i = 0; i < rewardShips.Length; i++) {
+			rewardShips[i] = i < ships.Length ? ships[i] : string.Empty;
+		}
+	}
 
 	/// <summary>
 	/// A reel finished a turn. Before its last turn it is marked lastTurn; at the end of it, it stops
@@ -22,6 +67,7 @@ public class EndBattleRoulette : MonoBehaviour
 			reel.started = false;
 			reel.stopped = true;
 			reel.reset();
+			rouletteAsked++;
 			return;
 		}
 		int done;
@@ -29,5 +75,27 @@ public class EndBattleRoulette : MonoBehaviour
 		turns[reel] = ++done;
 		if (done >= turnsBeforeStop + reel.ID - 1)
 			reel.lastTurn = true;
+	}
+
+	/// <summary>
+	/// Every reel of the roulette has stopped.
+	/// </summary>
+	public bool isFinished()
+	{
+		return turns.Count > 0 && turns.Keys.All(r => r.stopped);
+	}
+
+	/// <summary>
+	/// Plays the sound of that name; with stopPrevious, the one played before stops.
+	/// </summary>
+	public void playSound(string soundName, bool stopPrevious)
+	{
+		if (stopPrevious && lastSound != null) {
+			Destroy(lastSound);
+		}
+		GameObject sound = sounds.Find(s => s != null && s.name == soundName);
+		if (sound != null) {
+			lastSound = Instantiate(sound);
+		}
 	}
 }

@@ -4,7 +4,7 @@ using PlayerIOClient;
 
 /// <summary>
 /// A friend of the player (playerId): a row of the Friendships table. The friend's connection
-/// times and alliance flag are not stored in the row: ServerManager fills them from the friend's
+/// times, alliance and its flag are not stored in the row: ServerManager fills them from the friend's
 /// user record and alliance (refreshFriendshipConnection).
 /// </summary>
 public class Friendship
@@ -19,7 +19,9 @@ public class Friendship
 
 	public DateTime lastConnection;
 	public DateTime lastDeconnection;
-	// A fully transparent colour (the default) means no alliance colour; pictoIndex < 0 no flag.
+	// The friend's alliance, empty when he has none. A fully transparent colour (the default) means
+	// no alliance colour; pictoIndex < 0 no flag.
+	public string allianceId = string.Empty;
 	public Color allianceColor;
 	public int pictoIndex = -1;
 

@@ -18,6 +18,9 @@ public class GUIContentManager : MonoBehaviour
 	public List<Sprite> markSprites = new List<Sprite>();      // by GridPower.GridPowerId name
 	public List<Sprite> pictoSprites = new List<Sprite>();     // small pictograms by name ("noalliance")
 	public List<Sprite> cupSprites = new List<Sprite>();       // the leagues' cups, by league id
+	public List<Sprite> spellSprites = new List<Sprite>();     // by SpellManager.SpellName name
+	public List<Sprite> rouletteSprites = new List<Sprite>();  // by EndBattleRoulette.ItemRoulette name
+	public List<Sprite> flagSprites = new List<Sprite>();      // the alliances' small flags, by flag number
 
 	void Awake()
 	{
@@ -61,9 +64,24 @@ public class GUIContentManager : MonoBehaviour
 		return find(boatSprites, shipType) ?? placeholder(shipType);
 	}
 
+	public Sprite getSpellSprite(string spellName)
+	{
+		return find(spellSprites, spellName) ?? placeholder(spellName);
+	}
+
 	public Sprite getCupSprites(int leagueID)
 	{
 		return leagueID >= 0 && leagueID < cupSprites.Count && cupSprites[leagueID] != null ? cupSprites[leagueID] : placeholder("cup" + leagueID);
+	}
+
+	public Sprite getRouletteSprite(string itemName)
+	{
+		return find(rouletteSprites, itemName) ?? placeholder(itemName);
+	}
+
+	public Sprite getFlagSprite(int flagNumber)
+	{
+		return flagNumber >= 0 && flagNumber < flagSprites.Count && flagSprites[flagNumber] != null ? flagSprites[flagNumber] : placeholder("flag" + flagNumber);
 	}
 
 	public Sprite getPictoSprite(string pictoName)

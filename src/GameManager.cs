@@ -24,7 +24,7 @@ public class GameManager : MonoBehaviour
 	public string demoBattleLevelName = "IntroBattle";
 
 	// Shown during a transition until the player's data is ready and the island loaded.
-	public GameObject animLoading;
+	public AnimLoading animLoading;
 
 	// The battle being fought is a campaign level: levelAsked, in battleScene.
 	public bool campaignMode;
@@ -35,6 +35,8 @@ public class GameManager : MonoBehaviour
 	public string opponentIdAsked = string.Empty;
 	public string revengeCombatId = string.Empty;
 	public bool isAllianceRevenge;
+	// A random battle of the campaign map asked for: its difficulty (0 easy, 1 medium, 2 hard).
+	public int randomDifficulty;
 	// The next move shows the loading animation until its level is loaded.
 	public bool showLoading;
 
@@ -179,7 +181,7 @@ public class GameManager : MonoBehaviour
 	void displayLoading(bool show)
 	{
 		if (animLoading != null) {
-			animLoading.SetActive(show);
+			animLoading.gameObject.SetActive(show);
 		}
 	}
 

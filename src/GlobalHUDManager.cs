@@ -31,6 +31,18 @@ public class GlobalHUDManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Hides every HUD (to lighten the screen), or shows them again.
+	/// </summary>
+	public void optimise(bool hide)
+	{
+		managers.RemoveAll(m => m == null);
+		foreach (HUDManager manager in managers) {
+			manager.hiddenByOptimizer = hide;
+			manager.canvasGroup.alpha = hide ? 0f : 1f;
+		}
+	}
+
+	/// <summary>
 	/// The HUD manager whose object is named managerName, or null when none is loaded.
 	/// </summary>
 	public HUDManager getManager(string managerName)

@@ -46,6 +46,18 @@ public class Hero
 		return spent;
 	}
 
+	/// <summary>
+	/// A template with one entry per SpellName, in their order ("1,0,lvl03,..."): the level of each
+	/// spell, 0 for a placeholder or a spell past the template's end.
+	/// </summary>
+	public static int[] parseSpellString(string template)
+	{
+		int[] levels = new int[Enum.GetValues(typeof(SpellManager.SpellName)).Length];
+		int[] read = SpellManager.templateLevels(template);
+		Array.Copy(read, levels, Math.Min(read.Length, levels.Length));
+		return levels;
+	}
+
 	public void modifyTemplate(int spellId, int level)
 	{
 		template[spellId] = level;

@@ -30,6 +30,8 @@ public class KoaluUnit : MonoBehaviour
 	public GameObject builderSkin;
 	public GameObject researcherSkin;
 	public GameObject gathererSkin;
+	// Its HUD over its head (energy), once shown.
+	public KoaluHUD hud;
 
 	void Awake() {
 		Events.instance.AffectationGrantedEvent += onAffectationGranted;

@@ -177,7 +177,7 @@ public class LevelController : MonoBehaviour {
 							if(f != null && !string.IsNullOrEmpty(f.allianceId)){
 								// The flag sprite index is the number after "pictos_voiles_" in
 								// the alliance flag's name.
-								allLevels[i].getChild().friendPicto[j].flagSprite.sprite = GUIContentManager.instance.getFlagSprite(int.Parse(AllianceManager.instance.getAvailableFlag(f.pictoIndex).name.Replace("pictos_voiles_",string.Empty)));
+								allLevels[i].getChild().friendPicto[j].flagSprite.sprite = GUIContentManager.instance.getFlagSprite(int.Parse(AllianceManager.instance.getSpriteAvailableFlag(f.pictoIndex).name.Replace("pictos_voiles_",string.Empty)));
 								allLevels[i].getChild().friendPicto[j].flagSprite.color = f.allianceColor;
 							}
 							else{

@@ -85,8 +85,8 @@ public class MissionLine : MonoBehaviour
 		{
 			// The description is wrapped in quotes with a space inside each quote.
 			RPDesc.text = "\" " + GameLocalization.instance.Get("Mission_" + this.mission.id + "_Desc") + " \"";
-			if (RPDesc.text == "Mission_" + this.mission.id + "_Title")
-			title.text = "--";
+			if (RPDesc.text == "\" Mission_" + this.mission.id + "_Desc \"")
+			RPDesc.text = string.Empty;
 		}
 
 		objective.text = GameLocalization.instance.Get("Mission_" + this.mission.id + "_Obj");

@@ -44,7 +44,7 @@ public class MissionsPopup : MonoBehaviour
 
     void Start()
     {
-        Events.instance.ActiveMissionReceivedEvent += new ActiveMissionReceivedHandler(this.onMissionReceived);
+        Events.instance.ActiveMissionReceivedEvent += new Events.ActiveMissionReceivedHandler(this.onMissionReceived);
         this.tabMissions();
 
         if (TutorialManager.instance.notificationMission)
@@ -69,7 +69,7 @@ public class MissionsPopup : MonoBehaviour
     {
         // Removing with a new delegate works because delegates with the same target and method are
         // equal.
-        Events.instance.ActiveMissionReceivedEvent -= new ActiveMissionReceivedHandler(this.onMissionReceived);
+        Events.instance.ActiveMissionReceivedEvent -= new Events.ActiveMissionReceivedHandler(this.onMissionReceived);
     }
 
     /// <summary>

@@ -42,6 +42,12 @@ public class Player : MonoBehaviour
 	public DailyRewards dailyRewards;
 	// The player's league and ranking score (PlayerRankings/{userId}); null until read.
 	public PlayerRanking currentLeague;
+	// The last season's result while it waits to be claimed, else null; the leagues' rules.
+	public LeagueReward currentLeagueReward;
+	public LeagueProperties leagueProperties = new LeagueProperties();
+	// The battle just fought, as the server recorded it (its outcome), once it answered.
+	public Combat currentCombat;
+	public PowerForces powerForces = new PowerForces();
 	public int actualRankingCombat;
 	// The shop items the player holds, from the island document.
 	public List<PlayerItem> items = new List<PlayerItem>();
@@ -204,6 +210,7 @@ public class Player : MonoBehaviour
 		shipXpSteps = readInts(dbo, "shipXpSteps");
 		baseBuoyDurationInMinutes = dbo.GetFloat("baseBuoyDurationInMinutes", 0f);
 		maxBuoyPerDay = dbo.GetInt("maxBuoyPerDay", 0);
+		powerForces = new PowerForces(dbo);
 
 		gridPowers.Clear();
 		DatabaseArray powers = dbo.GetArray("gridPowers");
@@ -472,6 +479,14 @@ public class Player : MonoBehaviour
 	public bool isFleetFull()
 	{
 		return ships.Count >= getMaxBoats();
+	}
+
+	/// <summary>
+	/// No room left on the combat grid: its alive boats reach the fleet cap.
+	/// </summary>
+	public bool isBattleFleetFull()
+	{
+		return ships.Count(s => s.alive && s.position < firstParkingPosition) >= getMaxBoats();
 	}
 
 	public bool heroIsParked()

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The player's info panel of the island; its boat badge tells that something new is in the fleet,
@@ -10,12 +11,19 @@ public class PlayerInfoUI : MonoBehaviour
 
 	public GameObject notificationBoat;
 	public GameObject notificationLevel;
+	// The cup of the player's league.
+	public Image leagueCup;
 
 	void Awake()
 	{
 		if (instance == null) {
 			instance = this;
 		}
+	}
+
+	public void changeCurrentLeaguePlayer(int leagueId)
+	{
+		leagueCup.sprite = GUIContentManager.instance.getCupSprites(leagueId);
 	}
 
 	public void checkNotificationBoat(bool isActive)

@@ -8,6 +8,8 @@ public class Resource
 {
 	public string id;
 	public float quantity;
+	// Change of the stock (a combat's loot).
+	public int delta;
 
 	public Resource(string id, float quantity)
 	{

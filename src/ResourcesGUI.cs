@@ -34,6 +34,19 @@ public class ResourcesGUI : MonoBehaviour
 	/// </summary>
 	public void animResourceGain(string resourceId, int amount, float seconds)
 	{
+		animResourceGain(resourceId, amount, seconds, false);
+	}
+
+	/// <summary>
+	/// The same; with addToStock the amount is also added to the player's stock at once, before the
+	/// server's count (ressourceChanged) confirms it.
+	/// </summary>
+	public void animResourceGain(string resourceId, int amount, float seconds, bool addToStock)
+	{
+		if (addToStock) {
+			Player.instance.setResourceQuantity(resourceId, Player.instance.getResourceQuantity(resourceId) + amount);
+			Events.instance.FireRefreshResourceDisplayEvent();
+		}
 		Text label = gainLabels.Find(l => l != null && l.name == resourceId);
 		if (label != null) {
 			StartCoroutine(showGain(label, "+" + amount, seconds));

@@ -36,6 +36,13 @@ using UnityEngine;
 /// Economy documents read: DailyRewards/{userId}, PlayerRankings/{userId}, Boats/{userId} of others
 /// and their Islands/{userId}; the boats document's heroSpellIds and heroSpellLevels.
 ///
+/// Battle, campaign, missions and leagues: endCombat(win, seconds, healthLeft, lostShipIds,
+/// campaignLevel), claimRoulette(rouletteId), askRewardMission(missionId), claimLeagueReward(),
+/// refreshPowerForce(), changePlayerAlliance(fromAllianceId, toAllianceId) (an empty "from" with a
+/// name creates that alliance). Documents read: Combats/{combatId}, LeagueRewards/{userId},
+/// References/LeagueProperties, PlayerRankings (byLeagueKey: leagueKey, totalScore descending),
+/// Alliances (byName).
+///
 /// Messages handled: see OnMessage.
 /// </summary>
 public class ServerManager : MonoBehaviour
@@ -225,12 +232,15 @@ public class ServerManager : MonoBehaviour
 	{
 		loadUser(userId, user => {
 			Player.instance.userData = user;
+			// The campaign's levels and doors, which the map and the missions' advice read.
+			CombatCreatorManager.instance.init();
 			loadSocial(user);
 			loadDailyRewards(user.userId);
 			loadRankingData(user.userId, ranking => {
 				Player.instance.currentLeague = ranking;
 				Player.instance.actualRankingCombat = ranking.totalScore;
 			});
+			loadLeagueReward(user.userId);
 			pioclient.BigDB.Load("References", "IslandProperties", properties => {
 				if (properties == null) {
 					Debug.LogError("error loading island References");
@@ -554,10 +564,12 @@ public class ServerManager : MonoBehaviour
 				foreach (Friendship friendship in friendships.FindAll(f => f.friendId == friend.userId)) {
 					friendship.lastConnection = friend.lastConnection;
 					friendship.lastDeconnection = friend.lastDisconnect;
+					friendship.allianceId = friend.allianceId;
 				}
 				if (!string.IsNullOrEmpty(friend.allianceId)) {
 					allianceOf[friend.userId] = friend.allianceId;
 				}
+
 			}
 			Events.instance.FireFriendshipConnectionRefreshedEvent();
 
@@ -972,6 +984,153 @@ public class ServerManager : MonoBehaviour
 	}
 	#endregion
 
+	#region battle and campaign
+	/// <summary>
+	/// The fight is over: the server rates it (from the share of health the player's fleet kept),
+	/// gives its loot, XP and league points, and answers combatOutcome.
+	/// </summary>
+	public void sendEndCombat(bool win, float seconds, float healthLeft, string lostShipIds, int campaignLevel)
+	{
+		send("endCombat", win, seconds, healthLeft, lostShipIds, campaignLevel);
+	}
+
+	/// <summary>
+	/// The roulette of the end of battle: the server gives its rewards and answers rouletteClaimed.
+	/// </summary>
+	public void sendClaimRoulette(int rouletteId)
+	{
+		send("claimRoulette", rouletteId);
+	}
+
+	public void sendAskRewardMission(string missionId)
+	{
+		send("askRewardMission", missionId);
+	}
+
+	/// <summary>
+	/// The season's rewards; the server moves the player to his next league (leagueChanged).
+	/// </summary>
+	public void sendClaimLeagueReward()
+	{
+		send("claimLeagueReward");
+	}
+
+	/// <summary>
+	/// The server computes the player's power force again (powerForceChanged).
+	/// </summary>
+	public void sendRefreshPowerForce()
+	{
+		send("refreshPowerForce");
+	}
+
+	/// <summary>
+	/// Leaves fromAllianceId for toAllianceId; with an empty fromAllianceId, creates the alliance named
+	/// toAllianceId. The server answers allianceChanged.
+	/// </summary>
+	public void sendChangePlayerAlliance(string fromAllianceId, string toAllianceId)
+	{
+		send("changePlayerAlliance", fromAllianceId, toAllianceId);
+	}
+
+	/// <summary>
+	/// The alliances one may join (the first ones by name).
+	/// </summary>
+	public void loadAlliances(Action<List<Alliance>> response)
+	{
+		pioclient.BigDB.LoadRange("Alliances", "byName", null, null, null, 50, rows => {
+			response(new List<DatabaseObject>(rows).ConvertAll(row => new Alliance(row)));
+		}, logError);
+	}
+
+	/// <summary>
+	/// One fight, by id, handed on by CombatLoaded; as the player's attack when he was the attacker.
+	/// </summary>
+	public void loadSpecificCombat(string combatId)
+	{
+		pioclient.BigDB.Load("Combats", combatId, dbo => {
+			if (dbo == null) {
+				Debug.LogWarning("Combat does not exist : " + combatId);
+				return;
+			}
+			Events.instance.FireCombatLoadedEvent(new Combat(dbo, dbo.GetString("attacker", string.Empty) == Player.instance.userData.userId));
+		}, logError);
+	}
+
+	/// <summary>
+	/// The user records of these players (friends placed on the campaign map); unknown ids are left out.
+	/// </summary>
+	public void getFriendshipUsers(List<string> userIds, Action<List<User>> response)
+	{
+		pioclient.BigDB.LoadKeys("Users", userIds.ToArray(), rows => {
+			List<User> users = new List<User>();
+			foreach (DatabaseObject row in rows) {
+				if (row != null) {
+					users.Add(new User(row));
+				}
+			}
+			response(users);
+		}, logError);
+	}
+
+	/// <summary>
+	/// The players ranked in that league group, best first.
+	/// </summary>
+	public void loadLeagueRankings(string leagueKey, Callback<List<PlayerRanking>> response)
+	{
+		pioclient.BigDB.LoadRange("PlayerRankings", "byLeagueKey", new object[] { leagueKey }, null, null, 1000, rows => {
+			response(new List<DatabaseObject>(rows).ConvertAll(row => new PlayerRanking(row)));
+		}, logError);
+	}
+
+	/// <summary>
+	/// The last season's result waiting to be claimed (none without a document), and the leagues'
+	/// rules.
+	/// </summary>
+	void loadLeagueReward(string userId)
+	{
+		pioclient.BigDB.Load("LeagueRewards", userId, dbo => {
+			Player.instance.currentLeagueReward = dbo != null ? new LeagueReward(dbo) : null;
+		}, logError);
+		pioclient.BigDB.Load("References", "LeagueProperties", dbo => {
+			Player.instance.leagueProperties = dbo != null ? new LeagueProperties(dbo) : new LeagueProperties();
+		}, logError);
+	}
+
+	/// <summary>
+	/// The server's outcome of the fight just fought: the player's boats take the level, XP and state
+	/// it gives them, then the battle knows it has its outcome.
+	/// </summary>
+	void loadCombatOutcome(string combatId, string boatPromoted)
+	{
+		pioclient.BigDB.Load("Combats", combatId, dbo => {
+			if (dbo == null) {
+				Debug.LogWarning("Combat does not exist : " + combatId);
+				return;
+			}
+			Combat combat = new Combat(dbo, true);
+			Player.instance.currentCombat = combat;
+			if (combat.outcome != null) {
+				foreach (Ship used in combat.outcome.shipsUsed) {
+					Ship ship = Player.instance.ships.Find(s => s.id == used.id);
+					if (ship != null) {
+						ship.level = used.level;
+						ship.xp = used.xp;
+						ship.alive = used.alive;
+					}
+				}
+			}
+			if (BattleBoatsManager.instance != null) {
+				BattleBoatsManager.instance.boatPromoted = boatPromoted;
+				BattleBoatsManager.instance.combatOutcomeReceive = true;
+			}
+			Events.instance.FireOutcomeReceiveEvent();
+			if (!string.IsNullOrEmpty(boatPromoted)) {
+				Events.instance.FireCombatBoatPromotedEvent(boatPromoted);
+			}
+		}, logError);
+	}
+	#endregion
+
 	#region replies
 	/// <summary>
 	/// serverTime(DateTime now); ressourceChanged(gold, mana, diamond);
@@ -986,6 +1145,9 @@ public class ServerManager : MonoBehaviour
 	/// each name as "name|flagId|colorHex|allianceName"; friendAdded(name); boatGiftCreated(giftId,
 	/// friendId); boatGiftRewardClaimed(giftId, goldBonus, manaBonus); factionChanged(factionId).
 	/// bonusMedalsChanged(medals); itemQuantityChanged(itemId, quantity).
+	/// combatOutcome(combatId, promotedShipId); rouletteClaimed(rouletteId, content) with content the
+	/// ship ids the roulette's rewards apply to, one a slot ("s1,,s2"); leagueChanged(leagueID,
+	/// leagueKey); powerForceChanged(powerForce); allianceChanged(allianceId).
 	/// </summary>
 	void OnMessage(object sender, Message m)
 	{
@@ -1144,6 +1306,24 @@ public class ServerManager : MonoBehaviour
 		case "factionChanged":
 			player.userData.factionId = m.GetInt(0);
 			Events.instance.FireUserFactionChangedEvent();
+			break;
+		case "combatOutcome":
+			loadCombatOutcome(m.GetString(0), m.Count > 1 ? m.GetString(1) : string.Empty);
+			break;
+		case "rouletteClaimed":
+			Events.instance.FireRouletteReceiveEvent(m.GetString(1), m.GetInt(0));
+			break;
+		case "leagueChanged":
+			player.currentLeague.leagueID = m.GetInt(0);
+			player.currentLeague.leagueKey = m.GetString(1);
+			player.currentLeagueReward = null;
+			break;
+		case "powerForceChanged":
+			player.userData.powerForce = m.GetFloat(0);
+			break;
+		case "allianceChanged":
+			player.userData.allianceId = m.GetString(0);
+			loadAlliance(m.GetString(0));
 			break;
 		}
 	}

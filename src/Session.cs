@@ -22,6 +22,11 @@ public class Session
 	// IP address the session was played from, and when the session ended (the byEndDate index).
 	public string ipAdress;
 	public DateTime endDate;
+	// Seconds from the start to the end of the session.
+	public float length;
+	// The player's stocks when the session started and when it ended (one quantity per resource id).
+	public List<Resource> resourcesStart = new List<Resource>();
+	public List<Resource> resourcesEnd = new List<Resource>();
 
 	/// <summary>
 	/// "date" is the session start (the byDate and byUserIdbyDate indexes sort on it). "actions" is
@@ -37,6 +42,9 @@ public class Session
 		this.countryCode = dbo.GetString("countryCode", string.Empty);
 		this.ipAdress = dbo.GetString("ipAdress", string.Empty);
 		this.endDate = dbo.GetDateTime("endDate", this.date);
+		this.length = (float)(this.endDate - this.date).TotalSeconds;
+		this.resourcesStart = resources(dbo.GetObject("resourcesStart"));
+		this.resourcesEnd = resources(dbo.GetObject("resourcesEnd"));
 		DatabaseArray actions = dbo.GetArray("actions");
 		if (actions != null)
 		{
@@ -45,5 +53,29 @@ public class Session
 				this.actionsSession.Add(new ActionSession(action));
 			}
 		}
+	}
+
+	/// <summary>
+	/// The time played: the length, or the time of the last action when the session ended without
+	/// its end being recorded (endDate is then its start).
+	/// </summary>
+	public float calcRealLength()
+	{
+		float lastAction = 0f;
+		foreach (ActionSession action in actionsSession) {
+			lastAction = Math.Max(lastAction, action.time);
+		}
+		return Math.Max(length, lastAction);
+	}
+
+	static List<Resource> resources(DatabaseObject stocks)
+	{
+		List<Resource> list = new List<Resource>();
+		if (stocks != null) {
+			foreach (string id in stocks.Properties) {
+				list.Add(new Resource(id, stocks.GetFloat(id)));
+			}
+		}
+		return list;
 	}
 }

@@ -27,6 +27,9 @@ public class Ship
 	// Fights the boat took part in, and times it was rescued.
 	public int fights;
 	public int rezCounter;
+	// Loot the boat carries home, and the boats the record stands for (one a record).
+	public float capacity;
+	public int number = 1;
 
 	// A boat made by a level or a prefab (ShipData, CampaignShipBuilder).
 	public Ship()
@@ -60,5 +63,6 @@ public class Ship
 		xp = dbo.GetInt("xp", 0);
 		fights = dbo.GetInt("fights", 0);
 		rezCounter = dbo.GetInt("rezCounter", 0);
+		capacity = dbo.GetFloat("capacity", 0f);
 	}
 }

@@ -23,6 +23,7 @@ public class SocialManager : MonoBehaviour
 	public bool haveTooManyShip;       // the player's own fleet does not fit his grid: no duel
 	public bool haveNotKingOnGrid;     // the player's own hero is parked: no duel
 	public bool goDuel;                // set before goBackHome: the return home starts a duel with the friend
+	public ShareMessageTypes currentShareType;  // what the share popup posts
 	public BuoysManager orignalPlayerBuoy = new BuoysManager();  // the visited friend's buoys (who gave him one today)
 	public bool giveABuoy;             // the player gave the visited friend a buoy during this visit
 

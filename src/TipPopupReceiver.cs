@@ -80,6 +80,15 @@ public class TipPopupReceiver : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The hero gained a level in battle, so a medal waits for his spells: the first time, Papy says
+	/// where to spend it.
+	/// </summary>
+	public void notifyHeroLevelUp()
+	{
+		helpPapyIfFirstTime(TutorialManager.NPCDisplay.OLD_DOIGT, "HeroLevelUp", 1);
+	}
+
+	/// <summary>
 	/// A sunk boat is given up. The first time, a tip tells how boats can be rescued.
 	/// </summary>
 	public void onDeadBoat(string shipId)

@@ -17,6 +17,9 @@ public class TutoIslandRoutine : MonoBehaviour
 	// The island's points the camera is taken to, by index.
 	public List<Transform> cameraPoints = new List<Transform>();
 
+	// The player tapped one of the island's zones a step points at (ClickableZone).
+	public bool zoneClicked;
+
 	private bool waiting;
 	private ValidStepAction waitedAction;
 	private bool actionDone;
@@ -53,6 +56,11 @@ public class TutoIslandRoutine : MonoBehaviour
 			yield return null;
 		}
 		waiting = false;
+	}
+
+	public void clicked()
+	{
+		zoneClicked = true;
 	}
 
 	/// <summary>

@@ -22,6 +22,8 @@ public class TutorialManager : MonoBehaviour
 
 	// Set by the bottom bar while a mission waits for its reward.
 	public bool notificationMission;
+	// The finger pointing at the missions' button is shown; the mission board takes it away.
+	public bool missionFingerActivated;
 
 	// Papy's pictures, one for each NPCDisplay, in the enum's order.
 	public List<Sprite> npcSprites = new List<Sprite>();
@@ -256,7 +258,7 @@ public class TutorialManager : MonoBehaviour
 	/// <summary>
 	/// Papy's dialog of a battle's tutorial (the text of key), waited for until the player closes it.
 	/// </summary>
-	public IEnumerator showIntroDialog(NPCDisplay npc, string key, bool modal, bool stockElement)
+	public IEnumerator showIntroDialog(NPCDisplay npc, string key, bool modal, bool stockElement = false)
 	{
 		GameObject dialog = GUIManager.instance.displayNPCDialogUILocalized(getNPC(npc), GameLocalization.instance.Get(key), modal, stockElement, true);
 		while (dialog != null && GUIManager.instance.currentElements.Contains(dialog)) {
@@ -279,6 +281,17 @@ public class TutorialManager : MonoBehaviour
 			GUIManager.instance.hideUIElement(lastInfoPopup.name, false, true);
 		}
 		lastInfoPopup = null;
+	}
+
+	/// <summary>
+	/// Takes the camera to the building, centred on it.
+	/// </summary>
+	public void setFocus(string buildingId)
+	{
+		Affectable building = BuildingsManager.instance.getBuildingById(buildingId);
+		if (building != null) {
+			Events.instance.FireFocusCameraOnPointEvent(building.transform.position, true);
+		}
 	}
 
 	public void closeArrowTuto()

@@ -38,6 +38,16 @@ public static class Scenes
 		analytics.AddComponent<CSVBDDParser>().separator = ";";
 		Root<AnalyticsBoardManager>("AnalyticsBoardManager").panelLoading = Panel<AnalyticsPanelLoading>("PanelLoading");
 		AnalyticsBoardManager.instance.panelLoading.hideLoading();
+		AnalyticsBoardManager.instance.panelMenu = Panel<AnalyticsPanelMenu>("PanelMenu");
+		AnalyticsBoardManager.instance.panelMenu.tooltip.SetActive(false);
+		// The boards' charts: their factory (the prefabs are the scene's, not written), texts, CSV
+		// export and icons.
+		Root<AnalyticsGraphEngine>("AnalyticsGraphEngine");
+		Root<AnalytoolLocalization>("AnalytoolLocalization");
+		Root<CSVManager>("CSVManager");
+		Root<GUIContentManager>("GUIContentManager");
+		// The game's texts: the research curves board names the researches with them.
+		Root<GameLocalization>("GameLocalization");
 		Root<UAManager>("UAManager");
 
 		// The background tasks, off until their panel's button starts them, each on an object of its
@@ -90,8 +100,8 @@ public static class Scenes
 			typeof(UnityAdsTWManager), typeof(ApsalarManager), typeof(ServerControlManager), typeof(GameManager) }) {
 			new GameObject(manager.Name).AddComponent(manager);
 		}
-		GameManager.instance.animLoading = new GameObject("AnimLoading");
-		UnityEngine.Object.DontDestroyOnLoad(GameManager.instance.animLoading);
+		GameManager.instance.animLoading = Panel<AnimLoading>("AnimLoading");
+		UnityEngine.Object.DontDestroyOnLoad(GameManager.instance.animLoading.gameObject);
 	}
 
 	// Each level's own root objects, by name, as the host loads them.

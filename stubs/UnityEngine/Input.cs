@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input (no keyboard or mouse here): a key is down or up during the frame
-// after a host or test presses or releases it.
+// Stand-in for UnityEngine.Input (no keyboard or mouse here): a key or mouse button is down or up
+// during the frame after a host or test presses or releases it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,11 +10,17 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
+		static readonly HashSet<int> mouseDown = new HashSet<int>();
 		static int frame = -1;
 
 		public static void Press(KeyCode key) {
 			Next();
 			pressed.Add(key);
+		}
+
+		public static void PressMouse(int button) {
+			Next();
+			mouseDown.Add(button);
 		}
 
 		public static void Release(KeyCode key) {
@@ -27,6 +33,7 @@ namespace UnityEngine
 			if (frame != Time.frameCount + 1) {
 				pressed.Clear();
 				released.Clear();
+				mouseDown.Clear();
 				frame = Time.frameCount + 1;
 			}
 		}
@@ -37,6 +44,10 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) {
 			return frame == Time.frameCount && pressed.Contains(key);
+		}
+
+		public static bool GetMouseButtonDown(int button) {
+			return frame == Time.frameCount && mouseDown.Contains(button);
 		}
 
 		public static bool GetKeyUp(KeyCode key) {

@@ -34,7 +34,7 @@ public class BattleTests : Scene
 
 		EngineLoop.Seconds(60);
 		Assert.True(battle.invokeGameOverDone);
-		Assert.True(battle.playerWon);
+		Assert.True(battle.gameIsWin);
 		Assert.Equal(2, sunk.Count(s => s.type == Ship.ShipType.gunner && !s.alive));
 		Assert.Empty(Debug.errors);
 		Assert.True(BoatStatistic.isTeamDestroyed(TeamLayerManager.Hostility.Enemy));
@@ -113,7 +113,7 @@ public class BattleHitTests : StillBattle
 		fleet.Hit(enemy, gunner, 1000f);
 		EngineLoop.Frames(2);
 		Assert.Single(sunk);
-		Assert.True(BattleBoatsManager.instance.invokeGameOverDone && BattleBoatsManager.instance.playerWon);
+		Assert.True(BattleBoatsManager.instance.invokeGameOverDone && BattleBoatsManager.instance.gameIsWin);
 		Assert.True(enemy == null);
 		Assert.Empty(Debug.errors);
 	}
@@ -318,7 +318,7 @@ public class BattleAITests : Scene
 		Assert.False(BattleBoatsManager.instance.invokeGameOverDone);
 		Assert.InRange(Vector3.Distance(new Vector3(0f, 0f, -20f), vip.GetComponent<BoatUnit>().agentManager.transform.position), 0f, 2f);
 		EngineLoop.Seconds(2.5f);
-		Assert.True(BattleBoatsManager.instance.invokeGameOverDone && BattleBoatsManager.instance.playerWon);
+		Assert.True(BattleBoatsManager.instance.invokeGameOverDone && BattleBoatsManager.instance.gameIsWin);
 		Assert.Empty(Debug.errors);
 	}
 }
@@ -362,7 +362,7 @@ public class BattleSpawnTests : Scene
 		Assert.Equal(new[] { second.combatComponent }, king.boatUnit.agentManager.enemies);
 		second.combatComponent.health = 0f;
 		EngineLoop.Frames(3);
-		Assert.True(battle.invokeGameOverDone && battle.playerWon);
+		Assert.True(battle.invokeGameOverDone && battle.gameIsWin);
 		Assert.Equal(3, battle.boatStatistics.Count);
 
 		// The level's research level and its enemy king's spells ("lvlNN": not learned).
@@ -395,6 +395,37 @@ public class BattleSpawnTests : Scene
 		Assert.Equal(new Vector3(0f, 0f, 100f), rival.transform.position);
 		Assert.Equal(GameMode.MODE.ATTACK, BattleBoatsManager.instance.gameMode.mode);
 		Assert.True(BattleBoatsManager.instance.battleStarted);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void TheTrainingBattleIsTheIntroLevelAndABombardedRivalShipStaysOut() {
+		var intro = new CampainLevel { levelNum = 0, mode = GameMode.MODE.ATTACK };
+		intro.shipOnTerrain.Add(new CampaignShip { ship = new Ship { id = "t1", type = Ship.ShipType.gunner, level = 1 }, position = new Vector3(0f, 0f, 300f), type = CampainLevel.NPCType.HERO });
+		CombatCreatorManager.instance.introLevel = intro;
+		fleet.Grid(("h0", 4));
+		GameManager.instance.goToDemoBattle();
+		EngineLoop.Frames(6);
+		Assert.Equal("IntroBattle", Application.loadedLevelName);
+		ShipData trainee = BattleBoatsManager.instance.findBoats(TeamLayerManager.Hostility.Enemy, true).Single();
+		// Named from the first act's names, by its type's number.
+		string[] names = GameLocalization.instance.Get("BoatName_Act_1").Split(',');
+		Assert.Equal(names[Mathf.Min(2, names.Length - 1)].Trim(), trainee.ship.name);
+		Assert.True(BattleBoatsManager.instance.battleStarted);
+
+		// Before a fight, a tapped rival ship explodes and is left out of the battle.
+		var ship = new Ship { id = "r9", type = Ship.ShipType.gunner, alive = true };
+		GameObject shown = new GameObject("RivalShown");
+		shown.AddComponent<ShipData>().ship = ship;
+		BombardableComponent bombard = shown.AddComponent<BombardableComponent>();
+		bombard.defaultExplosionObject = EngineLoop.Prefab("Explosion");
+		bombard.selectOpponentUI = new GameObject("SelectOpponent").AddComponent<SelectOpponentUI>();
+		bombard.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+		Assert.True(ship.alive);
+		bombard.enableBombard();
+		bombard.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+		Assert.False(ship.alive);
+		Assert.Equal(new[] { shown.GetComponent<ShipData>() }, bombard.selectOpponentUI.bombardedShips);
 		Assert.Empty(Debug.errors);
 	}
 }
@@ -473,6 +504,8 @@ public class Fleet
 		foreach (GameObject boat in boats.Values) {
 			BoatsManager.instance.gameBoats.Add(boat);
 		}
+		// The report that opens at the end of a battle (EndBattleTests fills one in).
+		GUIManager.instance.uiElements.Add(EngineLoop.Prefab("EndBattlePopup"));
 		// The sails' art.
 		BoatsManager.instance.boatDefaultsails.Add(new Texture2D { name = "DefaultSail" });
 		BoatsManager.instance.boatsails.Add(new Texture2D { name = "AllianceSail" });

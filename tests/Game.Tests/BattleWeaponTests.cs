@@ -211,14 +211,14 @@ public class BattleWeaponTests : Scene
 
 	[Fact]
 	public void TheStandardWeaponsEachFireTheirShotsAtTheEnemyOrHealTheirSide() {
-		// Flamer: a flame (ProjectileFlamerIndex) whose child flame is carried 10 ahead.
+		// Flamer: a flame (ProjectileFlamerIndex) whose child flame is carried 20 ahead.
 		GameObject flame = EngineLoop.Prefab("Flame");
 		flame.AddComponent<ProjectileFlamerIndex>().lifeTime = 0.5f;
 		GameObject fire = Fleet.Child(flame, "Fire");
 		fire.AddComponent<ProjectileFlamer>().piercing = true;
 		fire.AddComponent<SphereCollider>().isTrigger = true;
 		fire.GetComponent<SphereCollider>().radius = 6f;
-		fire.AddComponent<TweenPosition>().to = new Vector3(0f, 0f, 10f);
+		fire.AddComponent<TweenPosition>().to = new Vector3(0f, 0f, 20f);
 		// Machine gun: bullets with a renderer (their texture slice), a muzzle flash and a rattle.
 		GameObject bullet = Fleet.Shot("Bullet");
 		bullet.AddComponent<MeshRenderer>();
@@ -245,17 +245,96 @@ public class BattleWeaponTests : Scene
 			enemy.GetComponent<BoatUnit>().combatComponent.maxHealth = enemy.GetComponent<BoatUnit>().combatComponent.health = 10000f;
 			enemy.GetComponent<BoatUnit>().getWeapon().enabled = false;
 		}
-		CombatComponent iceBoat = fleet.Boat(TeamLayerManager.Hostility.Friendly, Ship.ShipType.iceCube);
-		iceBoat.health = 50f;
+		CombatComponent flamer = fleet.Boat(TeamLayerManager.Hostility.Friendly, Ship.ShipType.flamer);
+		flamer.health = 50f;
 
 		EngineLoop.Seconds(4f);
-		foreach (string shot in new[] { "Fire", "Ice", "Ball", "Bullet" }) {
-			Assert.Contains(TestCombatLogger.instance.actions, a => a.projectile == shot + "(Clone)" && a.text == "deals damage");
+		foreach (string shot in new[] { "Fire", "Ice(Clone)", "Ball(Clone)", "Bullet(Clone)" }) {
+			Assert.Contains(TestCombatLogger.instance.actions, a => a.projectile == shot && a.text == "deals damage");
 		}
-		Assert.Contains(TestCombatLogger.instance.actions, a => a.projectile == "HealShot(Clone)" && a.text == "heals" && a.target == "iceCube (Friendly)");
-		Assert.Equal(80f, iceBoat.health, 0);
+		// The heal cannon aims at its side's hurt boats only: three heals of 10.
+		Assert.All(TestCombatLogger.instance.actions.Where(a => a.projectile == "HealShot(Clone)"), a => Assert.Equal("flamer (Friendly)", a.target));
+		Assert.Equal(80f, flamer.health, 0);
 		// The machine gun fires no faster than every 0.2 s, each bullet carrying twice the damage.
 		Assert.All(TestCombatLogger.instance.actions.Where(a => a.projectile == "Bullet(Clone)"), a => Assert.Equal(4f, a.amount, 2));
+		Assert.Empty(Debug.errors);
+	}
+
+	// A boss's weapon with its special attacks' prefabs, its "Warning" child, on a king's boat
+	// with four muzzles and its spell AI, for the captain's slot of BossContener.
+	GameObject Boss(CampaignLevelBuilder.CaptainType captain) {
+		GameObject rocket = EngineLoop.Prefab("Rocket");
+		rocket.AddComponent<ProjectileRocket>();
+		rocket.AddComponent<SphereCollider>().isTrigger = true;
+		rocket.AddComponent<Rigidbody>().useGravity = false;
+		GameObject mine = EngineLoop.Prefab("Mine");
+		mine.AddComponent<ProjectileMine>().lifeTime = 100f;
+		mine.AddComponent<SphereCollider>().isTrigger = true;
+		GameObject gun;
+		if (captain == CampaignLevelBuilder.CaptainType.KWAK) {
+			gun = Fleet.Gun<WeaponKwak>("KwakGun", 10f, 1f, 80f, rocket);
+			WeaponKwak kwak = gun.GetComponent<WeaponKwak>();
+			kwak.cdSpecialAttack = 2f;
+			kwak.dpsAttackSpe = 5f;
+			kwak.speAttackZone = EngineLoop.Prefab("Zone");
+			kwak.speAttackProjectile = EngineLoop.Prefab("Seagull");
+			kwak.speAttackProjectile.AddComponent<ProjectileSeagul>().impactRadius = 200f;
+			kwak.speAttackProjectile.AddComponent<SphereCollider>().isTrigger = true;
+		} else if (captain == CampaignLevelBuilder.CaptainType.CRABY) {
+			gun = Fleet.Gun<WeaponCraby>("CrabyGun", 10f, 1f, 80f, rocket);
+			WeaponCraby craby = gun.GetComponent<WeaponCraby>();
+			craby.coolDownMines = 2f;
+			craby.mineNumber = 3;
+			craby.rangeMines = new Vector2(1f, 3f);
+			craby.minesCraby = mine;
+			craby.zoneCraby = EngineLoop.Prefab("Zone");
+			craby.soundCraby = EngineLoop.Prefab("CrabySound");
+			craby.coolDownSpecialAttack = 3f;
+			craby.projectileTorpedoSpecial = Fleet.Shot("Torpedo");
+			craby.specialProjVelocity = 60f;
+		} else {
+			gun = Fleet.Gun<WeaponPacontan>("PacontanGun", 10f, 1f, 80f, fleet.shell);
+			WeaponPacontan pacontan = gun.GetComponent<WeaponPacontan>();
+			pacontan.cooldownAngryAttack = 3f;
+			pacontan.timeWaitBeforeAttack = 0.5f;
+			pacontan.angryProjectile = Fleet.Shot("Angry");
+			pacontan.velocityAngryProjectile = 60f;
+			pacontan.cooldownDotEffect = 100f;
+			pacontan.cooldownHealMine = 100f;
+			pacontan.pacontanLaugh = EngineLoop.Prefab("Laugh");
+			pacontan.minesHeal = pacontan.minesBonus = mine;
+		}
+		Fleet.Child(gun, "Warning").SetActive(false);
+		GameObject boss = fleet.Boat(Ship.ShipType.hero, gun, 2000f);
+		boss.GetComponent<BoatUnit>().combatComponent.gameObject.AddComponent<IASpellOpponent>();
+		Fleet.Child(boss.GetComponent<BoatUnit>().shootPosition, "Back");
+		Fleet.Child(boss.GetComponent<BoatUnit>().shootPosition, "Front");
+		return boss;
+	}
+
+	[Theory]
+	[InlineData(CampaignLevelBuilder.CaptainType.KWAK, "Seagull(Clone)")]
+	[InlineData(CampaignLevelBuilder.CaptainType.CRABY, "Torpedo(Clone)")]
+	[InlineData(CampaignLevelBuilder.CaptainType.PACONTAN, "Angry(Clone)")]
+	public void ABossFightsWithItsSpecialAttackOnItsOwnTimer(CampaignLevelBuilder.CaptainType captain, string special) {
+		GameObject boss = Boss(captain);
+		BossContener.instance.bossHeros = Enumerable.Repeat(boss, 5).ToArray();
+		int level = captain == CampaignLevelBuilder.CaptainType.PACONTAN ? 45 : 1;
+		fleet.Level(level, "ATTACK", Fleet.Enemy("boss" + (int)captain, "hero", 0, -20));
+		fleet.Grid(("h0", 4), ("g1", 3));
+		fleet.GoToCampaign(level);
+		fleet.Still();
+		foreach (ShipData mine in BattleBoatsManager.instance.findBoats(TeamLayerManager.Hostility.Friendly, true)) {
+			mine.GetComponent<BoatUnit>().combatComponent.maxHealth = mine.GetComponent<BoatUnit>().combatComponent.health = 10000f;
+		}
+
+		// Craby's first special attack waits 5 s plus its cooldown, then winds up for 2 s.
+		EngineLoop.Seconds(14f);
+		Assert.Contains(TestCombatLogger.instance.actions, a => a.launcher == "hero (Enemy)" && a.projectile == "Rocket(Clone)" || a.projectile == "Shell(Clone)" && a.launcher == "hero (Enemy)");
+		Assert.Contains(TestCombatLogger.instance.actions, a => a.projectile == special && a.target.EndsWith("(Friendly)"));
+		if (captain == CampaignLevelBuilder.CaptainType.CRABY) {
+			Assert.Contains(TestCombatLogger.instance.actions, a => a.projectile == "Mine(Clone)");
+		}
 		Assert.Empty(Debug.errors);
 	}
 }

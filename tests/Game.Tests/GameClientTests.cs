@@ -32,7 +32,7 @@ public class GameClientTests : Scene
 		Assert.Equal(new[] { "island", "boats" }, fired);
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.Equal("p1", KoaluManager.instance.koalus.Single().id);
-		Assert.False(GameManager.instance.animLoading.activeSelf);
+		Assert.False(GameManager.instance.animLoading.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -40,12 +40,12 @@ public class GameClientTests : Scene
 		GameManager game = GameManager.instance;
 		game.showLoading = true;
 		game.goToSelectOpponent("u7", "combat3");
-		Assert.True(game.animLoading.activeSelf);
+		Assert.True(game.animLoading.gameObject.activeSelf);
 		EngineLoop.Frame();
 		Assert.Equal(("SelectOpponent", "u7", "combat3", false), (Application.loadedLevelName, game.opponentIdAsked, game.revengeCombatId, game.campaignMode));
 		Assert.True(KoaluManager.instance == null);
 		Assert.True(Player.instance != null && ServerManager.instance.connected);
-		Assert.False(game.animLoading.activeSelf);
+		Assert.False(game.animLoading.gameObject.activeSelf);
 
 		game.campaignMode = true;
 		game.levelAsked = 12;
@@ -60,11 +60,11 @@ public class GameClientTests : Scene
 		Assert.Equal("SelectMission", Application.loadedLevelName);
 
 		game.goToGame();
-		Assert.True(game.animLoading.activeSelf);
+		Assert.True(game.animLoading.gameObject.activeSelf);
 		EngineLoop.Frames(3);
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.True(KoaluManager.instance != null);
-		Assert.False(game.animLoading.activeSelf);
+		Assert.False(game.animLoading.gameObject.activeSelf);
 	}
 
 	[Fact]

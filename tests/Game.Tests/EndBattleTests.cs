@@ -1,0 +1,187 @@
+using System.Linq;
+using PlayerIOClient;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The end of a battle as the game runs it: a battle fought to its end (BattleTests' Fleet), its result
+// sent, the report opened, the server's outcome (a Combats document and its message) delivered.
+public class EndBattleTests : Scene
+{
+	readonly Fleet fleet;
+
+	public EndBattleTests() {
+		PlayerIO.SharedBigDB = new BigDB();
+		Scenes.RegisterLevels();
+		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
+		BigDBIndexes.Table["PlayerRankings/byLeagueKey"] = new[] { BigDBIndexes.Ascending("leagueKey"), BigDBIndexes.Descending("totalScore") };
+		PlayerIO.SharedBigDB.Put("PlayerRankings", "player1", Ranking(120));
+		PlayerIO.SharedBigDB.Put("PlayerRankings", "u2", Ranking(130));
+		PlayerIO.SharedBigDB.Put("PlayerRankings", "u3", Ranking(100));
+		Scenes.Game();
+		EngineLoop.Frames(12);
+		CampaignTests.Dialogs();
+		fleet = new Fleet();
+		GUIManager.instance.uiElements.Insert(0, Popup().gameObject);
+		Player.instance.ships.Add(new Ship { id = "g1", type = Ship.ShipType.gunner, level = 1, xp = 150, position = 3, alive = true });
+		fleet.Grid(("h0", 4), ("g1", 3));
+	}
+
+	static DatabaseObject Ranking(int points) {
+		return new DatabaseObject().Set("leagueID", 4).Set("leagueKey", "L4").Set("totalScore", points);
+	}
+
+	// The report as its prefab holds it: its panels and texts (Scenes.Panel), three stars, the hero's
+	// row, a row prefab for the army, the roulette's panel with three reels, particles and badges.
+	public static EndBattlePopup Popup() {
+		EndBattlePopup popup = Scenes.Panel<EndBattlePopup>("EndBattlePopup", true);
+		GameObject go = popup.gameObject;
+		popup.timeDisplayLoot = popup.timeDisplayXP = 1f;
+		popup.stars = Enumerable.Range(1, 3).Select(i => Fleet.Child(go, "Star" + i)).ToList();
+		popup.rouletteRewardDisplay = Enumerable.Range(1, 3).Select(i => Fleet.Child(go, "Reward" + i)).ToArray();
+		popup.rouletteRewardImage = popup.rouletteRewardDisplay.Select(r => r.AddComponent<Image>()).ToArray();
+		popup.heroBoatObject = Row("HeroRow");
+		popup.heroBoatObject.transform.SetParent(go.transform);
+		popup.armyModelObject = Row("BoatRow").gameObject;
+		popup.goldParticle = Fleet.Child(go, "GoldParticle").AddComponent<ParticleSystem>();
+		popup.manaParticle = Fleet.Child(go, "ManaParticle").AddComponent<ParticleSystem>();
+		popup.xpParticle = Fleet.Child(go, "XpParticle").AddComponent<ParticleSystem>();
+		popup.diamondRessources = Fleet.Child(go, "Diamonds").AddComponent<CanvasGroup>();
+		popup.buoyRessources = Fleet.Child(go, "Buoys").AddComponent<CanvasGroup>();
+		popup.leaguePointText.gameObject.AddComponent<CanvasGroup>();
+		Fleet.Child(popup.leagueRankText.gameObject, "RankUp").SetActive(false);
+		popup.roulette = Fleet.Child(popup.roulettePanel, "Roulette").AddComponent<EndBattleRoulette>();
+		popup.roulette.popup = popup;
+		popup.roulette.turnsBeforeStop = 1;
+		foreach (int id in new[] { 1, 2, 3 }) {
+			CallTurnEnd reel = Fleet.Child(popup.roulette.gameObject, "Reel" + id).AddComponent<CallTurnEnd>();
+			(reel.ID, reel.currentSpeed, reel.endBattleRoulette) = (id, 4f, popup.roulette);
+		}
+		foreach (GameObject hidden in popup.rouletteRewardDisplay.Concat(new[] { popup.roulettePanel, popup.bonusPanel, popup.animationRankUp, popup.animationLevelUp })) {
+			hidden.SetActive(false);
+		}
+		return popup;
+	}
+
+	static EndBattleBoatObject Row(string name) {
+		EndBattleBoatObject row = Scenes.Panel<EndBattleBoatObject>(name, true);
+		row.decoration = Fleet.Child(row.gameObject, "Deco").AddComponent<DecorationController46>();
+		foreach (GameObject mark in new[] { row.levelUpEffect, row.newMedal, row.rezEffect, row.tradingPact }) {
+			mark.SetActive(false);
+		}
+		return row;
+	}
+
+	static DatabaseObject Boat(string id, string type, int level, int xp) {
+		return new DatabaseObject().Set("id", id).Set("type", type).Set("level", level).Set("xp", xp);
+	}
+
+	// The server's record of the fight, then its message.
+	static void Outcome(string combatId, string promoted, DatabaseObject outcome) {
+		PlayerIO.SharedBigDB.Put("Combats", combatId, new DatabaseObject().Set("attacker", "player1").Set("outcome", outcome));
+		ServerManager.instance.pioconnection.Deliver("combatOutcome", combatId, promoted);
+	}
+
+	static EndBattlePopup Report() {
+		return GUIManager.instance.currentElements.Single(e => e.name == "EndBattlePopup").GetComponent<EndBattlePopup>();
+	}
+
+	static DatabaseArray Array(params object[] values) {
+		var array = new DatabaseArray();
+		foreach (object v in values) {
+			array.Add(v);
+		}
+		return array;
+	}
+
+	[Fact]
+	public void AWonCampaignBattleIsReportedWithItsLootXpAndBoatsThenGoesHomeOrToTheFinale() {
+		fleet.Level(1, "ATTACK", Fleet.Enemy("e1", "gunner", 0, 80));
+		fleet.GoToCampaign(1);
+		EngineLoop.Seconds(60);
+		Message sent = SocialTests.LastSent("endCombat");
+		Assert.Equal((true, "", 1), (sent.GetBoolean(0), sent.GetString(3), sent.GetInt(4)));
+		EndBattlePopup popup = Report();
+		Assert.Equal(("Popup_EndBattle_Victory", "Level 1", "0"), (popup.labelVictory.text, popup.opponentName.text, popup.goldText.text));
+		Assert.False(popup.lootPanel.activeSelf && popup.leagueRank.activeSelf);
+
+		Outcome("c1", "g1", new DatabaseObject().Set("win", true).Set("rating", 0.7f)
+			.Set("resourcesDelta", Array(new DatabaseObject().Set("id", "gold").Set("quantity", 300f), new DatabaseObject().Set("id", "mana").Set("quantity", 50f)))
+			.Set("shipsUsed", Array(Boat("h0", "hero", 2, 50), Boat("g1", "gunner", 1, 180))));
+		EngineLoop.Seconds(3);
+		Assert.Equal(("300", "50"), (popup.goldText.text, popup.manaText.text));
+		Assert.Equal(new[] { true, true, false }, popup.stars.Select(s => s.activeSelf));
+		EndBattleBoatObject hero = popup.heroBoatObject, gunner = popup.armyRoot.GetComponentInChildren<EndBattleBoatObject>();
+		// The hero won 200 xp to level 2 and 50 into it (a 400 step); the gunner 30 to 180 of 200.
+		Assert.Equal((250, "lvl 2", 0.125f, true), (hero.xpWon, hero.levelText.text, hero.xpSlider.value, hero.newMedal.activeSelf));
+		Assert.Equal((30, "lvl 1", 0.9f, true), (gunner.xpWon, gunner.levelText.text, gunner.xpSlider.value, gunner.tradingPact.activeSelf));
+		Assert.Equal((2, 50), (Player.instance.ships.Find(s => s.id == "h0").level, Player.instance.ships.Find(s => s.id == "h0").xp));
+		Assert.False(popup.emptyObject.activeSelf || popup.continuePanel.activeSelf || popup.bonusPanel.activeSelf);
+
+		// The last level's win plays the finale instead of going home.
+		GameObject finale = EngineLoop.Prefab("Generique");
+		new GameObject("Cutscenes").AddComponent<CutsceneContener>().cutscenes.Add(finale);
+		GameManager.instance.levelAsked = 50;
+		popup.home();
+		Assert.NotNull(GameObject.Find("Generique(Clone)"));
+		GameManager.instance.levelAsked = 1;
+		popup.home();
+		EngineLoop.Frames(3);
+		Assert.Equal("Game", Application.loadedLevelName);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void APvpReportCountsLeaguePointsAndAppliesTheRouletteRewardsThenGoesToTheNextOpponent() {
+		CombatCreatorManager.instance.bot = new Opponent { user = new User(new DatabaseObject().Set("userDisplayName", "rival")), boats = new UserBoats(new DatabaseObject()) };
+		GameManager.instance.goToSelectOpponent();
+		EngineLoop.Frame();
+		GameManager.instance.goToBattle(0);
+		EngineLoop.Frames(5);
+		Assert.Equal(3, BattleBoatsManager.instance.currentRankings.Count);
+		// The gunner sinks: the fight is won by the hero alone.
+		BattleBoatsManager.instance.notifyDeadBoat(BattleBoatsManager.instance.findBoats(TeamLayerManager.Hostility.Friendly, false).First(b => b.ship.id == "g1"));
+		EngineLoop.Seconds(2.5f);
+		Assert.Equal("g1", SocialTests.LastSent("endCombat").GetString(3));
+		EndBattlePopup popup = Report();
+		Assert.Equal(("rival", "2.", "120 pts"), (popup.opponentName.text, popup.leagueRankText.text, popup.leaguePointText.text));
+
+		popup.launchRoulette();
+		Outcome("c2", "", new DatabaseObject().Set("win", true).Set("rating", 1f).Set("leaguePointsWon", 20f)
+			.Set("resourcesDelta", Array(new DatabaseObject().Set("id", "gold").Set("quantity", 200f), new DatabaseObject().Set("id", "mana").Set("quantity", 100f)))
+			.Set("bonusIds", Array("DoubleGold", "DoubleXP", "RezBoat")).Set("doubleBonus", Array(false, true, false))
+			.Set("shipsUsed", Array(Boat("h0", "hero", 1, 40), Boat("g1", "gunner", 1, 150).Set("alive", false))));
+		EngineLoop.Frames(3);
+		Assert.Equal(0, SocialTests.LastSent("claimRoulette").GetInt(0));
+		ServerManager.instance.pioconnection.Deliver("rouletteClaimed", 0, ",,g1");
+		EngineLoop.Seconds(6);
+
+		// 200 gold doubled; 40 xp, doubled twice; the sunk gunner revived; 120 + 20 points pass u2.
+		Assert.Equal(("400", "100"), (popup.goldText.text, popup.manaText.text));
+		Assert.True(popup.rouletteRewardDisplay.All(r => r.activeSelf));
+		Assert.Equal(160, popup.heroBoatObject.xpWon);
+		EndBattleBoatObject gunner = popup.armyRoot.GetComponentInChildren<EndBattleBoatObject>();
+		Assert.Equal((true, false), (gunner.rezEffect.activeSelf, gunner.deadButton.activeSelf));
+		Assert.Equal(("1.", "140 pts", true), (popup.leagueRankText.text, popup.leaguePointText.text, popup.animationRankUp.activeSelf));
+
+		popup.continueHome();
+		EngineLoop.Frame();
+		Assert.Equal("SelectOpponent", Application.loadedLevelName);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void TheRouletteMultipliesTheLootOfTheHistoryByItsItem() {
+		var line = new GameObject("Line").AddComponent<CombatLine>();
+		var outcome = new CombatOutcome(new DatabaseObject());
+		var expected = new (EndBattleRoulette.ItemRoulette item, double gold, double mana)[] {
+			(EndBattleRoulette.ItemRoulette.None, 200, 300), (EndBattleRoulette.ItemRoulette.AllDouble, 400, 600), (EndBattleRoulette.ItemRoulette.AllQuintuple, 1000, 1500),
+			(EndBattleRoulette.ItemRoulette.DoubleGold, 400, 300), (EndBattleRoulette.ItemRoulette.QuintupleGold, 1000, 300), (EndBattleRoulette.ItemRoulette.Gold1000, 220, 300),
+			(EndBattleRoulette.ItemRoulette.DoubleMana, 200, 600), (EndBattleRoulette.ItemRoulette.QuintupleMana, 200, 1500), (EndBattleRoulette.ItemRoulette.Mana1000, 200, 330),
+			(EndBattleRoulette.ItemRoulette.DoubleXP, 200, 300) };
+		foreach (var e in expected) {
+			outcome.lotteryItemId = e.item;
+			Assert.Equal((e.gold, e.mana), (System.Math.Round(line.adjustGoldWithRoulette(outcome, 200)), System.Math.Round(line.adjustManaWithRoulette(outcome, 300))));
+		}
+	}
+}
