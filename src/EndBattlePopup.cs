@@ -214,7 +214,8 @@ public class EndBattlePopup : MonoBehaviour
 			StartCoroutine (animRankLeague (oldRank, oldPoints));
 		}
 
-		bonusPanel.SetActive (rouletteUpdated);
+		// The roulette is offered unless the player already opened it.
+		bonusPanel.SetActive (rouletteUpdated && !roulettePanel.activeSelf);
 		if (rouletteUpdated && firstVictory && !helpRouletteInvoked) {
 			helpRouletteInvoked = true;
 			TipPopupReceiver.instance.helpPapyIfFirstTime (TutorialManager.NPCDisplay.OLD_DOIGT, "Roulette", 1);

@@ -18,6 +18,7 @@ public class EndBattleRoulette : MonoBehaviour
 	public enum ItemRoulette { None, AllDouble, AllQuintuple, DoubleGold, QuintupleGold, Gold1000, DoubleMana, QuintupleMana, Mana1000, DoubleXP, GradeBoat, RezBoat, RezAllBoats }
 
 	public int turnsBeforeStop = 3;
+	public EndBattlePopup popup;
 
 	// The three slots' rewards; a doubled slot gives its reward twice over.
 	public ItemRoulette[] rouletteReward = new ItemRoulette[3];
@@ -83,6 +84,61 @@ public class EndBattleRoulette : MonoBehaviour
 	public bool isFinished()
 	{
 		return turns.Count > 0 && turns.Keys.All(r => r.stopped);
+	}
+
+	/// <summary>
+	/// Applies the reward of the slot to the report: the counts start again with the bonus.
+	/// </summary>
+	public void displayReward(int index)
+	{
+		int times = isDoubled[index] ? 2 : 1;
+		List<Resource> loot = Player.instance.currentCombat.outcome.resourcesDelta;
+		int gold = quantity(loot, "gold");
+		int mana = quantity(loot, "mana");
+		switch (rouletteReward[index]) {
+		case ItemRoulette.AllDouble:
+			popup.relaunchGoldAndMana(gold * (2 * times - 1), mana * (2 * times - 1));
+			break;
+		case ItemRoulette.AllQuintuple:
+			popup.relaunchGoldAndMana(gold * (5 * times - 1), mana * (5 * times - 1));
+			break;
+		case ItemRoulette.DoubleGold:
+			popup.relaunchGold(gold * (2 * times - 1));
+			break;
+		case ItemRoulette.QuintupleGold:
+			popup.relaunchGold(gold * (5 * times - 1));
+			break;
+		case ItemRoulette.Gold1000:
+			popup.relaunchGold((int)(gold * 0.1f * times));
+			break;
+		case ItemRoulette.DoubleMana:
+			popup.relaunchMana(mana * (2 * times - 1));
+			break;
+		case ItemRoulette.QuintupleMana:
+			popup.relaunchMana(mana * (5 * times - 1));
+			break;
+		case ItemRoulette.Mana1000:
+			popup.relaunchMana((int)(mana * 0.1f * times));
+			break;
+		case ItemRoulette.DoubleXP:
+			popup.doubleXP(isDoubled[index]);
+			break;
+		case ItemRoulette.GradeBoat:
+			popup.gradeABoat(rewardShips[index], isDoubled[index]);
+			break;
+		case ItemRoulette.RezBoat:
+			popup.rezByRoulette(rewardShips[index]);
+			break;
+		case ItemRoulette.RezAllBoats:
+			popup.rezAllBoats();
+			break;
+		}
+	}
+
+	static int quantity(List<Resource> loot, string id)
+	{
+		Resource res = loot.Find(r => r.id == id);
+		return res != null ? (int)res.quantity : 0;
 	}
 
 	/// <summary>

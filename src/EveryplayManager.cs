@@ -28,4 +28,14 @@ public class EveryplayManager : MonoBehaviour
 			everyplayEnabled = Player.instance.properties.enableEveryplay;
 		}
 	}
+
+	/// <summary>
+	/// Shows a recorded battle (a combat's video id) in the SDK's player, when recording is on.
+	/// </summary>
+	public void playVideo(int videoId)
+	{
+		if (everyplayEnabled) {
+			Everyplay.PlayVideoWithVideoId(videoId);
+		}
+	}
 }

@@ -44,6 +44,8 @@ namespace PlayerIOClient
 			{ "BoatGifts/byReciever", new[] { Ascending("recieverUserId"), Descending("giftDate") } },
 			{ "BoatGifts/byGiver", new[] { Ascending("giverUserId"), Descending("giftDate") } },
 			{ "Factions/byFactionId", new[] { Ascending("factionId") } },
+			// The PvP league table.
+			{ "PlayerRankings/byLeagueKey", new[] { Ascending("leagueKey"), Descending("totalScore") } },
 			// The admin tool's push routine and extraction.
 			{ "PushMessages/byDate", new[] { Ascending("date") } },
 			{ "CampainResults/byDate", new[] { Descending("date") } },

@@ -14,7 +14,6 @@ public class EndBattleTests : Scene
 		PlayerIO.SharedBigDB = new BigDB();
 		Scenes.RegisterLevels();
 		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
-		BigDBIndexes.Table["PlayerRankings/byLeagueKey"] = new[] { BigDBIndexes.Ascending("leagueKey"), BigDBIndexes.Descending("totalScore") };
 		PlayerIO.SharedBigDB.Put("PlayerRankings", "player1", Ranking(120));
 		PlayerIO.SharedBigDB.Put("PlayerRankings", "u2", Ranking(130));
 		PlayerIO.SharedBigDB.Put("PlayerRankings", "u3", Ranking(100));
@@ -78,7 +77,7 @@ public class EndBattleTests : Scene
 
 	// The server's record of the fight, then its message.
 	static void Outcome(string combatId, string promoted, DatabaseObject outcome) {
-		PlayerIO.SharedBigDB.Put("Combats", combatId, new DatabaseObject().Set("attacker", "player1").Set("outcome", outcome));
+		PlayerIO.SharedBigDB.Put("Combats", combatId, new DatabaseObject().Set("attacker", "player1").Set("date", System.DateTime.UtcNow).Set("outcome", outcome));
 		ServerManager.instance.pioconnection.Deliver("combatOutcome", combatId, promoted);
 	}
 
@@ -89,7 +88,13 @@ public class EndBattleTests : Scene
 	static DatabaseArray Array(params object[] values) {
 		var array = new DatabaseArray();
 		foreach (object v in values) {
-			array.Add(v);
+			if (v is DatabaseObject o) {
+				array.Add(o);
+			} else if (v is bool b) {
+				array.Add(b);
+			} else {
+				array.Add((string)v);
+			}
 		}
 		return array;
 	}
@@ -103,7 +108,7 @@ public class EndBattleTests : Scene
 		Assert.Equal((true, "", 1), (sent.GetBoolean(0), sent.GetString(3), sent.GetInt(4)));
 		EndBattlePopup popup = Report();
 		Assert.Equal(("Popup_EndBattle_Victory", "Level 1", "0"), (popup.labelVictory.text, popup.opponentName.text, popup.goldText.text));
-		Assert.False(popup.lootPanel.activeSelf && popup.leagueRank.activeSelf);
+		Assert.False(popup.leagueRank.activeSelf);
 
 		Outcome("c1", "g1", new DatabaseObject().Set("win", true).Set("rating", 0.7f)
 			.Set("resourcesDelta", Array(new DatabaseObject().Set("id", "gold").Set("quantity", 300f), new DatabaseObject().Set("id", "mana").Set("quantity", 50f)))
@@ -167,6 +172,65 @@ public class EndBattleTests : Scene
 		popup.continueHome();
 		EngineLoop.Frame();
 		Assert.Equal("SelectOpponent", Application.loadedLevelName);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void AHistoryRowShowsAFightAndAvengesItAndTheDefenceReportIsLoadedById() {
+		PlayerIO.SharedBigDB.Put("Combats", "c7", new DatabaseObject().Set("attacker", "u9").Set("attackerName", "bob").Set("defenderName", "player1")
+			.Set("date", System.DateTime.UtcNow.AddHours(-3)).Set("goldSteal", 120f).Set("manaSteal", 30f).Set("video", 12)
+			.Set("attackerShips", Array(Boat("h9", "hero", 7, 0)))
+			.Set("outcome", new DatabaseObject().Set("win", true).Set("rating", 0.7f).Set("lotteryItemId", "DoubleGold")
+				.Set("resourcesDelta", Array(new DatabaseObject().Set("id", "gold").Set("quantity", 120f), new DatabaseObject().Set("id", "mana").Set("quantity", 30f)))
+				.Set("shipsUsed", Array(Boat("h9", "hero", 7, 0), Boat("s1", "gunner", 3, 0), Boat("s2", "artillerie", 2, 0).Set("alive", false), Boat("a1", "ally", 1, 0)))
+				.Set("shipsLost", Array(Boat("s2", "artillerie", 2, 0)))));
+		Combat combat = null;
+		Events.instance.CombatLoadedEvent += c => combat = c;
+		CombatResumePopup report = Scenes.Panel<CombatResumePopup>("CombatResumePopup");
+		report.combatID = "c7";
+		report.armyGrid = Fleet.Child(report.gameObject, "Grid").AddComponent<UIGrid>();
+		report.armyObject = Scenes.Panel<BoatCombatResumeObject>("ArmyBoat", true).gameObject;
+		report.specialAllyArmyObject = Scenes.Panel<BoatCombatResumeObject>("Ally");
+		EngineLoop.Frames(3);
+		// The attacker won: the defence was lost.
+		Assert.Equal((false, true, true, "bob", "120", "7"), (report.loadingPanel.activeSelf, report.mainPanel.activeSelf, report.defeatPanel.activeSelf, report.namePlayer.text, report.gold.text, report.heroLevel.text));
+		BoatCombatResumeObject[] army = report.armyGrid.GetComponentsInChildren<BoatCombatResumeObject>();
+		Assert.Equal(new[] { "gunner 3 False", "artillerie 2 True" }, army.Select(b => b.icon.spriteName + " " + b.level.text + " " + b.lostCross.activeSelf));
+		Assert.Equal(("a1", true), (report.specialAllyArmyObject.ship.id, report.specialAllyArmyObject.alive));
+
+		EveryplayManager.instance.everyplayEnabled = true;
+		CombatLine Row(bool attacker) {
+			CombatLine row = Scenes.Panel<CombatLine>("CombatLine");
+			(row.combat, row.playerIsAttacker, row.victoryColor, row.defeatColor) = (combat, attacker, Color.green, Color.red);
+			GameObject tile = EngineLoop.Prefab("Tile");
+			GameObject image = Fleet.Child(tile, "BoatImage");
+			image.AddComponent<Image>();
+			Fleet.Child(image, "Decoration").AddComponent<DecorationController46>();
+			Fleet.Child(image, "Cross");
+			row.shipObject = tile;
+			foreach (Image star in new[] { row.star1, row.star2, row.star3 }) {
+				star.gameObject.SetActive(false);
+			}
+			return row;
+		}
+		CombatLine defended = Row(false), attacked = Row(true);
+		EngineLoop.Frame();
+		Assert.Equal(("bob", "(lvl 7)", "Popup_CombatLine_Lose", Color.red, "-120", "-30", "3h ago"), (defended.playerAttacker.text, defended.herolvl.text, defended.result.text, defended.result.color, defended.goldVal.text, defended.manaVal.text, defended.date.text));
+		Assert.Equal(new[] { true, true, false }, new[] { defended.star1, defended.star2, defended.star3 }.Select(s => s.gameObject.activeSelf));
+		Assert.Equal(new[] { "2 False", "3 True", "14 False" }, defended.rootGrid.transform.Cast<Transform>().Select(t => t.name + " " + t.Find("BoatImage/Cross").gameObject.activeSelf));
+		// The attacker's row shows his loot with the roulette's item (gold doubled).
+		Assert.Equal(("player1", "Popup_CombatLine_Win", "240", "30"), (attacked.playerAttacker.text, attacked.result.text, attacked.goldVal.text, attacked.manaVal.text));
+
+		Assert.True(defended.videoButton.activeSelf);
+		defended.viewVideo();
+		Assert.False(defended.videoButton.activeSelf);
+		defended.WasClosed();
+		Assert.True(defended.videoButton.activeSelf);
+
+		Player.instance.ships.RemoveAll(s => s.id == "g1");
+		defended.revenge();
+		EngineLoop.Frame();
+		Assert.Equal(("SelectOpponent", "u9", "c7"), (Application.loadedLevelName, GameManager.instance.opponentIdAsked, GameManager.instance.revengeCombatId));
 		Assert.Empty(Debug.errors);
 	}
 
