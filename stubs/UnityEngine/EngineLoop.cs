@@ -113,6 +113,7 @@ namespace UnityEngine
 			endOfFrame = null;
 			fixedTime = 0f;
 			Time.Reset();
+			Random.Reset();
 			Application.Reset();
 			Input.Reset();
 			WebServices.Services.Clear();

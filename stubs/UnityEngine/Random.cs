@@ -6,7 +6,13 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static readonly System.Random rng = new System.Random(12345);
+		const int seed = 12345;
+		static System.Random rng = new System.Random(seed);
+
+		internal static void Reset()
+		{
+			rng = new System.Random(seed);
+		}
 
 		// 0..1, both ends included.
 		public static float value

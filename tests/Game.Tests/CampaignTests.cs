@@ -38,7 +38,7 @@ public class CampaignTests : Scene
 		Scenes.Game();
 		EngineLoop.Frames(12);
 		Dialogs();
-		SocialTests.Tips();
+		BuildTips();
 	}
 
 	static DatabaseObject Level(string id, int level) {
@@ -54,12 +54,6 @@ public class CampaignTests : Scene
 		GameObject dialog = EngineLoop.Prefab("NPCDialogPopup");
 		Fleet.Child(dialog, "Line").AddComponent<Text>();
 		GUIManager.instance.uiElements.Add(dialog);
-	}
-
-	static T Prefab<T>(string name) where T : Component {
-		T panel = Scenes.Panel<T>(name, true);
-		GUIManager.instance.uiElements.Add(panel.gameObject);
-		return panel;
 	}
 
 	static T Shown<T>(string name) where T : Component {

@@ -26,34 +26,13 @@ public class EconomyTests : Scene
 		EngineLoop.Frames(12);
 		GUIManager.instance.uiRoot = new GameObject("UIRoot").transform;
 		GUIManager.instance.uiElements.Add(EngineLoop.Prefab("ShopDiamondPopup"));
-		IslandTests.Tips();
-	}
-
-	// A popup's prefab, as GUIManager's list holds it.
-	static T Prefab<T>(string name) where T : Component {
-		T prefab = Scenes.Panel<T>(name, true);
-		GUIManager.instance.uiElements.Add(prefab.gameObject);
-		return prefab;
+		BuildTips();
 	}
 
 	static T Open<T>(string name) where T : Component {
 		T popup = GUIManager.instance.displayUIElement(name).GetComponent<T>();
 		EngineLoop.Frame();
 		return popup;
-	}
-
-	static List<Message> Sent {
-		get { return ServerManager.instance.pioconnection.Sent; }
-	}
-
-	static string Last(string type) {
-		Message m = Sent.Last(s => s.Type == type);
-		return string.Join(",", Enumerable.Range(0, m.Count).Select(i => m.GetString(i)));
-	}
-
-	static void Deliver(string type, params object[] args) {
-		ServerManager.instance.pioconnection.Deliver(type, args);
-		EngineLoop.Frame();
 	}
 
 	// Job 3: each popup shows its price from Player's rules, and sends its purchase.

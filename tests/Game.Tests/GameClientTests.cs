@@ -117,30 +117,11 @@ public class GameClientTests : Scene
 		Assert.Empty(gui.currentElements);
 	}
 
-	// The tip popups as the scene held them: a prefab of each type, a layout and an animator.
-	static void BuildTips(TipPopupManager tips) {
-		foreach (TipPopupManager.TypeTip type in new[] { TipPopupManager.TypeTip.NOTIFICATION, TipPopupManager.TypeTip.HELP }) {
-			TipPopup prefab = Scenes.Panel<TipPopup>("Tip" + type, true);
-			prefab.type = type;
-			Transform layout = new GameObject("Layout" + type).transform;
-			layout.SetParent(tips.transform);
-			if (type == TipPopupManager.TypeTip.NOTIFICATION) {
-				tips.tipNotifObject = prefab.gameObject;
-				tips.layoutNotif = layout;
-				tips.animatorNotif = layout.gameObject.AddComponent<Animator>();
-			} else {
-				tips.tipHelpObject = prefab.gameObject;
-				tips.layoutHelp = layout;
-				tips.animatorHelp = layout.gameObject.AddComponent<Animator>();
-			}
-		}
-		tips.timeBeforeCloseNotif = 3f;
-	}
-
 	[Fact]
 	public void TipsShowTheirTextsReplaceEachOtherAndClose() {
 		TipPopupManager tips = TipPopupManager.instance;
-		BuildTips(tips);
+		BuildTips();
+		tips.timeBeforeCloseNotif = 3f;
 		tips.callTip(TipPopupManager.TypeTip.NOTIFICATION, "NewWorker");
 		TipPopup notif = tips.layoutNotif.GetChild(0).GetComponent<TipPopup>();
 		Assert.Equal(("Tips_NewWorker_Title", "iconkoalu"), (notif.title.text, notif.cover.sprite.name));
@@ -247,7 +228,8 @@ public class GameClientTests : Scene
 	[Fact]
 	public void QueuedTipsAndLatePopupsShowOnTheIslandsNextLoad() {
 		TipPopupManager tips = TipPopupManager.instance;
-		BuildTips(tips);
+		BuildTips();
+		tips.timeBeforeCloseNotif = 3f;
 		GUIManager.instance.uiElements.Add(EngineLoop.Prefab("MarchandPopup"));
 		tips.callHelpTipLater(TipPopupManager.TypeTip.HELP, "NewWorker");
 		tips.addCustomNotifToQueue(new CustomTip("icongold", "Gold", "Gold gathered"));

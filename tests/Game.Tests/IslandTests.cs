@@ -27,32 +27,7 @@ public class IslandTests : Scene
 		goldMine = Building("goldMine", Affectable.taskType.GatherGold);
 		EngineLoop.Frames(12);
 		GUIManager.instance.uiRoot = new GameObject("UIRoot").transform;
-		Tips();
-	}
-
-	// The tip popups as the scene holds them: a prefab of each type, with its layout.
-	public static void Tips() {
-		TipPopupManager tips = TipPopupManager.instance;
-		foreach (TipPopupManager.TypeTip type in new[] { TipPopupManager.TypeTip.NOTIFICATION, TipPopupManager.TypeTip.HELP, TipPopupManager.TypeTip.SUCCESS }) {
-			TipPopup prefab = Scenes.Panel<TipPopup>("Tip" + type, true);
-			prefab.type = type;
-			Transform layout = new GameObject("Layout" + type).transform;
-			layout.SetParent(tips.transform);
-			if (type == TipPopupManager.TypeTip.NOTIFICATION) {
-				tips.tipNotifObject = prefab.gameObject;
-				tips.layoutNotif = layout;
-				tips.animatorNotif = layout.gameObject.AddComponent<Animator>();
-			} else if (type == TipPopupManager.TypeTip.HELP) {
-				tips.tipHelpObject = prefab.gameObject;
-				tips.layoutHelp = layout;
-				tips.animatorHelp = layout.gameObject.AddComponent<Animator>();
-			} else {
-				prefab.gameObject.AddComponent<Animation>();
-				prefab.gameObject.AddComponent<SuccessPopupPanelAnim>().sound.Add(EngineLoop.Prefab("success"));
-				tips.tipSuccessObject = prefab.gameObject;
-				tips.layoutSuccess = layout;
-			}
-		}
+		BuildTips();
 	}
 
 	static DatabaseArray Floats(params float[] values) {
@@ -92,32 +67,6 @@ public class IslandTests : Scene
 		BuildingsManager.instance.affectables.Add(building);
 		BuildingsManager.instance.controllers.Add(controller);
 		return building;
-	}
-
-	// A popup's prefab, as GUIManager's list holds it; its sliders have their handles.
-	static T Prefab<T>(string name) where T : Component {
-		T prefab = Scenes.Panel<T>(name, true);
-		foreach (Slider slider in prefab.GetComponentsInChildren<Slider>(true)) {
-			GameObject handle = new GameObject("Handle");
-			handle.transform.SetParent(slider.transform);
-			slider.handleRect = (RectTransform)handle.transform;
-		}
-		GUIManager.instance.uiElements.Add(prefab.gameObject);
-		return prefab;
-	}
-
-	static List<Message> Sent {
-		get { return ServerManager.instance.pioconnection.Sent; }
-	}
-
-	static string Last(string type) {
-		Message m = Sent.Last(s => s.Type == type);
-		return string.Join(",", Enumerable.Range(0, m.Count).Select(i => m.GetString(i)));
-	}
-
-	static void Deliver(string type, params object[] args) {
-		ServerManager.instance.pioconnection.Deliver(type, args);
-		EngineLoop.Frame();
 	}
 
 	// Job 1: the energy routine turns the mine's worker's work into gold until the stock and the

@@ -64,7 +64,7 @@ public class MenuTests : Scene
 
 	[Fact]
 	public void OptionsSaveTheSoundLanguageQualityAndNotificationsAndShowTheChangelog() {
-		SocialTests.Tips();
+		BuildTips();
 		menuPopup menu = Options();
 		EngineLoop.Frame();
 		Assert.Equal(new[] { "Changelog_Title_0", "Changelog_Title_1" }, menu.ongletManager.getControlledObjetById("Changelog").contentRoot.GetComponentsInChildren<NewsBlock>().Select(n => n.title.text));
@@ -112,7 +112,7 @@ public class MenuTests : Scene
 
 	[Fact]
 	public void NamesFollowTheirRulesForSponsorsFriendsAndThePlayer() {
-		SocialTests.Tips();
+		BuildTips();
 		PlayerIO.SharedBigDB.Put("Users", "u3", new DatabaseObject().Set("userDisplayName", "dave"));
 		menuPopup menu = Options();
 		EngineLoop.Frame();

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using PlayerIOClient;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine stand-in is one static world: the tests run one at a time, each from a fresh start.
@@ -22,5 +26,59 @@ public abstract class Scene : IDisposable
 		go = new GameObject(name);
 		go.SetActive(false);
 		return go.AddComponent<T>();
+	}
+
+	// The tip popups as the game's scene holds them: a prefab of each type, with its layout.
+	protected static void BuildTips() {
+		TipPopupManager tips = TipPopupManager.instance;
+		foreach (TipPopupManager.TypeTip type in new[] { TipPopupManager.TypeTip.NOTIFICATION, TipPopupManager.TypeTip.HELP, TipPopupManager.TypeTip.SUCCESS }) {
+			TipPopup prefab = Scenes.Panel<TipPopup>("Tip" + type, true);
+			prefab.type = type;
+			Transform layout = new GameObject("Layout" + type).transform;
+			layout.SetParent(tips.transform);
+			if (type == TipPopupManager.TypeTip.NOTIFICATION) {
+				tips.tipNotifObject = prefab.gameObject;
+				tips.layoutNotif = layout;
+				tips.animatorNotif = layout.gameObject.AddComponent<Animator>();
+			} else if (type == TipPopupManager.TypeTip.HELP) {
+				tips.tipHelpObject = prefab.gameObject;
+				tips.layoutHelp = layout;
+				tips.animatorHelp = layout.gameObject.AddComponent<Animator>();
+			} else {
+				prefab.gameObject.AddComponent<Animation>();
+				prefab.gameObject.AddComponent<SuccessPopupPanelAnim>().sound.Add(EngineLoop.Prefab("success"));
+				tips.tipSuccessObject = prefab.gameObject;
+				tips.layoutSuccess = layout;
+			}
+		}
+	}
+
+	// A popup's prefab, as GUIManager's list holds it; its sliders have their handles.
+	protected static T Prefab<T>(string name) where T : Component {
+		T prefab = Scenes.Panel<T>(name, true);
+		foreach (Slider slider in prefab.GetComponentsInChildren<Slider>(true)) {
+			GameObject handle = new GameObject("Handle");
+			handle.transform.SetParent(slider.transform);
+			slider.handleRect = (RectTransform)handle.transform;
+		}
+		GUIManager.instance.uiElements.Add(prefab.gameObject);
+		return prefab;
+	}
+
+	// What the game client sent to its room.
+	protected static List<Message> Sent {
+		get { return ServerManager.instance.pioconnection.Sent; }
+	}
+
+	// The values of the last message of that type, joined by commas.
+	protected static string Last(string type) {
+		Message m = Sent.Last(s => s.Type == type);
+		return string.Join(",", Enumerable.Range(0, m.Count).Select(i => m.GetString(i)));
+	}
+
+	// A reply of the game's server, handled on the next frame.
+	protected static void Deliver(string type, params object[] args) {
+		ServerManager.instance.pioconnection.Deliver(type, args);
+		EngineLoop.Frame();
 	}
 }

@@ -35,21 +35,6 @@ public class SocialTests : Scene
 		GUIManager.instance.uiRoot = new GameObject("UIRoot").transform;
 	}
 
-	// The tip popups as the scene held them.
-	public static void Tips() {
-		TipPopupManager tips = TipPopupManager.instance;
-		foreach (TipPopupManager.TypeTip type in new[] { TipPopupManager.TypeTip.NOTIFICATION, TipPopupManager.TypeTip.HELP }) {
-			TipPopup prefab = Scenes.Panel<TipPopup>("Tip" + type, true);
-			prefab.type = type;
-			Transform layout = new GameObject("Layout" + type).transform;
-			if (type == TipPopupManager.TypeTip.NOTIFICATION) {
-				(tips.tipNotifObject, tips.layoutNotif, tips.animatorNotif) = (prefab.gameObject, layout, layout.gameObject.AddComponent<Animator>());
-			} else {
-				(tips.tipHelpObject, tips.layoutHelp, tips.animatorHelp) = (prefab.gameObject, layout, layout.gameObject.AddComponent<Animator>());
-			}
-		}
-	}
-
 	public static List<string> TipTitles(Transform layout) {
 		return layout.Cast<Transform>().Select(t => t.GetComponent<TipPopup>().title.text).ToList();
 	}
@@ -181,7 +166,7 @@ public class SocialTests : Scene
 
 	[Fact]
 	public void ChatShowsTheAllianceAndGeneralChatsAndSends() {
-		Tips();
+		BuildTips();
 		ChatUI chat = Chat();
 		EngineLoop.Frames(2);
 		Assert.Equal(new[] { "Be kind: insults are masked and can be reported." }, Rows(chat.chatGeneralParent));
@@ -282,7 +267,7 @@ public class SocialTests : Scene
 
 	[Fact]
 	public void TheAllianceCombatRowShowsTheLootAsksHelpOnceAndRevenges() {
-		Tips();
+		BuildTips();
 		Player.instance.allianceRevengeRatio = 0.5f;
 		Combat combat = LoadCombat(new DatabaseObject().Set("date", Now.AddHours(-3)).Set("attacker", "e1").Set("attackerName", "eve")
 			.Set("defenderName", "player1").Set("goldSteal", 2500f).Set("manaSteal", 10f)
@@ -412,7 +397,7 @@ public class SocialTests : Scene
 
 	[Fact]
 	public void AFactionIsChosenRankedAndLeftOutsideAnAlliance() {
-		Tips();
+		BuildTips();
 		FactionManager.instance.factionLogoNames = new[] { "none", "sun", "moon" };
 		FactionManager.instance.factionColors = new[] { Color.white, Color.yellow, Color.blue };
 		PlayerIO.SharedBigDB.Put("Factions", "0", new DatabaseObject().Set("factionId", 0).Set("playerCount", 50));
