@@ -10,11 +10,7 @@ using Xunit;
 public class BattleTests : Scene
 {
 	public BattleTests() {
-		PlayerIO.SharedBigDB = new BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
-		Scenes.Game();
-		EngineLoop.Frames(12);
+		StartGame();
 	}
 
 	[Fact]
@@ -52,11 +48,7 @@ public abstract class StillBattle : Scene
 	protected readonly CombatComponent king, gunner, enemy;
 
 	protected StillBattle() {
-		PlayerIO.SharedBigDB = new BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
-		Scenes.Game();
-		EngineLoop.Frames(12);
+		StartGame();
 		fleet = new Fleet();
 		fleet.Level(1, "ATTACK", Fleet.Enemy("e1", "gunner", 0, 400));
 		fleet.Grid(("h0", 4), ("g1", 3));
@@ -244,11 +236,7 @@ public class BattleAITests : Scene
 	readonly Fleet fleet;
 
 	public BattleAITests() {
-		PlayerIO.SharedBigDB = new BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
-		Scenes.Game();
-		EngineLoop.Frames(12);
+		StartGame();
 		fleet = new Fleet();
 	}
 
@@ -330,11 +318,7 @@ public class BattleSpawnTests : Scene
 	readonly Fleet fleet;
 
 	public BattleSpawnTests() {
-		PlayerIO.SharedBigDB = new BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
-		Scenes.Game();
-		EngineLoop.Frames(12);
+		StartGame();
 		fleet = new Fleet();
 	}
 

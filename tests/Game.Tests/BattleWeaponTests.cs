@@ -11,11 +11,7 @@ public class BattleWeaponTests : Scene
 	readonly Fleet fleet;
 
 	public BattleWeaponTests() {
-		PlayerIO.SharedBigDB = new PlayerIOClient.BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
-		Scenes.Game();
-		EngineLoop.Frames(12);
+		StartGame();
 		fleet = new Fleet();
 	}
 

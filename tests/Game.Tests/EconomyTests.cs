@@ -12,9 +12,7 @@ using Xunit;
 public class EconomyTests : Scene
 {
 	public EconomyTests() {
-		PlayerIO.SharedBigDB = new BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
+		SeedGame();
 		// A gunner sunk an hour ago, and one lifeguard holding one buoy.
 		PlayerIO.SharedBigDB.Put("Boats", "player1", new DatabaseObject().Set("ships", new DatabaseArray()
 			.Add(new DatabaseObject().Set("id", "h0").Set("type", "hero").Set("level", 1).Set("position", 4))

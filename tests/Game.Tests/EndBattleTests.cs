@@ -11,9 +11,7 @@ public class EndBattleTests : Scene
 	readonly Fleet fleet;
 
 	public EndBattleTests() {
-		PlayerIO.SharedBigDB = new BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
+		SeedGame();
 		PlayerIO.SharedBigDB.Put("PlayerRankings", "player1", Ranking(120));
 		PlayerIO.SharedBigDB.Put("PlayerRankings", "u2", Ranking(130));
 		PlayerIO.SharedBigDB.Put("PlayerRankings", "u3", Ranking(100));

@@ -11,9 +11,7 @@ public class GameClientTests : Scene
 	readonly List<string> fired = new List<string>();
 
 	public GameClientTests() {
-		PlayerIO.SharedBigDB = new BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
+		SeedGame();
 		Scenes.Game();
 		Events.instance.IslandReadyEvent += () => fired.Add("island");
 		Events.instance.BoatsReadyEvent += () => fired.Add("boats");

@@ -14,9 +14,7 @@ public class IslandTests : Scene
 	readonly Affectable goldMine;
 
 	public IslandTests() {
-		PlayerIO.SharedBigDB = new BigDB();
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
+		SeedGame();
 		// A research of the town hall and the harbour's first boat.
 		PlayerIO.SharedBigDB.Put("Researches", "backpack", new DatabaseObject().Set("id", "backpack").Set("building", "townHall").Set("type", "research")
 			.Set("buildingLevel", 1).Set("price", new DatabaseObject().Set("gold", Floats(100f, 300f)).Set("mana", Floats(50f, 100f)).Set("energy", Floats(600f, 1200f))));

@@ -28,6 +28,21 @@ public abstract class Scene : IDisposable
 		return go.AddComponent<T>();
 	}
 
+	// The game client's backend: a fresh BigDB holding the host's player, and the levels.
+	protected static void SeedGame() {
+		PlayerIO.SharedBigDB = new BigDB();
+		Scenes.RegisterLevels();
+		Scenes.SeedPlayer(PlayerIO.SharedBigDB, "player1", "secret");
+	}
+
+	// The game client started on that backend as its first scene starts it: signed in, the
+	// player's data loaded and the island open.
+	protected static void StartGame() {
+		SeedGame();
+		Scenes.Game();
+		EngineLoop.Frames(12);
+	}
+
 	// The tip popups as the game's scene holds them: a prefab of each type, with its layout.
 	protected static void BuildTips() {
 		TipPopupManager tips = TipPopupManager.instance;
