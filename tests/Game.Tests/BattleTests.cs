@@ -40,6 +40,42 @@ public class BattleTests : Scene
 	}
 }
 
+// The boats' HUD on the island: it scales with the camera's zoom, and a sunk boat's countdown
+// abandons the boat when it runs out.
+public class BoatHudTests : Scene
+{
+	[Fact]
+	public void TheHudScalesWithTheZoomAndADeadBoatIsAbandonedWhenItsCountdownEnds() {
+		StartGame();
+		BuildTips();
+		CameraZooming zoom = new GameObject("Camera").AddComponent<CameraZooming>();
+		GameObject go;
+		RescaleWithZoom rescale = Build<RescaleWithZoom>("Hud", out go);
+		(rescale.zoom, rescale.maxZoom, rescale.minZoom, rescale.maxScale, rescale.minScale) = (zoom, 10f, 2f, 1.5f, 0.5f);
+		go.SetActive(true);
+		EngineLoop.Frames(2);
+		Assert.Equal(Vector3.one * 1.5f, go.transform.localScale);
+		Events.instance.FireZoomChangedEvent(-4f);
+		EngineLoop.Frame();
+		Assert.Equal(Vector3.one, go.transform.localScale);
+
+		ShipHUD hud = Scenes.Panel<ShipHUD>("ShipHUD");
+		hud.gameObject.AddComponent<HudSlave>();
+		EngineLoop.Frame();
+		hud.shipData = new GameObject("Boat").AddComponent<ShipData>();
+		hud.shipData.ship = Player.instance.ships[0];
+		var abandoned = new List<string>();
+		Events.instance.ShipAbandonedEvent += id => abandoned.Add(id);
+		hud.displayDeadInformation(true, 3.5);
+		EngineLoop.Seconds(2.5f);
+		Assert.Empty(abandoned);
+		Assert.True(hud.deadInformations.activeSelf);
+		EngineLoop.Seconds(1f);
+		Assert.Equal(new[] { "h0" }, abandoned);
+		Assert.Empty(Debug.errors);
+	}
+}
+
 // A started campaign battle where nothing moves: the player's king and gunner, and one enemy
 // gunner out of their reach.
 public abstract class StillBattle : Scene
