@@ -88,9 +88,9 @@ public class BuffInvisibility : Buff {
 		unitBoatLeurre.combatComponent.health = unitBoat.combatComponent.health;
 		// hpAtStart takes the real ship's current health, not its max health.
 		unitBoatLeurre.combatComponent.hpAtStart = unitBoat.combatComponent.health;
-		unitBoatLeurre.combatComponent.GetComponent<ShipData>().ship = target.boatUnit.GetComponent<ShipData>().ship;
+		unitBoatLeurre.GetComponent<ShipData>().ship = target.boatUnit.GetComponent<ShipData>().ship;
 
-		unitBoatLeurre.getLifebar().shipData = unitBoatLeurre.combatComponent.GetComponent<ShipData>();
+		unitBoatLeurre.getLifebar().shipData = unitBoatLeurre.GetComponent<ShipData>();
 		unitBoatLeurre.combatComponent.gameObject.layer = LayerMask.NameToLayer(unitLeurre.GetComponent<TeamLayerManager>().getCombatBoatLayer());
 		unitBoatLeurre.getLifebar().displayMark(unitBoat.GetComponent<ShipData>().currentPower);
 		unitBoatLeurre.getLifebar().changeLifebarColor(unitBoat.GetComponent<TeamLayerManager>().team);

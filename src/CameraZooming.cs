@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The zoom of the island camera: a value between minZoom (closest) and maxZoom (farthest), moved by
+/// The zoom of a level's camera: a value between minZoom (closest) and maxZoom (farthest), moved by
 /// the hub's zoom events. ZoomChanged moves it at once; ZoomSmoothChanged moves its target and the
-/// zoom eases there. The HUD reads it (RescaleWithZoom) to size itself.
+/// zoom eases there. The player's wheel fires ZoomSmoothChanged, one unit a notch; a pinch fires
+/// ZoomChanged and follows the fingers. The HUD reads it (RescaleWithZoom) to size itself.
 /// </summary>
 public class CameraZooming : MonoBehaviour
 {
@@ -12,6 +13,8 @@ public class CameraZooming : MonoBehaviour
 	public float currentZoom = 10f;
 	// Share of the way to the target covered each second in a smooth zoom.
 	public float smoothSpeed = 5f;
+	// Zoom units for each pixel that a pinch opens or closes.
+	public float pinchSpeed = 0.01f;
 
 	private float targetZoom;
 
@@ -31,6 +34,16 @@ public class CameraZooming : MonoBehaviour
 	}
 
 	void Update() {
+		// Scrolling up or spreading the fingers brings the camera closer.
+		if (Input.mouseScrollDelta.y != 0f) {
+			Events.instance.FireZoomSmoothChangedEvent(-Input.mouseScrollDelta.y);
+		}
+		if (Input.touchCount == 2) {
+			Touch a = Input.GetTouch(0);
+			Touch b = Input.GetTouch(1);
+			float before = ((a.position - a.deltaPosition) - (b.position - b.deltaPosition)).magnitude;
+			Events.instance.FireZoomChangedEvent(-((a.position - b.position).magnitude - before) * pinchSpeed);
+		}
 		if (currentZoom != targetZoom) {
 			currentZoom = Mathf.Lerp(currentZoom, targetZoom, Mathf.Clamp01(Time.deltaTime * smoothSpeed));
 			// Snaps once close enough, so the zoom settles and the HUD stops rescaling.

@@ -112,6 +112,7 @@ public static class Scenes
 			Root<KoaluManager>("KoaluManager");
 			Root<EnvironnementManager>("EnvironnementManager");
 			Root<WaveDisplayMaster>("WaveDisplayMaster");
+			Root<Camera>("Main Camera").gameObject.AddComponent<CameraZooming>();
 		});
 		Level("SelectOpponent", () => { });
 		Level("SelectMission", () => { });
@@ -174,6 +175,8 @@ public static class Scenes
 		hud.SetActive(false);
 		HUDManager hudManager = hud.AddComponent<HUDManager>();
 		hudManager.canvasGroup = hud.AddComponent<CanvasGroup>();
+		// The camera's zoom, which the boats' HUD follows.
+		hudManager.gameZoom = Root<Camera>("Main Camera").gameObject.AddComponent<CameraZooming>();
 		hudManager.rootFollowing = (RectTransform)hud.transform;
 		hudManager.HUDRoot = new GameObject("HUDRoot").transform;
 		hudManager.HUDRoot.SetParent(hud.transform);

@@ -113,8 +113,6 @@ public class BattleBuffTests : StillBattle
 		sink.bomb.AddComponent<Rigidbody>();
 		sink.velocity = 10f;
 		sink.sinkSplash = EngineLoop.Prefab("Splash");
-		// The decoy's hit collider carries its ship too, as BuffInvisibility reads it there.
-		decoy.GetComponent<BoatUnit>().combatComponent.gameObject.AddComponent<ShipData>();
 		GameObject effect = EngineLoop.Prefab("Smoke");
 		GameObject invisibility = Fleet.Buff<BuffInvisibility>("Invisibility", 40, 2f, b => {
 			b.leurre = decoy;

@@ -40,25 +40,13 @@ public class BattleTests : Scene
 	}
 }
 
-// The boats' HUD on the island: it scales with the camera's zoom, and a sunk boat's countdown
-// abandons the boat when it runs out.
+// The boats' HUD on the island: a sunk boat's countdown abandons the boat when it runs out.
 public class BoatHudTests : Scene
 {
 	[Fact]
-	public void TheHudScalesWithTheZoomAndADeadBoatIsAbandonedWhenItsCountdownEnds() {
+	public void ADeadBoatIsAbandonedWhenItsCountdownEnds() {
 		StartGame();
 		BuildTips();
-		CameraZooming zoom = new GameObject("Camera").AddComponent<CameraZooming>();
-		GameObject go;
-		RescaleWithZoom rescale = Build<RescaleWithZoom>("Hud", out go);
-		(rescale.zoom, rescale.maxZoom, rescale.minZoom, rescale.maxScale, rescale.minScale) = (zoom, 10f, 2f, 1.5f, 0.5f);
-		go.SetActive(true);
-		EngineLoop.Frames(2);
-		Assert.Equal(Vector3.one * 1.5f, go.transform.localScale);
-		Events.instance.FireZoomChangedEvent(-4f);
-		EngineLoop.Frame();
-		Assert.Equal(Vector3.one, go.transform.localScale);
-
 		ShipHUD hud = Scenes.Panel<ShipHUD>("ShipHUD");
 		hud.gameObject.AddComponent<HudSlave>();
 		EngineLoop.Frame();
@@ -475,6 +463,19 @@ public class BattleHudTests : StillBattle
 	}
 
 	[Fact]
+	public void TheBoatsHudScalesWithTheZoomThatTheWheelAndAPinchMove() {
+		Transform hud = gunner.boatUnit.getLifebar().transform;
+		Assert.Equal(Vector3.one, hud.localScale);
+		// Four notches up ease the zoom from 10 to 6; fingers spread by 100 pixels bring it to 5.
+		Input.Scroll(4f);
+		EngineLoop.Seconds(2f);
+		Assert.Equal(0.75f, hud.localScale.x, 3);
+		Input.Touch(new Touch { position = new Vector2(0f, 0f) }, new Touch { position = new Vector2(300f, 0f), deltaPosition = new Vector2(100f, 0f) });
+		EngineLoop.Frames(2);
+		Assert.Equal(0.6875f, hud.localScale.x, 3);
+	}
+
+	[Fact]
 	public void TheWakeDropsItsPiecesAndTheRouletteReelsStopOneAfterTheOther() {
 		GameObject piece = EngineLoop.Prefab("Vague");
 		piece.AddComponent<VagueMover>().texture = piece.AddComponent<MeshRenderer>();
@@ -622,6 +623,8 @@ public class Fleet
 		GameObject go = hud.gameObject;
 		go.AddComponent<HudSlave>();
 		go.AddComponent<CanvasGroup>();
+		RescaleWithZoom rescale = go.AddComponent<RescaleWithZoom>();
+		(rescale.maxZoom, rescale.minZoom, rescale.maxScale, rescale.minScale) = (10f, 2f, 1f, 0.5f);
 		foreach (GameObject panel in new[] { hud.informations, hud.lifePanel }) {
 			Child(panel, "King");
 			Child(panel, "Ship");
