@@ -135,6 +135,13 @@ public class BattleBoatsManager : MonoBehaviour
 			gameMode.mode = mode;
 		}
 
+		// The sides' research levels: the campaign level's for the enemy (none in another battle), and
+		// a PREBUILD level's own for the player's side (else his own researches).
+		bool campaign = level != null && !intro;
+		ResearchesEffectManager.instance.enemyResearches = campaign ? levelResearches(creator.getResearchLevelForCurrentLevel()) : new List<Research>();
+		int playerLevel = campaign ? creator.getPlayerResearchForCurrentLevel() : -1;
+		ResearchesEffectManager.instance.playerResearches = playerLevel >= 0 ? levelResearches(playerLevel) : null;
+
 		if (level != null) {
 			creator.instantiateCampaignEnemyBoats(levelNumber, bossOf(level));
 		} else if (creator.bot != null && creator.bot.boats != null) {
@@ -170,6 +177,18 @@ public class BattleBoatsManager : MonoBehaviour
 		timeStart = Time.time;
 		battleStarted = true;
 		Events.instance.FireBattleStartEvent();
+	}
+
+	/// <summary>
+	/// The researches at a campaign research level: from the scene's CampainResearchGenerator table
+	/// when it has that level, else each of the player's researches at that level.
+	/// </summary>
+	private static List<Research> levelResearches(int researchLevel)
+	{
+		CampainResearchGenerator generator = FindObjectOfType<CampainResearchGenerator>();
+		List<Research> researches = generator != null ? generator.getResearchForLevel(researchLevel) : null;
+		return researches ?? Player.instance.researches.Where(r => r.type == Research.researchType.research.ToString())
+			.Select(r => new Research(r.id, researchLevel, r.type, 0)).ToList();
 	}
 
 	/// <summary>

@@ -89,8 +89,10 @@ public class ResearchesEffectManager : MonoBehaviour
 	public List<ResearchEffect> researchEffects = new List<ResearchEffect>();
 	public List<PassiveBuff> passiveBuffs = new List<PassiveBuff>();
 	// The opposing side's research levels in this battle (the rival's, or the campaign level's).
-	// The player's side uses the player's own researches.
+	// The player's side uses the player's own researches, or playerResearches when set.
 	public List<Research> enemyResearches = new List<Research>();
+	// The player's side's research levels in a PREBUILD level (the level's own); null: his own.
+	public List<Research> playerResearches;
 
 	// Kept across scenes: the island's menus and the battles both read it.
 	void Awake()
@@ -163,13 +165,13 @@ public class ResearchesEffectManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A side's research: the player's own for Friendly, enemyResearches for Enemy. With learnedOnly,
-	/// null unless its level is above 0.
+	/// A side's research: the player's own for Friendly (playerResearches when set), enemyResearches
+	/// for Enemy. With learnedOnly, null unless its level is above 0.
 	/// </summary>
 	public Research getResearch(Researches research, TeamLayerManager.Hostility team, bool learnedOnly)
 	{
 		string id = research.ToString();
-		Research found = team == TeamLayerManager.Hostility.Friendly ? Player.instance.getResearch(id) : enemyResearches.Find(r => r.id == id);
+		Research found = team == TeamLayerManager.Hostility.Friendly ? (playerResearches != null ? playerResearches.Find(r => r.id == id) : Player.instance.getResearch(id)) : enemyResearches.Find(r => r.id == id);
 		if (learnedOnly && (found == null || found.researchLevel <= 0))
 			return null;
 		return found;

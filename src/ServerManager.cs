@@ -247,6 +247,8 @@ public class ServerManager : MonoBehaviour
 					return;
 				}
 				pioclient.BigDB.LoadRange("Researches", "id", null, "aaaaaaaa", "zzzzzzz", 1000, researchReferences => {
+					// The same rows hold the researches' effects, which the battles read.
+					ResearchesEffectManager.instance.researchEffects = new List<DatabaseObject>(researchReferences).ConvertAll(row => new ResearchesEffectManager.ResearchEffect(row));
 					pioclient.BigDB.Load("Islands", userId, island => {
 						if (island == null) {
 							Debug.LogError("error loading player island");
