@@ -26,7 +26,7 @@ public class BuffCapacityLocked : Buff {
 			// A stun on the hero lasts a fixed 1 s, overriding the configured length.
 			buffLenght = 1f;
 			SpellManager.instance.stunHero(newTarget.team);
-			if(newTarget.team == TeamLayerManager.Hostility.Friendly) {
+			if(newTarget.team == TeamLayerManager.Hostility.TeamFoe) {
 				BattleUI.instance.activePassiveFeedback("iconcancel", buffLenght, true);
 			}
 		}

@@ -139,7 +139,7 @@ public class CSVBDDParser : MonoBehaviour
         {
             foreach (var peasant in UI.peasants)
             {
-                this.addCSVLine(UI.userId, peasant.id, peasant.energy, peasant.bonusEnergy, peasant.affectation, peasant.lastAffectation);
+                this.addCSVLine(UI.userId, peasant.id, peasant.energy, peasant.energyBonus, peasant.affectation, peasant.lastAffectation);
             }
         }
         this.closeFile();

@@ -94,7 +94,8 @@ public class CombatComponent : MonoBehaviour {
 		if(BattleBoatsManager.instance.isTutorial)
 			type = Ship.ShipType.lazer;
 
-		researchesTriggers = new ReserchesTriggers(team);
+		researchesTriggers = new ReserchesTriggers();
+		researchesTriggers.team = team;
 
 		// A hpAtStart of zero or less means the ship starts at full health.
 		if (hpAtStart <= 0)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The level frame of a boat in the NGUI menus: one decoration per level tier, and only the tier
-/// the level has reached is shown (as DecorationController46 does in the uGUI menus).
+/// the level has reached is shown (DecorationController46 is the uGUI menus' one).
 /// </summary>
 public class DecorationController : MonoBehaviour
 {
@@ -10,6 +10,10 @@ public class DecorationController : MonoBehaviour
 	// Lowest level of each decoration's tier, in rising order (same length as decorations).
 	public int[] minLevels = new int[0];
 
+	/// <summary>
+	/// Shows the decoration of the highest tier whose minimum the level reaches; below the first
+	/// tier none is shown. With tiers {1, 10, 20}, level 12 shows the second one.
+	/// </summary>
 	public void updateDecoration(int level)
 	{
 		int shown = -1;

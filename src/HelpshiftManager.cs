@@ -1,14 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The player support SDK (Helpshift): the options menu opens its FAQ. The SDK is not here, so each
-/// request is counted and logged.
+/// The player support SDK (Helpshift): the options menu opens its FAQ.
 /// </summary>
 public class HelpshiftManager : MonoBehaviour
 {
 	public static HelpshiftManager instance;
-
-	public int faqRequests;
 
 	void Awake()
 	{
@@ -20,7 +17,6 @@ public class HelpshiftManager : MonoBehaviour
 
 	public void showFAQ()
 	{
-		faqRequests++;
-		Debug.Log("Helpshift: FAQ requested");
+		Helpshift.showFAQs();
 	}
 }

@@ -56,7 +56,7 @@ public class KoaluUnit : MonoBehaviour
 	public void init(Peasant peasant) {
 		id = peasant.id;
 		energy = peasant.energy;
-		bonusEnergy = peasant.bonusEnergy;
+		bonusEnergy = peasant.energyBonus;
 	}
 
 	public float getCurrentEnergy() {

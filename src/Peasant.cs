@@ -11,7 +11,7 @@ public class Peasant
 	public string name;
 	public float energy;
 	// Extra energy, as a fraction of the maximum energy.
-	public float bonusEnergy;
+	public float energyBonus;
 	// Id of the building the worker is assigned to; empty when idle.
 	public string affectation;
 	// When the worker was last assigned.
@@ -22,7 +22,7 @@ public class Peasant
 		id = dbo.GetString("id", dbo.Key);
 		name = dbo.GetString("name", string.Empty);
 		energy = dbo.GetFloat("energy", 0f);
-		bonusEnergy = dbo.GetFloat("bonusEnergy", 0f);
+		energyBonus = dbo.GetFloat("bonusEnergy", 0f);
 		affectation = dbo.GetString("affectation", string.Empty);
 		lastAffectation = dbo.GetDateTime("lastAffectation", DateTime.MinValue);
 	}

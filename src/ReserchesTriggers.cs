@@ -8,13 +8,8 @@ public class ReserchesTriggers
 {
 	// Set while the boat is silenced (CombatComponent.lockCapacities): no research fires.
 	public bool blocked;
-	// The side whose research levels the boat uses.
+	// The side whose research levels the boat uses (its CombatComponent's team).
 	public TeamLayerManager.Hostility team;
-
-	public ReserchesTriggers(TeamLayerManager.Hostility team = TeamLayerManager.Hostility.Friendly)
-	{
-		this.team = team;
-	}
 
 	/// <summary>
 	/// Rolls the research's chance, in percent, at the side's level: the variable "chance" followed

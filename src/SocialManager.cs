@@ -4,9 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The player's social state: the friend's island being visited, the Facebook profile and the
-/// platform sign-in (Google Play / Game Center), the friends. The platform's calls record what was
-/// asked and report the player as not logged in, unless the platform's local user
-/// (Social.localUser) is already authenticated.
+/// platform sign-in (Google Play / Game Center), the friends.
 /// </summary>
 public class SocialManager : MonoBehaviour
 {
@@ -43,11 +41,6 @@ public class SocialManager : MonoBehaviour
 	// Platform sign-in
 	public bool googlePlayGamesInit;
 	public bool gameCenterInit;
-
-	// What was asked of the services that are not here
-	public bool facebookLoginAsked;
-	public bool googlePlayLoginAsked;
-	public bool achievementsAsked;
 
 	void Awake()
 	{
@@ -114,7 +107,6 @@ public class SocialManager : MonoBehaviour
 	/// </summary>
 	public void facebookInitAndLogin()
 	{
-		facebookLoginAsked = true;
 		loggingFailed = false;
 		FB.Login(success => {
 			isLoggedOnFacebook = success;
@@ -194,14 +186,12 @@ public class SocialManager : MonoBehaviour
 
 	public void loginGooglePlayServices()
 	{
-		// Signed in only when the platform already says the local user is authenticated.
-		googlePlayLoginAsked = true;
-		googlePlayGamesInit = Social.localUser.authenticated;
+		Social.localUser.Authenticate(success => googlePlayGamesInit = success);
 	}
 
 	public void showAchievements()
 	{
-		achievementsAsked = true;
+		Social.ShowAchievementsUI();
 	}
 
 	/// <summary>

@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 public class TeamLayerManager : MonoBehaviour
 {
-	// Friendly is the player's side, team 0.
-	public enum Hostility { Friendly, Enemy }
+	// Friendly is the player's side, team 0. TeamFoe is another name of Enemy.
+	public enum Hostility { Friendly, Enemy, TeamFoe = Enemy }
 
 	public Hostility team;
 

@@ -32,32 +32,18 @@ public static class TimeFormatter
 	/// </summary>
 	public static string formatTimeTruncatedResearch(double seconds, bool showDays, bool showHours, bool showMinutes, bool showSeconds)
 	{
-		long rest = seconds > 0 ? (long)Math.Floor(seconds) : 0;
-		long[] unitSeconds = { 86400, 3600, 60, 1 };
-		string[] unitNames = { "d", "h", "m", "s" };
-		bool[] shown = { showDays, showHours, showMinutes, showSeconds };
-
-		List<long> values = new List<long>();
-		List<string> names = new List<string>();
-		for (int i = 0; i < unitSeconds.Length; i++) {
-			if (!shown[i]) {
-				continue;
-			}
-			values.Add(rest / unitSeconds[i]);
-			names.Add(unitNames[i]);
-			rest %= unitSeconds[i];
-		}
+		List<int> units;
+		List<long> values = splitUnits(seconds, new[] { showDays, showHours, showMinutes, showSeconds }, out units);
 		if (values.Count == 0) {
 			return string.Empty;
 		}
-
 		int first = values.FindIndex(v => v > 0);
 		if (first < 0) {
-			return "0" + names[names.Count - 1];
+			return "0" + shortUnitNames[units[units.Count - 1]];
 		}
-		string res = values[first] + names[first];
+		string res = values[first] + shortUnitNames[units[first]];
 		if (first + 1 < values.Count && values[first + 1] > 0) {
-			res += " " + values[first + 1] + names[first + 1];
+			res += " " + values[first + 1] + shortUnitNames[units[first + 1]];
 		}
 		return res;
 	}

@@ -16,7 +16,6 @@ namespace PlayerIOClient
 	public class BigDB
 	{
 		readonly Dictionary<string, Dictionary<string, DatabaseObject>> tables = new Dictionary<string, Dictionary<string, DatabaseObject>>(StringComparer.Ordinal);
-		int keyCounter;
 
 		public BigDB()
 		{
@@ -84,23 +83,6 @@ namespace PlayerIOClient
 			}, successCallback, errorCallback);
 		}
 
-		public void LoadOrCreate(string table, string key, Callback<DatabaseObject> successCallback)
-		{
-			LoadOrCreate(table, key, successCallback, null);
-		}
-
-		/// <summary>Calls back with a copy of the object, first storing an empty one under key when there is none.</summary>
-		public void LoadOrCreate(string table, string key, Callback<DatabaseObject> successCallback, Callback<PlayerIOError> errorCallback)
-		{
-			Run(() =>
-			{
-				CheckTable(table);
-				CheckKey(key);
-				DatabaseObject stored = Find(table, key) ?? Store(table, key, new DatabaseObject());
-				return CopyOf(stored);
-			}, successCallback, errorCallback);
-		}
-
 		// ---- Index loads ----
 
 		public void LoadSingle(string table, string index, object[] indexValue, Callback<DatabaseObject> successCallback)
@@ -164,30 +146,6 @@ namespace PlayerIOClient
 		}
 
 		// ---- Writes ----
-
-		public void CreateObject(string table, string key, DatabaseObject obj, Callback<DatabaseObject> successCallback)
-		{
-			CreateObject(table, key, obj, successCallback, null);
-		}
-
-		/// <summary>
-		/// Stores a copy of obj (an empty object when null) under key and calls back with a copy of the
-		/// stored object. A null key makes a new key; an existing key is an error.
-		/// </summary>
-		public void CreateObject(string table, string key, DatabaseObject obj, Callback<DatabaseObject> successCallback, Callback<PlayerIOError> errorCallback)
-		{
-			DatabaseObject snapshot = obj == null ? new DatabaseObject() : obj.Copy(false);
-			Run(() =>
-			{
-				CheckTable(table);
-				string newKey = key ?? NewKey(table);
-				if (Find(table, newKey) != null)
-				{
-					throw new PlayerIOError(ErrorCode.GeneralError, "An object with key " + newKey + " already exists in table " + table);
-				}
-				return CopyOf(Store(table, newKey, snapshot));
-			}, successCallback, errorCallback);
-		}
 
 		public void DeleteKeys(string table, string[] keys, Callback successCallback)
 		{
@@ -331,18 +289,6 @@ namespace PlayerIOClient
 		static DatabaseObject CopyOf(DatabaseObject stored)
 		{
 			return stored == null ? null : stored.Copy(true);
-		}
-
-		string NewKey(string table)
-		{
-			string key;
-			do
-			{
-				keyCounter++;
-				key = "key" + keyCounter;
-			}
-			while (Find(table, key) != null);
-			return key;
 		}
 
 		/// <summary>The objects of the table that have every index property, in the index's order (ties by key).</summary>

@@ -35,8 +35,6 @@ namespace PlayerIOClient
 
 		public string GetString(int index) { return Get<string>(index, false); }
 		public int GetInt(int index) { return Get<int>(index, false); }
-		public uint GetUInt(int index) { return Get<uint>(index, false); }
-		public long GetLong(int index) { return Get<long>(index, false); }
 		public float GetFloat(int index) { return Get<float>(index, false); }
 		public double GetDouble(int index) { return Get<double>(index, false); }
 		public bool GetBool(int index) { return Get<bool>(index, false); }

@@ -66,10 +66,6 @@ namespace PlayerIOClient
 		public string GetString(string propertyName, string defaultValue) { return Get(propertyName, defaultValue); }
 		public int GetInt(string propertyName) { return Get<int>(propertyName); }
 		public int GetInt(string propertyName, int defaultValue) { return Get(propertyName, defaultValue); }
-		public uint GetUInt(string propertyName) { return Get<uint>(propertyName); }
-		public uint GetUInt(string propertyName, uint defaultValue) { return Get(propertyName, defaultValue); }
-		public long GetLong(string propertyName) { return Get<long>(propertyName); }
-		public long GetLong(string propertyName, long defaultValue) { return Get(propertyName, defaultValue); }
 		public float GetFloat(string propertyName) { return Get<float>(propertyName); }
 		public float GetFloat(string propertyName, float defaultValue) { return Get(propertyName, defaultValue); }
 		public double GetDouble(string propertyName) { return Get<double>(propertyName); }
@@ -175,14 +171,14 @@ namespace PlayerIOClient
 
 		/// <summary>
 		/// Writes a copy of this object over the stored one, on a later frame, then calls back. Only an
-		/// object that came from BigDB (Load, LoadOrCreate, CreateObject...) can be saved; any other gives
+		/// object that came from BigDB (a load) can be saved; any other gives
 		/// the error callback, or a logged error when there is none.
 		/// </summary>
 		public void Save(Callback successCallback, Callback<PlayerIOError> errorCallback)
 		{
 			if (Owner == null || Key == null || Table == null)
 			{
-				BigDB.Fail(errorCallback, new PlayerIOError(ErrorCode.GeneralError, "This DatabaseObject did not come from BigDB, so it cannot be saved (use BigDB.CreateObject)"));
+				BigDB.Fail(errorCallback, new PlayerIOError(ErrorCode.GeneralError, "This DatabaseObject did not come from BigDB, so it cannot be saved"));
 				return;
 			}
 			Owner.SaveObject(this, successCallback, errorCallback);

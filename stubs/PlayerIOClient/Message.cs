@@ -57,7 +57,6 @@ namespace PlayerIOClient
 
 		public string GetString(uint index) { return GetString((int)index); }
 		public int GetInt(uint index) { return GetInt((int)index); }
-		public uint GetUInt(uint index) { return GetUInt((int)index); }
 		public long GetLong(uint index) { return GetLong((int)index); }
 		public float GetFloat(uint index) { return GetFloat((int)index); }
 		public double GetDouble(uint index) { return GetDouble((int)index); }
@@ -72,7 +71,6 @@ namespace PlayerIOClient
 		}
 
 		public int GetInt(int index) { return Read(index, "int", v => Convert.ToInt32(v, CultureInfo.InvariantCulture)); }
-		public uint GetUInt(int index) { return Read(index, "uint", v => Convert.ToUInt32(v, CultureInfo.InvariantCulture)); }
 		public long GetLong(int index) { return Read(index, "long", v => Convert.ToInt64(v, CultureInfo.InvariantCulture)); }
 		public float GetFloat(int index) { return Read(index, "float", v => Convert.ToSingle(v, CultureInfo.InvariantCulture)); }
 		public double GetDouble(int index) { return Read(index, "double", v => Convert.ToDouble(v, CultureInfo.InvariantCulture)); }

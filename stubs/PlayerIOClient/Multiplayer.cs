@@ -7,7 +7,6 @@ namespace PlayerIOClient
 {
 	/// <summary>
 	/// Joins rooms. Every join succeeds: the success callback gets a new Connection on a later frame.
-	/// Connections lists every connection handed out, oldest first, so a host or test can find them.
 	/// </summary>
 	public class Multiplayer
 	{
@@ -15,9 +14,6 @@ namespace PlayerIOClient
 
 		/// <summary>Held only: nothing connects anywhere.</summary>
 		public ServerEndpoint DevelopmentServer { get; set; }
-
-		/// <summary>The connections this Multiplayer made. Not part of the real SDK: for a host or test.</summary>
-		public List<Connection> Connections = new List<Connection>();
 
 		/// <summary>A null roomId makes a new room id ("room1", "room2", ... in order, so runs repeat).</summary>
 		public void CreateJoinRoom(string roomId, string roomType, bool visible, Dictionary<string, string> roomData, Dictionary<string, string> joinData, Callback<Connection> successCallback, Callback<PlayerIOError> errorCallback)
@@ -31,7 +27,6 @@ namespace PlayerIOClient
 			EngineLoop.Later(() =>
 			{
 				Connection connection = new Connection(id, roomType);
-				Connections.Add(connection);
 				if (successCallback != null)
 				{
 					successCallback(connection);

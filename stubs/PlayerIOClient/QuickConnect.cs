@@ -16,18 +16,18 @@ namespace PlayerIOClient
 
 		public void SimpleConnect(string gameId, string usernameOrEmail, string password, string[] playerInsightSegments, Callback<Client> successCallback, Callback<PlayerIOError> errorCallback)
 		{
-			Accept(gameId, usernameOrEmail, successCallback);
+			Accept(usernameOrEmail, successCallback);
 		}
 
 		/// <summary>Registration counterpart of SimpleConnect (for the game's ServerManager): accepted like a sign-in.</summary>
 		public void SimpleRegister(string gameId, string username, string password, string email, Callback<Client> successCallback, Callback<PlayerIORegistrationError> errorCallback)
 		{
-			Accept(gameId, username, successCallback);
+			Accept(username, successCallback);
 		}
 
-		static void Accept(string gameId, string userName, Callback<Client> successCallback)
+		static void Accept(string userName, Callback<Client> successCallback)
 		{
-			Client client = new Client(gameId, userName, PlayerIO.SharedBigDB);
+			Client client = new Client(userName, PlayerIO.SharedBigDB);
 			if (successCallback != null)
 			{
 				EngineLoop.Later(() => successCallback(client));

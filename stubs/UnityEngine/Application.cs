@@ -27,7 +27,6 @@ namespace UnityEngine
 			}
 			loadedLevelName = name;
 			loadedLevel = levels.FindIndex(l => l.Key == name);
-			Time.levelLoadTime = Time.time;
 			if (loadedLevel >= 0) {
 				levels[loadedLevel].Value();
 			}

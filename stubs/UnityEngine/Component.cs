@@ -15,15 +15,6 @@ namespace UnityEngine
 			set { gameObject.name = value; }
 		}
 
-		public string tag {
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
-		}
-
-		public bool CompareTag(string tag) {
-			return gameObject.CompareTag(tag);
-		}
-
 		public T GetComponent<T>() {
 			return gameObject.GetComponent<T>();
 		}

@@ -21,7 +21,6 @@ namespace UnityEngine
 		readonly Transform ownTransform;
 
 		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") {
 		}
@@ -165,10 +164,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public bool CompareTag(string tag) {
-			return this.tag == tag;
-		}
-
 		// The active object of that name, or of that path ("a/b") from a root.
 		public static GameObject Find(string name) {
 			string[] path = name.Split('/');
@@ -194,14 +189,6 @@ namespace UnityEngine
 				t = t.parent;
 			}
 			return true;
-		}
-
-		public static GameObject FindWithTag(string tag) {
-			return EngineLoop.Objects.FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag) {
-			return EngineLoop.Objects.Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
 		}
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {

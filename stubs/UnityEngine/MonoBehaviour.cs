@@ -21,10 +21,6 @@ namespace UnityEngine
 			public float repeatRate;
 		}
 
-		public static void print(object message) {
-			Debug.Log(message);
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			if (!gameObject.activeInHierarchy) {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");

@@ -25,10 +25,6 @@ namespace UnityEngine
 			velocity = Vector3.zero;
 		}
 
-		public float remainingDistance {
-			get { return hasPath ? Vector3.Distance(transform.position, destination) : 0f; }
-		}
-
 		internal void Move(float dt) {
 			if (!enabled || !hasPath) {
 				velocity = Vector3.zero;

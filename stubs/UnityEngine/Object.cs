@@ -155,7 +155,6 @@ namespace UnityEngine
 			var copy = new GameObject(source.name, false);
 			copy.activeState = source.activeSelf;
 			copy.layer = source.layer;
-			copy.tag = source.tag;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			Transform t = copy.transform;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.ParticleSystem (the Unity engine is not here): it holds its values and
-// shows nothing; Emit counts the particles asked for.
+// shows nothing, Emit included.
 namespace UnityEngine
 {
 	public class ParticleSystem : Component
@@ -7,7 +7,6 @@ namespace UnityEngine
 		public float emissionRate;
 		public bool enableEmission = true;
 		public float startSpeed = 5f;
-		public int emitted;
 		public bool isPlaying;
 
 		public void Play() {
@@ -19,7 +18,6 @@ namespace UnityEngine
 		}
 
 		public void Emit(int count) {
-			emitted += count;
 		}
 	}
 }

@@ -36,10 +36,6 @@ namespace UnityEngine
 			ignored[layer2, layer1] = ignore;
 		}
 
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) {
-			return ignored[layer1, layer2];
-		}
-
 		// The enabled colliders of active objects that touch the sphere, on the layers of the mask.
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1) {
 			return Colliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && SphereTouches(position, radius, c)).ToArray();

@@ -3,16 +3,13 @@
 // An address with no service answers the error "Cannot resolve destination host".
 using System;
 using System.Collections.Generic;
-using System.Text;
 using WebServices;
 
 namespace UnityEngine
 {
 	public class WWW : CustomYieldInstruction
 	{
-		public readonly string url;
 		public string text { get; private set; }
-		public byte[] bytes { get; private set; }
 		public string error { get; private set; }
 		public bool isDone { get; private set; }
 
@@ -23,14 +20,12 @@ namespace UnityEngine
 		}
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
-			this.url = url;
 			var request = new WebRequest(url, postData, headers ?? new Dictionary<string, string>());
 			EngineLoop.Later(() => {
 				WebResponse response = Services.Answer(request);
 				if (response.error != null) {
 					error = response.error;
 				} else {
-					bytes = Encoding.UTF8.GetBytes(response.text);
 					text = response.text;
 				}
 				isDone = true;

@@ -45,13 +45,13 @@ public class AdminTasksTests : Scene, IDisposable
 		Assert.True(done());
 	}
 
-	Message[] Sent(string type) {
+	Message[] SentOfType(string type) {
 		return admin.pioconnection.Sent.Where(m => m.Type == type).ToArray();
 	}
 
 	// The records of each "sessionLocalisation" upload.
 	string[] Uploads() {
-		return Sent("sessionLocalisation").Select(m => Encoding.UTF8.GetString(m.GetByteArray(0))).ToArray();
+		return SentOfType("sessionLocalisation").Select(m => Encoding.UTF8.GetString(m.GetByteArray(0))).ToArray();
 	}
 
 	void PutSession(string id, string userId, string ip, DateTime date, DateTime endDate, params DatabaseObject[] actions) {
@@ -92,7 +92,7 @@ public class AdminTasksTests : Scene, IDisposable
 		Assert.Equal(new[] { "u1" }, Keys("Islands"));
 		Assert.Null(Keys("Boats"));
 		Assert.Equal("Sessions : 1, Islands : 1", ui.extractionResult.text);
-		Assert.Single(Sent("checkExtraction"));
+		Assert.Single(SentOfType("checkExtraction"));
 		Assert.False(ui.task.enabled);
 		Assert.Equal("Disconnected", ui.connectionStatus.text);
 		Assert.True(ui.startDate.date >= now);
@@ -102,7 +102,7 @@ public class AdminTasksTests : Scene, IDisposable
 		ui.startStopExtraction();
 		ui.startStopExtraction();
 		EngineLoop.Frames(20);
-		Assert.Single(Sent("checkExtraction"));
+		Assert.Single(SentOfType("checkExtraction"));
 		Assert.Equal("Stop extract", ui.extractMessageButtonLabel.text);
 	}
 
@@ -197,10 +197,10 @@ public class AdminTasksTests : Scene, IDisposable
 		EngineLoop.Seconds(5.1f);
 		admin.pioconnection.Deliver("routineOver", "doNothing");
 		EngineLoop.Frames(2);
-		Assert.Single(Sent("cleanSales"));
+		Assert.Single(SentOfType("cleanSales"));
 		Input.Release(KeyCode.RightControl);
 		EngineLoop.Frame();
-		Assert.Equal(2, Sent("cleanSales").Length);
+		Assert.Equal(2, SentOfType("cleanSales").Length);
 
 		User User(string os) => new User(new DatabaseObject().Set("userOS", os));
 		SalesManager sales = SalesManager.instance;

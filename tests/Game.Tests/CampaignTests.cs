@@ -49,13 +49,6 @@ public class CampaignTests : Scene
 		return new DatabaseObject().Set("id", id).Set("position", position).Set("isDone", done).Set("isRewarded", rewarded).Set("reward", 5);
 	}
 
-	// Papy's dialog, as GUIManager shows it.
-	public static void Dialogs() {
-		GameObject dialog = EngineLoop.Prefab("NPCDialogPopup");
-		Fleet.Child(dialog, "Line").AddComponent<Text>();
-		GUIManager.instance.uiElements.Add(dialog);
-	}
-
 	static T Shown<T>(string name) where T : Component {
 		return GUIManager.instance.currentElements.Last(e => e.name == name).GetComponent<T>();
 	}

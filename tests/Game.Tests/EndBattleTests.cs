@@ -17,7 +17,7 @@ public class EndBattleTests : Scene
 		PlayerIO.SharedBigDB.Put("PlayerRankings", "u3", Ranking(100));
 		Scenes.Game();
 		EngineLoop.Frames(12);
-		CampaignTests.Dialogs();
+		Dialogs();
 		fleet = new Fleet();
 		GUIManager.instance.uiElements.Insert(0, Popup().gameObject);
 		Player.instance.ships.Add(new Ship { id = "g1", type = Ship.ShipType.gunner, level = 1, xp = 150, position = 3, alive = true });

@@ -10,7 +10,7 @@ using Xunit;
 public class MenuTests : Scene
 {
 	public MenuTests() {
-		SocialTests.Start(PlayerIO.SharedBigDB = new BigDB(), string.Empty);
+		Start(PlayerIO.SharedBigDB = new BigDB(), string.Empty);
 	}
 
 	// The options popup as its prefab held it: its tabs, the news block and the language flags.
@@ -86,8 +86,9 @@ public class MenuTests : Scene
 		Assert.False(Player.instance.properties.enableEveryplay);
 		Assert.Equal(new[] { "Tips_NoEveryplay_Title" }, SocialTests.TipTitles(TipPopupManager.instance.layoutNotif));
 
+		int asked = Helpshift.asked.Count;
 		menu.contactSupport();
-		Assert.Equal(1, HelpshiftManager.instance.faqRequests);
+		Assert.Equal(new[] { "FAQs" }, Helpshift.asked.Skip(asked));
 		// The general chat is in the new language once the options close.
 		Object.Destroy(menu.gameObject);
 		EngineLoop.Frame();

@@ -68,6 +68,35 @@ public abstract class Scene : IDisposable
 		}
 	}
 
+	protected static DateTime Now;
+
+	// The backend's social tables (a player in that alliance, carol in a1, alice his friend in a2)
+	// and the game client started on them.
+	protected static void Start(BigDB db, string allianceId) {
+		Now = DateTime.UtcNow;
+		Scenes.RegisterLevels();
+		Scenes.SeedPlayer(db, "player1", "secret");
+		db.Put("Users", "player1", new DatabaseObject().Set("userDisplayName", "player1").Set("tutoStep", 18).Set("allianceId", allianceId));
+		db.Put("Users", "u2", new DatabaseObject().Set("userDisplayName", "carol").Set("allianceId", "a1"));
+		db.Put("Users", "f1", new DatabaseObject().Set("userDisplayName", "alice").Set("allianceId", "a2")
+			.Set("lastConnection", Now.AddHours(-3)).Set("lastDisconnect", Now.AddHours(-2)));
+		db.Put("Alliances", "a1", new DatabaseObject().Set("name", "Sharks").Set("colorHexa", "0000FF").Set("pictoIndex", 1)
+			.Set("players", new DatabaseArray().Add("player1").Add("u2")));
+		db.Put("Alliances", "a2", new DatabaseObject().Set("name", "Pirates").Set("colorHexa", "FF0000").Set("pictoIndex", 0));
+		db.Put("Friendships", "fs1", new DatabaseObject().Set("playerId", "player1").Set("friendId", "f1").Set("friendDisplayName", "alice").Set("friendFacebookId", "fb7"));
+		Scenes.Game();
+		AllianceManager.instance.availableFlags = new[] { new Sprite { name = "flag0" }, new Sprite { name = "flag1" } };
+		EngineLoop.Frames(12);
+		GUIManager.instance.uiRoot = new GameObject("UIRoot").transform;
+	}
+
+	// Papy's dialog, as GUIManager shows it.
+	protected static void Dialogs() {
+		GameObject dialog = EngineLoop.Prefab("NPCDialogPopup");
+		Fleet.Child(dialog, "Line").AddComponent<Text>();
+		GUIManager.instance.uiElements.Add(dialog);
+	}
+
 	// A popup's prefab, as GUIManager's list holds it; its sliders have their handles.
 	protected static T Prefab<T>(string name) where T : Component {
 		T prefab = Scenes.Panel<T>(name, true);

@@ -10,29 +10,8 @@ using Xunit;
 // alliance a1 (with carol) who has alice as a friend; the backend's rows are put in BigDB.
 public class SocialTests : Scene
 {
-	public static DateTime Now;
-
 	public SocialTests() {
 		Start(PlayerIO.SharedBigDB = new BigDB(), "a1");
-	}
-
-	// The backend's social tables and the game client started on them.
-	public static void Start(BigDB db, string allianceId) {
-		Now = DateTime.UtcNow;
-		Scenes.RegisterLevels();
-		Scenes.SeedPlayer(db, "player1", "secret");
-		db.Put("Users", "player1", new DatabaseObject().Set("userDisplayName", "player1").Set("tutoStep", 18).Set("allianceId", allianceId));
-		db.Put("Users", "u2", new DatabaseObject().Set("userDisplayName", "carol").Set("allianceId", "a1"));
-		db.Put("Users", "f1", new DatabaseObject().Set("userDisplayName", "alice").Set("allianceId", "a2")
-			.Set("lastConnection", Now.AddHours(-3)).Set("lastDisconnect", Now.AddHours(-2)));
-		db.Put("Alliances", "a1", new DatabaseObject().Set("name", "Sharks").Set("colorHexa", "0000FF").Set("pictoIndex", 1)
-			.Set("players", new DatabaseArray().Add("player1").Add("u2")));
-		db.Put("Alliances", "a2", new DatabaseObject().Set("name", "Pirates").Set("colorHexa", "FF0000").Set("pictoIndex", 0));
-		db.Put("Friendships", "fs1", new DatabaseObject().Set("playerId", "player1").Set("friendId", "f1").Set("friendDisplayName", "alice").Set("friendFacebookId", "fb7"));
-		Scenes.Game();
-		AllianceManager.instance.availableFlags = new[] { new Sprite { name = "flag0" }, new Sprite { name = "flag1" } };
-		EngineLoop.Frames(12);
-		GUIManager.instance.uiRoot = new GameObject("UIRoot").transform;
 	}
 
 	public static List<string> TipTitles(Transform layout) {
