@@ -42,7 +42,7 @@ public class BombardableComponent : MonoBehaviour, IPointerClickHandler {
 	{
 		// With DontRequireReceiver, objects lacking sink or hideLifeBar are skipped without an
 		// error.
-		SendMessage("sink", SendMessageOptions.DontRequireReceiver);
+		GetComponent<BoatUnit>().agentManager.SendMessage("sink", SendMessageOptions.DontRequireReceiver);
 		SendMessage("hideLifeBar", SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -35,8 +35,9 @@ public class GameManager : MonoBehaviour
 	public string opponentIdAsked = string.Empty;
 	public string revengeCombatId = string.Empty;
 	public bool isAllianceRevenge;
-	// A random battle of the campaign map asked for: its difficulty (0 easy, 1 medium, 2 hard).
-	public int randomDifficulty;
+	// A random battle of the campaign map asked for: its difficulty (0 easy, 1 medium, 2 hard); -1
+	// for none.
+	public int randomDifficulty = -1;
 	// The next move shows the loading animation until its level is loaded.
 	public bool showLoading;
 
@@ -108,14 +109,16 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// To the opponent selection: an opponent found by the server, this user (a duel), or the
-	/// attacker of this combat (a revenge).
+	/// To the opponent selection: an opponent found by the server (for a random battle of the
+	/// campaign map when a difficulty is given), this user (a duel), or the attacker of this combat
+	/// (a revenge).
 	/// </summary>
-	public void goToSelectOpponent(string opponentUserId = "", string combatId = "")
+	public void goToSelectOpponent(string opponentUserId = "", string combatId = "", int difficulty = -1)
 	{
 		campaignMode = false;
 		opponentIdAsked = opponentUserId;
 		revengeCombatId = combatId;
+		randomDifficulty = difficulty;
 		loadLevel(selectOpponentLevelName);
 	}
 

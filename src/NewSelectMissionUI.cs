@@ -125,8 +125,7 @@ public class NewSelectMissionUI : MonoBehaviour
 		game.showLoading = true;
 		if (randomLevelSelected) {
 			CombatCreatorManager.instance.isRandomCampaign = true;
-			game.randomDifficulty = currentDifficulty;
-			game.goToSelectOpponent();
+			game.goToSelectOpponent("", "", currentDifficulty);
 		} else {
 			CombatCreatorManager.instance.isRandomCampaign = false;
 			game.campaignMode = true;

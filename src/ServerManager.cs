@@ -42,6 +42,8 @@ using UnityEngine;
 /// name creates that alliance). Documents read: Combats/{combatId}, LeagueRewards/{userId},
 /// References/LeagueProperties, PlayerRankings (byLeagueKey: leagueKey, totalScore descending),
 /// Alliances (byName).
+/// PvP rivals: findOpponent(difficulty); documents read: Users, Boats and PlayerRankings of the
+/// rival, RandomCampainLevels/{levelId}.
 ///
 /// Messages handled: see OnMessage.
 /// </summary>
@@ -1056,6 +1058,57 @@ public class ServerManager : MonoBehaviour
 		}, logError);
 	}
 
+	// The boats of the last rival handed on by SingleOpponentLoaded.
+	public UserBoats opponentBoats;
+
+	/// <summary>
+	/// The rival of a PvP battle: his user record, his boats (Boats/{userId}, into opponentBoats)
+	/// and his league (PlayerRankings/{userId}; 0 unranked), handed on by SingleOpponentLoaded with
+	/// the combat it avenges (empty for none) and the random battle it is (null for none). An unknown
+	/// user, or one without boats, is not handed on.
+	/// </summary>
+	public void loadOpponent(string userId, string combatId, RandomCampainLevel randomLevel)
+	{
+		loadUser(userId, user => {
+			pioclient.BigDB.Load("Boats", userId, boats => {
+				if (boats == null) {
+					Debug.LogWarning("Boats do not exist : " + userId);
+					return;
+				}
+				opponentBoats = new UserBoats(boats);
+				pioclient.BigDB.Load("PlayerRankings", userId, ranking => {
+					Events.instance.FireSingleOpponentLoadedEvent(user, ranking != null ? new PlayerRanking(ranking).leagueID : 0, combatId, randomLevel);
+				}, logError);
+			}, logError);
+		});
+	}
+
+	/// <summary>
+	/// The server picks a rival: for a world battle (difficulty -1), or for a random battle of the
+	/// campaign map of that difficulty. It answers opponentFound.
+	/// </summary>
+	public void sendFindOpponent(int difficulty)
+	{
+		send("findOpponent", difficulty);
+	}
+
+	// The server's rival (opponentFound); for a random battle, with the RandomCampainLevels document
+	// the server made for it.
+	void loadFoundOpponent(string userId, string randomLevelId)
+	{
+		if (string.IsNullOrEmpty(randomLevelId)) {
+			loadOpponent(userId, string.Empty, null);
+			return;
+		}
+		pioclient.BigDB.Load("RandomCampainLevels", randomLevelId, dbo => {
+			if (dbo == null) {
+				Debug.LogWarning("Random level does not exist : " + randomLevelId);
+				return;
+			}
+			loadOpponent(userId, string.Empty, new RandomCampainLevel(dbo));
+		}, logError);
+	}
+
 	/// <summary>
 	/// The user records of these players (friends placed on the campaign map); unknown ids are left out.
 	/// </summary>
@@ -1148,6 +1201,7 @@ public class ServerManager : MonoBehaviour
 	/// combatOutcome(combatId, promotedShipId); rouletteClaimed(rouletteId, content) with content the
 	/// ship ids the roulette's rewards apply to, one a slot ("s1,,s2"); leagueChanged(leagueID,
 	/// leagueKey); powerForceChanged(powerForce); allianceChanged(allianceId).
+	/// opponentFound(userId, randomLevelId) with randomLevelId empty but for a random battle.
 	/// </summary>
 	void OnMessage(object sender, Message m)
 	{
@@ -1309,6 +1363,9 @@ public class ServerManager : MonoBehaviour
 			break;
 		case "combatOutcome":
 			loadCombatOutcome(m.GetString(0), m.Count > 1 ? m.GetString(1) : string.Empty);
+			break;
+		case "opponentFound":
+			loadFoundOpponent(m.GetString(0), m.Count > 1 ? m.GetString(1) : string.Empty);
 			break;
 		case "rouletteClaimed":
 			Events.instance.FireRouletteReceiveEvent(m.GetString(1), m.GetInt(0));

@@ -113,7 +113,8 @@ public static class Scenes
 			Root<EnvironnementManager>("EnvironnementManager");
 			Root<WaveDisplayMaster>("WaveDisplayMaster");
 		});
-		Level("SelectOpponent", () => { });
+		// The opponent screen: the rival asked for, his fleet, and the launch of the battle.
+		Level("SelectOpponent", () => Panel<SelectOpponentUI>("SelectOpponentUI"));
 		Level("SelectMission", () => { });
 		Level("Battle", Battle);
 		Level("IntroBattle", Battle);

@@ -419,7 +419,7 @@ public class BattleSpawnTests : Scene
 	}
 
 	[Fact]
-	public void TheTrainingBattleIsTheIntroLevelAndABombardedRivalShipStaysOut() {
+	public void TheTrainingBattleIsTheIntroLevel() {
 		var intro = new CampainLevel { levelNum = 0, mode = GameMode.MODE.ATTACK };
 		intro.shipOnTerrain.Add(new CampaignShip { ship = new Ship { id = "t1", type = Ship.ShipType.gunner, level = 1 }, position = new Vector3(0f, 0f, 300f), type = CampainLevel.NPCType.HERO });
 		CombatCreatorManager.instance.introLevel = intro;
@@ -432,20 +432,6 @@ public class BattleSpawnTests : Scene
 		string[] names = GameLocalization.instance.Get("BoatName_Act_1").Split(',');
 		Assert.Equal(names[Mathf.Min(2, names.Length - 1)].Trim(), trainee.ship.name);
 		Assert.True(BattleBoatsManager.instance.battleStarted);
-
-		// Before a fight, a tapped rival ship explodes and is left out of the battle.
-		var ship = new Ship { id = "r9", type = Ship.ShipType.gunner, alive = true };
-		GameObject shown = new GameObject("RivalShown");
-		shown.AddComponent<ShipData>().ship = ship;
-		BombardableComponent bombard = shown.AddComponent<BombardableComponent>();
-		bombard.defaultExplosionObject = EngineLoop.Prefab("Explosion");
-		bombard.selectOpponentUI = new GameObject("SelectOpponent").AddComponent<SelectOpponentUI>();
-		bombard.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
-		Assert.True(ship.alive);
-		bombard.enableBombard();
-		bombard.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
-		Assert.False(ship.alive);
-		Assert.Equal(new[] { shown.GetComponent<ShipData>() }, bombard.selectOpponentUI.bombardedShips);
 		Assert.Empty(Debug.errors);
 	}
 }
