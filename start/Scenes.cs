@@ -114,7 +114,8 @@ public static class Scenes
 			Root<WaveDisplayMaster>("WaveDisplayMaster");
 			Root<Camera>("Main Camera").gameObject.AddComponent<CameraZooming>();
 		});
-		Level("SelectOpponent", () => { });
+		// The opponent screen: the rival asked for, his fleet, and the launch of the battle.
+		Level("SelectOpponent", () => Panel<SelectOpponentUI>("SelectOpponentUI"));
 		Level("SelectMission", () => { });
 		Level("Battle", Battle);
 		Level("IntroBattle", Battle);
