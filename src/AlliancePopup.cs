@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The alliance popup; callers open it on a tab (Mission, MissionRanking, Revenge...) through its
-/// tab bar.
+/// tab bar. It builds its rows when it opens: the alliance's challenges (Mission) and their ladder
+/// (MissionRanking), the alliance's combats (Revenge) and the player's invitations.
 /// </summary>
 public class AlliancePopup : MonoBehaviour
 {
@@ -21,6 +22,62 @@ public class AlliancePopup : MonoBehaviour
 	public List<AllianceFlagButton> colorButtons = new List<AllianceFlagButton>();
 	// The flag as it will look.
 	public Image fanionPreview;
+
+	// Each kind of row: its prefab and where its rows go.
+	public GameObject missionLine;
+	public Transform missionRoot;
+	public GameObject missionLadderLine;
+	public Transform missionLadderRoot;
+	public GameObject combatLine;
+	public Transform combatRoot;
+	public GameObject inviteLine;
+	public Transform inviteRoot;
+
+	/// <summary>
+	/// The challenges are those Player holds; the alliances of the ladder, the members' defences
+	/// and the invitations are loaded.
+	/// </summary>
+	void Start()
+	{
+		foreach (AllianceMission mission in Player.instance.allianceMissions) {
+			AllianceMissionLine line = addLine(missionLine, missionRoot).GetComponent<AllianceMissionLine>();
+			line.master = this;
+			line.init(mission);
+		}
+
+		List<string> allianceIds = new List<string>();
+		foreach (AllianceTodayMission atm in Player.instance.allianceTodayMissions) {
+			allianceIds.AddRange(new[] { atm.firstBronze, atm.firstSilver, atm.firstGold, atm.idWorldRecord });
+		}
+		allianceIds.RemoveAll(string.IsNullOrEmpty);
+		ServerManager.instance.loadAlliancesFromIds(allianceIds.ToArray(), alliances => {
+			foreach (AllianceTodayMission atm in Player.instance.allianceTodayMissions) {
+				addLine(missionLadderLine, missionLadderRoot).GetComponent<AllianceMissionLadderLine>().init(alliances, atm);
+			}
+		});
+
+		// A combat row builds itself at its Start.
+		ServerManager.instance.loadCombats(new string[0], AllianceManager.instance.allies.ConvertAll(u => u.userId).ToArray(), combats => {
+			foreach (Combat combat in combats) {
+				addLine(combatLine, combatRoot).GetComponent<AllianceCombatLine>().combat = combat;
+			}
+		});
+
+		ServerManager.instance.loadAllianceInvites(Player.instance.userData.userId, invites => {
+			foreach (AllianceInvite invite in invites) {
+				addLine(inviteLine, inviteRoot).GetComponent<AllianceInviteLine>().init(this, invite);
+			}
+		});
+	}
+
+	GameObject addLine(GameObject prefab, Transform root)
+	{
+		GameObject line = Instantiate(prefab);
+		line.transform.SetParent(root);
+		line.transform.localScale = Vector3.one;
+		line.transform.localPosition = Vector3.zero;
+		return line;
+	}
 
 	public void changeFanion(int id)
 	{

@@ -235,6 +235,7 @@ public class CombatLine : MonoBehaviour
     public void openNotif()
     {
         Debug.Log("Opening combat : " + combat.combatId);
+        GUIManager.instance.displayUIElement("CombatResumePopup", true, true).GetComponent<CombatResumePopup>().combatID = combat.combatId;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using PlayerIOClient;
 
 /// <summary>
 /// A notice shown to the player, identified by its type ("GOLDReceived", "MANAReceived", ...),
@@ -15,5 +16,13 @@ public class Notification
 	{
 		this.typeId = typeId;
 		this.data = data;
+	}
+
+	/// <summary>
+	/// A row of the Notifications table: typeId is one of NotificationManager.NotificationType.
+	/// </summary>
+	public Notification(DatabaseObject dbo) : this(dbo.GetString("typeId"), dbo.GetString("data", string.Empty))
+	{
+		opened = dbo.GetBool("opened", false);
 	}
 }

@@ -505,6 +505,7 @@ public class ServerManager : MonoBehaviour
 		loadFriendships(user.userId, null);
 		loadAlliance(user.allianceId);
 		loadFactionData(1);
+		loadNotifications(user.userId);
 		pioclient.BigDB.Load("Buoy", user.userId, dbo => {
 			Player.instance.buoysManager = dbo != null ? new BuoysManager(dbo) : new BuoysManager();
 		}, logError);
@@ -602,6 +603,7 @@ public class ServerManager : MonoBehaviour
 			AllianceManager.instance.setAlliance(null, new List<User>());
 			return;
 		}
+		loadAllianceMissions(allianceId);
 		pioclient.BigDB.Load("Alliances", allianceId, dbo => {
 			if (dbo == null) {
 				Debug.LogWarning("Alliance does not exist : " + allianceId);
@@ -785,6 +787,127 @@ public class ServerManager : MonoBehaviour
 	public void sendAnswerAllianceInvite(string allianceId, bool accept)
 	{
 		send("answerAllianceInvite", allianceId, accept);
+	}
+	#endregion
+
+	#region alliance page and notification board
+	/// <summary>
+	/// The day's challenges of the player's alliance (AllianceMissions/{allianceId}, "missions":
+	/// entries read by AllianceMission) into Player.allianceMissions, with where each stands for
+	/// every alliance (AllianceTodayMissions, by challenge id) into Player.allianceTodayMissions.
+	/// </summary>
+	public void loadAllianceMissions(string allianceId)
+	{
+		pioclient.BigDB.Load("AllianceMissions", allianceId, dbo => {
+			List<AllianceMission> missions = new List<AllianceMission>();
+			DatabaseArray array = dbo != null ? dbo.GetArray("missions") : null;
+			for (int i = 0; array != null && i < array.Count; i++) {
+				missions.Add(new AllianceMission(array.GetObject(i)));
+			}
+			pioclient.BigDB.LoadKeys("AllianceTodayMissions", missions.ConvertAll(m => m.idMission).ToArray(), rows => {
+				List<AllianceTodayMission> todayMissions = new List<AllianceTodayMission>();
+				foreach (DatabaseObject row in rows) {
+					if (row != null) {
+						todayMissions.Add(new AllianceTodayMission(row));
+					}
+				}
+				Player.instance.allianceTodayMissions = todayMissions;
+				Player.instance.allianceMissions = missions;
+			}, logError);
+		}, logError);
+	}
+
+	/// <summary>
+	/// These alliances, by id; unknown ids are left out.
+	/// </summary>
+	public void loadAlliancesFromIds(string[] allianceIds, Action<List<Alliance>> response)
+	{
+		pioclient.BigDB.LoadKeys("Alliances", allianceIds, rows => {
+			List<Alliance> alliances = new List<Alliance>();
+			foreach (DatabaseObject row in rows) {
+				if (row != null) {
+					alliances.Add(new Alliance(row));
+				}
+			}
+			response(alliances);
+		}, logError);
+	}
+
+	/// <summary>
+	/// The alliances whose name starts with name (index Alliances/byName), the first ones by name.
+	/// </summary>
+	public void loadAlliancesByName(string name, Action<List<Alliance>> response)
+	{
+		pioclient.BigDB.LoadRange("Alliances", "byName", null, name, name + char.MaxValue, 50, rows => {
+			response(new List<DatabaseObject>(rows).ConvertAll(row => new Alliance(row)));
+		}, logError);
+	}
+
+	/// <summary>
+	/// The fights of these players as attackers (Combats/byAttackerDate) and as defenders
+	/// (Combats/byDefenderDate), the newest first; each is the player's attack when he was the
+	/// attacker.
+	/// </summary>
+	public void loadCombats(string[] attackerIds, string[] defenderIds, Action<List<Combat>> response)
+	{
+		List<Combat> combats = new List<Combat>();
+		int waiting = attackerIds.Length + defenderIds.Length;
+		Callback<DatabaseObject[]> received = rows => {
+			foreach (DatabaseObject row in rows) {
+				combats.Add(new Combat(row, row.GetString("attacker", string.Empty) == Player.instance.userData.userId));
+			}
+			if (--waiting == 0) {
+				combats.Sort((a, b) => b.combatDate.CompareTo(a.combatDate));
+				response(combats);
+			}
+		};
+		if (waiting == 0) {
+			response(combats);
+			return;
+		}
+		foreach (string attackerId in attackerIds) {
+			pioclient.BigDB.LoadRange("Combats", "byAttackerDate", new object[] { attackerId }, null, null, 50, received, logError);
+		}
+		foreach (string defenderId in defenderIds) {
+			pioclient.BigDB.LoadRange("Combats", "byDefenderDate", new object[] { defenderId }, null, null, 50, received, logError);
+		}
+	}
+
+	/// <summary>
+	/// The mails userId received (Mails/byToUserId) and sent (Mails/byFromUserId), the newest
+	/// first.
+	/// </summary>
+	public void loadMails(string userId, Action<List<Mail>> response)
+	{
+		pioclient.BigDB.LoadRange("Mails", "byToUserId", new object[] { userId }, null, null, 50, received => {
+			pioclient.BigDB.LoadRange("Mails", "byFromUserId", new object[] { userId }, null, null, 50, sent => {
+				List<Mail> mails = new List<DatabaseObject>(received).ConvertAll(row => new Mail(row));
+				mails.AddRange(new List<DatabaseObject>(sent).ConvertAll(row => new Mail(row)));
+				mails.Sort((a, b) => b.dateCreation.CompareTo(a.dateCreation));
+				response(mails);
+			}, logError);
+		}, logError);
+	}
+
+	/// <summary>
+	/// The alliances' invitations to userId waiting for his answer (AllianceInvites/byUserId).
+	/// </summary>
+	public void loadAllianceInvites(string userId, Action<List<AllianceInvite>> response)
+	{
+		pioclient.BigDB.LoadRange("AllianceInvites", "byUserId", new object[] { userId }, null, null, 50, rows => {
+			response(new List<DatabaseObject>(rows).ConvertAll(row => new AllianceInvite(row)));
+		}, logError);
+	}
+
+	/// <summary>
+	/// NotificationManager.notifications from userId's rows of the Notifications table (index
+	/// byUserId).
+	/// </summary>
+	public void loadNotifications(string userId)
+	{
+		pioclient.BigDB.LoadRange("Notifications", "byUserId", new object[] { userId }, null, null, 1000, rows => {
+			NotificationManager.instance.notifications = new List<DatabaseObject>(rows).ConvertAll(row => new Notification(row));
+		}, logError);
 	}
 	#endregion
 

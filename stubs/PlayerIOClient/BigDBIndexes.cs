@@ -50,6 +50,12 @@ namespace PlayerIOClient
 			{ "PushMessages/byDate", new[] { Ascending("date") } },
 			{ "CampainResults/byDate", new[] { Descending("date") } },
 			{ "RandomCampainLevels/byCombatDate", new[] { Descending("combatDate") } },
+			// ServerManager's alliance page and notification board: the defences of a player (or of an alliance's members), the mails received and sent, the invitations and the notifications.
+			{ "Combats/byDefenderDate", new[] { Ascending("defender"), Descending("date") } },
+			{ "Mails/byToUserId", new[] { Ascending("toUserId"), Descending("dateCreation") } },
+			{ "Mails/byFromUserId", new[] { Ascending("fromUserId"), Descending("dateCreation") } },
+			{ "AllianceInvites/byUserId", new[] { Ascending("userId") } },
+			{ "Notifications/byUserId", new[] { Ascending("userId") } },
 		};
 
 		public static (string Property, bool Descending) Ascending(string property)

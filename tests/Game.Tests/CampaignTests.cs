@@ -475,14 +475,19 @@ public class CampaignTests : Scene
 		Assert.Equal(new[] { "st", "nd", "rd", "th", "th" }, new[] { "1", "2", "3", "4", "11" }.Select(reward.getSuffixe));
 	}
 
-	[Fact]
-	public void AlliancesAreListedJoinedOrCreated() {
+	// The alliance list's popup, with its bar's labels and launch button.
+	public static void ChooseArchipelPrefab() {
 		ChooseArchipelPopup prefab = Prefab<ChooseArchipelPopup>("ChooseArchipelPopup");
 		prefab.archiList = Fleet.Child(prefab.gameObject, "List").AddComponent<UIGrid>();
 		foreach (string label in new[] { "IdLabel", "playersNum", "ranking" }) {
 			Fleet.Child(prefab.archiBar, label).AddComponent<UILabel>();
 		}
 		Fleet.Child(prefab.archiBar, "LaunchButton").AddComponent<ButtonMessageParam>();
+	}
+
+	[Fact]
+	public void AlliancesAreListedJoinedOrCreated() {
+		ChooseArchipelPrefab();
 		Prefab<CreateArchipelPopup>("CreateArchipelPopup");
 		ChooseArchipelPopup choose = GUIManager.instance.displayUIElement("ChooseArchipelPopup").GetComponent<ChooseArchipelPopup>();
 		EngineLoop.Frames(3);
