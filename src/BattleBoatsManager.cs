@@ -135,10 +135,11 @@ public class BattleBoatsManager : MonoBehaviour
 			gameMode.mode = mode;
 		}
 
-		// The sides' research levels: the campaign level's for the enemy (none in another battle), and
-		// a PREBUILD level's own for the player's side (else his own researches).
+		// The sides' research levels: the campaign level's or the rival's for the enemy (none in the
+		// intro), and a PREBUILD level's own for the player's side (else his own researches).
 		bool campaign = level != null && !intro;
-		ResearchesEffectManager.instance.enemyResearches = campaign ? levelResearches(creator.getResearchLevelForCurrentLevel()) : new List<Research>();
+		ResearchesEffectManager.instance.enemyResearches = campaign ? levelResearches(creator.getResearchLevelForCurrentLevel())
+			: level == null && creator.bot != null ? ServerManager.instance.opponentResearches : new List<Research>();
 		int playerLevel = campaign ? creator.getPlayerResearchForCurrentLevel() : -1;
 		ResearchesEffectManager.instance.playerResearches = playerLevel >= 0 ? levelResearches(playerLevel) : null;
 

@@ -1185,15 +1185,19 @@ public class ServerManager : MonoBehaviour
 
 	// The boats of the last rival handed on by SingleOpponentLoaded.
 	public UserBoats opponentBoats;
+	// His research levels (none while loading, or when he has no island).
+	public List<Research> opponentResearches = new List<Research>();
 
 	/// <summary>
-	/// The rival of a PvP battle: his user record, his boats (Boats/{userId}, into opponentBoats)
-	/// and his league (PlayerRankings/{userId}; 0 unranked), handed on by SingleOpponentLoaded with
+	/// The rival of a PvP battle: his user record, his researches (into opponentResearches), his
+	/// boats (Boats/{userId}, into opponentBoats) and his league (PlayerRankings/{userId}; 0 unranked), handed on by SingleOpponentLoaded with
 	/// the combat it avenges (empty for none) and the random battle it is (null for none). An unknown
 	/// user, or one without boats, is not handed on.
 	/// </summary>
 	public void loadOpponent(string userId, string combatId, RandomCampainLevel randomLevel)
 	{
+		opponentResearches = new List<Research>();
+		loadUserResearches(userId, researches => opponentResearches = researches);
 		loadUser(userId, user => {
 			pioclient.BigDB.Load("Boats", userId, boats => {
 				if (boats == null) {

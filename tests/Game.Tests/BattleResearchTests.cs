@@ -3,8 +3,8 @@ using PlayerIOClient;
 using UnityEngine;
 using Xunit;
 
-// The researches in a campaign battle: their effects, read from the "Researches" reference rows
-// when the game starts, and each side's research levels.
+// The researches in a battle: their effects, read from the "Researches" reference rows when the
+// game starts, and each side's research levels (a campaign level's, or a PvP rival's).
 public class BattleResearchTests : Scene
 {
 	readonly Fleet fleet;
@@ -97,6 +97,28 @@ public class BattleResearchTests : Scene
 		CombatComponent gunner = fleet.Boat(TeamLayerManager.Hostility.Friendly, Ship.ShipType.gunner);
 		fleet.Hit(gunner, fleet.Boat(TeamLayerManager.Hostility.Enemy, Ship.ShipType.gunner), 30f);
 		Assert.Equal(100f, gunner.health);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void TheRivalsBoatsHaveHisResearchLevels() {
+		PlayerIO.SharedBigDB.Put("Users", "u2", new DatabaseObject().Set("userDisplayName", "rival"));
+		PlayerIO.SharedBigDB.Put("Islands", "u2", new DatabaseObject().Set("researches", new DatabaseArray()
+			.Add(new DatabaseObject().Set("id", "deflect").Set("researchLevel", 3))));
+		PlayerIO.SharedBigDB.Put("Boats", "u2", new DatabaseObject().Set("ships", new DatabaseArray()
+			.Add(new DatabaseObject().Set("id", "k2").Set("type", "hero").Set("level", 1).Set("position", 4))
+			.Add(new DatabaseObject().Set("id", "r1").Set("type", "gunner").Set("level", 1).Set("position", 2))));
+		CombatCreatorManager.instance.standardBadHero = fleet.boats[Ship.ShipType.hero];
+		fleet.Grid(("h0", 4));
+		GameManager.instance.goToSelectOpponent("u2");
+		EngineLoop.Frames(6);
+		Object.FindObjectOfType<SelectOpponentUI>().launch();
+		EngineLoop.Frames(6);
+		fleet.Still();
+		// His deflect at level 3 turns a hit into a dodge.
+		CombatComponent rival = fleet.Boat(TeamLayerManager.Hostility.Enemy, Ship.ShipType.gunner);
+		fleet.Hit(rival, fleet.Boat(TeamLayerManager.Hostility.Friendly, Ship.ShipType.hero), 30f);
+		Assert.Equal(100f, rival.health);
 		Assert.Empty(Debug.errors);
 	}
 }
