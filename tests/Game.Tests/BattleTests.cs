@@ -207,13 +207,11 @@ public class BattleSpellTests : StillBattle
 {
 	[Fact]
 	public void SpellsCostManaShowOnTheirButtonsAndAnAuraIsSwitchedOnAndOff() {
-		AttackSpell healthpack = Fleet.Spell<AttackSpell>(SpellManager.SpellName.healthpack, Spell.SpellType.Active, 50f);
-		healthpack.cooldown = 10f;
 		AuraSpell mist = Fleet.Spell<AuraSpell>(SpellManager.SpellName.mist, Spell.SpellType.Aura, 40f);
 		mist.aura = EngineLoop.Prefab("MistZone");
 		mist.aura.AddComponent<Aura>().buff = Fleet.Buff<BuffDodge>("MistBuff", 30, 1f, b => b.dodgePercent = 25f);
 		mist.aura.AddComponent<SphereCollider>().radius = 100f;
-		SpellManager.instance.allSpells.AddRange(new[] { healthpack.gameObject, mist.gameObject });
+		SpellManager.instance.allSpells.Add(mist.gameObject);
 		SpellButton button = Fleet.Button(SpellManager.SpellName.healthpack);
 		SpellButton mistButton = Fleet.Button(SpellManager.SpellName.mist);
 		Player.instance.hero = new Hero(Player.instance.ships[0], "8,11", "1,2");
@@ -223,11 +221,13 @@ public class BattleSpellTests : StillBattle
 		king.mana = 100f;
 		BattleUI.instance.invokeSpell(button);
 		Assert.Equal((50f, 1), (king.mana, SpellManager.instance.spellLaunchedCounter[0]));
-		// The king's spell speed shortens the cooldown: 10 s at +25% is 8 s.
+		// The king's spell speed shortens the cooldown: 20 s at +25% is 16 s.
 		king.bonusIntelSpeedPercent = 25f;
-		Assert.Equal(8f, ((AttackSpell)SpellManager.instance.getSpell(SpellManager.SpellName.healthpack, TeamLayerManager.Hostility.Friendly)).getCooldown(), 3);
+		Assert.Equal(16f, ((AttackSpell)SpellManager.instance.getSpell(SpellManager.SpellName.healthpack, TeamLayerManager.Hostility.Friendly)).getCooldown(), 3);
 		// With whereismymana the cast is one level up, for that cast only.
 		fleet.Research(TeamLayerManager.Hostility.Friendly, "whereismymana", "chance", 100f);
+		EngineLoop.Seconds(16f);
+		king.mana = 50f;
 		BattleUI.instance.invokeSpell(button);
 		Assert.Contains(TestCombatLogger.instance.actions, a => a.text == "casts healthpack level 2");
 		Assert.Equal(1, SpellManager.instance.getSpell(SpellManager.SpellName.healthpack, TeamLayerManager.Hostility.Friendly).level);
@@ -295,20 +295,22 @@ public class BattleAITests : Scene
 		CombatCreatorManager.instance.standardBadHero = badKing;
 		fleet.Level(1, "ATTACK", "1,0,0,0,0,0,0,0,1", Fleet.Enemy("king", "hero", 0, 400));
 		fleet.Grid(("h0", 4), ("g1", 3));
-		fleet.GoToCampaign(1, () => SpellManager.instance.allSpells.AddRange(new[] {
-			Fleet.Spell<AttackSpell>(SpellManager.SpellName.healthpack, Spell.SpellType.Active, 50f, Spell.SpellCategory.Defensive).gameObject,
-			Fleet.Spell<AttackSpell>(SpellManager.SpellName.berserk, Spell.SpellType.Active, 0f).gameObject }));
+		fleet.GoToCampaign(1);
 		fleet.Still();
 		CombatComponent enemyKing = fleet.Boat(TeamLayerManager.Hostility.Enemy, Ship.ShipType.hero);
 
-		// Always_True: cast each refresh while the mana lasts; "king's life not above 50%" only
-		// once it is.
+		// Always_True: cast at a refresh, again only once its cooldown (20 s) is over; "king's life
+		// not above 50%" only once it is.
 		EngineLoop.Seconds(1.2f);
 		Assert.Equal((1, 100f), (SpellManager.instance.spellLaunchedCounter[1], enemyKing.mana));
 		Assert.DoesNotContain(TestCombatLogger.instance.actions, a => a.text.StartsWith("casts berserk"));
 		enemyKing.health = 100f;
 		EngineLoop.Seconds(4f);
 		Assert.Contains(TestCombatLogger.instance.actions, a => a.text.StartsWith("casts berserk"));
+		EngineLoop.Seconds(14f);
+		Assert.Single(TestCombatLogger.instance.actions, a => a.text.StartsWith("casts healthpack"));
+		EngineLoop.Seconds(3.5f);
+		Assert.Equal(2, TestCombatLogger.instance.actions.Count(a => a.text.StartsWith("casts healthpack")));
 
 		// The profile follows the share of offensive spells.
 		Spell attack = Fleet.Spell<AttackSpell>(SpellManager.SpellName.wind, Spell.SpellType.Active, 0f);
