@@ -157,7 +157,7 @@ public static class Scenes
 			manager.allModes.Add(rules);
 		}
 		battle.SetActive(true);
-		BattleSpells(Root<SpellManager>("SpellManager"));
+		Root<SpellManager>("SpellManager");
 		Root<PassiveSpellManager>("PassiveSpellManager");
 		Panel<BattleUI>("BattleUI");
 		Root<InstancesSingleton>("Instances");
@@ -178,63 +178,6 @@ public static class Scenes
 		hudManager.HUDRoot = new GameObject("HUDRoot").transform;
 		hudManager.HUDRoot.SetParent(hud.transform);
 		hud.SetActive(true);
-	}
-
-	// The active spells' prefabs (SpellManager.allSpells), named after their spells: the tree's side,
-	// mana, cooldown (10000 s: once a battle), the king's level that unlocks it, and what the cast gives
-	// to whom. Auras and passives are not built here; nor is invisibility, whose decoy is a boat
-	// prefab, and this host builds no boat.
-	static void BattleSpells(SpellManager spells) {
-		const EffectSpell.Side hero = EffectSpell.Side.Hero, own = EffectSpell.Side.OwnBoats, near = EffectSpell.Side.EnemiesInRange;
-		const Spell.SpellCategory offensive = Spell.SpellCategory.Offensive, defensive = Spell.SpellCategory.Defensive;
-		GameObject fire = SpellBuff<BuffBoilingWater>("Fire", 102, 3f, b => b.isPercent = true);
-		GameObject puppet = EngineLoop.Prefab("VoudouPuppet");
-		puppet.AddComponent<VoudouShield>().health = 100f;
-		spells.allSpells.AddRange(new[] {
-			ActiveSpell(SpellManager.SpellName.berserk, offensive, 40f, 25f, 3, (own, SpellBuff<BuffBerserk>("Berserk", 101, 8f, b => {
-				(b.percentAtkSpeedUp, b.percentDefMalus, b.percentAtk, b.percentBonusAtk, b.defLowLife) = (30f, 20f, 20f, 20f, 30f); }))),
-			ActiveSpell(SpellManager.SpellName.boilingwater, offensive, 40f, 20f, 2, (near, SpellBuff<BuffBoilingWater>("BoilingWater", 103, 5f, b => {
-				(b.dps, b.isPercent, b.chanceIncendie, b.percentIncendie, b.buffIncendie, b.percentMalusAtkSpeed) = (4f, true, 20f, 2f, fire, 20f); }))),
-			ActiveSpell(SpellManager.SpellName.deathlaser, offensive, 60f, 30f, 6, (near, SpellShot("DeathLaser", 50f, false))),
-			ActiveSpell(SpellManager.SpellName.deathmeteor, offensive, 100f, 10000f, 10, (near, SpellShot("DeathMeteor", 40f, true))),
-			ActiveSpell(SpellManager.SpellName.doteffect, offensive, 30f, 15f, 1, (near, SpellBuff<BuffDotEffect>("Dot", 104, 6f, b => b.dps = 60f))),
-			ActiveSpell(SpellManager.SpellName.energypack, defensive, 0f, 40f, 4, (hero, SpellBuff<BuffMana>("Channel", 105, 4f, b => b.mana = 50f)),
-				(own, SpellBuff<BuffEnergyPack>("EnergyPack", 106, 10f, b => b.dodgeBonus = 15f))),
-			ActiveSpell(SpellManager.SpellName.healthpack, defensive, 50f, 20f, 1, (own, SpellBuff<BuffHeal>("Heal", 107, 3f, b => (b.heal, b.healBonus) = (30f, 10f)))),
-			ActiveSpell(SpellManager.SpellName.ricochet, defensive, 40f, 25f, 5, (own, SpellBuff<BuffRicochet>("Ricochet", 108, 8f, b => (b.dodgePercent, b.returnPercent) = (20f, 30f)))),
-			ActiveSpell(SpellManager.SpellName.sacrifice, offensive, 0f, 30f, 7, (hero, SpellBuff<BuffDotBrut>("Sacrifice", 109, 5f, b => (b.dps, b.effectOnApply) = (30f, EngineLoop.Prefab("Blood")))),
-				(hero, SpellBuff<BuffRegenMana>("Trance", 110, 5f, b => b.manaPerSecond = 10f))),
-			ActiveSpell(SpellManager.SpellName.voudoushield, defensive, 80f, 10000f, 8, (own, puppet)),
-			ActiveSpell(SpellManager.SpellName.wind, offensive, 30f, 20f, 2, (own, SpellBuff<BuffWind>("Wind", 111, 8f))),
-		});
-	}
-
-	static GameObject ActiveSpell(SpellManager.SpellName name, Spell.SpellCategory category, float mana, float cooldown, int availableAt,
-		params (EffectSpell.Side side, GameObject prefab)[] effects) {
-		GameObject go = EngineLoop.Prefab(name.ToString());
-		EffectSpell spell = go.AddComponent<EffectSpell>();
-		(spell.spellName, spell.type, spell.category, spell.manaCost, spell.cooldown, spell.availableAt) = (name, Spell.SpellType.Active, category, mana, cooldown, availableAt);
-		foreach ((EffectSpell.Side side, GameObject prefab) in effects) {
-			spell.effects.Add(new EffectSpell.Effect { side = side, prefab = prefab });
-		}
-		return go;
-	}
-
-	static GameObject SpellBuff<T>(string name, int id, float length, Action<T> set = null) where T : Buff {
-		GameObject go = EngineLoop.Prefab(name);
-		T buff = go.AddComponent<T>();
-		(buff.buffID, buff.buffLenght, buff.chancePercent) = (id, length, 1f);
-		set?.Invoke(buff);
-		return go;
-	}
-
-	// A shot of the king: flat damage, or a percent of the boat's health that cannot be dodged.
-	static GameObject SpellShot(string name, float damage, bool percent) {
-		GameObject go = EngineLoop.Prefab(name);
-		Projectile shot = go.AddComponent<Projectile>();
-		(shot.damage, shot.dmgIsPercent, shot.cantBeDodged) = (damage, percent, percent);
-		go.AddComponent<SphereCollider>().isTrigger = true;
-		return go;
 	}
 
 	static void Level(string name, Action build) {

@@ -14,13 +14,29 @@ public class BattleCastTests : Scene
 		fleet.Level(1, "ATTACK", Fleet.Enemy("e1", "gunner", 0, 50), Fleet.Enemy("e2", "gunner", 0, 400));
 		fleet.Grid(("h0", 4), ("g1", 3));
 		Player.instance.hero = new Hero(Player.instance.ships[0], "0,5,6,8", "1,1,1,1");
-		fleet.GoToCampaign(1, () => new[] { 0, 5, 6, 8 }.ToList().ForEach(s => Fleet.Button((SpellManager.SpellName)s)));
+		fleet.GoToCampaign(1, () => {
+			Spell(SpellManager.SpellName.berserk, 40f, 25f, EffectSpell.Side.OwnBoats, Fleet.Buff<BuffBerserk>("Berserk", 101, 8f, b => b.percentAtkSpeedUp = 30f));
+			Spell(SpellManager.SpellName.doteffect, 30f, 15f, EffectSpell.Side.EnemiesInRange, Fleet.Buff<BuffDotEffect>("Dot", 104, 6f, b => b.dps = 60f));
+			GameObject meteor = Fleet.Shot("DeathMeteor");
+			(meteor.GetComponent<Projectile>().damage, meteor.GetComponent<Projectile>().dmgIsPercent) = (40f, true);
+			Spell(SpellManager.SpellName.deathmeteor, 100f, 10000f, EffectSpell.Side.EnemiesInRange, meteor);
+			Spell(SpellManager.SpellName.healthpack, 50f, 20f, EffectSpell.Side.OwnBoats, Fleet.Buff<BuffHeal>("Heal", 107, 3f, b => b.heal = 30f));
+		});
 		fleet.Still();
 		king = fleet.Boat(TeamLayerManager.Hostility.Friendly, Ship.ShipType.hero);
 		gunner = fleet.Boat(TeamLayerManager.Hostility.Friendly, Ship.ShipType.gunner);
 		var enemies = BattleBoatsManager.instance.findBoats(TeamLayerManager.Hostility.Enemy, true).Select(s => s.GetComponent<BoatUnit>().combatComponent).ToList();
 		near = enemies.Single(e => e.transform.position.z < 200f);
 		far = enemies.Single(e => e.transform.position.z > 200f);
+	}
+
+	// An active spell's prefab and the player's button: its mana, cooldown, and what its cast gives to whom.
+	static void Spell(SpellManager.SpellName name, float mana, float cooldown, EffectSpell.Side side, GameObject effect) {
+		EffectSpell spell = Fleet.Spell<EffectSpell>(name, global::Spell.SpellType.Active, mana);
+		spell.cooldown = cooldown;
+		spell.effects.Add(new EffectSpell.Effect { side = side, prefab = effect });
+		SpellManager.instance.allSpells.Add(spell.gameObject);
+		Fleet.Button(name);
 	}
 
 	static void Cast(SpellManager.SpellName name) {

@@ -207,11 +207,13 @@ public class BattleSpellTests : StillBattle
 {
 	[Fact]
 	public void SpellsCostManaShowOnTheirButtonsAndAnAuraIsSwitchedOnAndOff() {
+		EffectSpell healthpack = Fleet.Spell<EffectSpell>(SpellManager.SpellName.healthpack, Spell.SpellType.Active, 50f);
+		healthpack.cooldown = 10f;
 		AuraSpell mist = Fleet.Spell<AuraSpell>(SpellManager.SpellName.mist, Spell.SpellType.Aura, 40f);
 		mist.aura = EngineLoop.Prefab("MistZone");
 		mist.aura.AddComponent<Aura>().buff = Fleet.Buff<BuffDodge>("MistBuff", 30, 1f, b => b.dodgePercent = 25f);
 		mist.aura.AddComponent<SphereCollider>().radius = 100f;
-		SpellManager.instance.allSpells.Add(mist.gameObject);
+		SpellManager.instance.allSpells.AddRange(new[] { healthpack.gameObject, mist.gameObject });
 		SpellButton button = Fleet.Button(SpellManager.SpellName.healthpack);
 		SpellButton mistButton = Fleet.Button(SpellManager.SpellName.mist);
 		Player.instance.hero = new Hero(Player.instance.ships[0], "8,11", "1,2");
@@ -221,12 +223,12 @@ public class BattleSpellTests : StillBattle
 		king.mana = 100f;
 		BattleUI.instance.invokeSpell(button);
 		Assert.Equal((50f, 1), (king.mana, SpellManager.instance.spellLaunchedCounter[0]));
-		// The king's spell speed shortens the cooldown: 20 s at +25% is 16 s.
+		// The king's spell speed shortens the cooldown: 10 s at +25% is 8 s.
 		king.bonusIntelSpeedPercent = 25f;
-		Assert.Equal(16f, ((AttackSpell)SpellManager.instance.getSpell(SpellManager.SpellName.healthpack, TeamLayerManager.Hostility.Friendly)).getCooldown(), 3);
+		Assert.Equal(8f, ((AttackSpell)SpellManager.instance.getSpell(SpellManager.SpellName.healthpack, TeamLayerManager.Hostility.Friendly)).getCooldown(), 3);
 		// With whereismymana the cast is one level up, for that cast only.
 		fleet.Research(TeamLayerManager.Hostility.Friendly, "whereismymana", "chance", 100f);
-		EngineLoop.Seconds(16f);
+		EngineLoop.Seconds(8f);
 		king.mana = 50f;
 		BattleUI.instance.invokeSpell(button);
 		Assert.Contains(TestCombatLogger.instance.actions, a => a.text == "casts healthpack level 2");
@@ -295,7 +297,10 @@ public class BattleAITests : Scene
 		CombatCreatorManager.instance.standardBadHero = badKing;
 		fleet.Level(1, "ATTACK", "1,0,0,0,0,0,0,0,1", Fleet.Enemy("king", "hero", 0, 400));
 		fleet.Grid(("h0", 4), ("g1", 3));
-		fleet.GoToCampaign(1);
+		EffectSpell healthpack = Fleet.Spell<EffectSpell>(SpellManager.SpellName.healthpack, Spell.SpellType.Active, 50f, Spell.SpellCategory.Defensive);
+		healthpack.cooldown = 20f;
+		fleet.GoToCampaign(1, () => SpellManager.instance.allSpells.AddRange(new[] {
+			healthpack.gameObject, Fleet.Spell<EffectSpell>(SpellManager.SpellName.berserk, Spell.SpellType.Active, 0f).gameObject }));
 		fleet.Still();
 		CombatComponent enemyKing = fleet.Boat(TeamLayerManager.Hostility.Enemy, Ship.ShipType.hero);
 
