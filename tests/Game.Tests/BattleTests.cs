@@ -195,7 +195,7 @@ public class BattleSpellTests : StillBattle
 {
 	[Fact]
 	public void SpellsCostManaShowOnTheirButtonsAndAnAuraIsSwitchedOnAndOff() {
-		AttackSpell healthpack = Fleet.Spell<AttackSpell>(SpellManager.SpellName.healthpack, Spell.SpellType.Active, 50f);
+		EffectSpell healthpack = Fleet.Spell<EffectSpell>(SpellManager.SpellName.healthpack, Spell.SpellType.Active, 50f);
 		healthpack.cooldown = 10f;
 		AuraSpell mist = Fleet.Spell<AuraSpell>(SpellManager.SpellName.mist, Spell.SpellType.Aura, 40f);
 		mist.aura = EngineLoop.Prefab("MistZone");
@@ -216,6 +216,8 @@ public class BattleSpellTests : StillBattle
 		Assert.Equal(8f, ((AttackSpell)SpellManager.instance.getSpell(SpellManager.SpellName.healthpack, TeamLayerManager.Hostility.Friendly)).getCooldown(), 3);
 		// With whereismymana the cast is one level up, for that cast only.
 		fleet.Research(TeamLayerManager.Hostility.Friendly, "whereismymana", "chance", 100f);
+		EngineLoop.Seconds(8f);
+		king.mana = 50f;
 		BattleUI.instance.invokeSpell(button);
 		Assert.Contains(TestCombatLogger.instance.actions, a => a.text == "casts healthpack level 2");
 		Assert.Equal(1, SpellManager.instance.getSpell(SpellManager.SpellName.healthpack, TeamLayerManager.Hostility.Friendly).level);
@@ -283,20 +285,25 @@ public class BattleAITests : Scene
 		CombatCreatorManager.instance.standardBadHero = badKing;
 		fleet.Level(1, "ATTACK", "1,0,0,0,0,0,0,0,1", Fleet.Enemy("king", "hero", 0, 400));
 		fleet.Grid(("h0", 4), ("g1", 3));
+		EffectSpell healthpack = Fleet.Spell<EffectSpell>(SpellManager.SpellName.healthpack, Spell.SpellType.Active, 50f, Spell.SpellCategory.Defensive);
+		healthpack.cooldown = 20f;
 		fleet.GoToCampaign(1, () => SpellManager.instance.allSpells.AddRange(new[] {
-			Fleet.Spell<AttackSpell>(SpellManager.SpellName.healthpack, Spell.SpellType.Active, 50f, Spell.SpellCategory.Defensive).gameObject,
-			Fleet.Spell<AttackSpell>(SpellManager.SpellName.berserk, Spell.SpellType.Active, 0f).gameObject }));
+			healthpack.gameObject, Fleet.Spell<EffectSpell>(SpellManager.SpellName.berserk, Spell.SpellType.Active, 0f).gameObject }));
 		fleet.Still();
 		CombatComponent enemyKing = fleet.Boat(TeamLayerManager.Hostility.Enemy, Ship.ShipType.hero);
 
-		// Always_True: cast each refresh while the mana lasts; "king's life not above 50%" only
-		// once it is.
+		// Always_True: cast at a refresh, again only once its cooldown (20 s) is over; "king's life
+		// not above 50%" only once it is.
 		EngineLoop.Seconds(1.2f);
 		Assert.Equal((1, 100f), (SpellManager.instance.spellLaunchedCounter[1], enemyKing.mana));
 		Assert.DoesNotContain(TestCombatLogger.instance.actions, a => a.text.StartsWith("casts berserk"));
 		enemyKing.health = 100f;
 		EngineLoop.Seconds(4f);
 		Assert.Contains(TestCombatLogger.instance.actions, a => a.text.StartsWith("casts berserk"));
+		EngineLoop.Seconds(14f);
+		Assert.Single(TestCombatLogger.instance.actions, a => a.text.StartsWith("casts healthpack"));
+		EngineLoop.Seconds(3.5f);
+		Assert.Equal(2, TestCombatLogger.instance.actions.Count(a => a.text.StartsWith("casts healthpack")));
 
 		// The profile follows the share of offensive spells.
 		Spell attack = Fleet.Spell<AttackSpell>(SpellManager.SpellName.wind, Spell.SpellType.Active, 0f);
