@@ -56,19 +56,19 @@ public class AdministrationManager : MonoBehaviour
     public CheaterUI cheaterUI;
 
     //Downloading database management
-    DateTime lastDateTime = new DateTime(2020, 1, 1);
+    DateTime lastDateTime = DateTime.UtcNow;
     DateTime userLiveMinimumDate = new DateTime(2010, 1, 1);
     List<User> userList = new List<User>();
     bool usersLoadingStarted = false;
     List<string> userKeyList = new List<string>();
 
-    DateTime lastCheatsDateTime = new DateTime(2020, 1, 1);
+    DateTime lastCheatsDateTime = DateTime.UtcNow;
     DateTime cheatsLiveMinimumDate = new DateTime(2010, 1, 1);
     List<string> cheatKeys = new List<string>();
     List<Cheat> cheatList = new List<Cheat>();
 
     int mouetteCount = 0;
-    DateTime lastMouetteSessionDateTime = new DateTime(2020, 1, 1);
+    DateTime lastMouetteSessionDateTime = DateTime.UtcNow;
     DateTime sessionMouetteLiveMinimumDate = new DateTime(2010, 1, 1);
     List<string> mouetteSessionsKeys = new List<string>();
 
@@ -571,7 +571,7 @@ public class AdministrationManager : MonoBehaviour
         {
             userList.Clear();
             usersLoadingStarted = true;
-            lastDateTime = new DateTime(2020, 1, 1);
+            lastDateTime = DateTime.UtcNow;
             userLiveMinimumDate = new DateTime(2010, 1, 1);
             userKeyList.Clear();
         }

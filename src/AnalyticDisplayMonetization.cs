@@ -586,7 +586,7 @@ public class AnalyticDisplayMonetization : AnalyticsBoardResult
                                 }
                                 break;
                             case ActionSession.Actions.WorkerBought:
-                                int d = int.Parse(ses.actionValues[0]);
+                                int d = int.Parse(ses.actionValues[1]);
                                 diamondPerAction[ses.action] += d;
                                 countPerAction[ses.action]++;
                                     numberOfDiamondUsed += d;

@@ -75,8 +75,7 @@ public class AnalyticDisplayTechStatus : AnalyticsBoardResult
 
 		foreach(User u in AnalyticsEngine.instance.users)
 		{
-			// A user without sessions has no entry.
-			if(!AnalyticsEngine.instance.sessionsPerUser.ContainsKey(u.userId)) continue;
+			// Every user must have an entry in sessionsPerUser, or the lookup throws.
 			List<Session> ses = AnalyticsEngine.instance.sessionsPerUser[u.userId];
 			foreach(Session s in ses)
 			{

@@ -261,6 +261,13 @@ public class AnalyticsBoardCohort : MonoBehaviour {
 			AnalyticsEngine.instance.sortSessionByCohortDefinition();
 		}
 
+		// The boards read every table: those no filter needed are loaded for the users found.
+		foreach(string table in new string[]{"Islands", "Sessions", "Boats", "Combats", "CampainResults", "RandomCampainLevels"}){
+			if(AnalyticsEngine.instance.users.Count > 0 && !(table == "Islands" && islandsNeeded) && !(table == "Sessions" && sessionsNeeded)){
+				yield return StartCoroutine(AnalyticsEngine.instance.LoadTableByName(table));
+			}
+		}
+
 		yield return 0;
 		yield return 0;
 		yield return 0;

@@ -220,6 +220,7 @@ public class ServerTasksManager : MonoBehaviour {
     public void startStopRoutines() {
         routineEnabled = !routineEnabled;
         if (routineEnabled == true) startNextRoutine();
+        else if ((UnityEngine.Object)AdminMainUIManager.instance != null) AdminMainUIManager.instance.updateRoutine();
     }
 
 	#endregion

@@ -60,6 +60,7 @@ public static class Scenes
 		extraction.startDate = Panel<DatePickerUI>("StartDate");
 		extraction.startDate.transform.SetParent(extraction.transform);
 		extraction.task = Task<TaskPompage>();
+		extraction.task.sessionsPompe = extraction.task.islandsPompe = extraction.task.boatsPompe = extraction.task.combatsPompe = extraction.task.campainResultsPompe = extraction.task.randomCampainLevelsPompe = true;
 		extraction.task.pompageManager = pompage;
 		LocalizationUIManager localization = Panel<LocalizationUIManager>("LocalizationUI");
 		localization.task = Task<TaskLocalisation>();

@@ -14,7 +14,7 @@ namespace PlayerIOClient
 	{
 		public static readonly Dictionary<string, (string Property, bool Descending)[]> Table = new Dictionary<string, (string Property, bool Descending)[]>(StringComparer.Ordinal)
 		{
-			// AdministrationManager.LoadAllUsers: LoadRange("Users", "byLastConnection", null, lastDateTime (2020-01-01), userLiveMinimumDate (2010-01-01), 1000); the cursor moves to each page's last lastConnection.
+			// AdministrationManager.LoadAllUsers: LoadRange("Users", "byLastConnection", null, lastDateTime (UtcNow), userLiveMinimumDate (2010-01-01), 1000); the cursor moves to each page's last lastConnection.
 			{ "Users/byLastConnection", new[] { Descending("lastConnection") } },
 			// AdministrationManager.loadUserFromUserName: LoadSingle("Users", "userDisplayNames", [name]); TaskSlackCashNotifier reads "userDisplayName" from Users.
 			{ "Users/userDisplayNames", new[] { Ascending("userDisplayName") } },
@@ -25,9 +25,9 @@ namespace PlayerIOClient
 			// AdministrationManager.loadAlliancesByName: LoadRange("Alliances", "byName", null, name.ToLower(), name.ToLower() + "ZZZZZZZZZZZZZZ", 20);
 			// AdministrationManager.loadAllianceByName: LoadSingle("Alliances", "byName", [name]).
 			{ "Alliances/byName", new[] { Ascending("name") } },
-			// AdministrationManager.loadCheats: LoadRange("Cheaters", "byDate", null, lastCheatsDateTime (2020-01-01), cheatsLiveMinimumDate (2010-01-01), 1000); Cheat reads "date".
+			// AdministrationManager.loadCheats: LoadRange("Cheaters", "byDate", null, lastCheatsDateTime (UtcNow), cheatsLiveMinimumDate (2010-01-01), 1000); Cheat reads "date".
 			{ "Cheaters/byDate", new[] { Descending("date") } },
-			// AdministrationManager.ComputeMouetteCount: LoadRange("Sessions", "byDate", null, 2020-01-01, 2010-01-01, 1000);
+			// AdministrationManager.ComputeMouetteCount: LoadRange("Sessions", "byDate", null, lastMouetteSessionDateTime (UtcNow), 2010-01-01, 1000);
 			// TaskRetroLocalisation.getEverySession: LoadRange("Sessions", "byDate", null, currentDateMax (today), null, 1000), next page from row 999's date.
 			{ "Sessions/byDate", new[] { Descending("date") } },
 			// AdministrationManager.LoadSessionsForPlayer: LoadRange("Sessions", "byUserIdbyDate", [playerId], lastSessionDateTime (UtcNow), sessionLiveMinimumDate (2010-01-01), 1000).

@@ -97,7 +97,7 @@ namespace PlayerIOClient
 			return rank < 4 && rank == KindRank(b);
 		}
 
-		/// <summary>Strings ordinally, numbers numerically, dates by ticks, false before true; different kinds by kind.</summary>
+		/// <summary>Strings ordinally without regard to case, numbers numerically, dates by ticks, false before true; different kinds by kind.</summary>
 		internal static int Compare(object a, object b)
 		{
 			int rankA = KindRank(a);
@@ -117,7 +117,7 @@ namespace PlayerIOClient
 					}
 					return Convert.ToDouble(a, CultureInfo.InvariantCulture).CompareTo(Convert.ToDouble(b, CultureInfo.InvariantCulture));
 				case 2:
-					return string.CompareOrdinal((string)a, (string)b);
+					return string.Compare((string)a, (string)b, StringComparison.OrdinalIgnoreCase);
 				case 3:
 					return ((DateTime)a).Ticks.CompareTo(((DateTime)b).Ticks);
 				default:

@@ -137,4 +137,12 @@ public class AdminConnectionTests : Scene
 		AdminMainUIManager ui = AdminMainUIManager.instance;
 		Assert.Equal(("Routines running", "highFrequency", "doNothing", "3"), (ui.routineStatus.text, ui.routineFrequency.text, ui.lastRoutine.text, ui.routineCallsCount.text));
 	}
+
+	[Fact]
+	public void StopShowsTheRoutinesStopped() {
+		StartAdmin();
+		EngineLoop.Seconds(5.1f);
+		ServerTasksManager.instance.startStopRoutines();
+		Assert.Equal("Routines stopped", AdminMainUIManager.instance.routineStatus.text);
+	}
 }

@@ -48,7 +48,6 @@ public class AdminReadersTests : Scene
 			// Pairs of users share a date, so pages meet on shared boundaries.
 			db.Put("Users", "u" + i, Doc("userDisplayName", "king" + i, "lastConnection", day.AddHours(-(i / 2))));
 		}
-		db.Put("Users", "recent", Doc("lastConnection", new DateTime(2021, 1, 1)));
 		db.Put("Users", "ancient", Doc("lastConnection", new DateTime(2009, 1, 1)));
 
 		List<User> users = Wait<List<User>>(admin.LoadAllUsers);
@@ -81,7 +80,7 @@ public class AdminReadersTests : Scene
 		Assert.Equal(10, Wait<DatabaseObject>(cb => admin.loadUserIsland("u1", cb)).GetInt("gold"));
 		Assert.Equal(3, Wait<DatabaseObject>(cb => admin.loadPlayerShipsSimple("u1", cb)).GetInt("count"));
 		Assert.Equal(5, Wait<DatabaseObject>(cb => admin.loadReferences("Shop", cb)).GetInt("packs"));
-		Assert.Equal(new[] { "goldmine" }, Wait<DatabaseObject[]>(admin.loadResearchReferences).Select(r => r.Key));
+		Assert.Equal(new[] { "goldmine", "Zeta" }, Wait<DatabaseObject[]>(admin.loadResearchReferences).Select(r => r.Key));
 		Assert.Single(Wait<DatabaseObject[]>(admin.loadMissionsReferences));
 		Assert.Equal(new[] { "koalu", "koaluB" }, Wait<List<Alliance>>(cb => admin.loadAlliancesByName("Koalu", cb)).Select(a => a.name));
 		Assert.Equal("pirates", Wait<Alliance>(cb => admin.loadAllianceByName("pirates", cb)).name);
@@ -141,5 +140,27 @@ public class AdminReadersTests : Scene
 		EngineLoop.Frames(20);
 		Assert.True(ended);
 		Assert.Equal(1500, seen.Distinct().Count());
+	}
+
+	[Fact]
+	public void UsersCheatsAndSeagullKillsOfYesterdayAreRead() {
+		DateTime yesterday = DateTime.UtcNow.AddDays(-1);
+		db.Put("Users", "u1", Doc("lastConnection", yesterday));
+		db.Put("Cheaters", "c1", Doc("userId", "u1", "date", yesterday, "sessionId", "s1"));
+		db.Put("Sessions", "s1", Doc("userId", "u1", "date", yesterday, "actions", Actions("BirdKill")));
+		Assert.Equal("u1", Wait<List<User>>(admin.LoadAllUsers).Single().userId);
+		Assert.Equal("c1", Wait<List<Cheat>>(admin.loadCheats).Single().cheatId);
+		Assert.Equal(1, Wait<int>(admin.ComputeMouetteCount));
+	}
+
+	[Fact]
+	public void TextRangesOrderWithoutRegardToCase() {
+		foreach (string name in new[] { "sharks", "shadows", "pirates" }) db.Put("Alliances", name, Doc("name", name));
+		db.Put("RefAllianceMission", "m1", Doc("id", "killboats"));
+		Assert.Equal(new[] { "shadows", "sharks" }, Wait<List<Alliance>>(cb => admin.loadAlliancesByName("Sh", cb)).Select(a => a.name));
+		var seen = new List<string>();
+		admin.applyMehodOnAllObjectsWithStringIndex("RefAllianceMission", "id", dbo => seen.Add(dbo == null ? null : dbo.Key));
+		EngineLoop.Frames(5);
+		Assert.Equal(new[] { "m1", null }, seen);
 	}
 }

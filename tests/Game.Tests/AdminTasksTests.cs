@@ -82,8 +82,7 @@ public class AdminTasksTests : Scene, IDisposable
 		ExtractionUIManager ui = ExtractionUIManager.instance;
 		ui.refreshHours.text = "1";
 		ui.startDate.Init(now.AddHours(-2));
-		ui.task.sessionsPompe = true;
-		ui.task.islandsPompe = true;
+		ui.task.boatsPompe = ui.task.combatsPompe = ui.task.campainResultsPompe = ui.task.randomCampainLevelsPompe = false;
 
 		ui.startStopExtraction();
 		Until(() => ui.extractStatus.text.StartsWith("Last extraction finished in "));
@@ -350,5 +349,24 @@ public class AdminTasksTests : Scene, IDisposable
 		push.Register(PlayhavenPushAPIPoster.instance.pushApiUrl);
 		EngineLoop.Seconds(31f);
 		Assert.Equal(new[] { "dev1" }, push.pushes.Select(p => p["device"]));
+	}
+
+	[Fact]
+	public void AnExtractionWritesTheSixTablesTheBoardsRead() {
+		DateTime hour = now.AddHours(-1);
+		db.Put("Users", "u1", new DatabaseObject().Set("lastConnection", hour));
+		db.Put("Islands", "u1", new DatabaseObject());
+		db.Put("Boats", "u1", new DatabaseObject());
+		db.Put("Combats", "c1", new DatabaseObject().Set("attacker", "u1").Set("date", hour));
+		db.Put("CampainResults", "r1", new DatabaseObject().Set("date", hour));
+		db.Put("RandomCampainLevels", "g1", new DatabaseObject().Set("combatDate", hour));
+		PutSession("s1", "u1", "", hour, hour);
+		ExtractionUIManager ui = ExtractionUIManager.instance;
+		ui.refreshHours.text = "1";
+		ui.startDate.Init(now.AddHours(-2));
+
+		ui.startStopExtraction();
+		Until(() => ui.extractStatus.text.StartsWith("Last extraction finished in "));
+		Assert.Equal(new[] { "s1", "u1", "u1", "c1", "r1", "g1" }, new[] { "Sessions", "Islands", "Boats", "Combats", "CampainResults", "RandomCampainLevels" }.Select(t => Keys(t).Single()));
 	}
 }

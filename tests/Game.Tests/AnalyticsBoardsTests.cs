@@ -197,15 +197,8 @@ public class AnalyticsBoardsTests : Scene
 
 	// ---- job 4: army per harbour level ----
 
-	[Fact]
-	public void BoatsBoardAveragesAliveBoatsPerHarbourLevelInBothViews() {
-		AddIsland("u1", 3);
-		AddBoats("u1", ShipDoc("gunner", 1), ShipDoc("gunner", 1), ShipDoc("light", 1));
-		AddIsland("u2", 3);
-		AddBoats("u2", ShipDoc("gunner", 1, false), ShipDoc("light", 1));
-		AddIsland("u3", 5);
-		AddBoats("u3", ShipDoc("gunner", 1), ShipDoc("gunner", 1), ShipDoc("gunner", 1), ShipDoc("gunner", 1));
-
+	// The army board as the scene holds it, with a prefab for each boat type.
+	internal static AnalyticDisplayBoats BoatsBoard() {
 		GameObject go;
 		AnalyticDisplayBoats board = Build<AnalyticDisplayBoats>("Boats", out go);
 		board.boatManager = new GameObject("BoatsManager").AddComponent<BoatsManager>();
@@ -231,6 +224,19 @@ public class AnalyticsBoardsTests : Scene
 		board.currentHarbour = new GameObject("CurrentHarbour").AddComponent<Text>();
 		board.currentBoat = new GameObject("CurrentBoat").AddComponent<Image>();
 		go.SetActive(true);
+		return board;
+	}
+
+	[Fact]
+	public void BoatsBoardAveragesAliveBoatsPerHarbourLevelInBothViews() {
+		AddIsland("u1", 3);
+		AddBoats("u1", ShipDoc("gunner", 1), ShipDoc("gunner", 1), ShipDoc("light", 1));
+		AddIsland("u2", 3);
+		AddBoats("u2", ShipDoc("gunner", 1, false), ShipDoc("light", 1));
+		AddIsland("u3", 5);
+		AddBoats("u3", ShipDoc("gunner", 1), ShipDoc("gunner", 1), ShipDoc("gunner", 1), ShipDoc("gunner", 1));
+
+		AnalyticDisplayBoats board = BoatsBoard();
 		Assert.Equal(14, board.tableButton.transform.childCount);
 
 		// The gunner's button (type 2, named 1), then the level 3 button's label.
@@ -415,5 +421,15 @@ public class AnalyticsBoardsTests : Scene
 		AnalyticsGraphicStandard firstBuy = Charts(board).Single(c => c.titleGraph.text == "First buy time");
 		// Two minutes into the first session.
 		Assert.Equal(("0.00", "1.00"), (Bar(firstBuy, "1"), Bar(firstBuy, "2")));
+	}
+
+	[Fact]
+	public void MonetizationBoardReadsTheWorkersDiamonds() {
+		AddUser("u1", new DatabaseObject());
+		AddSession("u1", Day, 10f, Act("WorkerBought", 1f, "w1", "40"));
+		AnalyticDisplayMonetization board = Scenes.Panel<AnalyticDisplayMonetization>("Monetization");
+
+		Reload(board);
+		Assert.Contains(Charts(board), c => c.titleGraph.text == "Diamond Pack per MAU");
 	}
 }

@@ -145,7 +145,7 @@ public class AnalyticsCohortTests : Scene, IDisposable
 		board.cohortInfos.KingLevelMax.text = "5";
 
 		board.valid();
-		EngineLoop.Frames(15);
+		EngineLoop.Frames(30);
 
 		Assert.Equal(new[] { "u2", "u3" }, engine.users.Select(u => u.userId).OrderBy(id => id));
 		Assert.Equal((true, 3, 5), (engine.cohortDefinition.kingLevel, engine.cohortDefinition.startKingLevel, engine.cohortDefinition.endKingLevel));
@@ -483,5 +483,51 @@ public class AnalyticsCohortTests : Scene, IDisposable
 		EngineLoop.Frames(3);
 		Assert.Equal((1, 0, true), (shown.reloads, hidden.reloads, shown.loaded));
 		Assert.False(AnalyticsBoardManager.instance.panelLoading.gameObject.activeSelf);
+	}
+
+	// ---- the boards fed by a cohort run ----
+
+	// The panel's query of the kings of level 3 to 5 (mid and top); the panel closes on it and the
+	// boards reload.
+	void RunCohort() {
+		AnalyticsBoardCohort board = CohortPanel();
+		board.cohortInfos.useKingLevel.isOn = true;
+		board.cohortInfos.KingLevelMin.text = "3";
+		board.cohortInfos.KingLevelMax.text = "5";
+		board.valid();
+		EngineLoop.Frames(30);
+		EngineLoop.Seconds(0.5f);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void ACohortRunFillsTheBattleAndArmyBoards() {
+		WriteUsers();
+		WriteTable("Islands", "u2", "{'researches':[{'id':'harbour','researchLevel':3}]}");
+		WriteTable("Boats", "u2", "{'ships':[{'type':'gunner','level':1,'alive':true}]}");
+		WriteTable("Combats", "c1", "{'attacker':'u2','date':'2015-03-09T14:05:00.0000000','attackerShips':[{'type':'hero','level':31}],'outcome':{'win':true}}");
+		AnalyticsCharts.Install();
+		AnalyticDisplayBattle battle = Scenes.Panel<AnalyticDisplayBattle>("Battle");
+		AnalyticsBoardManager.instance.boards.Add(battle);
+		AnalyticDisplayBoats army = AnalyticsBoardsTests.BoatsBoard();
+
+		RunCohort();
+		Assert.Equal("100.00", AnalyticsCharts.Bars(battle.GetComponentsInChildren<AnalyticsGraphicStandard>()[0]).First(b => b.xText.text == "31").valueText.text);
+		// The gunner's view: one at harbour level 3.
+		army.displayGraph(army.tableButton.transform.Find("1").gameObject);
+		EngineLoop.Seconds(0.2f);
+		Assert.Equal("1", army.tableGraph.transform.GetChild(2).Find("Note/Text").GetComponent<Text>().text);
+	}
+
+	[Fact]
+	public void AUserWithoutSessionsLeavesTheSummaryComputed() {
+		WriteUsers();
+		WriteTable("Sessions", "s1", "{'userId':'u2','date':'2015-03-09T14:05:00.0000000','actions':[{'action':'WorkerBought','actionValues':['w1','40']}]}");
+		AnalyticDisplayDefaut summary = Scenes.Panel<AnalyticDisplayDefaut>("Diamonds");
+		AnalyticsBoardManager.instance.boards.Add(summary);
+
+		RunCohort();
+		Assert.Empty(engine.sessionsPerUser["u3"]);
+		Assert.Contains("\nWorker bought;1;40\n", summary.text.text);
 	}
 }
