@@ -40,7 +40,7 @@ public class AlliancePopup : MonoBehaviour
 	void Start()
 	{
 		foreach (AllianceMission mission in Player.instance.allianceMissions) {
-			AllianceMissionLine line = addLine(missionLine, missionRoot).GetComponent<AllianceMissionLine>();
+			AllianceMissionLine line = Instantiate(missionLine, missionRoot, false).GetComponent<AllianceMissionLine>();
 			line.master = this;
 			line.init(mission);
 		}
@@ -52,31 +52,22 @@ public class AlliancePopup : MonoBehaviour
 		allianceIds.RemoveAll(string.IsNullOrEmpty);
 		ServerManager.instance.loadAlliancesFromIds(allianceIds.ToArray(), alliances => {
 			foreach (AllianceTodayMission atm in Player.instance.allianceTodayMissions) {
-				addLine(missionLadderLine, missionLadderRoot).GetComponent<AllianceMissionLadderLine>().init(alliances, atm);
+				Instantiate(missionLadderLine, missionLadderRoot, false).GetComponent<AllianceMissionLadderLine>().init(alliances, atm);
 			}
 		});
 
 		// A combat row builds itself at its Start.
 		ServerManager.instance.loadCombats(new string[0], AllianceManager.instance.allies.ConvertAll(u => u.userId).ToArray(), combats => {
 			foreach (Combat combat in combats) {
-				addLine(combatLine, combatRoot).GetComponent<AllianceCombatLine>().combat = combat;
+				Instantiate(combatLine, combatRoot, false).GetComponent<AllianceCombatLine>().combat = combat;
 			}
 		});
 
 		ServerManager.instance.loadAllianceInvites(Player.instance.userData.userId, invites => {
 			foreach (AllianceInvite invite in invites) {
-				addLine(inviteLine, inviteRoot).GetComponent<AllianceInviteLine>().init(this, invite);
+				Instantiate(inviteLine, inviteRoot, false).GetComponent<AllianceInviteLine>().init(this, invite);
 			}
 		});
-	}
-
-	GameObject addLine(GameObject prefab, Transform root)
-	{
-		GameObject line = Instantiate(prefab);
-		line.transform.SetParent(root);
-		line.transform.localScale = Vector3.one;
-		line.transform.localPosition = Vector3.zero;
-		return line;
 	}
 
 	public void changeFanion(int id)

@@ -17,7 +17,7 @@ public class NotificationBoardUI : MonoBehaviour
 		string userId = Player.instance.userData.userId;
 		ServerManager.instance.loadMails(userId, mails => {
 			foreach (Mail mail in mails) {
-				MessageLine line = addLine(messageLine, messageRoot).GetComponent<MessageLine>();
+				MessageLine line = Instantiate(messageLine, messageRoot, false).GetComponent<MessageLine>();
 				line.master = this;
 				line.mail = mail;
 				line.init();
@@ -27,19 +27,10 @@ public class NotificationBoardUI : MonoBehaviour
 		// A combat row builds itself at its Start.
 		ServerManager.instance.loadCombats(new[] { userId }, new[] { userId }, combats => {
 			foreach (Combat combat in combats) {
-				CombatLine line = addLine(combatLine, combatRoot).GetComponent<CombatLine>();
+				CombatLine line = Instantiate(combatLine, combatRoot, false).GetComponent<CombatLine>();
 				line.combat = combat;
 				line.playerIsAttacker = combat.isMyAttack;
 			}
 		});
-	}
-
-	GameObject addLine(GameObject prefab, Transform root)
-	{
-		GameObject line = Instantiate(prefab);
-		line.transform.SetParent(root);
-		line.transform.localScale = Vector3.one;
-		line.transform.localPosition = Vector3.zero;
-		return line;
 	}
 }
