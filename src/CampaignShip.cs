@@ -35,4 +35,14 @@ public class CampaignShip
 			}
 		}
 	}
+
+	public DatabaseObject toDatabaseObject()
+	{
+		DatabaseArray points = new DatabaseArray();
+		foreach (Vector3 point in waypoints) {
+			points.Add(CampainLevel.formatPosition(point));
+		}
+		return new DatabaseObject().Set("ship", ship.toDatabaseObject()).Set("position", CampainLevel.formatPosition(position))
+			.Set("type", type.ToString()).Set("wave", wave).Set("waypoints", points);
+	}
 }

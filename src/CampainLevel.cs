@@ -80,6 +80,30 @@ public class CampainLevel
 	}
 
 	/// <summary>
+	/// The level as the backend's list holds it, as the constructor above reads it.
+	/// </summary>
+	public DatabaseObject toDatabaseObject()
+	{
+		DatabaseArray ships = new DatabaseArray();
+		foreach (CampaignShip ship in shipOnTerrain) {
+			ships.Add(ship.toDatabaseObject());
+		}
+		DatabaseArray army = new DatabaseArray();
+		foreach (Ship ship in prebuildArmy) {
+			army.Add(ship.toDatabaseObject());
+		}
+		return new DatabaseObject().Set("levelNum", levelNum).Set("mapId", mapId).Set("researchLevel", researchLevel)
+			.Set("lootGold", lootGold).Set("lootMana", lootMana).Set("lootXP", lootXP).Set("powerForce", powerForce)
+			.Set("mode", mode.ToString()).Set("heroProfile", heroProfile).Set("heroTemplate", heroTemplate)
+			.Set("shipOnTerrain", ships).Set("prebuildArmy", army);
+	}
+
+	public static string formatPosition(Vector3 position)
+	{
+		return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", position.x, position.y, position.z);
+	}
+
+	/// <summary>
 	/// "(x, y, z)", as the levels store positions.
 	/// </summary>
 	public static Vector3 parsePosition(string text)

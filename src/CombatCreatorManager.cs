@@ -639,10 +639,15 @@ public class CombatCreatorManager : MonoBehaviour
 
     public void postLevelsToServer(int post = -1)
     {
+        // Without a level number, levelToPostToServer is posted.
+        CampainLevel level = buildCampaignLevel(post == -1 ? levelToPostToServer : post);
+        if (level != null)
+            ServerManager.instance.saveCampainLevel(level);
     }
 
     public void removeLevelsToServer()
     {
+        ServerManager.instance.removeCampainLevels(fromLevel, toLevel);
     }
 
     public string giveTemplateForServer(int levelNumber)

@@ -479,6 +479,12 @@ public class EndBattlePopup : MonoBehaviour
 	{
 		roulettePanel.SetActive(true);
 		bonusPanel.SetActive(false);
+		// Opened after the outcome: the claim goes now, still once.
+		if (rouletteUpdated && !roulette.rouletteReady)
+		{
+			ServerManager.instance.sendClaimRoulette(0);
+			roulette.rouletteReady = true;
+		}
 	}
 	
 	/// <summary>

@@ -17,6 +17,7 @@ using UnityEngine;
 /// cancelResearch(researchId), boostResearch(researchId, toProd, diamondCost),
 /// instantBuyResearch(researchId, buildingId, diamonds), renovateMarket(diamonds),
 /// unaffectPeasant(peasantId), wakeUpAllPeasantsInBuilding(buildingId), emptyAllPeasant(buildingId),
+/// affectPeasant(peasantId, buildingId),
 /// rescueShip(shipId, diamonds), gatherResource(resourceId, amount), getGeneralChat(language),
 /// changeUserSponsor(name), connectedQuickConnectAccount(name), changeUserDisplayName(name),
 /// allianceChat(message), generalChat(language, message), allianceAction(action, data),
@@ -83,6 +84,7 @@ public class ServerManager : MonoBehaviour
 		Events.instance.CancelResearchRequestEvent += onCancelResearchRequest;
 		Events.instance.BoostProdRequestEvent += onBoostProdRequest;
 		Events.instance.UnaffectationRequestEvent += onUnaffectationRequest;
+		Events.instance.AffectationRequestEvent += onAffectationRequest;
 	}
 
 	void OnDestroy()
@@ -95,6 +97,7 @@ public class ServerManager : MonoBehaviour
 		Events.instance.CancelResearchRequestEvent -= onCancelResearchRequest;
 		Events.instance.BoostProdRequestEvent -= onBoostProdRequest;
 		Events.instance.UnaffectationRequestEvent -= onUnaffectationRequest;
+		Events.instance.AffectationRequestEvent -= onAffectationRequest;
 	}
 
 	#region connection
@@ -414,6 +417,48 @@ public class ServerManager : MonoBehaviour
 	void onUnaffectationRequest(KoaluUnit koalu)
 	{
 		send("unaffectPeasant", koalu.id);
+	}
+
+	void onAffectationRequest(KoaluUnit koalu, Affectable affectable)
+	{
+		send("affectPeasant", koalu.id, affectable.buildingId);
+	}
+
+	/// <summary>
+	/// Puts the level in the campaign's list, References/CampaignLevels ("levels"), in place of
+	/// the one of the same number.
+	/// </summary>
+	public void saveCampainLevel(CampainLevel level)
+	{
+		pioclient.BigDB.LoadOrCreate("References", "CampaignLevels", dbo => {
+			DatabaseArray levels = dbo.GetArray("levels") ?? new DatabaseArray();
+			int index = 0;
+			while (index < levels.Count && levels.GetObject(index).GetInt("levelNum") != level.levelNum) {
+				index++;
+			}
+			levels.Set(index, level.toDatabaseObject());
+			dbo.Set("levels", levels);
+			dbo.Save(null, logError);
+		}, logError);
+	}
+
+	/// <summary>
+	/// Takes the levels fromLevel to toLevel out of the campaign's list.
+	/// </summary>
+	public void removeCampainLevels(int fromLevel, int toLevel)
+	{
+		pioclient.BigDB.LoadOrCreate("References", "CampaignLevels", dbo => {
+			DatabaseArray levels = new DatabaseArray();
+			DatabaseArray old = dbo.GetArray("levels") ?? new DatabaseArray();
+			for (int i = 0; i < old.Count; i++) {
+				int levelNum = old.GetObject(i).GetInt("levelNum");
+				if (levelNum < fromLevel || levelNum > toLevel) {
+					levels.Add(old.GetObject(i));
+				}
+			}
+			dbo.Set("levels", levels);
+			dbo.Save(null, logError);
+		}, logError);
 	}
 
 	/// <summary>
@@ -1137,7 +1182,8 @@ public class ServerManager : MonoBehaviour
 	/// resourceGathered(resourceId, amount); researchLaunched(researchId);
 	/// researchCompleted(researchId, level); researchCanceled(researchId);
 	/// researchBoosted(researchId, toProd); shipCreated(shipId, type, position); shipRescued(shipId);
-	/// boatNameChanged(shipId, name); peasantUnaffected(peasantId); peasantEnergySet(peasantId,
+	/// boatNameChanged(shipId, name); peasantUnaffected(peasantId); peasantAffected(peasantId,
+	/// buildingId) and peasantAffectationRefused(peasantId, buildingId); peasantEnergySet(peasantId,
 	/// energy); shieldChanged(DateTime dateShieldDown); consumableChanged(type, value, DateTime
 	/// dateEnd); ServerMessage(id, text); ServerError(text); userDisplayNameChanged(name);
 	/// allianceChat(name, message, date); allianceAction(action, data, date); userConnected(userId,
@@ -1226,6 +1272,16 @@ public class ServerManager : MonoBehaviour
 		case "peasantUnaffected": {
 				KoaluUnit koalu = KoaluManager.instance.koalus.Find(k => k.id == m.GetString(0));
 				Events.instance.FireUnaffectationGrantedEvent(koalu);
+				break;
+			}
+		case "peasantAffected": {
+				KoaluUnit koalu = KoaluManager.instance.koalus.Find(k => k.id == m.GetString(0));
+				Events.instance.FireAffectationGrantedEvent(koalu, BuildingsManager.instance.getBuildingById(m.GetString(1)));
+				break;
+			}
+		case "peasantAffectationRefused": {
+				KoaluUnit koalu = KoaluManager.instance.koalus.Find(k => k.id == m.GetString(0));
+				Events.instance.FireAffectationRefusedEvent(koalu, BuildingsManager.instance.getBuildingById(m.GetString(1)));
 				break;
 			}
 		case "peasantEnergySet": {

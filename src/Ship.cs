@@ -65,4 +65,13 @@ public class Ship
 		rezCounter = dbo.GetInt("rezCounter", 0);
 		capacity = dbo.GetFloat("capacity", 0f);
 	}
+
+	/// <summary>
+	/// A ship of a campaign level, as the constructor above reads it.
+	/// </summary>
+	public DatabaseObject toDatabaseObject()
+	{
+		return new DatabaseObject().Set("id", id).Set("name", name).Set("type", type.ToString()).Set("level", level)
+			.Set("position", position).Set("alive", alive).Set("xp", xp);
+	}
 }

@@ -168,6 +168,9 @@ namespace UnityEngine
 				}
 				var cc = (Component)Activator.CreateInstance(c.GetType(), true);
 				cc.gameObject = copy;
+				if (c is Behaviour) {
+					((Behaviour)cc).enabled = ((Behaviour)c).enabled;
+				}
 				copy.components.Add(cc);
 				map[c] = cc;
 			}

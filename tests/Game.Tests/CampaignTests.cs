@@ -74,6 +74,7 @@ public class CampaignTests : Scene
 		FightPopup prefab = Prefab<FightPopup>("FightPopup");
 		prefab.imageDarker = new List<Image> { Fleet.Child(prefab.gameObject, "WorldImage").AddComponent<Image>() };
 		prefab.campaignNotif.SetActive(false);
+		prefab.error.enabled = false;
 		return prefab;
 	}
 
@@ -158,28 +159,56 @@ public class CampaignTests : Scene
 		Ship hero = Player.instance.ships.Single();
 		hero.position = Player.firstParkingPosition;
 		bottom.goFight();
-		Assert.Equal(new[] { "Tips_CantParkHero_Title" }, Tips());
+		Assert.Equal(new[] { "The king fights" }, Tips());
 		hero.position = 4;
 		bottom.notificationAttack.SetActive(true);
 		bottom.goFight();
 		EngineLoop.Frame();
 		FightPopup fight = Shown<FightPopup>("FightPopup");
-		Assert.True(fight.worldBattleButton.interactable && fight.campaignNotif.activeSelf && !bottom.notificationAttack.activeSelf);
+		Assert.True(fight.worldBattleButton.interactable && fight.campaignNotif.activeSelf && !bottom.notificationAttack.activeSelf && !fight.error.enabled);
 		Assert.Equal("refreshPowerForce", ServerManager.instance.pioconnection.Sent.Last().Type);
 
 		// Below rank 2 the world battle is refused.
 		Player.instance.userData.playerRank = 1;
 		fight.fightMulti();
-		Assert.Equal("Tips_WorldBattleWarning_Title", Tips().Last());
+		Assert.Equal("Not yet", Tips().Last());
 		Assert.Equal("Game", Application.loadedLevelName);
 
 		// The training: the loading screen shows the trainer, then the training battle loads.
 		AllianceManager.instance.pirateFlag = new Sprite { name = "pirate" };
 		fight.fightTraining();
 		AnimLoading loading = GameManager.instance.animLoading;
-		Assert.Equal(("pirate", "HeroName_Level_Trainer", "1", ""), (loading.defenderFanion.sprite.name, loading.defenderName.text, loading.defenderLevel.text, loading.defenderAlliance.text));
+		Assert.Equal(("pirate", "Trainer", "1", ""), (loading.defenderFanion.sprite.name, loading.defenderName.text, loading.defenderLevel.text, loading.defenderAlliance.text));
 		EngineLoop.Frame();
 		Assert.Equal(("IntroBattle", 1, true), (Application.loadedLevelName, GameManager.instance.levelAsked, GameManager.instance.campaignMode));
+	}
+
+	// Levels made in the editor's level objects are posted in place of the campaign's, where the map
+	// reads them at its next load; removing takes them away.
+	[Fact]
+	public void PostedLevelsReplaceTheCampaignsOnesAndAreRemoved() {
+		CombatCreatorManager creator = CombatCreatorManager.instance;
+		creator.levelRoot = new GameObject("Levels");
+		foreach (int n in new[] { 3, 4 }) {
+			GameObject level = Fleet.Child(creator.levelRoot, "Level0" + n);
+			level.AddComponent<CampaignLevelBuilder>().lootGold = 1000 * n;
+			CampaignShipBuilder ship = Fleet.Child(level, "Ship").AddComponent<CampaignShipBuilder>();
+			(ship.ship.type, ship.transform.position) = (Ship.ShipType.gunner, new Vector3(1.5f, 0f, n));
+		}
+		(creator.fromLevel, creator.toLevel) = (3, 4);
+		creator.StartCoroutinePost();
+		EngineLoop.Seconds(6);
+		creator.init();
+		EngineLoop.Frame();
+		CampaignShip posted = creator.campainLevels[3].shipOnTerrain.Single();
+		Assert.Equal(new[] { 100, 200, 3000, 4000, 500 }, creator.campainLevels.Take(5).Select(l => l.lootGold));
+		Assert.Equal(("e0", Ship.ShipType.gunner, new Vector3(1.5f, 0f, 4f)), (posted.ship.id, posted.ship.type, posted.position));
+
+		creator.removeLevelsToServer();
+		EngineLoop.Frame();
+		creator.init();
+		EngineLoop.Frame();
+		Assert.Equal(new[] { 1, 2, 5, 6, 7, 8, 9990 }, creator.campainLevels.Select(l => l.levelNum));
 	}
 
 	[Fact]
@@ -298,20 +327,20 @@ public class CampaignTests : Scene
 		Prefab<MissionLine>("MissionInfoPopup");
 		MissionsPopup board = MissionBoard();
 		EngineLoop.Frame();
-		Assert.Equal(new[] { "adviceButton", "Popup_MissionBoard_Category_Reward", "city_buildwarehouse", "Popup_MissionBoard_Category_HL", "combat_winpvp",
+		Assert.Equal(new[] { "adviceButton", "Rewards to take", "city_buildwarehouse", "Next", "combat_winpvp",
 			"city_upgradetownhall", "city_buycan", "viewEndedMissionsButton" }, Board(board));
 		MissionLine Line(string id) => board.rootMission.GetComponentsInChildren<MissionLine>().Single(l => l.mission.id == id);
 		Assert.Equal(new[] { "warehouse", "persoking", "iconcanette" }, new[] { "city_buildwarehouse", "combat_winpvp", "city_buycan" }.Select(id => Line(id).icon.sprite.name));
 		MissionLine warehouse = Line("city_buildwarehouse");
-		Assert.Equal(("--", "", "5", true, false), (warehouse.title.text, warehouse.RPDesc.text, warehouse.reward.text, warehouse.claimButton.activeSelf, warehouse.viewMoreButton.activeSelf));
+		Assert.Equal(("Build the warehouse", "\" Build the warehouse on your island. \"", "5", true, false), (warehouse.title.text, warehouse.RPDesc.text, warehouse.reward.text, warehouse.claimButton.activeSelf, warehouse.viewMoreButton.activeSelf));
 
 		warehouse.claimReward();
 		EngineLoop.Frame();
 		Assert.Equal("city_buildwarehouse", SocialTests.LastSent("askRewardMission").GetString(0));
 		Assert.True(Player.instance.activeMission.Find(m => m.id == "city_buildwarehouse").isRewarded);
-		Assert.Equal(new[] { "adviceButton", "Popup_MissionBoard_Category_HL", "combat_winpvp", "city_upgradetownhall", "city_buycan", "viewEndedMissionsButton" }, Board(board));
+		Assert.Equal(new[] { "adviceButton", "Next", "combat_winpvp", "city_upgradetownhall", "city_buycan", "viewEndedMissionsButton" }, Board(board));
 		board.showEndedMission();
-		Assert.Equal(new[] { "Popup_MissionBoard_Category_Ended", "city_buildwarehouse", "city_addfriend" }, Board(board).Skip(5));
+		Assert.Equal(new[] { "Done", "city_buildwarehouse", "city_addfriend" }, Board(board).Skip(5));
 
 		Line("combat_winpvp").showDetails();
 		Assert.Equal("combat_winpvp", Shown<MissionLine>("MissionInfoPopup").mission.id);
@@ -325,7 +354,7 @@ public class CampaignTests : Scene
 		board.showAdvice();
 		EngineLoop.Frames(20);
 		Assert.Equal(0f, board.GetComponent<CanvasGroup>().alpha);
-		Assert.Equal("Popup_MissionBoard_AdviceCampaign", Shown<Transform>("NPCDialogPopup").GetComponentInChildren<Text>().text);
+		Assert.Equal("The campaign is waiting for you. Win its next level!", Shown<Transform>("NPCDialogPopup").GetComponentInChildren<Text>().text);
 		GUIManager.instance.hideUIElement("NPCDialogPopup", false, false);
 		EngineLoop.Frames(2);
 		Assert.True(GUIManager.instance.isUIDisplayed("FightPopup") && !GUIManager.instance.isUIDisplayed("MissionsPopup"));
@@ -352,7 +381,7 @@ public class CampaignTests : Scene
 		EngineLoop.Frame();
 		Assert.Equal((false, true, true, true, false), (visit.fightButton.activeSelf, visit.homeButton.activeSelf, visit.duelButton.activeSelf, visit.messageFriendButton.activeSelf, visit.bundleButton.activeSelf));
 		visit.goDuel();
-		Assert.Equal("Tips_CantParkHero_Title", Tips().Last());
+		Assert.Equal("The king fights", Tips().Last());
 		social.haveNotKingOnGrid = false;
 		visit.goDuel();
 		EngineLoop.Frame();
@@ -413,6 +442,9 @@ public class CampaignTests : Scene
 		EngineLoop.Seconds(3);
 		Assert.Equal((true, "Get the reward", 4), (outcome.champion.activeSelf, outcome.rewardButton.text, p.properties.lastChallengeId));
 		Assert.Equal(new[] { 0, 0, 0 }, p.properties.missionScore);
+		outcome.close();
+		EngineLoop.Frames(2);
+		Assert.False(outcome.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -433,8 +465,8 @@ public class CampaignTests : Scene
 		// League 4: the second division, its branch II.
 		Assert.Equal(new[] { false, true, false }, info.divisions.Select(d => d.activeSelf));
 		Assert.Equal(Color.yellow, info.divisions[1].transform.Find("Div2").GetComponent<Image>().color);
-		Assert.Equal(("League_Title_2 II", Color.green, "League_Title_2 I", "Ranked 2nd"), (reward.leagueText.text, reward.leagueText.color, reward.leagueNextText.text, reward.position.text));
-		Assert.Equal(("Popup_LeagueReward_RankUp", Color.green), (reward.grade.text, reward.grade.color));
+		Assert.Equal(("League 2 II", Color.green, "League 2 I", "Ranked 2nd"), (reward.leagueText.text, reward.leagueText.color, reward.leagueNextText.text, reward.position.text));
+		Assert.Equal(("You go up a league", Color.green), (reward.grade.text, reward.grade.color));
 
 		// 5% of the 5000 gold the warehouse holds for taking part, 10% in gold and mana for the place.
 		reward.getReward();

@@ -172,7 +172,7 @@ public class EconomyTests : Scene
 		ShopLine[] lines = shop.lineRoot.GetComponentsInChildren<ShopLine>();
 		Assert.Equal(new[] { "diamondpack1sale", "diamondpack2" }, lines.Select(l => l.id));
 		Assert.True(lines[0].saleBanner.activeSelf);
-		Assert.Equal("SaleFree", lines[0].discount.text);
+		Assert.Equal("20% off", lines[0].discount.text);
 
 		Prefab<SalePopup>("SalePopup");
 		SalePopup sale = Open<SalePopup>("SalePopup");
@@ -208,7 +208,7 @@ public class EconomyTests : Scene
 		// Seconds before the end the countdown shows a minute, then the offer hides.
 		user.currentBundleStarted = Player.instance.getServerTime().AddSeconds(5 - 86400);
 		BundleController countdown = Scenes.Panel<BundleController>("BundleLabel");
-		Assert.Equal("1minuteShort", countdown.label.text);
+		Assert.Equal("1min", countdown.label.text);
 		EngineLoop.Seconds(10.1f);
 		Assert.False(countdown.gameObject.activeSelf);
 	}
@@ -259,7 +259,7 @@ public class EconomyTests : Scene
 		RezBoatPopup popup = go.GetComponent<RezBoatPopup>();
 		popup.ship = RescueManager.instance.deadBoatsToCheck.Single();
 		EngineLoop.Frame();
-		Assert.Equal(("Research_gunner_Title", "5", "1", "25%"), (popup.boatName.text, popup.diamondPrice.text, popup.buoyLeft.text, popup.xpLeft.text));
+		Assert.Equal(("Gunner", "5", "1", "25%"), (popup.boatName.text, popup.diamondPrice.text, popup.buoyLeft.text, popup.xpLeft.text));
 		Assert.Equal((true, false, true), (popup.buoyButton.activeSelf, popup.diamButton.activeSelf, popup.buttonPanel.activeSelf));
 
 		popup.payDiamond();

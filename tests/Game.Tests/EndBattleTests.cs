@@ -105,7 +105,7 @@ public class EndBattleTests : Scene
 		Message sent = SocialTests.LastSent("endCombat");
 		Assert.Equal((true, "", 1), (sent.GetBoolean(0), sent.GetString(3), sent.GetInt(4)));
 		EndBattlePopup popup = Report();
-		Assert.Equal(("Popup_EndBattle_Victory", "Level 1", "0"), (popup.labelVictory.text, popup.opponentName.text, popup.goldText.text));
+		Assert.Equal(("Victory", "Level 1", "0"), (popup.labelVictory.text, popup.opponentName.text, popup.goldText.text));
 		Assert.False(popup.leagueRank.activeSelf);
 
 		Outcome("c1", "g1", new DatabaseObject().Set("win", true).Set("rating", 0.7f)
@@ -173,6 +173,25 @@ public class EndBattleTests : Scene
 		Assert.Empty(Debug.errors);
 	}
 
+	// A roulette opened once the outcome is in is claimed then, once.
+	[Fact]
+	public void ARouletteOpenedAfterTheOutcomeIsClaimedOnce() {
+		CombatCreatorManager.instance.bot = new Opponent { user = new User(new DatabaseObject().Set("userDisplayName", "rival")), boats = new UserBoats(new DatabaseObject()) };
+		GameManager.instance.goToSelectOpponent();
+		EngineLoop.Frame();
+		GameManager.instance.goToBattle(0);
+		EngineLoop.Frames(5);
+		BattleBoatsManager.instance.notifyDeadBoat(BattleBoatsManager.instance.findBoats(TeamLayerManager.Hostility.Friendly, false).First(b => b.ship.id == "g1"));
+		EngineLoop.Seconds(2.5f);
+		Outcome("c3", "", new DatabaseObject().Set("win", true).Set("rating", 1f).Set("resourcesDelta", Array())
+			.Set("bonusIds", Array("DoubleGold", "DoubleXP", "DoubleMana")).Set("doubleBonus", Array(false, false, false)).Set("shipsUsed", Array()));
+		EngineLoop.Frames(3);
+		Assert.DoesNotContain(Sent, m => m.Type == "claimRoulette");
+		Report().launchRoulette();
+		Report().launchRoulette();
+		Assert.Single(Sent, m => m.Type == "claimRoulette");
+	}
+
 	[Fact]
 	public void AHistoryRowShowsAFightAndAvengesItAndTheDefenceReportIsLoadedById() {
 		PlayerIO.SharedBigDB.Put("Combats", "c7", new DatabaseObject().Set("attacker", "u9").Set("attackerName", "bob").Set("defenderName", "player1")
@@ -213,11 +232,11 @@ public class EndBattleTests : Scene
 		}
 		CombatLine defended = Row(false), attacked = Row(true);
 		EngineLoop.Frame();
-		Assert.Equal(("bob", "(lvl 7)", "Popup_CombatLine_Lose", Color.red, "-120", "-30", "3h ago"), (defended.playerAttacker.text, defended.herolvl.text, defended.result.text, defended.result.color, defended.goldVal.text, defended.manaVal.text, defended.date.text));
+		Assert.Equal(("bob", "(lvl 7)", "Defeat", Color.red, "-120", "-30", "3h ago"), (defended.playerAttacker.text, defended.herolvl.text, defended.result.text, defended.result.color, defended.goldVal.text, defended.manaVal.text, defended.date.text));
 		Assert.Equal(new[] { true, true, false }, new[] { defended.star1, defended.star2, defended.star3 }.Select(s => s.gameObject.activeSelf));
 		Assert.Equal(new[] { "2 False", "3 True", "14 False" }, defended.rootGrid.transform.Cast<Transform>().Select(t => t.name + " " + t.Find("BoatImage/Cross").gameObject.activeSelf));
 		// The attacker's row shows his loot with the roulette's item (gold doubled).
-		Assert.Equal(("player1", "Popup_CombatLine_Win", "240", "30"), (attacked.playerAttacker.text, attacked.result.text, attacked.goldVal.text, attacked.manaVal.text));
+		Assert.Equal(("player1", "Victory", "240", "30"), (attacked.playerAttacker.text, attacked.result.text, attacked.goldVal.text, attacked.manaVal.text));
 
 		Assert.True(defended.videoButton.activeSelf);
 		defended.viewVideo();

@@ -122,7 +122,7 @@ public class GameClientTests : Scene
 		tips.timeBeforeCloseNotif = 3f;
 		tips.callTip(TipPopupManager.TypeTip.NOTIFICATION, "NewWorker");
 		TipPopup notif = tips.layoutNotif.GetChild(0).GetComponent<TipPopup>();
-		Assert.Equal(("Tips_NewWorker_Title", "iconkoalu"), (notif.title.text, notif.cover.sprite.name));
+		Assert.Equal(("New worker", "iconkoalu"), (notif.title.text, notif.cover.sprite.name));
 		Assert.Equal("open", tips.animatorNotif.lastTrigger);
 
 		tips.callManyCustomTip(TipPopupManager.TypeTip.NOTIFICATION, new CustomTip("icongold", "Gold", "You got gold"), new CustomTip("iconmana", "Mana", "You got mana"));
@@ -237,7 +237,7 @@ public class GameClientTests : Scene
 
 		GameManager.instance.goToGame();
 		EngineLoop.Seconds(1f);
-		Assert.Equal("Tips_NewWorker_Title", tips.layoutHelp.GetChild(0).GetComponent<TipPopup>().title.text);
+		Assert.Equal("New worker", tips.layoutHelp.GetChild(0).GetComponent<TipPopup>().title.text);
 		Assert.Equal(1, tips.layoutNotif.childCount);
 		Assert.False(GUIManager.instance.isUIDisplayed("MarchandPopup"));
 

@@ -618,3 +618,31 @@ public class IslandTests : Scene
 		Assert.True(PlayerInfoUI.instance.notificationLevel.activeSelf);
 	}
 }
+
+// The island's workers as the server places them, on a player with three workers and no building
+// work yet.
+public class WorkersTests : Scene
+{
+	static DatabaseObject Worker(string id, float energy) {
+		return new DatabaseObject().Set("id", id).Set("energy", energy);
+	}
+
+	// A research launched asks the server to place the idle workers who are awake, as many as the
+	// building has places; the places granted put them on it.
+	[Fact]
+	public void AResearchLaunchedTakesTheIdleWorkers() {
+		SeedGame();
+		PlayerIO.SharedBigDB.Put("Islands", "player1", new DatabaseObject().Set("resources", new DatabaseObject().Set("gold", 500f))
+			.Set("researches", new DatabaseArray().Add(new DatabaseObject().Set("id", "townHall").Set("researchLevel", 1)))
+			.Set("peasants", new DatabaseArray().Add(Worker("p1", 40f)).Add(Worker("p2", 0f)).Add(Worker("p3", 90f))));
+		Scenes.Game();
+		Affectable townHall = IslandTests.Building("townHall", Affectable.taskType.None);
+		EngineLoop.Frames(12);
+		Deliver("researchLaunched", "townHall");
+		Assert.Equal(new[] { "p3", "p1" }, Sent.Where(m => m.Type == "affectPeasant" && m.GetString(1) == "townHall").Select(m => m.GetString(0)));
+		Deliver("peasantAffected", "p3", "townHall");
+		Deliver("peasantAffected", "p1", "townHall");
+		Assert.Equal(new[] { "p3", "p1" }, townHall.affected.Select(k => k.id));
+		Assert.Null(KoaluManager.instance.koalus.Find(k => k.id == "p2").affectation);
+	}
+}

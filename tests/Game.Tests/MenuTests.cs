@@ -84,7 +84,7 @@ public class MenuTests : Scene
 		Assert.Equal(new[] { true, false, true }, Player.instance.properties.allowSpecificNotifications);
 		// This device cannot record videos: the option stays off.
 		Assert.False(Player.instance.properties.enableEveryplay);
-		Assert.Equal(new[] { "Tips_NoEveryplay_Title" }, SocialTests.TipTitles(TipPopupManager.instance.layoutNotif));
+		Assert.Equal(new[] { "Pas de vidéo" }, SocialTests.TipTitles(TipPopupManager.instance.layoutNotif));
 
 		menu.contactSupport();
 		Assert.Equal(1, HelpshiftManager.instance.faqRequests);

@@ -293,7 +293,7 @@ public class SocialTests : Scene
 
 		Player.instance.ships[0].position = 95;
 		line.revenge();
-		Assert.Equal(new[] { "Tips_CantParkHero_Title" }, TipTitles(TipPopupManager.instance.layoutHelp));
+		Assert.Equal(new[] { "The king fights" }, TipTitles(TipPopupManager.instance.layoutHelp));
 		Player.instance.ships[0].position = 4;
 		line.revenge();
 		EngineLoop.Frame();
@@ -432,7 +432,7 @@ public class SocialTests : Scene
 
 		// In an alliance the faction stays; outside one, it is left for diamonds once confirmed.
 		ranking.leaveFaction();
-		Assert.Equal(new[] { "Tips_CantLeaveFaction_Title" }, TipTitles(TipPopupManager.instance.layoutHelp));
+		Assert.Equal(new[] { "Cannot leave" }, TipTitles(TipPopupManager.instance.layoutHelp));
 		ranking = GUIManager.instance.displayUIElement("FactionRankingPopup").GetComponent<FactionRankingPopup>();
 		Player.instance.userData.allianceId = "newPlayersArchipel";
 		ranking.leaveFaction();
