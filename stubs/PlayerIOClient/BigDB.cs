@@ -83,6 +83,18 @@ namespace PlayerIOClient
 			}, successCallback, errorCallback);
 		}
 
+		/// <summary>Calls back with a copy of the object, first storing an empty one under key when there is none.</summary>
+		public void LoadOrCreate(string table, string key, Callback<DatabaseObject> successCallback, Callback<PlayerIOError> errorCallback)
+		{
+			Run(() =>
+			{
+				CheckTable(table);
+				CheckKey(key);
+				DatabaseObject stored = Find(table, key) ?? Store(table, key, new DatabaseObject());
+				return CopyOf(stored);
+			}, successCallback, errorCallback);
+		}
+
 		// ---- Index loads ----
 
 		public void LoadSingle(string table, string index, object[] indexValue, Callback<DatabaseObject> successCallback)
