@@ -1366,7 +1366,7 @@ public class ServerManager : MonoBehaviour
 	/// researchBoosted(researchId, toProd); shipCreated(shipId, type, position); shipRescued(shipId);
 	/// boatNameChanged(shipId, name); peasantUnaffected(peasantId); peasantAffected(peasantId,
 	/// buildingId) and peasantAffectationRefused(peasantId, buildingId); peasantEnergySet(peasantId,
-	/// energy); shieldChanged(DateTime dateShieldDown); consumableChanged(type, value, DateTime
+	/// energy); peasantCreated(peasantId, name, energy), the worker bought; shieldChanged(DateTime dateShieldDown); consumableChanged(type, value, DateTime
 	/// dateEnd); ServerMessage(id, text); ServerError(text); userDisplayNameChanged(name);
 	/// allianceChat(name, message, date); allianceAction(action, data, date); userConnected(userId,
 	/// name, date); userDisconnected(userId, name, date); generalChat(name, message, date, ...) with
@@ -1465,6 +1465,12 @@ public class ServerManager : MonoBehaviour
 		case "peasantAffectationRefused": {
 				KoaluUnit koalu = KoaluManager.instance.koalus.Find(k => k.id == m.GetString(0));
 				Events.instance.FireAffectationRefusedEvent(koalu, BuildingsManager.instance.getBuildingById(m.GetString(1)));
+				break;
+			}
+		case "peasantCreated": {
+				Peasant peasant = new Peasant(new DatabaseObject().Set("id", m.GetString(0)).Set("name", m.GetString(1)).Set("energy", m.GetFloat(2)));
+				player.peasants.Add(peasant);
+				Events.instance.FireCreatePeasantEvent(peasant);
 				break;
 			}
 		case "peasantEnergySet": {

@@ -644,5 +644,11 @@ public class WorkersTests : Scene
 		Deliver("peasantAffected", "p1", "townHall");
 		Assert.Equal(new[] { "p3", "p1" }, townHall.affected.Select(k => k.id));
 		Assert.Null(KoaluManager.instance.koalus.Find(k => k.id == "p2").affectation);
+
+		// A worker bought comes to the island and, with a place freed, goes to work at the next research.
+		Deliver("peasantCreated", "p4", "Kiki", 100f);
+		Deliver("peasantUnaffected", "p1");
+		Deliver("researchLaunched", "townHall");
+		Assert.Equal("p4", Sent.Last(m => m.Type == "affectPeasant").GetString(0));
 	}
 }
