@@ -97,11 +97,11 @@ public class ChooseArchipelPopup : MonoBehaviour
 
 	public void search(string word)
 	{
-		ServerManager.instance.loadAlliancesByName(word, delegate( List<Alliance> archipels)
+		ServerManager.instance.loadAlliances(delegate( List<Alliance> archipels)
 		{
 			this.archipels = archipels;
 			refreshArchipels();
-		});
+		}, word);
 	}
 
 	public void create(){

@@ -883,16 +883,6 @@ public class ServerManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The alliances whose name starts with name (index Alliances/byName), the first ones by name.
-	/// </summary>
-	public void loadAlliancesByName(string name, Action<List<Alliance>> response)
-	{
-		pioclient.BigDB.LoadRange("Alliances", "byName", null, name, name + char.MaxValue, 50, rows => {
-			response(new List<DatabaseObject>(rows).ConvertAll(row => new Alliance(row)));
-		}, logError);
-	}
-
-	/// <summary>
 	/// The fights of these players as attackers (Combats/byAttackerDate) and as defenders
 	/// (Combats/byDefenderDate), the newest first; each is the player's attack when he was the
 	/// attacker.
@@ -1205,11 +1195,12 @@ public class ServerManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The alliances one may join (the first ones by name).
+	/// The alliances one may join whose name starts with name, all for none (index Alliances/byName),
+	/// the first ones by name.
 	/// </summary>
-	public void loadAlliances(Action<List<Alliance>> response)
+	public void loadAlliances(Action<List<Alliance>> response, string name = "")
 	{
-		pioclient.BigDB.LoadRange("Alliances", "byName", null, null, null, 50, rows => {
+		pioclient.BigDB.LoadRange("Alliances", "byName", null, name, name + char.MaxValue, 50, rows => {
 			response(new List<DatabaseObject>(rows).ConvertAll(row => new Alliance(row)));
 		}, logError);
 	}
