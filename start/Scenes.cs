@@ -177,8 +177,9 @@ public static class Scenes
 		hud.SetActive(false);
 		HUDManager hudManager = hud.AddComponent<HUDManager>();
 		hudManager.canvasGroup = hud.AddComponent<CanvasGroup>();
-		// The camera's zoom, which the boats' HUD follows.
+		// The camera and its zoom, which the boats' HUD follows.
 		hudManager.gameZoom = Root<Camera>("Main Camera").gameObject.AddComponent<CameraZooming>();
+		hudManager.gameCamera = hudManager.gameZoom.GetComponent<Camera>();
 		hudManager.rootFollowing = (RectTransform)hud.transform;
 		hudManager.HUDRoot = new GameObject("HUDRoot").transform;
 		hudManager.HUDRoot.SetParent(hud.transform);

@@ -441,6 +441,9 @@ public class BattleHudTests : StillBattle
 		Assert.Equal(GlobalHUDManager.instance.getManager("BattleHUD").HUDRoot, hud.transform.parent);
 		Assert.True(hud.lifePanel.transform.Find("Ship").gameObject.activeSelf && !hud.lifePanel.transform.Find("King").gameObject.activeSelf);
 		Assert.True(king.boatUnit.getLifebar().lifePanel.transform.Find("King").gameObject.activeSelf);
+		// It stays over its boat, as the battle's camera sees it.
+		Vector3 over = GlobalHUDManager.instance.getManager("BattleHUD").gameCamera.WorldToScreenPoint(gunner.boatUnit.GetComponent<HUDMaster46>().hudAnchor.position);
+		Assert.Equal((over.x, over.y), (hud.transform.position.x, hud.transform.position.y));
 
 		fleet.Hit(gunner, enemy, 50f);
 		Assert.Equal((0.5f, 1f), (hud.shipLifebar.lifebar.value, hud.shipLifebar.damageBar.value));
@@ -616,6 +619,7 @@ public class Fleet
 		GameObject go = hud.gameObject;
 		go.AddComponent<HudSlave>();
 		go.AddComponent<CanvasGroup>();
+		go.AddComponent<FollowObject46>();
 		RescaleWithZoom rescale = go.AddComponent<RescaleWithZoom>();
 		(rescale.maxZoom, rescale.minZoom, rescale.maxScale, rescale.minScale) = (10f, 2f, 1f, 0.5f);
 		foreach (GameObject panel in new[] { hud.informations, hud.lifePanel }) {
