@@ -17,7 +17,7 @@ using UnityEngine;
 /// cancelResearch(researchId), boostResearch(researchId, toProd, diamondCost),
 /// instantBuyResearch(researchId, buildingId, diamonds), renovateMarket(diamonds),
 /// unaffectPeasant(peasantId), wakeUpAllPeasantsInBuilding(buildingId), emptyAllPeasant(buildingId),
-/// affectPeasant(peasantId, buildingId),
+/// affectPeasant(peasantId, buildingId), refillPeasantEnergy(peasantId),
 /// rescueShip(shipId, diamonds), gatherResource(resourceId, amount), getGeneralChat(language),
 /// changeUserSponsor(name), connectedQuickConnectAccount(name), changeUserDisplayName(name),
 /// allianceChat(message), generalChat(language, message), allianceAction(action, data),
@@ -87,6 +87,7 @@ public class ServerManager : MonoBehaviour
 		Events.instance.BoostProdRequestEvent += onBoostProdRequest;
 		Events.instance.UnaffectationRequestEvent += onUnaffectationRequest;
 		Events.instance.AffectationRequestEvent += onAffectationRequest;
+		Events.instance.RefillKoaluEnergyRequestEvent += onRefillKoaluEnergyRequest;
 	}
 
 	void OnDestroy()
@@ -100,6 +101,7 @@ public class ServerManager : MonoBehaviour
 		Events.instance.BoostProdRequestEvent -= onBoostProdRequest;
 		Events.instance.UnaffectationRequestEvent -= onUnaffectationRequest;
 		Events.instance.AffectationRequestEvent -= onAffectationRequest;
+		Events.instance.RefillKoaluEnergyRequestEvent -= onRefillKoaluEnergyRequest;
 	}
 
 	#region connection
@@ -426,6 +428,12 @@ public class ServerManager : MonoBehaviour
 	void onAffectationRequest(KoaluUnit koalu, Affectable affectable)
 	{
 		send("affectPeasant", koalu.id, affectable.buildingId);
+	}
+
+	// The server's answer is peasantEnergySet.
+	void onRefillKoaluEnergyRequest(KoaluUnit koalu)
+	{
+		send("refillPeasantEnergy", koalu.id);
 	}
 
 	/// <summary>
@@ -1357,8 +1365,8 @@ public class ServerManager : MonoBehaviour
 	/// researchBoosted(researchId, toProd); shipCreated(shipId, type, position); shipRescued(shipId);
 	/// boatNameChanged(shipId, name); peasantUnaffected(peasantId); peasantAffected(peasantId,
 	/// buildingId) and peasantAffectationRefused(peasantId, buildingId); peasantEnergySet(peasantId,
-	/// energy); peasantCreated(peasantId, name, energy), the worker bought; shieldChanged(DateTime dateShieldDown); consumableChanged(type, value, DateTime
-	/// dateEnd); ServerMessage(id, text); ServerError(text); userDisplayNameChanged(name);
+	/// energy); peasantCreated(peasantId, name, energy), the worker bought;
+	/// shieldChanged(DateTime dateShieldDown); consumableChanged(type, value, DateTime dateEnd); ServerMessage(id, text); ServerError(text); userDisplayNameChanged(name);
 	/// allianceChat(name, message, date); allianceAction(action, data, date); userConnected(userId,
 	/// name, date); userDisconnected(userId, name, date); generalChat(name, message, date, ...) with
 	/// each name as "name|flagId|colorHex|allianceName"; friendAdded(name); boatGiftCreated(giftId,

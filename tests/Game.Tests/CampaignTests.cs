@@ -335,6 +335,16 @@ public class CampaignTests : Scene
 		board.showEndedMission();
 		Assert.Equal(new[] { "Done", "city_buildwarehouse", "city_addfriend" }, Board(board).Skip(5));
 
+		// A can for a worker whose energy is not full: his refill is asked for, and he is shown.
+		Deliver("peasantCreated", "p9", "Kiki", 10f);
+		KoaluUnit tired = KoaluManager.instance.koalus.Single(k => k.id == "p9");
+		tired.hud = new GameObject("KoaluHUD").AddComponent<KoaluHUD>();
+		(tired.hud.koalu, tired.hud.energyPanel) = (tired, new GameObject("Energy").AddComponent<KoaluEnergyPanel>());
+		(tired.hud.energyPanel.koalu, tired.hud.energyPanel.fullBubble) = (tired, new GameObject("Full"));
+		EngineLoop.Frame();
+		Line("city_buycan").showMenu();
+		Assert.Equal(tired.id, SocialTests.LastSent("refillPeasantEnergy").GetString(0));
+
 		Line("combat_winpvp").showDetails();
 		Assert.Equal("combat_winpvp", Shown<MissionLine>("MissionInfoPopup").mission.id);
 		Line("combat_winpvp").showMenu();
