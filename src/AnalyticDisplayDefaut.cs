@@ -60,7 +60,7 @@ public class AnalyticDisplayDefaut : AnalyticsBoardResult {
         int LifeguardBoughtQuantity = 0;
         foreach (User u in AnalyticsEngine.instance.users)
         {
-            // Every user needs an entry here, or the indexer throws KeyNotFoundException.
+            if (!AnalyticsEngine.instance.sessionsPerUser.ContainsKey(u.userId)) continue;
             List<Session> allSessions = AnalyticsEngine.instance.sessionsPerUser[u.userId];
 
             foreach (Session s in allSessions)

@@ -75,7 +75,7 @@ public class AnalyticDisplayTechStatus : AnalyticsBoardResult
 
 		foreach(User u in AnalyticsEngine.instance.users)
 		{
-			// Every user must have an entry in sessionsPerUser, or the lookup throws.
+			if (!AnalyticsEngine.instance.sessionsPerUser.ContainsKey(u.userId)) continue;
 			List<Session> ses = AnalyticsEngine.instance.sessionsPerUser[u.userId];
 			foreach(Session s in ses)
 			{

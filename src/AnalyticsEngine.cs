@@ -34,7 +34,7 @@ public class AnalyticsEngine : MonoBehaviour
 	public string cohortDirectory = "Cohorts";
 
 	public List<User> users = new List<User>();
-	// Sessions by user id; a loaded user without sessions has an empty list.
+	// Sessions by user id; a user without sessions has no entry.
 	public Dictionary<string, List<Session>> sessionsPerUser = new Dictionary<string, List<Session>>();
 	public List<UserIsland> userIslands = new List<UserIsland>();
 	public List<AnalyticsBoats> boats = new List<AnalyticsBoats>();
@@ -82,7 +82,7 @@ public class AnalyticsEngine : MonoBehaviour
 				userIslands = documents.Select(d => new UserIsland(d.Key, d.Value)).ToList();
 				break;
 			case "Sessions":
-				sessionsPerUser = users.ToDictionary(u => u.userId, u => new List<Session>());
+				sessionsPerUser = new Dictionary<string, List<Session>>();
 				foreach (KeyValuePair<string, DatabaseObject> d in documents) {
 					Session session = new Session(d.Value);
 					session.sessionId = d.Key;

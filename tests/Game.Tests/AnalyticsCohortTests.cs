@@ -527,7 +527,7 @@ public class AnalyticsCohortTests : Scene, IDisposable
 		AnalyticsBoardManager.instance.boards.Add(summary);
 
 		RunCohort();
-		Assert.Empty(engine.sessionsPerUser["u3"]);
+		Assert.False(engine.sessionsPerUser.ContainsKey("u3"));
 		Assert.Contains("\nWorker bought;1;40\n", summary.text.text);
 	}
 }

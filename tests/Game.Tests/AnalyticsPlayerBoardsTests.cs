@@ -362,9 +362,8 @@ public class AnalyticsPlayerBoardsTests : Scene
 	public void TechStatusShowsTheLoadingTimesOfEachDevice() {
 		AddUser("u1", "ann");
 		AddUser("u2", "bob");
-		// cid has no session: the cohort gives him an empty list.
+		// cid has no session, so no entry: the board skips him.
 		AddUser("u3", "cid");
-		engine.sessionsPerUser["u3"] = new List<Session>();
 		AddSession("u1", day, 600, "iPhone6", Act("SceneLoading", 1, "SplashToIsland", "4"), Act("SceneLoading", 2, "DownloadingTime", "10"), Act("SceneLoading", 3, "Battle", "2"));
 		AddSession("u1", day.AddDays(1), 600, "iPhone6", Act("SceneLoading", 1, "SplashToIsland", "6"), Act("SceneLoading", 2, "Battle", "4"), Act("SceneLoading", 3, "Map", "3"));
 		// After the intro battle, the splash's time is not counted.
