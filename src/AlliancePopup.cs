@@ -5,7 +5,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The alliance popup; callers open it on a tab (Mission, MissionRanking, Revenge...) through its
 /// tab bar. It builds its rows when it opens: the alliance's challenges (Mission) and their ladder
-/// (MissionRanking), the alliance's combats (Revenge) and the player's invitations.
+/// (MissionRanking), the alliance's combats (Revenge) and, on the player's own alliance's page, his
+/// invitations.
 /// </summary>
 public class AlliancePopup : MonoBehaviour
 {
@@ -34,38 +35,53 @@ public class AlliancePopup : MonoBehaviour
 	public Transform inviteRoot;
 
 	/// <summary>
-	/// The challenges are those Player holds; the alliances of the ladder, the members' defences
-	/// and the invitations are loaded.
+	/// The player's alliance: the challenges are those Player holds; the alliances of the ladder,
+	/// the members' defences and the invitations are loaded. Another alliance (allianceToDisplay):
+	/// its challenges and its members' defences are loaded.
 	/// </summary>
 	void Start()
 	{
-		foreach (AllianceMission mission in Player.instance.allianceMissions) {
+		if (!string.IsNullOrEmpty(allianceToDisplay)) {
+			ServerManager.instance.loadAllianceMissions(allianceToDisplay, showChallenges);
+			ServerManager.instance.loadAlliance(allianceToDisplay, alliance => showDefences(alliance.players.ToArray()));
+			return;
+		}
+		showChallenges(Player.instance.allianceMissions, Player.instance.allianceTodayMissions);
+		showDefences(AllianceManager.instance.allies.ConvertAll(u => u.userId).ToArray());
+
+		ServerManager.instance.loadAllianceInvites(Player.instance.userData.userId, invites => {
+			foreach (AllianceInvite invite in invites) {
+				Instantiate(inviteLine, inviteRoot, false).GetComponent<AllianceInviteLine>().init(this, invite);
+			}
+		});
+	}
+
+	void showChallenges(List<AllianceMission> missions, List<AllianceTodayMission> todayMissions)
+	{
+		foreach (AllianceMission mission in missions) {
 			AllianceMissionLine line = Instantiate(missionLine, missionRoot, false).GetComponent<AllianceMissionLine>();
 			line.master = this;
 			line.init(mission);
 		}
 
 		List<string> allianceIds = new List<string>();
-		foreach (AllianceTodayMission atm in Player.instance.allianceTodayMissions) {
+		foreach (AllianceTodayMission atm in todayMissions) {
 			allianceIds.AddRange(new[] { atm.firstBronze, atm.firstSilver, atm.firstGold, atm.idWorldRecord });
 		}
 		allianceIds.RemoveAll(string.IsNullOrEmpty);
 		ServerManager.instance.loadAlliancesFromIds(allianceIds.ToArray(), alliances => {
-			foreach (AllianceTodayMission atm in Player.instance.allianceTodayMissions) {
+			foreach (AllianceTodayMission atm in todayMissions) {
 				Instantiate(missionLadderLine, missionLadderRoot, false).GetComponent<AllianceMissionLadderLine>().init(alliances, atm);
 			}
 		});
+	}
 
-		// A combat row builds itself at its Start.
-		ServerManager.instance.loadCombats(new string[0], AllianceManager.instance.allies.ConvertAll(u => u.userId).ToArray(), combats => {
+	// A combat row builds itself at its Start.
+	void showDefences(string[] memberIds)
+	{
+		ServerManager.instance.loadCombats(new string[0], memberIds, combats => {
 			foreach (Combat combat in combats) {
 				Instantiate(combatLine, combatRoot, false).GetComponent<AllianceCombatLine>().combat = combat;
-			}
-		});
-
-		ServerManager.instance.loadAllianceInvites(Player.instance.userData.userId, invites => {
-			foreach (AllianceInvite invite in invites) {
-				Instantiate(inviteLine, inviteRoot, false).GetComponent<AllianceInviteLine>().init(this, invite);
 			}
 		});
 	}

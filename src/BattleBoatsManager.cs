@@ -149,6 +149,16 @@ public class BattleBoatsManager : MonoBehaviour
 			creator.instantiateEnnemyBoats(new List<Ship>(creator.bot.boats.ships));
 		}
 		creator.InstanciateAllyBoat(intro);
+		// A side that learned whalebars has an overpowered king: his shot after spellCount of his
+		// side's casts hits harder (AttackSpell.applyCallPassiveEffect).
+		foreach (TeamLayerManager.Hostility side in new[] { TeamLayerManager.Hostility.Friendly, TeamLayerManager.Hostility.Enemy }) {
+			Research whalebars = ResearchesEffectManager.instance.getResearch(ResearchesEffectManager.Researches.whalebars, side, true);
+			foreach (ShipData king in findBoats(side, false).Where(b => b.ship.type == Ship.ShipType.hero)) {
+				CombatComponent combat = king.GetComponent<BoatUnit>().combatComponent;
+				combat.overpowered = whalebars != null;
+				combat.spellCount = whalebars != null ? (int)ResearchesEffectManager.instance.getVariable("whalebars", "spellCount", whalebars.researchLevel) : 0;
+			}
+		}
 
 		List<ShipData> enemies = findBoats(TeamLayerManager.Hostility.Enemy, false).ToList();
 		if (allEnemyWaves.Length == 0)
@@ -321,9 +331,14 @@ public class BattleBoatsManager : MonoBehaviour
 				maxHealth += record.maxHealth;
 			}
 		}
-		// The server rates the fight and gives its loot from what the player's fleet kept.
+		// The server rates the fight and gives its loot from what the player's fleet kept; a PvP
+		// fight tells it the rival, the combat avenged and the kind of fight.
+		CombatCreatorManager creator = CombatCreatorManager.instance;
+		Opponent rival = GameManager.instance.campaignMode ? null : creator.bot;
 		ServerManager.instance.sendEndCombat(win, battleDuration, maxHealth > 0f ? healthLeft / maxHealth : 0f, string.Join(",", lostShips.ToArray()),
-			GameManager.instance.campaignMode ? levelNumber : 0);
+			GameManager.instance.campaignMode ? levelNumber : 0, rival != null && rival.user != null ? rival.user.userId : "",
+			rival != null && creator.isARevenge ? rival.fromCombatId : "", rival != null && creator.isDuel, rival != null && GameManager.instance.isAllianceRevenge);
+		GameManager.instance.isAllianceRevenge = false;
 		StartCoroutine(showEndBattle());
 		TestCombatLogger.instance.logAction(null, null, null, win ? 1f : 0f, win ? "battle won" : "battle lost");
 	}

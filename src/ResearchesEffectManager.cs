@@ -23,7 +23,9 @@ public class ResearchesEffectManager : MonoBehaviour
 		deflect, blind, lastwish, shrink, iceberg, freezezone, shield, boost, fragmentation, twins,
 		explosion, oneshot, reload, pierce,
 		// The chance that a spell is cast one level higher (AttackSpell.setAdjustedLevel).
-		whereismymana
+		whereismymana,
+		// The king's overpowered shot after spellCount casts (BattleBoatsManager, WeaponHero).
+		whalebars
 	}
 
 	/// <summary>

@@ -58,6 +58,17 @@ public class SelectOpponentUI : MonoBehaviour
 		creator.isRandomCampaign = randomLevel != null;
 		creator.isARevenge = !string.IsNullOrEmpty(combatId);
 		creator.isDuel = !creator.isARevenge && !string.IsNullOrEmpty(GameManager.instance.opponentIdAsked);
+		// His boats wear his faction's sails, or his alliance's colour and flag (as the island's
+		// visitors: "newPlayersArchipel" is no alliance).
+		creator.factionOpponent = user.factionId;
+		creator.getAnAlliance = false;
+		if (!string.IsNullOrEmpty(user.allianceId) && user.allianceId != "newPlayersArchipel") {
+			ServerManager.instance.loadAlliance(user.allianceId, alliance => {
+				creator.getAnAlliance = true;
+				creator.colorSails = AllianceManager.instance.getAvailableColorByHexCode(alliance.colorHexa);
+				creator.pictoIndex = alliance.pictoIndex;
+			});
+		}
 		if (creator.isRandomCampaign) {
 			// A random battle's rival goes by his king's name.
 			creator.randomHeroName = opponent.boats.ships.Find(s => s.type == Ship.ShipType.hero).name;

@@ -38,7 +38,7 @@ using UnityEngine;
 /// and their Islands/{userId}; the boats document's heroSpellIds and heroSpellLevels.
 ///
 /// Battle, campaign, missions and leagues: endCombat(win, seconds, healthLeft, lostShipIds,
-/// campaignLevel), claimRoulette(rouletteId), askRewardMission(missionId), claimLeagueReward(),
+/// campaignLevel, rivalId, avengedCombatId, duel, allianceRevenge), claimRoulette(rouletteId), askRewardMission(missionId), claimLeagueReward(),
 /// refreshPowerForce(), changePlayerAlliance(fromAllianceId, toAllianceId) (an empty "from" with a
 /// name creates that alliance). Documents read: Combats/{combatId}, LeagueRewards/{userId},
 /// References/LeagueProperties, PlayerRankings (byLeagueKey: leagueKey, totalScore descending),
@@ -849,11 +849,13 @@ public class ServerManager : MonoBehaviour
 
 	#region alliance page and notification board
 	/// <summary>
-	/// The day's challenges of the player's alliance (AllianceMissions/{allianceId}, "missions":
-	/// entries read by AllianceMission) into Player.allianceMissions, with where each stands for
-	/// every alliance (AllianceTodayMissions, by challenge id) into Player.allianceTodayMissions.
+	/// The day's challenges of an alliance (AllianceMissions/{allianceId}, "missions": entries read
+	/// by AllianceMission), in idMission order (the order MissionResultPopup reads the saved scores
+	/// in), with where each stands for every alliance (AllianceTodayMissions, by challenge id): to
+	/// response, or else the player's alliance's into Player.allianceMissions and
+	/// Player.allianceTodayMissions.
 	/// </summary>
-	public void loadAllianceMissions(string allianceId)
+	public void loadAllianceMissions(string allianceId, Action<List<AllianceMission>, List<AllianceTodayMission>> response = null)
 	{
 		pioclient.BigDB.Load("AllianceMissions", allianceId, dbo => {
 			List<AllianceMission> missions = new List<AllianceMission>();
@@ -861,12 +863,17 @@ public class ServerManager : MonoBehaviour
 			for (int i = 0; array != null && i < array.Count; i++) {
 				missions.Add(new AllianceMission(array.GetObject(i)));
 			}
+			missions.Sort((x, y) => x.idMission.CompareTo(y.idMission));
 			pioclient.BigDB.LoadKeys("AllianceTodayMissions", missions.ConvertAll(m => m.idMission).ToArray(), rows => {
 				List<AllianceTodayMission> todayMissions = new List<AllianceTodayMission>();
 				foreach (DatabaseObject row in rows) {
 					if (row != null) {
 						todayMissions.Add(new AllianceTodayMission(row));
 					}
+				}
+				if (response != null) {
+					response(missions, todayMissions);
+					return;
 				}
 				Player.instance.allianceTodayMissions = todayMissions;
 				Player.instance.allianceMissions = missions;
@@ -1157,11 +1164,13 @@ public class ServerManager : MonoBehaviour
 	#region battle and campaign
 	/// <summary>
 	/// The fight is over: the server rates it (from the share of health the player's fleet kept),
-	/// gives its loot, XP and league points, and answers combatOutcome.
+	/// gives its loot, XP and league points, and answers combatOutcome. A PvP fight names its rival,
+	/// the combat it avenges and whether it is a duel or an alliance's revenge.
 	/// </summary>
-	public void sendEndCombat(bool win, float seconds, float healthLeft, string lostShipIds, int campaignLevel)
+	public void sendEndCombat(bool win, float seconds, float healthLeft, string lostShipIds, int campaignLevel,
+		string rivalId, string avengedCombatId, bool duel, bool allianceRevenge)
 	{
-		send("endCombat", win, seconds, healthLeft, lostShipIds, campaignLevel);
+		send("endCombat", win, seconds, healthLeft, lostShipIds, campaignLevel, rivalId, avengedCombatId, duel, allianceRevenge);
 	}
 
 	/// <summary>

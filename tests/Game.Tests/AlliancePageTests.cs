@@ -12,8 +12,9 @@ public class AlliancePageTests : Scene
 {
 	public AlliancePageTests() {
 		BigDB db = PlayerIO.SharedBigDB = new BigDB();
-		db.Put("AllianceMissions", "a1", new DatabaseObject().Set("missions", new DatabaseArray().Add(Challenge("m1", 30))
-			.Add(Challenge("m2", 120).Set("statsUsers", new DatabaseObject().Set("carol", 80).Set("player1", 40))).Add(Challenge("m3", 300))));
+		// Out of idMission order, as a document may hold them.
+		db.Put("AllianceMissions", "a1", new DatabaseObject().Set("missions", new DatabaseArray().Add(Challenge("m3", 300)).Add(Challenge("m1", 30))
+			.Add(Challenge("m2", 120).Set("statsUsers", new DatabaseObject().Set("carol", 80).Set("player1", 40)))));
 		db.Put("AllianceTodayMissions", "m1", new DatabaseObject().Set("firstBronze", "a2").Set("idWorldRecord", "a2").Set("worldRecord", 900));
 		db.Put("AllianceTodayMissions", "m2", new DatabaseObject().Set("firstBronze", "a1"));
 		db.Put("AllianceTodayMissions", "m3", new DatabaseObject());
@@ -84,12 +85,13 @@ public class AlliancePageTests : Scene
 		(result.missionAlliancePercent, result.missionAllianceCup, result.missionAllianceFill) = (Widgets<Text>(3), Widgets<Image>(3), Widgets<Image>(3));
 		(result.missionAllianceSlider, result.WRAnotations, result.colorFill) = (Widgets<Slider>(3), Widgets<Text>(3), new Color[4]);
 		result.cupSprites = new[] { "none", "bronze", "silver", "gold" }.Select(n => new Sprite { name = n }).ToArray();
-		(result.animClose, result.waitingClose) = (result.gameObject.AddComponent<Animation>(), 60f);
+		(result.animClose, result.waitingClose, result.waitingAnim) = (result.gameObject.AddComponent<Animation>(), 60f, 60f);
 		GameBottomUI bottom = Scenes.Panel<GameBottomUI>("GameBottomUI");
 		bottom.missionMenu = Fleet.Child(Fleet.Child(result.gameObject, "Panel"), "Menu");
 		bottom.missionMenu.SetActive(false);
 		EngineLoop.Seconds(3f);
 		Assert.True(bottom.missionMenu.activeSelf && AllianceManager.instance.missionPopupDisplayed);
+		// A first result: each gauge starts at its own score.
 		Assert.Equal(new[] { "30%", "13%", "20%" }, result.missionAlliancePercent.Select(t => t.text));
 
 		AlliancePopup popup = OpenAlliancePage();
@@ -108,6 +110,21 @@ public class AlliancePageTests : Scene
 		combats[0].revenge();
 		EngineLoop.Frame();
 		Assert.Equal(("SelectOpponent", "e2", "c2", true), (Application.loadedLevelName, GameManager.instance.opponentIdAsked, GameManager.instance.revengeCombatId, GameManager.instance.isAllianceRevenge));
+	}
+
+	[Fact]
+	public void ViewMoreOnAnInvitationShowsThatAlliancesChallengesAndDefences() {
+		PlayerIO.SharedBigDB.Put("AllianceMissions", "a2", new DatabaseObject().Set("missions", new DatabaseArray().Add(Challenge("m1", 75))));
+		PlayerIO.SharedBigDB.Put("Alliances", "a2", new DatabaseObject().Set("name", "Pirates").Set("colorHexa", "FF0000").Set("pictoIndex", 0).Set("players", new DatabaseArray().Add("b1")));
+		AlliancePopup own = OpenAlliancePage();
+		Rows<AllianceInviteLine>(own.inviteRoot)[0].viewMore();
+		EngineLoop.Frames(6);
+		AlliancePopup popup = GUIManager.instance.currentElements.Last().GetComponent<AlliancePopup>();
+		Assert.Equal(new[] { "75" }, Rows<AllianceMissionLine>(popup.missionRoot).Select(l => l.currentObjective.text));
+		Assert.Equal(new[] { "Pirates Pirates" }, Rows<AllianceMissionLadderLine>(popup.missionLadderRoot).Select(l => l.allianceBronze.text + " " + l.allianceWR.text));
+		Assert.Equal(new[] { "bob was attacked player1" }, Rows<AllianceCombatLine>(popup.combatRoot).Select(l => l.playerAttacked.text + " " + l.playerAttacker.text));
+		Assert.Empty(Rows<AllianceInviteLine>(popup.inviteRoot));
+		Assert.Empty(Debug.errors);
 	}
 
 	[Fact]

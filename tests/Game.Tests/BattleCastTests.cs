@@ -31,7 +31,7 @@ public class BattleCastTests : Scene
 	}
 
 	// An active spell's prefab and the player's button: its mana, cooldown, and what its cast gives to whom.
-	static void Spell(SpellManager.SpellName name, float mana, float cooldown, EffectSpell.Side side, GameObject effect) {
+	internal static void Spell(SpellManager.SpellName name, float mana, float cooldown, EffectSpell.Side side, GameObject effect) {
 		EffectSpell spell = Fleet.Spell<EffectSpell>(name, global::Spell.SpellType.Active, mana);
 		spell.cooldown = cooldown;
 		spell.effects.Add(new EffectSpell.Effect { side = side, prefab = effect });
@@ -39,7 +39,7 @@ public class BattleCastTests : Scene
 		Fleet.Button(name);
 	}
 
-	static void Cast(SpellManager.SpellName name) {
+	internal static void Cast(SpellManager.SpellName name) {
 		BattleUI.instance.invokeSpell(BattleUI.instance.getButton(name));
 	}
 

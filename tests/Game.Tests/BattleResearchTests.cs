@@ -15,6 +15,7 @@ public class BattleResearchTests : Scene
 		Row("reload", "chanceReload", 0f, 100f);
 		Row("fragmentation", "chanceFragmentation", 0f, 100f);
 		Row("deflect", "chanceDeflect", 0f, 0f, 100f);
+		Row("whalebars", "spellCount", 2f);
 		PlayerIO.SharedBigDB.Put("Islands", "player1", new DatabaseObject().Set("researches", new DatabaseArray()
 			.Add(new DatabaseObject().Set("id", "reload").Set("researchLevel", 2))
 			.Add(new DatabaseObject().Set("id", "fragmentation").Set("researchLevel", 2))));
@@ -119,6 +120,32 @@ public class BattleResearchTests : Scene
 		CombatComponent rival = fleet.Boat(TeamLayerManager.Hostility.Enemy, Ship.ShipType.gunner);
 		fleet.Hit(rival, fleet.Boat(TeamLayerManager.Hostility.Friendly, Ship.ShipType.hero), 30f);
 		Assert.Equal(100f, rival.health);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void AKingWhoLearnedWhalebarsArmsHisOverpoweredShotAfterTwoCasts() {
+		// The player learned whalebars.
+		Player.instance.getResearch("whalebars").researchLevel = 1;
+		BoatsManager.instance.gameBoats.Remove(fleet.boats[Ship.ShipType.hero]);
+		GameObject kingGun = Fleet.Gun<WeaponHero>("KingGun", 20f, 1f, 45f, fleet.shell);
+		kingGun.GetComponent<WeaponHero>().overPoweredPrepareEffect = EngineLoop.Prefab("Prepare");
+		kingGun.GetComponent<WeaponHero>().overPoweredPrepareEffect.AddComponent<FollowCombatComponent>();
+		BoatsManager.instance.gameBoats.Add(fleet.Boat(Ship.ShipType.hero, kingGun, 300f));
+		// The enemy stays out of the king's range: no shot spends the armed one.
+		fleet.Level(1, "ATTACK", Fleet.Enemy("e1", "gunner", 0, 400));
+		fleet.Grid(("h0", 4));
+		Player.instance.hero = new Hero(Player.instance.ships[0], "0,6", "1,1");
+		fleet.GoToCampaign(1, () => {
+			BattleCastTests.Spell(SpellManager.SpellName.berserk, 40f, 25f, EffectSpell.Side.OwnBoats, Fleet.Buff<BuffBerserk>("Berserk", 101, 8f));
+			BattleCastTests.Spell(SpellManager.SpellName.doteffect, 30f, 15f, EffectSpell.Side.EnemiesInRange, Fleet.Buff<BuffDotEffect>("Dot", 104, 6f));
+		});
+		fleet.Still();
+		WeaponHero gun = (WeaponHero)fleet.Boat(TeamLayerManager.Hostility.Friendly, Ship.ShipType.hero).boatUnit.getWeapon();
+		BattleCastTests.Cast(SpellManager.SpellName.berserk);
+		Assert.False(gun.nextShootIsOverpowered);
+		BattleCastTests.Cast(SpellManager.SpellName.doteffect);
+		Assert.True(gun.nextShootIsOverpowered);
 		Assert.Empty(Debug.errors);
 	}
 }

@@ -49,10 +49,29 @@ public class SelectOpponentTests : Scene
 	}
 
 	[Fact]
-	public void ARevengeCarriesTheCombatsId() {
+	public void AnAllianceRevengeTellsTheServerItsRivalAndCombatAtTheBattlesEnd() {
+		// As an alliance's combat row's revenge sets it.
+		GameManager.instance.isAllianceRevenge = true;
 		Fight(Screen(() => GameManager.instance.goToSelectOpponent("u2", "c7")));
 		CombatCreatorManager creator = CombatCreatorManager.instance;
 		Assert.Equal(("c7", true, false), (creator.bot.fromCombatId, creator.isARevenge, creator.isDuel));
+		BattleBoatsManager.instance.gameOver(true);
+		Message sent = SocialTests.LastSent("endCombat");
+		Assert.Equal(("u2", "c7", false, true), (sent.GetString(5), sent.GetString(6), sent.GetBoolean(7), sent.GetBoolean(8)));
+		Assert.False(GameManager.instance.isAllianceRevenge);
+	}
+
+	[Fact]
+	public void ARivalInAnAllianceSailsUnderItsColourAndFlag() {
+		PlayerIO.SharedBigDB.Put("Users", "u2", new DatabaseObject().Set("userDisplayName", "rival").Set("factionId", 2).Set("allianceId", "a2"));
+		PlayerIO.SharedBigDB.Put("Alliances", "a2", new DatabaseObject().Set("name", "Pirates").Set("colorHexa", "FF0000").Set("pictoIndex", 4));
+		BoatModel model = CombatCreatorManager.instance.standardBadHero.GetComponentInChildren<BoatModel>(true);
+		model.sails = new Renderer[] { model.gameObject.AddComponent<MeshRenderer>() };
+		Fight(Screen(() => GameManager.instance.goToSelectOpponent("u2")));
+		CombatCreatorManager creator = CombatCreatorManager.instance;
+		Assert.Equal((2, true, 4), (creator.factionOpponent, creator.getAnAlliance, creator.pictoIndex));
+		ShipData king = BattleBoatsManager.instance.findBoats(TeamLayerManager.Hostility.Enemy, true).Single(b => b.ship.type == Ship.ShipType.hero);
+		Assert.Equal(Color.red, king.GetComponentInChildren<BoatModel>().sails[0].material.color);
 	}
 
 	[Fact]
