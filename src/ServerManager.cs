@@ -38,9 +38,10 @@ using UnityEngine;
 /// and their Islands/{userId}; the boats document's heroSpellIds and heroSpellLevels.
 ///
 /// Battle, campaign, missions and leagues: endCombat(win, seconds, healthLeft, lostShipIds,
-/// campaignLevel, rivalId, avengedCombatId, duel, allianceRevenge), claimRoulette(rouletteId), askRewardMission(missionId), claimLeagueReward(),
-/// refreshPowerForce(), changePlayerAlliance(fromAllianceId, toAllianceId) (an empty "from" with a
-/// name creates that alliance). Documents read: Combats/{combatId}, LeagueRewards/{userId},
+/// campaignLevel, rivalId, avengedCombatId, duel, allianceRevenge), claimRoulette(rouletteId),
+/// askRewardMission(missionId), claimLeagueReward(), refreshPowerForce(),
+/// changePlayerAlliance(fromAllianceId, toAllianceId) (an empty "from" with a name creates that
+/// alliance). Documents read: Combats/{combatId}, LeagueRewards/{userId},
 /// References/LeagueProperties, PlayerRankings (byLeagueKey: leagueKey, totalScore descending),
 /// Alliances (byName).
 /// PvP rivals: findOpponent(difficulty); documents read: Users, Boats and PlayerRankings of the
@@ -660,7 +661,10 @@ public class ServerManager : MonoBehaviour
 			AllianceManager.instance.setAlliance(null, new List<User>());
 			return;
 		}
-		loadAllianceMissions(allianceId);
+		loadAllianceMissions(allianceId, (missions, todayMissions) => {
+			Player.instance.allianceTodayMissions = todayMissions;
+			Player.instance.allianceMissions = missions;
+		});
 		pioclient.BigDB.Load("Alliances", allianceId, dbo => {
 			if (dbo == null) {
 				Debug.LogWarning("Alliance does not exist : " + allianceId);
@@ -851,11 +855,9 @@ public class ServerManager : MonoBehaviour
 	/// <summary>
 	/// The day's challenges of an alliance (AllianceMissions/{allianceId}, "missions": entries read
 	/// by AllianceMission), in idMission order (the order MissionResultPopup reads the saved scores
-	/// in), with where each stands for every alliance (AllianceTodayMissions, by challenge id): to
-	/// response, or else the player's alliance's into Player.allianceMissions and
-	/// Player.allianceTodayMissions.
+	/// in), with where each stands for every alliance (AllianceTodayMissions, by challenge id).
 	/// </summary>
-	public void loadAllianceMissions(string allianceId, Action<List<AllianceMission>, List<AllianceTodayMission>> response = null)
+	public void loadAllianceMissions(string allianceId, Action<List<AllianceMission>, List<AllianceTodayMission>> response)
 	{
 		pioclient.BigDB.Load("AllianceMissions", allianceId, dbo => {
 			List<AllianceMission> missions = new List<AllianceMission>();
@@ -871,12 +873,7 @@ public class ServerManager : MonoBehaviour
 						todayMissions.Add(new AllianceTodayMission(row));
 					}
 				}
-				if (response != null) {
-					response(missions, todayMissions);
-					return;
-				}
-				Player.instance.allianceTodayMissions = todayMissions;
-				Player.instance.allianceMissions = missions;
+				response(missions, todayMissions);
 			}, logError);
 		}, logError);
 	}
