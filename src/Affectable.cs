@@ -358,10 +358,10 @@ public class Affectable : MonoBehaviour {
             if (this.buildingId.Equals("warehouse")) {
                 Research warehouse = Player.instance.getResearch("warehouse");
                 if (warehouse.researchLevel <= 0 && warehouse.started == 0) {
-                    // A warehouse always takes the upgrade branch above, so the popup found here
-                    // by name is the one just opened.
+                    // Null-checked because the townhall level gate opens a dialog instead of
+                    // the upgrade popup.
                     GameObject popup = GUIManager.instance.currentElements.Find(c => c.name == "BuildingUpgradePopup");
-                    GameObject upgradeButton = popup.GetComponent<BuildingUpgradePopup>().upgradeButton;
+                    GameObject upgradeButton = popup != null ? popup.GetComponent<BuildingUpgradePopup>().upgradeButton : null;
                     if (upgradeButton != null) {
                         TutorialManager.instance.setArrowTuto("ArrowTapTuto46", upgradeButton.transform, popup.transform);
                     }

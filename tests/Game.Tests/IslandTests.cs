@@ -217,6 +217,11 @@ public class IslandTests : Scene
 		prefab.constructSound = EngineLoop.Prefab("ConstructSound");
 		Affectable warehouse = Building("warehouse", Affectable.taskType.None);
 		EngineLoop.Frame();
+		// Below the town hall level it needs, the warehouse only says so.
+		warehouse.requiredTownhallLevel = 5;
+		warehouse.displayBuildingMenu();
+		Assert.False(GUIManager.instance.isUIDisplayed("BuildingUpgradePopup"));
+		warehouse.requiredTownhallLevel = 0;
 		warehouse.displayBuildingMenu();
 		EngineLoop.Frame();
 		BuildingUpgradePopup popup = GUIManager.instance.currentElements.Last().GetComponent<BuildingUpgradePopup>();
