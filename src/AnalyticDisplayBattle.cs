@@ -81,14 +81,14 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
                 {
                     totalVictory[winnerLevel - 30]++;
 
-                    // The hero's capacity is assigned and each freighter stack adds capacity ×
-                    // number. Freighters therefore count only when they are listed after the hero.
+                    // The hero's capacity is added and each freighter stack adds capacity ×
+                    // number, whatever order the ships are listed in.
                     float carryCapacity = 0;
                     foreach (Ship ship in combat.attackerShips)
                     {
                         if (ship.type == Ship.ShipType.hero)
                         {
-                                carryCapacity = ship.capacity;
+                                carryCapacity += ship.capacity;
                         }
                         else if (ship.type == Ship.ShipType.freighter)
                         {
@@ -156,9 +156,15 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
                 // Example: 8 wins and 2 defeats give 80 %. The attack and defend ratios use the
                 // same 10 fights as their denominator.
                 ratioGraph[level] = (float)totalVictory[i] / ((float)totalDefeat[i] + (float)totalVictory[i]) * 100f;
-                // Only stone is divided by the number of victories, giving the mean fraction per
-                // win. The gold, manpower and oil graphs plot the summed fractions.
+                // Each resource is divided by the number of victories, giving the mean fraction
+                // per win.
                 plunderGraph[level] = stoneGraph.ContainsKey(level) ? (float)stoneGraph[level] / (float)totalVictory[i] : 0f;
+                if (stoneGraph.ContainsKey(level))
+                {
+                    goldGraph[level] /= (float)totalVictory[i];
+                    manpowerGraph[level] /= (float)totalVictory[i];
+                    GooGraph[level] /= (float)totalVictory[i];
+                }
                 attackGraph[level] = (float)totalAttackForOne[i] / ((float)totalDefeat[i] + (float)totalVictory[i]) * 100f;
                 defendGraph[level] = (float)totalDefendForOne[i] / ((float)totalDefeat[i] + (float)totalVictory[i]) * 100f;
             }
@@ -169,9 +175,9 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
         constructGraph("Defense win Ratio / hero level ( " + username + " )", "Hero Level", "", "Defense Ratio", "%", defendGraph);
 
         constructGraph("Stone plunder per victory / hero level (Using Stone Capacity) ( " + username + " )", "Hero Level", "", "Stone plunder per victory", "%", plunderGraph);
-        constructGraph("Gold plunder per victory / hero level (Using Stone Capacity) ( " + username + " )", "Hero Level", "", "Stone plunder per victory", "%", goldGraph);
-        constructGraph("Manpower plunder per victory / hero level (Using Stone Capacity) ( " + username + " )", "Hero Level", "", "Stone plunder per victory", "%", manpowerGraph);
-        constructGraph("Oil plunder per victory / hero level (Using Stone Capacity) ( " + username + " )", "Hero Level", "", "Stone plunder per victory", "%", GooGraph);
+        constructGraph("Gold plunder per victory / hero level (Using Stone Capacity) ( " + username + " )", "Hero Level", "", "Gold plunder per victory", "%", goldGraph);
+        constructGraph("Manpower plunder per victory / hero level (Using Stone Capacity) ( " + username + " )", "Hero Level", "", "Manpower plunder per victory", "%", manpowerGraph);
+        constructGraph("Oil plunder per victory / hero level (Using Stone Capacity) ( " + username + " )", "Hero Level", "", "Oil plunder per victory", "%", GooGraph);
 
         yield return 0;
     }
