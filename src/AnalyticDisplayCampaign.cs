@@ -250,6 +250,11 @@ public class AnalyticDisplayCampaign : AnalyticsBoardResult
 		
 		Dictionary<int, float> peopleUnderPF = new Dictionary<int, float>();
 
+		// An empty or invalid threshold falls back to the ideal PF itself.
+		int percentThreshold;
+		if(!int.TryParse(percentIdealPF.text, out percentThreshold))
+			percentThreshold = 100;
+
 		for(int i=1; i<51; i++){
 			List<CampainResults> results = AnalyticsEngine.instance.campainResults.FindAll(c=> DateTime.Compare(c.date, campaignDate)>=0 && c.level==i);
 			
@@ -259,7 +264,7 @@ public class AnalyticDisplayCampaign : AnalyticsBoardResult
 			float count = 0f;
 			foreach(CampainResults cr in results){
 				if(cr.win)
-					if(cr.powerForce < idealPF*int.Parse(percentIdealPF.text)/100.0f)
+					if(cr.powerForce < idealPF*percentThreshold/100.0f)
 						valueInBelow++;
 				count++;
 			}
