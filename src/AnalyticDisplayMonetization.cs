@@ -368,7 +368,7 @@ public class AnalyticDisplayMonetization : AnalyticsBoardResult
 
             if (totalPayment.Count > 0)
             {
-                for (int i = 0; i < totalPayment.Max(c => c.Value.Last()); i++)
+                for (int i = 0; i <= totalPayment.Max(c => c.Value.Last()); i++)
                 { 
                     int maxPurchase = 0;
                     IEnumerable<KeyValuePair<string, List<int>>> listPayers = totalPayment.Where(c => c.Value.Contains(i));
