@@ -236,10 +236,20 @@ public class AnalyticsBoardCohort : MonoBehaviour {
 		yield return 0;
 		yield return 0;
 
-		// Data from the previous query is dropped before the form is read and the needed tables
-		// are loaded.
+		// The form is read before the data from the previous query is dropped and the needed
+		// tables are loaded.
+		bool formValid = true;
+		try{
+			setRootCohortValues();
+		}catch(Exception){
+			formValid = false;
+		}
+		if(!formValid){
+			playNotification(true);
+			AnalyticsBoardManager.instance.panelLoading.hideLoading();
+			yield break;
+		}
 		AnalyticsEngine.instance.resetDatas();
-		setRootCohortValues();
 
 		if(usersNeeded){
 			// Tables load in a fixed order: Users, then Islands, then Sessions. Each is filtered
@@ -390,7 +400,7 @@ public class AnalyticsBoardCohort : MonoBehaviour {
 		// Split never yields an empty array, so empty text becomes a single empty entry rather
 		// than an empty list.
 		try{
-			AnalyticsEngine.instance.cohortDefinition.allCountry.AddRange(cohortInfos.country.text.Split(','));
+			AnalyticsEngine.instance.cohortDefinition.allCountry.AddRange(cohortInfos.country.text.Split(',').Select(s => s.Trim()));
 		}catch(Exception){
 
 		}
@@ -402,7 +412,7 @@ public class AnalyticsBoardCohort : MonoBehaviour {
 		}
 		AnalyticsEngine.instance.cohortDefinition.allDeviceName = new List<string>();
 		try{
-			AnalyticsEngine.instance.cohortDefinition.allDeviceName.AddRange(cohortInfos.deviceName.text.Split(','));
+			AnalyticsEngine.instance.cohortDefinition.allDeviceName.AddRange(cohortInfos.deviceName.text.Split(',').Select(s => s.Trim()));
 		}catch(Exception){
 
 		}

@@ -160,6 +160,14 @@ public class AnalyticsCohortTests : Scene, IDisposable
 		EngineLoop.Seconds(0.4f);
 		Assert.False(board.panelCohort.activeSelf);
 		Assert.Empty(Debug.errors);
+
+		// A bound that is not a number is refused: the failure shows and the cohort stays.
+		board.cohortInfos.KingLevelMax.text = "five";
+		board.valid();
+		EngineLoop.Frames(30);
+		Assert.Equal(2, engine.users.Count);
+		Assert.True(board.cohortNotificationFailure.activeSelf);
+		Assert.False(AnalyticsBoardManager.instance.panelLoading.gameObject.activeSelf);
 	}
 
 	[Fact]
