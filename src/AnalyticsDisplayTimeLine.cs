@@ -407,7 +407,7 @@ public class AnalyticsDisplayTimeLine : AnalyticsBoardResult
                     while (action.time - previousAction >= currentLineLength * 60)
                     {
                         previousAction += currentLineLength * 60;
-                        instNewTimeline(ref currentTimeline, action.time);
+                        instNewTimeline(ref currentTimeline, previousAction);
                         currentMainLogObj = currentTimeline.getNewTimelineObject();
                         currentMainLogObj.setSize(this.baseSize, 1);
                     }
