@@ -417,8 +417,8 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 											textInfo,
 											getColor (valueOnGraph.Value / currentMaxY));
 				}
-				if (useIdealValues && this.graphIdealValues.ContainsKey (valueOnGraph.Key)) {
-					graph.setIdealValue (this.graphIdealValues [valueOnGraph.Key] / currentMaxY);
+				if (useIdealValues && localGraphIdealValues.ContainsKey (valueOnGraph.Key)) {
+					graph.setIdealValue (localGraphIdealValues [valueOnGraph.Key] / currentMaxY);
 				}
 				if (useStaticInfo && this.graphStaticInfos.ContainsKey (valueOnGraph.Key)) {
 					graph.displayStaticInfo (this.graphStaticInfos [valueOnGraph.Key], this.useStaticImage);
@@ -465,8 +465,8 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 				}
 				string textSum = valueOnGraph.Value.ToString ("0.00");
 				graph.setMultipleValues (valueOnGraph.Value/currentMaxY, textTitle, textSum, graph3DItems);
-				if (useIdealValues && this.graphIdealValues.ContainsKey (valueOnGraph.Key)) {
-					graph.setIdealValue (this.graphIdealValues [valueOnGraph.Key] / currentMaxY);
+				if (useIdealValues && localGraphIdealValues.ContainsKey (valueOnGraph.Key)) {
+					graph.setIdealValue (localGraphIdealValues [valueOnGraph.Key] / currentMaxY);
 				}
 			}
 		}
@@ -481,6 +481,7 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 		dontRecalc = true;
 		currentMinY = minY;
 		if (!float.TryParse (minYField.text, out currentMinY)) {
+			currentMinY = minY;
 			minYField.text = minY.ToString ("0.00");
 		}
 		if (currentMinY < minY) {
@@ -490,6 +491,7 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 
 		currentMaxY = maxY;
 		if (!float.TryParse (maxYField.text, out currentMaxY)) {
+			currentMaxY = maxY;
 			maxYField.text = maxY.ToString ("0.00");
 		}
 		if (currentMaxY > maxY) {
@@ -501,6 +503,7 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 		currentMaxX = maxX;
 		if (!useDateAxis) {
 			if (!int.TryParse (minXField.text, out currentMinX)) {
+				currentMinX = minX;
 				minXField.text = minX.ToString ("0");
 			}
 			if (currentMinX < minX) {
@@ -509,6 +512,7 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 			}
 
 			if (!int.TryParse (maxXField.text, out currentMaxX)) {
+				currentMaxX = maxX;
 				maxXField.text = maxX.ToString ("0");
 			}
 			if (currentMaxX > maxX) {
@@ -578,13 +582,19 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 			case AnalyticsGraphicCompressMethod.ADDITION:
 				for (int i = 0; i < total; i++) {
 					float localValue = 0;
+					bool hasValue = graphValuesCalc.ContainsKey (currentMinX + i);
 					for (int j = 1; j <= compressWithDiviser; j++) {
 						if (graphValuesCalc.ContainsKey (currentMinX + i + j)) {
 							localValue += graphValuesCalc [currentMinX + i + j];
 							graphValuesCalc.Remove (currentMinX + i + j);
+							hasValue = true;
 						}
 					}
-					graphValuesCalc [currentMinX + i] += localValue;
+					if (hasValue) {
+						float startValue;
+						graphValuesCalc.TryGetValue (currentMinX + i, out startValue);
+						graphValuesCalc [currentMinX + i] = startValue + localValue;
+					}
 					i += compressWithDiviser;
 				}
 				break;
@@ -592,7 +602,7 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 			case AnalyticsGraphicCompressMethod.AVERAGE:
 				for (int i = 0; i < total; i++) {
 					float localValue = 0;
-					float localTotal = 1;
+					float localTotal = graphValuesCalc.ContainsKey (currentMinX + i) ? 1.0f : 0.0f;
 					for (int j = 1; j <= compressWithDiviser; j++) {
 						if (graphValuesCalc.ContainsKey (currentMinX + i + j)) {
 							localValue += graphValuesCalc [currentMinX + i + j];
@@ -600,16 +610,20 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 							graphValuesCalc.Remove (currentMinX + i + j);
 						}
 					}
-					graphValuesCalc [currentMinX + i] = (graphValuesCalc [currentMinX + i] + localValue) / localTotal;
+					if (localTotal > 0) {
+						float startValue;
+						graphValuesCalc.TryGetValue (currentMinX + i, out startValue);
+						graphValuesCalc [currentMinX + i] = (startValue + localValue) / localTotal;
+					}
 					i += compressWithDiviser;
 				}
 				break;
 			}
-			// On the first calc only, merged sums can exceed the original maxY. maxY is reset from
+			// On the first calc only, merged sums can exceed the original maxY. maxY is raised to fit
 			// the merged values, and getFieldValues refreshes currentMaxY before the bars are
 			// scaled.
 			if (isFirstCalc && graphValuesCalc.Values.Count > 0) {
-				this.maxY = graphValuesCalc.Values.Max (c => c);
+				this.maxY = Mathf.Max (this.maxY, graphValuesCalc.Values.Max (c => c));
 				this.maxYField.text = this.maxY.ToString ("0.00");
 				getFieldValues ();
 			}
@@ -655,6 +669,9 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 							graph3DValuesCalc.Remove (currentMinX + i + j);
 						}
 					}
+					if (!graph3DValuesCalc.ContainsKey (currentMinX + i)) {
+						graph3DValuesCalc [currentMinX + i] = new Dictionary<string, float> ();
+					}
 					foreach (KeyValuePair<string, float> valuescalc in localValues) {
 						if (graph3DValuesCalc [currentMinX + i].ContainsKey(valuescalc.Key)) {
 							graph3DValuesCalc [currentMinX + i] [valuescalc.Key] += valuescalc.Value;
@@ -686,9 +703,12 @@ public class AnalyticsGraphicStandard : MonoBehaviour {
 							graph3DValuesCalc.Remove (currentMinX + i + j);
 						}
 					}
+					if (!graph3DValuesCalc.ContainsKey (currentMinX + i)) {
+						graph3DValuesCalc [currentMinX + i] = new Dictionary<string, float> ();
+					}
 					foreach (KeyValuePair<string, float> valuescalc in localValues) {
 						if (graph3DValuesCalc [currentMinX + i].ContainsKey(valuescalc.Key)) {
-							graph3DValuesCalc [currentMinX + i] [valuescalc.Key] += valuescalc.Value/localCount[valuescalc.Key];
+							graph3DValuesCalc [currentMinX + i] [valuescalc.Key] = (graph3DValuesCalc [currentMinX + i] [valuescalc.Key] + valuescalc.Value) / (localCount[valuescalc.Key] + 1.0f);
 						} else {
 							graph3DValuesCalc [currentMinX + i] [valuescalc.Key] = valuescalc.Value/localCount[valuescalc.Key];
 						}

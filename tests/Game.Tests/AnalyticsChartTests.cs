@@ -132,6 +132,16 @@ public class AnalyticsChartTests : Scene
 	}
 
 	[Fact]
+	public void ADayMissingAtAGroupStartIsMergedFromTheOthers() {
+		var values = new Dictionary<int, float>();
+		for (int i = 0; i < 25; i++) if (i != 3) values[i] = i;
+
+		AnalyticsGraphicStandard chart = Draw(ColorMethod.MaxIsBest, CompressMethod.ADDITION, values);
+
+		Assert.Equal("9.00", AnalyticsCharts.Bars(chart).Single(b => b.xText.text == "3").valueText.text);
+	}
+
+	[Fact]
 	public void PositiveNegativeDrawsMagnitudesInTheSignsColour() {
 		AnalyticsGraphicStandard chart = Draw(ColorMethod.PositiveNegative, CompressMethod.NONE, Series(-4f, 8f));
 
