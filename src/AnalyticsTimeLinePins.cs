@@ -178,17 +178,17 @@ public class AnalyticsTimeLinePins : MonoBehaviour , IPointerEnterHandler,  IPoi
                 {
                     // actionValues[2] holds the price.
                     level.text = PriceShortener.shortenPrice(int.Parse(action.actionValues[2]), true);
-                    if (action.actionValues[3] == "0")
+                    if (action.actionValues.Count > 3 && action.actionValues[3] == "0")
                     {
                         infoSupp = "with gold";
                         actiontext.color = this.colorForPins[2];
                     }
-                    if (action.actionValues[3] == "2")
+                    if (action.actionValues.Count > 3 && action.actionValues[3] == "2")
                     {
                         infoSupp = "with buoy";
                         actiontext.color = this.colorForPins[1];
                     }
-                    if (action.actionValues[3] == "3")
+                    if (action.actionValues.Count > 3 && action.actionValues[3] == "3")
                     {
                         infoSupp = "with video";
                         actiontext.color = this.colorForPins[3];
@@ -239,10 +239,10 @@ public class AnalyticsTimeLinePins : MonoBehaviour , IPointerEnterHandler,  IPoi
                 this.actiontext.text = "Share";
                 break;
             case ActionSession.Actions.hasBeenAttacked:
-                infoSupp = "Vict : " + action.actionValues[0] + " / Lost : " + action.actionValues[1] + " / Covered : " + action.actionValues[2];
+                if (action.actionValues.Count > 2) infoSupp = "Vict : " + action.actionValues[0] + " / Lost : " + action.actionValues[1] + " / Covered : " + action.actionValues[2];
                 // Three colored counts separated by slashes, using rich text with colors 0, 1 and
                 // 2.
-                if (action.actionValues.Count > 0) this.actiontext.text = "<color=#" + ColorUtility.ToHtmlStringRGB(this.colorForPins[0]) + ">" + action.actionValues[0] + "</color>/<color=#" + ColorUtility.ToHtmlStringRGB(this.colorForPins[1]) + ">" + action.actionValues[1] + "</color>/<color=#" + ColorUtility.ToHtmlStringRGB(this.colorForPins[2]) + ">" + action.actionValues[2] + "</color>";
+                if (action.actionValues.Count > 2) this.actiontext.text = "<color=#" + ColorUtility.ToHtmlStringRGB(this.colorForPins[0]) + ">" + action.actionValues[0] + "</color>/<color=#" + ColorUtility.ToHtmlStringRGB(this.colorForPins[1]) + ">" + action.actionValues[1] + "</color>/<color=#" + ColorUtility.ToHtmlStringRGB(this.colorForPins[2]) + ">" + action.actionValues[2] + "</color>";
                 break;
             case ActionSession.Actions.bundleDisplayed:
                 this.actiontext.text = "Displayed";
@@ -256,7 +256,7 @@ public class AnalyticsTimeLinePins : MonoBehaviour , IPointerEnterHandler,  IPoi
                 this.actiontext.color = this.colorForPins[1];
                 break;
             case ActionSession.Actions.Duel:
-                if (action.actionValues.Count > 0)
+                if (action.actionValues.Count > 1)
                 {
                     if (action.actionValues[1] == "1")
                     {
