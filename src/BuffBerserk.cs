@@ -6,6 +6,7 @@ public class BuffBerserk : Buff {
 	private int bonusIndex;
 	private int bonusIndexAtk;
 	private int bonusIndexAtkMax;
+	private bool hasBonusAtkMax;
 
 	public float percentDefMalus;
 	public float percentAtkSpeedUp;
@@ -37,8 +38,10 @@ public class BuffBerserk : Buff {
 			bonusIndexAtk = newTarget.GetComponent<StatsManager>().addBonus(StatsManager.StatType.AtkPercent, percentAtk);
 		}
 
+		hasBonusAtkMax = false;
 		if(level > 2 && newTarget.health/newTarget.maxHealth <= (defLowLife/100f)) {
 			bonusIndexAtkMax = newTarget.GetComponent<StatsManager>().addBonus(StatsManager.StatType.AtkPercent, percentBonusAtk);
+			hasBonusAtkMax = true;
 		}
 	}
 	
@@ -51,8 +54,9 @@ public class BuffBerserk : Buff {
 			target.GetComponent<StatsManager>().deleteBonus(StatsManager.StatType.AtkPercent, bonusIndexAtk);
 		}
 
-		if(level > 2) {
+		if(level > 2 && hasBonusAtkMax) {
 			target.GetComponent<StatsManager>().deleteBonus(StatsManager.StatType.AtkPercent, bonusIndexAtkMax);
+			hasBonusAtkMax = false;
 		}
 
 		base.removeBuff();
