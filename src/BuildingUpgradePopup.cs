@@ -147,11 +147,11 @@ public class BuildingUpgradePopup : MonoBehaviour {
             // A visiting player gets no tutorial arrows or tips, and the popup does not listen for
             // cancel events.
             if (!SocialManager.instance.isVisitingFriend) {
-                if (nextUpgradeResearch.id == "warehouse" && nextUpgradeResearch.researchLevel > 1) {
+                if (nextUpgradeResearch != null && nextUpgradeResearch.id == "warehouse" && nextUpgradeResearch.researchLevel > 1) {
                     TutorialManager.instance.closeMissionArrow("warehouse");
                 }
 
-                if (affectable.buildingId == "townHall" && nextUpgradeResearch.researchLevel <= 1 && nextUpgradeResearch.started == 0) {
+                if (affectable.buildingId == "townHall" && nextUpgradeResearch != null && nextUpgradeResearch.researchLevel <= 1 && nextUpgradeResearch.started == 0) {
                     Research backpackResearch = Player.instance.getResearch("backpack");
                     if (backpackResearch.started == 0 && backpackResearch.researchLevel >= 1) {
                         TutorialManager.instance.setArrowTuto("ArrowTapTuto46", this.upgradeButton.transform, this.transform, Vector2.zero, 0);
