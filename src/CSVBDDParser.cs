@@ -200,10 +200,19 @@ public class CSVBDDParser : MonoBehaviour
         currentStreamWriter = null;
     }
 
+    private string escapeCSVValue(string value)
+    {
+        if ((!string.IsNullOrEmpty(separator) && value.Contains(separator)) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r"))
+        {
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+        return value;
+    }
+
     /// <summary>
     /// Writes a single row where each value is followed by the separator, so every line ends with
-    /// one. A null argument is skipped with a warning, and neither a value nor a separator is
-    /// written for it.
+    /// one. A null argument is logged with a warning and written as an empty value followed by
+    /// the separator.
     /// </summary>
     public void addCSVLine(params object[] args)
     {
@@ -217,16 +226,17 @@ public class CSVBDDParser : MonoBehaviour
                 {
                     // Dates are written in the fr-FR format, day/month/year with a 24-hour time,
                     // whatever the machine's culture is.
-                    s += ((DateTime)args[i]).ToString(new CultureInfo("fr-FR")) + separator;
+                    s += escapeCSVValue(((DateTime)args[i]).ToString(new CultureInfo("fr-FR"))) + separator;
                 }
                 else
                 {
-                    s += args[i].ToString() + separator;
+                    s += escapeCSVValue(args[i].ToString()) + separator;
                 }
             }
             else
             {
                 Debug.LogWarning("A null argument has been found !");
+                s += separator;
             }
         }
         this.currentStreamWriter.WriteLine(s);
