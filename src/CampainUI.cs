@@ -17,8 +17,11 @@ public class CampainUI : MonoBehaviour {
 		}
 
 		GUIManager.instance.hideUIElement (gameObject.name, false, false);
-		GameManager.instance.battleScene = GameManager.BattleScene.CAMPAIGN;
-		GameManager.instance.goToBattle (0);
+		if ( GameManager.instance != null )
+		{
+			GameManager.instance.battleScene = GameManager.BattleScene.CAMPAIGN;
+			GameManager.instance.goToBattle (0);
+		}
 
         // The popup is destroyed after the battle starts.
         Destroy(gameObject);
