@@ -113,6 +113,11 @@ public class ChatUI : MonoBehaviour
 		{
 			mInst = this;
 		}
+		else if (mInst != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
 		DontDestroyOnLoad (this);
 	}
 
@@ -195,16 +200,17 @@ public class ChatUI : MonoBehaviour
 
 		if (hasAnAlliance)
 		{
-			// destroy all the objects over the chat size to free the memory
+			// destroy all the existing chat objects to free the memory
 			if (chatObjects != null && chatObjects.Count > 0) {
 				for(int i = 0; i < chatObjects.Count; i ++){
-					if (i >= chatMaxSize){
-						Destroy(chatObjects[i]);
-						break;
-					}
+					Destroy(chatObjects[i]);
 				}
 			}
 			chatObjects=new List<GameObject>();
+			for(int i=0;i<connectedObjects.Count;i++)
+			{
+				Destroy(connectedObjects[i]);
+			}
 			connectedObjects=new List<GameObject>();
 			notifSinceOpen=0;
 			bulleNotif.SetActive(false);
