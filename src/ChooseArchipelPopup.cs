@@ -79,7 +79,6 @@ public class ChooseArchipelPopup : MonoBehaviour
 	public void join( string arcId)
 	{
 		clickedArchipel = arcId;
-		ServerManager.instance.sendChangePlayerAlliance(Player.instance.userData.allianceId, clickedArchipel);
 	}
 
 	public void confirm()

@@ -532,7 +532,7 @@ public class CampaignTests : Scene
 
 		choose.join("a1");
 		choose.confirm();
-		Assert.Equal(2, ServerManager.instance.pioconnection.Sent.Count(m => m.Type == "changePlayerAlliance" && m.GetString(0) == "" && m.GetString(1) == "a1"));
+		Assert.Equal(1, ServerManager.instance.pioconnection.Sent.Count(m => m.Type == "changePlayerAlliance" && m.GetString(0) == "" && m.GetString(1) == "a1"));
 		Assert.False(GUIManager.instance.isUIDisplayed("ChooseArchipelPopup"));
 		ServerManager.instance.pioconnection.Deliver("allianceChanged", "a1");
 		EngineLoop.Frames(4);
