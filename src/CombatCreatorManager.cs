@@ -743,7 +743,7 @@ public class CombatCreatorManager : MonoBehaviour
 
         foreach (Spell spell in listSpells)
         {
-            defaultTemplate = defaultTemplate.Replace("lvl" + (((int)spell.spellName) + 1).ToString("00"), listFinal.ContainsKey(spell) ? listFinal[spell].ToString() : "0");
+            defaultTemplate = defaultTemplate.Replace("lvl" + (((int)spell.spellName) + 1).ToString("00"), listFinal.ContainsKey(spell) ? listFinal[spell].ToString() : (listEvolve.ContainsKey(spell) ? listEvolve[spell].ToString() : "0"));
         }
 
         return defaultTemplate;
