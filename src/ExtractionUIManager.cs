@@ -37,9 +37,9 @@ public class ExtractionUIManager : MonoBehaviour {
 
     void Awake()
     {
-		// The first instance becomes the singleton. Later copies still survive scene loads but are
-		// never returned by instance.
+		// The first instance becomes the singleton. Later copies are destroyed.
 		if(mInst==null) mInst=this;
+		else if(mInst!=this) { Destroy(gameObject); return; }
 		DontDestroyOnLoad(this);
     }
 
