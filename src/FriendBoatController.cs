@@ -65,8 +65,8 @@ public class FriendBoatController : MonoBehaviour
         currentFriendFacebookId = String.Empty;
         friendPic.gameObject.SetActive(false);
         fanion.gameObject.SetActive(true);
-        miniFanion.color = friend.allianceColor;
-        fanion.color = friend.allianceColor;
+        miniFanion.color = friend != null ? friend.allianceColor : Color.white;
+        fanion.color = friend != null ? friend.allianceColor : Color.white;
         miniFanion.sprite = friend != null  && friend.pictoIndex >= 0 ? AllianceManager.instance.getSpriteAvailableFlag(friend.pictoIndex) : basicFlag;
         fanion.sprite = friend != null  && friend.pictoIndex >= 0 ? AllianceManager.instance.getSpriteAvailableFlag(friend.pictoIndex) : basicFlag;
 
