@@ -160,7 +160,8 @@ public class FriendLine : MonoBehaviour
 
     public void friendFacebookPictureReceived(String id, Texture2D tetxure)
     {
-        if (id == friendship.friendFacebookId || id == friendship.friendFacebookId.Replace("fb", String.Empty))
+        if (!String.IsNullOrEmpty(friendship.friendFacebookId)
+            && (id == friendship.friendFacebookId || id == friendship.friendFacebookId.Replace("fb", String.Empty)))
         {
             facebookFriendPic.texture = tetxure;
             hasAFacebookPicture = true;
@@ -415,7 +416,12 @@ public class FriendLine : MonoBehaviour
         {
             // The row's friendship is replaced by the current entry from SocialManager with the
             // same friendId.
-            friendship = SocialManager.instance.friendships.Find(c => c != null && c.friendId == friendship.friendId);
+            Friendship current = SocialManager.instance.friendships.Find(c => c != null && c.friendId == friendship.friendId);
+            if (current == null)
+            {
+                return;
+            }
+            friendship = current;
 
             double secondConnected = (Player.instance.getServerTime() - friendship.lastDeconnection).TotalSeconds;
 
@@ -451,7 +457,12 @@ public class FriendLine : MonoBehaviour
     {
         if (friendship != null)
         {
-            friendship = SocialManager.instance.friendships.Find(c => c != null && c.friendId == friendship.friendId);
+            Friendship current = SocialManager.instance.friendships.Find(c => c != null && c.friendId == friendship.friendId);
+            if (current == null)
+            {
+                return;
+            }
+            friendship = current;
             // A fully transparent alliance color is replaced by the neutral color, so the flag
             // stays visible.
             if (friendship.allianceColor.a == 0)
