@@ -154,6 +154,9 @@ public class FriendListUI : MonoBehaviour {
 		// "this != null" uses Unity's destroyed-object check, so a load that answers after the
 		// popup closed does not fill it.
 		if (giftsFromFriendsRdy && myGiftsDoneRdy && myGiftsPendingRdy && this != null) {
+			giftsFromFriendsRdy = false;
+			myGiftsPendingRdy = false;
+			myGiftsDoneRdy = false;
 			fillFriendList();
 			
 			if(AllianceManager.instance.playerHasAnAlliance())
