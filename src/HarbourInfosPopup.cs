@@ -26,6 +26,7 @@ public class HarbourInfosPopup : MonoBehaviour {
 
 	private List<Ship> deadBoats;
 	private Dictionary<Ship, GameObject> linker;
+	private string focusShipTemplate;
 	
 	void Start () {
 
@@ -112,7 +113,9 @@ public class HarbourInfosPopup : MonoBehaviour {
 		detailsObject.SetActive(true);
 
 		focusShipIcon.spriteName = ship.shipIcon.name;
-		focusShipDescription.text = focusShipDescription.text.Replace("_VALUELVL", "" + ship.ship.level).Replace("_VALUECBT", "n/a").Replace("_VALUELIFE", "" + ship.ship.level);
+		if (focusShipTemplate == null)
+			focusShipTemplate = focusShipDescription.text;
+		focusShipDescription.text = focusShipTemplate.Replace("_VALUELVL", "" + ship.ship.level).Replace("_VALUECBT", "n/a").Replace("_VALUELIFE", "" + ship.ship.level);
 		focusShipTitle.text = string.IsNullOrEmpty(ship.ship.name) ? CultureInfo.CurrentCulture.TextInfo.ToTitleCase(ship.ship.type.ToString().ToLower()) : ship.ship.name;
 
 		TimeSpan dateS = Player.instance.getServerTime() - ship.ship.lastFight;
