@@ -340,9 +340,8 @@ public class IASpellOpponent : MonoBehaviour {
 		//Last ally
 		case ConditionalTerms.Condition.Last_Ally_Life:
 			bool conditionLastAlly = false;
-			// allys never shrinks, so this only applies to fleets that started as the king plus
-			// one boat.
-			if (allys.Count == 2) {
+			// allys never shrinks, so only boats whose combatComponent is not null are counted.
+			if (allys.Count (c => c.combatComponent != null) == 2) {
 				if (allys.FirstOrDefault (c => c.combatComponent != null && c.combatComponent != king && yesOrNo (((c.combatComponent.health / c.combatComponent.maxHealth) * 100f > cond.valueCondition), cond.superiorOrTrue))!=null) {
 					conditionLastAlly = true;
 				}
