@@ -23,6 +23,11 @@ public class MissionRewardPopup : MonoBehaviour
     {
         // A result with no case below shows no panel and leaves the button text as it is, but the
         // popup still auto-closes.
+        this.worldRecord.gameObject.SetActive(false);
+        this.victory.gameObject.SetActive(false);
+        this.champion.gameObject.SetActive(false);
+        this.defeat.gameObject.SetActive(false);
+        this.banned.gameObject.SetActive(false);
         switch (Player.instance.currentChallengeResult)
         {
             case AllianceRewardMission.RewardType.WORLDRECORD:
