@@ -465,12 +465,13 @@ public class MissionsPopup : MonoBehaviour
             if (buildingResearch.Exists(c => c.researchLevel == 0) || chance < 50f)
             {
                 //If there is some buildings to upgrade, choose one racoon
-                buildingResearch.RemoveAll(c => c.id == "market");
+                List<Research> upgradeResearch = new List<Research>(buildingResearch);
+                upgradeResearch.RemoveAll(c => c.id == "market");
                 // Keeps only the affordable, not-started buildings at the lowest level. Starting
                 // at 10 means buildings above level 10 are never picked. For example, levels 3, 2
                 // and 2 give a random choice between the two level-2 buildings.
                 int minimalLevel = 10;
-                foreach (Research r in buildingResearch)
+                foreach (Research r in upgradeResearch)
                 {
                     if (r.researchLevel <= minimalLevel && r.started == 0 && this.hasTheRessources(r))
                     {
