@@ -22,14 +22,16 @@ public class SalesManager : MonoBehaviour {
     void Awake()
     {
 		if(mInst==null) mInst=this;
+		else if(mInst!=this) { Destroy(gameObject); return; }
 		DontDestroyOnLoad(this);
     }
 
 	/// <summary>
-	/// Every instance that starts registers cleanSales as a medium-frequency routine. Registering
+	/// The kept instance registers cleanSales as a medium-frequency routine when it starts. Registering
 	/// the same name twice makes Dictionary.Add throw.
 	/// </summary>
 	public void Start() {
+		if(mInst!=this) return;
 		ServerTasksManager.instance.addRoutine("cleanSales", ServerTasksManager.RoutineFrequency.mediumFrequency);
 	}
 
