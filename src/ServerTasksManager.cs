@@ -99,7 +99,7 @@ public class ServerTasksManager : MonoBehaviour {
         currentRoutinesType = RoutineFrequency.highFrequency;
 
         if (Time.time - lastStartedHFRoutines > timeBetween2HF) { startNextHFRoutine(); }
-        else Invoke("startNextHFRoutine", timeBetween2HF - (Time.time - lastStartedHFRoutines));
+        else Invoke("startNextRoutine", timeBetween2HF - (Time.time - lastStartedHFRoutines));
     }
 
     public void startNextHFRoutine() {
@@ -184,6 +184,7 @@ public class ServerTasksManager : MonoBehaviour {
                 LFRoutines.Remove(routineMessage);
                 break;
         }
+        if (frequency == currentRoutinesType) currentRoutineCalled.Remove(routineMessage);
     }
 
     /// <summary>
@@ -219,7 +220,7 @@ public class ServerTasksManager : MonoBehaviour {
     /// </summary>
     public void startStopRoutines() {
         routineEnabled = !routineEnabled;
-        if (routineEnabled == true) startNextRoutine();
+        if (routineEnabled == true && !IsInvoking("startNextRoutine")) startNextRoutine();
         else if ((UnityEngine.Object)AdminMainUIManager.instance != null) AdminMainUIManager.instance.updateRoutine();
     }
 

@@ -140,9 +140,16 @@ public class AdminConnectionTests : Scene
 
 	[Fact]
 	public void StopShowsTheRoutinesStopped() {
-		StartAdmin();
+		Connection c = StartAdmin().pioconnection;
 		EngineLoop.Seconds(5.1f);
+		// The next pass is due 900 s after this one began; stopped, it waits for the restart.
+		c.Deliver("routineOver", "doNothing");
+		EngineLoop.Frame();
 		ServerTasksManager.instance.startStopRoutines();
 		Assert.Equal("Routines stopped", AdminMainUIManager.instance.routineStatus.text);
+		EngineLoop.Seconds(1000f);
+		Assert.Single(Routines(c));
+		ServerTasksManager.instance.startStopRoutines();
+		Assert.Equal(2, Routines(c).Length);
 	}
 }
