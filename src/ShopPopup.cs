@@ -40,6 +40,7 @@ public class ShopPopup : MonoBehaviour {
 	    // The line is then moved to the next sibling slot. Every pass removes one line, so the
 	    // loop always ends.
 	    int i = 0;
+	    List<ShopLine> allLines = new List<ShopLine>(sortShopLineList);
 	    while(sortShopLineList.Count>0)
 	    {
 	        int v = 999999;
@@ -56,6 +57,7 @@ public class ShopPopup : MonoBehaviour {
 	        sortShopLineList.Remove(best);
 	        i++;
 	    }
+	    sortShopLineList.AddRange(allLines);
 	}
 
 	public void addItemLine(PurchasableItem item){

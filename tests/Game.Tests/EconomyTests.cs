@@ -157,6 +157,16 @@ public class EconomyTests : Scene
 		lines[1].buy();
 		EngineLoop.Frames(2);
 		Assert.Equal("diamondpack2,False", Last("purchaseCompleted"));
+
+		// In an alliance, the pack that carries its bonus tells the server so.
+		shop.close();
+		AllianceManager.instance.availableFlags = new Sprite[1];
+		AllianceManager.instance.alliance = new Alliance(new DatabaseObject().Set("name", "Sharks").Set("colorHexa", "0000FF").Set("pictoIndex", 0));
+		lines = Open<ShopPopup>("ShopDiamondPopup").lineRoot.GetComponentsInChildren<ShopLine>();
+		Unibiller.MarkNextPurchasePaidForTest("diamondpack2");
+		lines[1].buy();
+		EngineLoop.Frames(2);
+		Assert.Equal("diamondpack2,True", Last("purchaseCompleted"));
 	}
 
 	// A pack on sale is listed by its sale product instead of its usual one, and the sale popup
