@@ -55,7 +55,10 @@ public class StatisticsPopup : MonoBehaviour
 	void Start ()
 	{
         // The cup stays hidden until league data is known; askPvpRank shows it.
-        cup.gameObject.SetActive(false);
+        if (userDisplayed == null)
+        {
+            cup.gameObject.SetActive(false);
+        }
 
         // Normally never use
         if ( userDisplayed == null && !doNotStartInit)
