@@ -114,8 +114,13 @@ public class SwimmerManager : MonoBehaviour
 		// Runs after animManager is filled. doAnim skips the swimmers hidden here through its
 		// activeInHierarchy check.
 		if (!Player.instance.properties.playerPrefsHasPinsKey("RescueBoats") && Player.instance.userData.pvpCombatCount <= 0 && !SocialManager.instance.isVisitingFriend) {
-			for (int i = 0; i < swimmers.Count; i++)
+			for (int i = 0; i < swimmers.Count; i++) {
+				StatusBarMaster sbm = swimmers[i].GetComponent<StatusBarMaster>();
+				if (sbm != null && sbm.statusBarSlaveList != null && sbm.statusBarSlaveList.Count > 0){
+					sbm.statusBarSlaveList[0].gameObject.SetActive(false);
+				}
 				swimmers[i].SetActive(false);
+			}
 		}
     }
 
