@@ -143,13 +143,21 @@ public class TaskLocalisation : LocalTask
 							}
 						}
 						
+				}, delegate(PlayerIOError error) {
+						Debug.Log (error.Message);
+						this.sessionToArchive.Clear();
+						taskEnded();
+						isRunning = false;
 				});
 		}
 		
 		public IEnumerator processIP(List<Session> sessionsList)
 		{
 			
-				LocalizationUIManager.instance.extractStatus.text = string.Empty;
+				if (LocalizationUIManager.instance != null)
+				{
+					LocalizationUIManager.instance.extractStatus.text = string.Empty;
+				}
 				
 				// The window is advanced before processing, so the next run ends at this run's
 				// first session.
