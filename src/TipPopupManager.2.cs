@@ -500,6 +500,15 @@ public class TipPopupManager : MonoBehaviour {
     {
         // Invoke finds the callback by name, so the strings in getCloseCallbackMethod must match
         // the method names exactly.
+        if (caller.type == TypeTip.SUCCESS)
+        {
+            onSuccessClosed();
+            if (pendingSuccessPopup.Count > 0)
+            {
+                displaySuccessPopup(false);
+            }
+            return;
+        }
         Invoke(getCloseCallbackMethod(caller.type), 0f);
     }
 
@@ -570,6 +579,7 @@ public class TipPopupManager : MonoBehaviour {
 			Destroy(tipObj);
 		}
 		instanciatePopup.Clear();
+		pendingSuccessPopup.Clear();
 	}
 
 	public Transform getTransform(TypeTip type)
