@@ -76,6 +76,10 @@ public class UAGraphObject : MonoBehaviour {
         imAcquired.rectTransform.anchoredPosition = Vector3.up*(imLost.rectTransform.sizeDelta.y+imReturning.rectTransform.sizeDelta.y);
 
         poolSize.x = imUserLive.rectTransform.sizeDelta.x;
+        poolSize.y = UAManager.instance.maxWidth * (userLive/UAManager.instance.currentMax);
+        imUserLive.rectTransform.sizeDelta = poolSize;
+
+        poolSize.x = imPayingLive.rectTransform.sizeDelta.x;
         poolSize.y = UAManager.instance.maxWidth * (payingLive/UAManager.instance.currentMax);
         imPayingLive.rectTransform.sizeDelta = poolSize;
     }
