@@ -67,6 +67,7 @@ public class WeaponKwak : Weapon {
 
 			if (Time.time > lastAttackSpecial + cdSpecialAttack && targets.Count > 0) {
 				StartCoroutine(shootRoutineAtkSpe(targets));
+				return;
 			}
 
 			if (shootMultipleTargets) {
@@ -119,6 +120,9 @@ public class WeaponKwak : Weapon {
 		for (int j = 0; j < 10; ++j) {
 			while (!enabled || !gameObject.activeInHierarchy)
                 yield return 0;
+			targets.RemoveAll(c => c == null);
+			if (targets.Count == 0)
+				break;
 			Vector3 randomPosition = Vector3.zero;
 			CombatComponent randomTarget = targets[Random.Range(0, targets.Count)];
 			Vector2 unitcircle = Random.insideUnitCircle;
