@@ -32,6 +32,7 @@ public class WeaponPacontan : Weapon
     public float dpsDotEffect;
     public float velocityDotEffect;
     private float lastShotDotEffect;
+    private bool dotEffectRunning;
     public GameObject specialKingProjectile;
     public float cooldownSpecialKingAttack;
     public float percentDamageKingAttack;
@@ -119,7 +120,8 @@ public class WeaponPacontan : Weapon
             }
         }
 
-        if (Time.time - this.lastShotAngryAttack >= this.cooldownAngryAttack)
+        // The angry burst waits while the dot spray runs, since both swap dps.
+        if (Time.time - this.lastShotAngryAttack >= this.cooldownAngryAttack && !this.dotEffectRunning)
         {
             CombatComponent targetSeen = null;
 
@@ -237,6 +239,7 @@ public class WeaponPacontan : Weapon
         // Holds this attack and the normal shot until the spray ends.
         this.lastShotDotEffect = 10000;
         this.lastShot = 10000;
+        this.dotEffectRunning = true;
         float angle = 0;
         for (int i = 0; i < this.numberProjectile; i++)
         {
@@ -259,6 +262,7 @@ public class WeaponPacontan : Weapon
         this.lastShotDotEffect = Time.time;
         this.lastShot = Time.time + Random.Range(this.cooldown * 0.25f, this.cooldown * 0.25f); ;
         this.dps = oldDps;
+        this.dotEffectRunning = false;
     }
 
     /// <summary>
