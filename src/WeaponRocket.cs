@@ -134,7 +134,7 @@ public class WeaponRocket : Weapon
                 CombatComponent newTarget = getTarget(TargetMode.Randomize);
                 if (newTarget != null)
                 {
-                    if (currentShot >= this.projsPerShot + bonusProj - 1)
+                    if (currentShot >= this.rocketTargets.Count - 1)
                     {
                         this.rocketTargets.Add(this.rocketTargets.Last());
                     }
@@ -192,6 +192,7 @@ public class WeaponRocket : Weapon
     {
         // Stops Update-driven firing and fires one salvo at the given target.
         this.enabled = false;
+        this.rocketTargets.Clear();
         for (int i = 0; i < this.projsPerShot; i++)
         {
             this.rocketTargets.Add(target);
