@@ -136,6 +136,11 @@ public class TaskRetroLocalisation : LocalTask
 							}
 						}
 						
+				}, delegate(PlayerIOError error) {
+						Debug.Log (error.Message);
+						this.sessionToArchive.Clear();
+						taskEnded();
+						isRunning = false;
 				});
 		}
 		

@@ -147,6 +147,11 @@ public class TaskSlackCashNotifier : LocalTask
 						}
 					}
 					
+			}, delegate(PlayerIOError error) {
+					Debug.Log (error.Message);
+					this.sessionToArchive.Clear();
+					taskEnded();
+					isRunning = false;
 			});
 	}
 	
