@@ -69,7 +69,7 @@ public class AdminTasksTests : Scene, IDisposable
 		return documents == null ? null : documents.Keys.OrderBy(k => k).ToArray();
 	}
 
-	// ---- job 1: extraction at an interval ----
+	// ---- extraction at an interval ----
 
 	[Fact]
 	public void ExtractionRunsOnceAnIntervalIntoTheTablesAndTellsWhenItFinished() {
@@ -105,7 +105,7 @@ public class AdminTasksTests : Scene, IDisposable
 		Assert.Equal("Stop extract", ui.extractMessageButtonLabel.text);
 	}
 
-	// ---- job 2: geolocation of new and archived sessions ----
+	// ---- geolocation of new and archived sessions ----
 
 	[Fact]
 	public void NewThenArchivedSessionsAreGeolocatedAndSentToTheServer() {
@@ -132,7 +132,7 @@ public class AdminTasksTests : Scene, IDisposable
 		Assert.Empty(Debug.errors);
 	}
 
-	// ---- job 3: purchases announced on Slack ----
+	// ---- purchases announced on Slack ----
 
 	[Fact]
 	public void APurchaseIsAnnouncedWithTheBuyerTheItemTheCountAndThePlace() {
@@ -152,7 +152,7 @@ public class AdminTasksTests : Scene, IDisposable
 		Assert.Empty(Debug.errors);
 	}
 
-	// ---- job 4: push messages ----
+	// ---- push messages ----
 
 	void PutPush(string key, string userId, string device, string os, DateTime date, string type) {
 		db.Put("PushMessages", key, new DatabaseObject().Set("userId", userId).Set("deviceId", device).Set("userOs", os).Set("date", date)
@@ -187,7 +187,7 @@ public class AdminTasksTests : Scene, IDisposable
 		Assert.Empty(Debug.errors);
 	}
 
-	// ---- job 5: sales ----
+	// ---- sales ----
 
 	[Fact]
 	public void SalesAreCleanedAtMediumFrequencyAndPacksMapToTheStoreItemOfTheUsersOS() {

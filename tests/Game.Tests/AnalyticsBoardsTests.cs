@@ -100,7 +100,7 @@ public class AnalyticsBoardsTests : Scene
 		return gauge;
 	}
 
-	// ---- job 1: leavers ----
+	// ---- leavers ----
 
 	[Fact]
 	public void LeaversBoardCountsTutorialLeaversAmongAllUsers() {
@@ -120,7 +120,7 @@ public class AnalyticsBoardsTests : Scene
 		Assert.Equal(("King level of leavers", "1.00"), (charts[3].titleGraph.text, Bar(charts[3], "4")));
 	}
 
-	// ---- job 2: cohort retention ----
+	// ---- cohort retention ----
 
 	[Fact]
 	public void RetentionGridShowsEveryCohortWithItsReturnRateAndTheWeightedAverage() {
@@ -167,7 +167,7 @@ public class AnalyticsBoardsTests : Scene
 		Assert.True(board.loaded);
 	}
 
-	// ---- job 3: battles by king level ----
+	// ---- battles by king level ----
 
 	[Fact]
 	public void BattleBoardGivesTheWinRatioOfEachHeroLevelAndAddsAPlayersCharts() {
@@ -195,7 +195,7 @@ public class AnalyticsBoardsTests : Scene
 		Assert.Equal(7, Charts(board).Count);
 	}
 
-	// ---- job 4: army per harbour level ----
+	// ---- army per harbour level ----
 
 	// The army board as the scene holds it, with a prefab for each boat type.
 	internal static AnalyticDisplayBoats BoatsBoard() {
@@ -257,7 +257,7 @@ public class AnalyticsBoardsTests : Scene
 		Assert.Equal("iconlight", board.tableGraphHarbour.transform.GetChild(0).Find("boat").GetComponent<Image>().sprite.name);
 	}
 
-	// ---- job 5: campaign balance ----
+	// ---- campaign balance ----
 
 	[Fact]
 	public void CampaignBoardRowsLevelsAndChartsTheShareBelowTheIdealPowerForce() {
@@ -308,7 +308,7 @@ public class AnalyticsBoardsTests : Scene
 		Assert.Equal(("50.00", "100.00"), (Bar(Charts(board).Last(), "1"), Bar(Charts(board).Last(), "2")));
 	}
 
-	// ---- job 6: cheaters ----
+	// ---- cheaters ----
 
 	[Fact]
 	public void CheatingBoardListsSuspectsAndKeepsTheReviewedModeAcrossReloads() {
@@ -367,7 +367,7 @@ public class AnalyticsBoardsTests : Scene
 		System.IO.Directory.Delete(dir, true);
 	}
 
-	// ---- job 7: diamond spend ----
+	// ---- diamond spend ----
 
 	[Fact]
 	public void DiamondSpendSummaryCountsEachActionAndItsDiamonds() {
@@ -386,7 +386,7 @@ public class AnalyticsBoardsTests : Scene
 		Assert.Equal("Shield bought;1;15", lines[8]);
 	}
 
-	// ---- job 8: engagement ----
+	// ---- engagement ----
 
 	[Fact]
 	public void EngagementChartsDrawWithTheirDefaultMethodsAndGoWhenTheDateChanges() {
@@ -400,7 +400,7 @@ public class AnalyticsBoardsTests : Scene
 		Assert.Empty(Charts(board));
 	}
 
-	// ---- job 9: monetisation ----
+	// ---- monetisation ----
 
 	[Fact]
 	public void MonetizationBoardShowsConversionAndPayersAndTheFirstBuyMinute() {

@@ -89,7 +89,7 @@ public class AnalyticsChartTests : Scene
 
 	static float Height(AnalyticsGraphBar bar) => bar.bar.rectTransform.sizeDelta.y;
 
-	// ---- job 19: the bar chart ----
+	// ---- the bar chart ----
 
 	[Fact]
 	public void BarChartScalesColoursMarksTheIdealAndShowsOneHoverPanel() {
@@ -198,7 +198,7 @@ public class AnalyticsChartTests : Scene
 		Assert.False(loading.loadingText.activeSelf);
 	}
 
-	// ---- job 20: the point chart ----
+	// ---- the point chart ----
 
 	[Fact]
 	public void PointChartDrawsItsWindowAndTakesOnlyTypedBoundsThatKeepIt() {
@@ -264,7 +264,7 @@ public class AnalyticsChartTests : Scene
 		Assert.Equal((Color.Lerp(Color.yellow, Color.green, 0.5f), Color.green), (def.getColorFromPercent(0.75f), def.getColorFromPercent(1.5f)));
 	}
 
-	// ---- job 21: gauges, info lines, notes and tooltips ----
+	// ---- gauges, info lines, notes and tooltips ----
 
 	[Fact]
 	public void GaugeFillsItsLengthInTheBlendedColour() {

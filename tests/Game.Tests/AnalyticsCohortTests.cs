@@ -56,7 +56,7 @@ public class AnalyticsCohortTests : Scene, IDisposable
 		return new DatabaseObject().Set("id", id).Set("type", type).Set("level", 2).Set("alive", alive);
 	}
 
-	// ---- job 6: CSV export ----
+	// ---- CSV export ----
 
 	[Fact]
 	public void CsvExportWritesTheSevenFilesFromTheExtractedTables() {
@@ -99,7 +99,7 @@ public class AnalyticsCohortTests : Scene, IDisposable
 		Assert.Equal("u1;p1;80;0;goldMine;01/01/0001 00:00:00;", Lines("Peasants")[1]);
 	}
 
-	// ---- job 7: describe an extracted file ----
+	// ---- describe an extracted file ----
 
 	[Fact]
 	public void FileDefinitionGivesTheUserIdOrTheDateOfItsName() {
@@ -109,7 +109,7 @@ public class AnalyticsCohortTests : Scene, IDisposable
 		Assert.Equal((string.Empty, new DateTime(2015, 3, 9, 14, 5, 0), AnalyticsEngine.BDDTables.Combats), (combats.userId, combats.date, combats.table));
 	}
 
-	// ---- job 8: the cohort panel ----
+	// ---- the cohort panel ----
 
 	AnalyticsBoardCohort CohortPanel() {
 		AnalyticsBoardCohort board = Scenes.Panel<AnalyticsBoardCohort>("CohortPanel");
@@ -217,7 +217,7 @@ public class AnalyticsCohortTests : Scene, IDisposable
 		Assert.True(row == null);
 	}
 
-	// ---- job 9: retention cell, acquisition bar, clock ----
+	// ---- retention cell, acquisition bar, clock ----
 
 	[Fact]
 	public void RetentionCellHoverShowsOnlyItsPanel() {

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The analytics boards on players (jobs 10 to 18 of the boards' issue): each board is reloaded by
+// The analytics boards on players: each board is reloaded by
 // AnalyticsBoardManager when the cohort panel closes on a new cohort, on users, sessions and the
 // other tables put in AnalyticsEngine, as the cohort leaves them; the tests read what it shows.
 public class AnalyticsPlayerBoardsTests : Scene
@@ -154,7 +154,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 
 	static readonly DateTime day = new DateTime(2015, 3, 9, 10, 0, 0);
 
-	// ---- job 10: level, rank and city level charts ----
+	// ---- level, rank and city level charts ----
 
 	[Fact]
 	public void PlayersStatPlotsTheAverageKingLevelOfEachCityLevel() {
@@ -185,7 +185,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 		Assert.Equal(new[] { 5f / 31, 10f / 31 }, points.Select(p => p.transform.Find("Slider").GetComponent<UISlider>().sliderValue));
 	}
 
-	// ---- job 11: random battle win rates ----
+	// ---- random battle win rates ----
 
 	[Fact]
 	public void RandomBattleShowsWinRatesByDifficultyForThePlayerPowerForceAndDatesChosen() {
@@ -238,7 +238,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 		Assert.Empty(Debug.errors);
 	}
 
-	// ---- job 12: research levels in a city level range ----
+	// ---- research levels in a city level range ----
 
 	[Fact]
 	public void ResearchesShowsTheAverageLevelsOfThePlayersInTheCityLevelRange() {
@@ -272,7 +272,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 		Assert.Equal("7.000", Row(board.tableBuildings, 1).percent.text);
 	}
 
-	// ---- job 13: research curves by city level ----
+	// ---- research curves by city level ----
 
 	[Fact]
 	public void TimeResearchesDrawsEachResearchAverageLevelByCityLevel() {
@@ -297,7 +297,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 		Assert.EndsWith(": 0", goldMine[4]);
 	}
 
-	// ---- job 14: spell stats ----
+	// ---- spell stats ----
 
 	[Fact]
 	public void SpellShowsTheShareOfHeroesInTheLevelRangeHavingEachSpellLevel() {
@@ -356,7 +356,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 		Assert.Equal(2, board.tableGraph.GetComponentsInChildren<AnalyticsGraphic>().Length);
 	}
 
-	// ---- job 15: loading times per device ----
+	// ---- loading times per device ----
 
 	[Fact]
 	public void TechStatusShowsTheLoadingTimesOfEachDevice() {
@@ -393,7 +393,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 		Assert.All(segments, s => Assert.Equal(64.29, s.rectTransform.sizeDelta.x, 2));
 	}
 
-	// ---- job 16: the first-hour funnel ----
+	// ---- the first-hour funnel ----
 
 	[Fact]
 	public void FirstHourShowsTheTutorialTimesPurchasesAndFirstActions() {
@@ -424,7 +424,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 		Assert.Equal(new[] { "100%", "90%", "80%" }, Enumerable.Range(0, board.table.transform.childCount).Select(i => TextOf(board.table.transform.GetChild(i).gameObject, "Value")));
 	}
 
-	// ---- job 17: one player's profile ----
+	// ---- one player's profile ----
 
 	[Fact]
 	public void PlayerInfoShowsThePlayerChosenWithSessionsReadFromBigDB() {
@@ -503,7 +503,7 @@ public class AnalyticsPlayerBoardsTests : Scene
 	}
 
 
-	// ---- job 18: one player's session timeline ----
+	// ---- one player's session timeline ----
 
 	[Fact]
 	public void TimeLineDrawsThePlayerSessionsAndDaysFocusesOnOneAndFiltersItsPins() {

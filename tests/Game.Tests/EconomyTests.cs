@@ -33,7 +33,7 @@ public class EconomyTests : Scene
 		return popup;
 	}
 
-	// Job 3: each popup shows its price from Player's rules, and sends its purchase.
+	// Each popup shows its price from Player's rules, and sends its purchase.
 	[Fact]
 	public void DiamondPurchasesShowThePriceAndAskTheServer() {
 		Prefab<BuyMedalPopup>("BuyMedalPopup");
@@ -134,7 +134,7 @@ public class EconomyTests : Scene
 		Assert.False(GUIManager.instance.isUIDisplayed("RecruitLifeguardPopup"));
 	}
 
-	// Job 4: the diamond shop lists the store's packs from the catalogue; the store answers unpaid,
+	// The diamond shop lists the store's packs from the catalogue; the store answers unpaid,
 	// which changes nothing; only a purchase a test marks paid goes to the server.
 	[Fact]
 	public void TheDiamondShopAsksTheStoreAndAnUnpaidAnswerChangesNothing() {
@@ -259,7 +259,7 @@ public class EconomyTests : Scene
 		return prefab;
 	}
 
-	// Job 5: a sunk boat is rescued for diamonds: the server is asked, and with no other boat to
+	// A sunk boat is rescued for diamonds: the server is asked, and with no other boat to
 	// rescue the popup closes.
 	[Fact]
 	public void ASunkBoatIsRescuedForDiamonds() {

@@ -67,7 +67,7 @@ public class IslandTests : Scene
 		return building;
 	}
 
-	// Job 1: the energy routine turns the mine's worker's work into gold until the stock and the
+	// The energy routine turns the mine's worker's work into gold until the stock and the
 	// gathered gold reach the cap; the notice then collects it; the worker leaves on the server's
 	// word and his place is free again.
 	[Fact]
@@ -157,7 +157,7 @@ public class IslandTests : Scene
 		return prefab;
 	}
 
-	// Job 2: the town hall's researches by level; one is started for its gold and mana; the
+	// The town hall's researches by level; one is started for its gold and mana; the
 	// running one is finished with diamonds from the finish view.
 	[Fact]
 	public void AResearchIsBrowsedStartedAndFinishedWithDiamonds() {
@@ -284,7 +284,7 @@ public class IslandTests : Scene
 		return swimmer;
 	}
 
-	// Job 6: a lifeguard on the beach for each one the player has; the buoy a working lifeguard
+	// A lifeguard on the beach for each one the player has; the buoy a working lifeguard
 	// made is taken once ready, and he starts another while buoys are missing.
 	[Fact]
 	public void LifeguardsMakeBuoysThatThePlayerTakes() {
@@ -314,7 +314,7 @@ public class IslandTests : Scene
 		Assert.True(second.activeSelf);
 	}
 
-	// Job 8: another player's profile, loaded by id: his rows, ranking and alliance; the visit
+	// Another player's profile, loaded by id: his rows, ranking and alliance; the visit
 	// button goes to his island.
 	[Fact]
 	public void AProfileIsLoadedByIdAndVisited() {
@@ -417,7 +417,7 @@ public class IslandTests : Scene
 		return line;
 	}
 
-	// Job 8: a boat's stat line: its damage and defence with the grid spot it stands on, its
+	// A boat's stat line: its damage and defence with the grid spot it stands on, its
 	// rename (letters and digits, 15 at most), its focus, and its abandon once confirmed, which
 	// takes it off the harbour and the board. The king cannot be abandoned.
 	[Fact]
@@ -476,7 +476,7 @@ public class IslandTests : Scene
 		Assert.DoesNotContain(GUIManager.instance.currentElements, e => e.name == "ConfirmPopup");
 	}
 
-	// Job 9: a fleet passes an island now and then, one at a time: a captain and his escorts, which
+	// A fleet passes an island now and then, one at a time: a captain and his escorts, which
 	// the player may break by tapping them; the fleet goes after its time and does not pass again.
 	[Fact]
 	public void AFleetPassesTheIslandOnceAndItsBoatsBreakUnderTaps() {
@@ -509,7 +509,7 @@ public class IslandTests : Scene
 		Assert.False(EnvironnementManager.instance.boatIsMoving);
 	}
 
-	// Job 9: the island's small entries: the merchant opens the daily reward when one waits, the
+	// The island's small entries: the merchant opens the daily reward when one waits, the
 	// event reward is claimed, the hook opens the friend search, a harbour boat is lent to a friend
 	// once.
 	[Fact]
@@ -585,7 +585,7 @@ public class IslandTests : Scene
 		return spell;
 	}
 
-	// Job 7: the spell tree: a spell's levels open with the hero's level, each level takes a medal
+	// The spell tree: a spell's levels open with the hero's level, each level takes a medal
 	// (the hero's level and one, plus those bought), a medal is bought with diamonds, and closing
 	// sends the spells' levels.
 	[Fact]
