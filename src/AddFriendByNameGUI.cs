@@ -62,15 +62,15 @@ public class AddFriendByNameGUI : MonoBehaviour
         this.inviteFBButton.SetActive(true);
         // Old rows are destroyed after 0.02 s, and the fresh rows are built straight after.
         foreach (GameObject gameObject in this.fbFriends)
-          UnityEngine.Object.Destroy((UnityEngine.Object) gameObject, 0.02f);
+          UnityEngine.Object.Destroy(gameObject, 0.02f);
         foreach (KeyValuePair<string, string> keyValuePair in SocialManager.instance.getFriendsUsingTheApp())
         {
-          GameObject gameObject = UnityEngine.Object.Instantiate((UnityEngine.Object) this.facebookFriendLine, this.facebookFriendLine.transform.position, this.facebookFriendLine.transform.rotation) as GameObject;
+          GameObject gameObject = UnityEngine.Object.Instantiate(this.facebookFriendLine, this.facebookFriendLine.transform.position, this.facebookFriendLine.transform.rotation) as GameObject;
           gameObject.transform.SetParent(this.facebookFriendRoot);
           gameObject.transform.localScale = Vector3.one;
           gameObject.transform.localPosition = Vector3.zero;
           // The last argument is true when a friendship with this Facebook id already exists.
-          gameObject.GetComponent<FacebookFriendLine>().init(keyValuePair.Key, keyValuePair.Value, SocialManager.instance.friendships.Find((Predicate<Friendship>) (c => c.friendFacebookId.Equals(keyValuePair.Key))) != null);
+          gameObject.GetComponent<FacebookFriendLine>().init(keyValuePair.Key, keyValuePair.Value, SocialManager.instance.friendships.Find(c => c.friendFacebookId.Equals(keyValuePair.Key)) != null);
           this.fbFriends.Add(gameObject);
         }
       }
@@ -98,7 +98,7 @@ public class AddFriendByNameGUI : MonoBehaviour
   {
     // The stored display name is compared against the lowercased input, so a match needs the
     // stored name in lowercase.
-    if (SocialManager.instance.friendships.Find((Predicate<Friendship>) (f => f.friendDisplayName == this.friendName.text.ToLower())) != null)
+    if (SocialManager.instance.friendships.Find(f => f.friendDisplayName == this.friendName.text.ToLower()) != null)
     {
       this.displayMessageRed(GameLocalization.instance.Get("alreadyFriends"));
     }
@@ -146,9 +146,9 @@ public class AddFriendByNameGUI : MonoBehaviour
 
   private IEnumerator waitForFacebookLogin()
   {
-    yield return (object) 0;
+    yield return 0;
     while (!SocialManager.instance.isLoggedOnFacebook && !SocialManager.instance.loggingFailed)
-      yield return (object) new WaitForSeconds(0.2f);
+      yield return new WaitForSeconds(0.2f);
     if (!SocialManager.instance.loggingFailed)
     {
       this.connectFBButton.SetActive(false);
@@ -158,7 +158,7 @@ public class AddFriendByNameGUI : MonoBehaviour
       float maxdelay = 0f;
       while (SocialManager.instance.getFriendsUsingTheApp().Count <= 0 && maxdelay < 10f)
       {
-        yield return (object) new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(0.5f);
         ++maxdelay;
       }
       if (SocialManager.instance.getFriendsUsingTheApp().Count > 0)
@@ -177,7 +177,7 @@ public class AddFriendByNameGUI : MonoBehaviour
     // under the key "ServerMessage_<id>".
     if (msgId != 15 && msgId != 16 && msgId != 17)
       return;
-    this.displayMessageRed(GameLocalization.instance.Get("ServerMessage_" + (object) msgId));
+    this.displayMessageRed(GameLocalization.instance.Get("ServerMessage_" + msgId));
     this.callbackWait.SetActive(false);
     this.addButton.SetActive(true);
   }

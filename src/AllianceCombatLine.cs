@@ -37,7 +37,7 @@ public class AllianceCombatLine : MonoBehaviour
   {
     if (this.combat == null)
     {
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+      UnityEngine.Object.Destroy(this.gameObject);
     }
     else
     {
@@ -53,9 +53,9 @@ public class AllianceCombatLine : MonoBehaviour
         this.warningCost.SetActive(true);
         this.costRoot.SetActive(false);
       }
-      Ship ship = this.combat.attackerShips.Find((Predicate<Ship>) (s => s.type == Ship.ShipType.hero));
+      Ship ship = this.combat.attackerShips.Find(s => s.type == Ship.ShipType.hero);
       if (ship != null)
-        this.herolvl.text = "(" + GameLocalization.instance.Get("lvl") + " " + (object) ship.level + ")";
+        this.herolvl.text = "(" + GameLocalization.instance.Get("lvl") + " " + ship.level + ")";
       if (this.combat.outcome != null)
       {
         this.refreshGrid(this.combat.outcome.shipsUsed);

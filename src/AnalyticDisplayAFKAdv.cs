@@ -259,8 +259,8 @@ public class AnalyticDisplayAFKAdv : AnalyticsBoardResult {
             // With no elapsed cohort, the cell is left blank instead of dividing by zero.
             if (totalUsers > 0)
             {
-                theText.text = (totalRatio / (float)totalUsers * 100f).ToString("0.0") + " %";
-                theText.color = getColorFromPercent(ratioToCheck[i] / 100f, (totalRatio / (float)totalUsers));
+                theText.text = (totalRatio / totalUsers * 100f).ToString("0.0") + " %";
+                theText.color = getColorFromPercent(ratioToCheck[i] / 100f, (totalRatio / totalUsers));
             }
             else
             {

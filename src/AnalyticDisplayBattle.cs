@@ -158,7 +158,7 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
                 ratioGraph[level] = (float)totalVictory[i] / ((float)totalDefeat[i] + (float)totalVictory[i]) * 100f;
                 // Each resource is divided by the number of victories, giving the mean fraction
                 // per win.
-                plunderGraph[level] = stoneGraph.ContainsKey(level) ? (float)stoneGraph[level] / (float)totalVictory[i] : 0f;
+                plunderGraph[level] = stoneGraph.ContainsKey(level) ? stoneGraph[level] / (float)totalVictory[i] : 0f;
                 if (stoneGraph.ContainsKey(level))
                 {
                     goldGraph[level] /= (float)totalVictory[i];

@@ -230,7 +230,7 @@ public class AnalyticDisplaySpell : AnalyticsBoardResult
 
         for (int i = 0; i <= lastRank; i++)
         {
-            values2.Add(new Vector2(i, winLevelAverage[i] != null && winLevelAverage[i].Count > 0 ? (winLevelAverage[i].Average(c => (float)c) * 100) : 100));
+            values2.Add(new Vector2(i, winLevelAverage[i] != null && winLevelAverage[i].Count > 0 ? (winLevelAverage[i].Average() * 100) : 100));
         }
 
         AnalyticsGraphic graphRes = AnalyticsGraphEngine.instance.instantiateNewGraph(tableGraph.transform);

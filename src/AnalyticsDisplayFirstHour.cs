@@ -310,7 +310,7 @@ public class AnalyticsDisplayFirstHour : AnalyticsBoardResult
         {
             GameObject pinsObj;
          
-            pinsObj = (GameObject)Instantiate(pins, pins.transform.position, pins.transform.rotation) as GameObject;
+            pinsObj = Instantiate(pins, pins.transform.position, pins.transform.rotation) as GameObject;
             pinsObj.transform.SetParent(table.transform, false);
             ActionSession actionSessionStock = new ActionSession();
             actionSessionStock.action = (ActionSession.Actions)Enum.Parse(typeof(ActionSession.Actions), actionOrder.ElementAt(i).Key.Split(':')[0]);
@@ -347,7 +347,7 @@ public class AnalyticsDisplayFirstHour : AnalyticsBoardResult
                 actionSessionStock.actionValues.Add(arrayColumn.Key.Split(':')[2]);
             }
 
-            gridNameObj = (GameObject)Instantiate(yValue, yValue.transform.position, yValue.transform.rotation) as GameObject;
+            gridNameObj = Instantiate(yValue, yValue.transform.position, yValue.transform.rotation) as GameObject;
             gridNameObj.transform.SetParent(yValue.transform.parent, false);
             gridNameObj.name = posX.ToString("0000");
             gridNameObj.SetActive(true);
@@ -363,7 +363,7 @@ public class AnalyticsDisplayFirstHour : AnalyticsBoardResult
             int MinPos = 100;
             for (int i = 0; i < 10; i++)
             {
-                gridNameObj = (GameObject)Instantiate(objValue, objValue.transform.position, objValue.transform.rotation) as GameObject;
+                gridNameObj = Instantiate(objValue, objValue.transform.position, objValue.transform.rotation) as GameObject;
                 // This SetParent keeps the world transform, so the template's local scale is
                 // copied back afterwards.
                 gridNameObj.transform.SetParent(objValue.transform.parent);

@@ -167,7 +167,7 @@ public class BoatSpawnIsland : MonoBehaviour {
 		if(boat != null)
 		{
 			BoatUnit boatUnit = boat.GetComponent<BoatUnit>();
-			GameObject agentManager =  Instantiate<GameObject>(boat.GetComponent<BoatUnit>().agentManager.gameObject) as GameObject;
+			GameObject agentManager =  Instantiate<GameObject>(boat.GetComponent<BoatUnit>().agentManager.gameObject);
 			agentManager.GetComponent<NavMeshAgent>().enabled = false;
 			agentManager.GetComponent<AgentManager>().enabled = false;
 			agentManager.GetComponent<SinkableComponent>().boatUnit = null;

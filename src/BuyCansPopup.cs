@@ -43,11 +43,11 @@ public class BuyCansPopup : MonoBehaviour
         currentSliderValue = (float)(cansQuantity / cansMax);
 
 		// With 11 steps each step is 0.1 of the bar. numberOfSteps must be above 1.
-		stepValue = 1f / (float)(numberOfSteps-1);
+		stepValue = 1f / (numberOfSteps-1);
 
 		// This is the first step strictly above current stock. For example, 0.35 / 0.1 floors to
 		// 3, plus 1 gives step 4, or 0.4.
-		minStep = (int)Mathf.FloorToInt( currentSliderValue / stepValue) +1;
+		minStep = Mathf.FloorToInt( currentSliderValue / stepValue) +1;
 
 		//Security minimum step
 		minStep = Mathf.Min(numberOfSteps-1 , minStep);
@@ -71,7 +71,7 @@ public class BuyCansPopup : MonoBehaviour
     void OnSliderChange()
     {
 		//val minStep correspond to the nb of min step use
-		int nbStep = (int) Mathf.RoundToInt(boostSlider.sliderValue / stepValue);
+		int nbStep = Mathf.RoundToInt(boostSlider.sliderValue / stepValue);
 
 		// Snaps the handle back so the player can never pick less than the minimum step.
 		if ( nbStep < minStep )
@@ -80,13 +80,13 @@ public class BuyCansPopup : MonoBehaviour
 		}
 
         // For example, 0.4 × 100 gives a target of 40 cans.
-        boostedQuantity = (int) Mathf.CeilToInt(boostSlider.sliderValue * cansMax);
+        boostedQuantity = Mathf.CeilToInt(boostSlider.sliderValue * cansMax);
 
         float addCompletion = boostSlider.sliderValue - currentSliderValue;
 
         // Only the added part is charged. For example, (0.4 - 0.35) × 100 × 2 diamonds gives 10.
         floatCost = addCompletion  * cansMax * diamondCostForCan;
-        cost = (int) Mathf.CeilToInt(floatCost);
+        cost = Mathf.CeilToInt(floatCost);
 
         if (diamondCost != null)
         {
@@ -108,7 +108,7 @@ public class BuyCansPopup : MonoBehaviour
 		if ( TipPopupReceiver.instance.isEnoughResources(0, 0, cost ) )
 		{
             // Sends the gap between the target and the stock read now, not the total target.
-            ServerManager.instance.sendBuyShopItem( "koaluitem1", (int)Mathf.CeilToInt(boostedQuantity - oldCansQuantity));
+            ServerManager.instance.sendBuyShopItem( "koaluitem1", Mathf.CeilToInt(boostedQuantity - oldCansQuantity));
         }
         else
 		{

@@ -16,7 +16,7 @@ public class BuyMedalPopup : MonoBehaviour
         int medalCount = Player.instance.userData.bonusMedals;
         // The price grows geometrically with medals already bought. For example, base 10, coef 2
         // and 3 medals give 80. The cast truncates.
-        newMedalDiamondCost = (int)(Player.instance.medalDiamondBasePrice * Mathf.Pow((float)Player.instance.medalDiamondCoef, (float)medalCount));
+        newMedalDiamondCost = (int)(Player.instance.medalDiamondBasePrice * Mathf.Pow(Player.instance.medalDiamondCoef, medalCount));
 
         diamondCost.text = newMedalDiamondCost.ToString("### ### ### ### ##0").Trim(' ');
     }

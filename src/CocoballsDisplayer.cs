@@ -12,7 +12,7 @@ public class CocoballsDisplayer : MonoBehaviour {
 
 		// Each 10 campaign levels is one grade, so 37 gives grade 3. At most 5 cocoballs are
 		// shown, so the list needs at least 5 entries.
-		int currentGrade = (int)(Player.instance.userData.maxCampainLevel / 10);
+		int currentGrade = Player.instance.userData.maxCampainLevel / 10;
 	
 		if(currentGrade > 0 )
 		{

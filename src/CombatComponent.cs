@@ -250,7 +250,7 @@ public class CombatComponent : MonoBehaviour {
 							}
 							if(!isUnderBravery && proj.launcher != null && proj.launcher.type == Ship.ShipType.flamer ) //FLAMMER
 							{
-								ProjectileFlamer fpro = proj.GetComponent<ProjectileFlamer>() as ProjectileFlamer;
+								ProjectileFlamer fpro = proj.GetComponent<ProjectileFlamer>();
 								if(fpro != null)
 								if(fpro.isActive)
 								proj.GetComponent<ProjectileFlamer>().explode(this);

@@ -773,7 +773,7 @@ public class CombatCreatorManager : MonoBehaviour
                 int[] levelList = ((PrebuildGameMode)BattleBoatsManager.instance.allModes.Find((c) => c.mode == GameMode.MODE.PREBUILD)).playerResearchLevel;
                 // Ten levels share one research entry, clamped to indices 0 to 4. Example: level
                 // 37 uses index 3, and level 50 or above uses index 4.
-                int num = Mathf.Clamp((int)(GameManager.instance.levelAsked / 10), 0, 4);
+                int num = Mathf.Clamp(GameManager.instance.levelAsked / 10, 0, 4);
                 return (level == null) ? -1 : levelList[num];
             }
             return -1;
@@ -788,7 +788,7 @@ public class CombatCreatorManager : MonoBehaviour
         if (preduild != null && preduild.mode == GameMode.MODE.PREBUILD)
         {
             int[] levelList = ((PrebuildGameMode)BattleBoatsManager.instance.allModes.Find((c) => c.mode == GameMode.MODE.PREBUILD)).playerResearchLevel;
-            int num = Mathf.Clamp((int)(GameManager.instance.levelAsked / 10), 0, 4);
+            int num = Mathf.Clamp(GameManager.instance.levelAsked / 10, 0, 4);
             return (preduild == null) ? -1 : levelList[num];
         }
 

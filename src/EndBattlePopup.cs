@@ -248,7 +248,7 @@ public class EndBattlePopup : MonoBehaviour
 		
 				// first level up
 				if (i == stat.level) {
-					xp += Player.instance.shipXpSteps [(int)stat.level] - stat.xp;
+					xp += Player.instance.shipXpSteps [stat.level] - stat.xp;
 				}
 
 				// last level up

@@ -126,7 +126,7 @@ public class IASpellOpponent : MonoBehaviour {
 			if (Time.time > timeStart + (realProfile == ProfileSpell.Offensive ? refreshTimeOffensive : refreshTimeDefensive) && SpellManager.instance.isAllowedToInvoke (TeamLayerManager.Hostility.Enemy)) {
                 foundSpell = false;
                 foundAura = false;
-				selectedArray = (int)realProfile == (int)ProfileSpell.Offensive ? classifiedOffensiveIASpells : classifiedDefensiveIASpells;
+				selectedArray = realProfile == ProfileSpell.Offensive ? classifiedOffensiveIASpells : classifiedDefensiveIASpells;
 				// Priority 0 is tried first. Setting p to 100 ends the loop once both a spell and
 				// an aura were found.
 				for (int p = 0; p < 6; p++) {
@@ -148,7 +148,7 @@ public class IASpellOpponent : MonoBehaviour {
 							if (spell.offensiveIsDefensive) {
 								cond = spell.offensiveConditions;
 							} else {
-								cond = (int)realProfile == (int)ProfileSpell.Offensive ? spell.offensiveConditions : spell.defensiveConditions;
+								cond = realProfile == ProfileSpell.Offensive ? spell.offensiveConditions : spell.defensiveConditions;
 							}
 
 							// isValid removes terms from the list it gets, so it is given a copy

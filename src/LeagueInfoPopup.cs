@@ -14,7 +14,7 @@ public class LeagueInfoPopup : MonoBehaviour {
 		// affiche la ligue
 		if(Player.instance.currentLeague != null){
 			// league numeric value
-			int division = (int)((float)Player.instance.currentLeague.leagueID/3f)+1;
+			int division = (int)(Player.instance.currentLeague.leagueID/3f)+1;
 			// League IDs come in threes: division is leagueID/3 + 1 and the branch counts down
 			// from 3. For example, leagueID 4 gives division 2 and "Div2", and leagueID 0 gives
 			// division 1 and "Div3".

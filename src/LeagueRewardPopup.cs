@@ -51,7 +51,7 @@ public class LeagueRewardPopup : MonoBehaviour {
 		previousLeagueKey = Player.instance.currentLeague.leagueKey;
 
 		// league numeric value
-		int division = (int)((float)Player.instance.currentLeague.leagueID/3f)+1;
+		int division = (int)(Player.instance.currentLeague.leagueID/3f)+1;
 		leagueText.text = GameLocalization.instance.Get("League_Title_"+(division))+" ";
 		leagueText.color = leagueColor[Mathf.Clamp(division-1,0,leagueColor.Length-1)];
 		// One "I" per branch step: leagueID 3 has 3%3 = 0 and gives "III", and leagueID 5 gives
@@ -63,7 +63,7 @@ public class LeagueRewardPopup : MonoBehaviour {
 
 		// league next numeric value
 		int nextId = Player.instance.currentLeague.leagueID + Player.instance.currentLeagueReward.changeRank;
-		int nextdivision = (int)((float)nextId/3f)+1;
+		int nextdivision = (int)(nextId/3f)+1;
 		leagueNextText.text = GameLocalization.instance.Get("League_Title_"+(nextdivision))+" ";
 		// The clamp keeps divisions beyond the colour array on the last colour.
 		leagueNextText.color = leagueColor[Mathf.Clamp(nextdivision-1,0,leagueColor.Length-1)];
@@ -208,7 +208,7 @@ public class LeagueRewardPopup : MonoBehaviour {
 
 		// league next numeric value
 		int nextId = leagueID;
-		int nextdivision = (int)((float)nextId/3f)+1;
+		int nextdivision = (int)(nextId/3f)+1;
 		leagueNextText.text = GameLocalization.instance.Get("League_Title_"+(nextdivision))+" ";
 		leagueNextText.color = leagueColor[Mathf.Clamp(nextdivision-1,0,leagueColor.Length-1)];
 		for (int i = 1; i <= 3 - nextId%3; i++) {

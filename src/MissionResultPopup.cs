@@ -186,7 +186,7 @@ public class MissionResultPopup : MonoBehaviour {
 			int currentPercent = oldPercent;
 			while(timePast < durationAnim){
 				// Interpolates over durationAnim seconds, accumulating frame time.
-				currentPercent = (int)Mathf.Lerp ((float)oldPercent, (float)newPercent, timePast/durationAnim);
+				currentPercent = (int)Mathf.Lerp (oldPercent, newPercent, timePast/durationAnim);
 				missionAlliancePercent [index].text = (currentPercent == 400 ? "100%" : (currentPercent % 100).ToString () + "%");
 				missionAllianceSlider [index].value = (currentPercent == 400 ? 1 : currentPercent % 100 / 100f);
 				// A segment crossing is detected by comparing sprite names. Each crossing plays

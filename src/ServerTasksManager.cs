@@ -84,7 +84,7 @@ public class ServerTasksManager : MonoBehaviour {
                 break;
         }
 
-        if ((UnityEngine.Object)AdminMainUIManager.instance != null) AdminMainUIManager.instance.updateRoutine();
+        if (AdminMainUIManager.instance != null) AdminMainUIManager.instance.updateRoutine();
     }
 
     /// <summary>
@@ -194,7 +194,7 @@ public class ServerTasksManager : MonoBehaviour {
         if (displayDebug == true) Debug.Log(numberOfRoutineCalls.ToString() + " : Calling routine on server : " + routineMessage);
         currentRoutineCalled.Add(routineMessage);
         AdministrationManager.instance.pioconnection.Send (routineMessage, args);
-        if ((UnityEngine.Object)AdminMainUIManager.instance != null) AdminMainUIManager.instance.updateRoutine();
+        if (AdminMainUIManager.instance != null) AdminMainUIManager.instance.updateRoutine();
         lastRoutineCalled = routineMessage;
     }
 
@@ -221,7 +221,7 @@ public class ServerTasksManager : MonoBehaviour {
     public void startStopRoutines() {
         routineEnabled = !routineEnabled;
         if (routineEnabled == true && !IsInvoking("startNextRoutine")) startNextRoutine();
-        else if ((UnityEngine.Object)AdminMainUIManager.instance != null) AdminMainUIManager.instance.updateRoutine();
+        else if (AdminMainUIManager.instance != null) AdminMainUIManager.instance.updateRoutine();
     }
 
 	#endregion

@@ -269,7 +269,7 @@ public class StatisticsPopup : MonoBehaviour
 
                 cup.sprite = GUIContentManager.instance.getCupSprites(ranking.leagueID);
                 // A negative score is shown as "-".
-                pirateRank.text = ranking.totalScore < 0 ? "-" : PriceShortener.smallShortenPrice((float)ranking.totalScore, false);
+                pirateRank.text = ranking.totalScore < 0 ? "-" : PriceShortener.smallShortenPrice(ranking.totalScore, false);
             });
         }    
     }

@@ -260,7 +260,7 @@ public class TaskSlackCashNotifier : LocalTask
 						
 						// connectionTime is in seconds and gives the current hour of play,
 						// counting from 1. Example: 5400 s gives 2, shown as "2nd".
-						hourOfPlay = (int)(result.GetDouble("connectionTime", (double)0)/3600d)+1;
+						hourOfPlay = (int)(result.GetDouble("connectionTime", 0)/3600d)+1;
 					}
 				
 					StartCoroutine(sendIPNotif(diamondPackDesc, userId, userName, buyCount, hourOfPlay, ip));

@@ -23,10 +23,10 @@ public class ClockUA : MonoBehaviour {
 
         // Hour 15 gives 3/12 of -360, so -90 degrees (clockwise). Rotate adds to the current
         // rotation, so the ticks must start at twelve.
-        float hourValue = (float)((dt.Hour %12)/12f)*-360;
+        float hourValue = ((dt.Hour %12)/12f)*-360;
         hourTick.Rotate(Vector3.forward * hourValue);
 
-        float minuteValue = (float)(dt.Minute/60f)*-360;
+        float minuteValue = (dt.Minute/60f)*-360;
         minuteTick.Rotate(Vector3.forward * minuteValue);
     }
 }

@@ -93,7 +93,7 @@ public class WeaponDanny : Weapon {
 			ShipData sdHero= BattleBoatsManager.instance.allInstantiateBoats.Find(c=> c.ship.type == Ship.ShipType.hero && 
 			                                                                       c.GetComponent<TeamLayerManager>().team == TeamLayerManager.Hostility.Friendly);
 			if(sdHero!=null){
-				((BoatUnit)sdHero.GetComponent<BoatUnit>()).getWeapon().enabled = false;
+				sdHero.GetComponent<BoatUnit>().getWeapon().enabled = false;
 			}
 
 			BattleUI.instance.timeStopped = true;
@@ -108,13 +108,13 @@ public class WeaponDanny : Weapon {
 
 			if(sdHero!=null){
 				GameObject t = new GameObject("target");
-				t.transform.position = ((BoatUnit)sdHero.GetComponent<BoatUnit>()).combatComponent.transform.position + ((BoatUnit)sdHero.GetComponent<BoatUnit>()).combatComponent.transform.right * 125;
+				t.transform.position = sdHero.GetComponent<BoatUnit>().combatComponent.transform.position + sdHero.GetComponent<BoatUnit>().combatComponent.transform.right * 125;
 				// The swipe hint points to a spot 125 units to the hero's right.
-				TutorialManager.instance.setArrowSwipeTuto(((BoatUnit)sdHero.GetComponent<BoatUnit>()).combatComponent.transform,t.transform,-45);
+				TutorialManager.instance.setArrowSwipeTuto(sdHero.GetComponent<BoatUnit>().combatComponent.transform,t.transform,-45);
 			}
 			
 			if(sdHero!=null){
-				((BoatUnit)sdHero.GetComponent<BoatUnit>()).getWeapon().enabled = true;
+				sdHero.GetComponent<BoatUnit>().getWeapon().enabled = true;
 			}
 		}
 
