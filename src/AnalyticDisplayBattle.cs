@@ -66,7 +66,7 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
             int winnerLevel = combat.heroAttackerLevel;
             // Combats with a hero level outside 30–59 are skipped, which keeps the index inside
             // the arrays.
-            if (winnerLevel >= 30 && winnerLevel < 60)
+            if (winnerLevel >= 30 && winnerLevel < maxHeroLevel)
             {
                 if (combat.isMyAttack)
                 {

@@ -81,7 +81,7 @@ public class AttackSpell : Spell
     {
         // Only team 0 drives button UI. The base cooldown shown here is replaced by the adjusted
         // countdown on the next Update.
-        if ((int)team == 0)
+        if (team == TeamLayerManager.Hostility.Friendly)
         {
             onCooldown = true;
             buttonAssociated.goToCooldown();

@@ -60,7 +60,7 @@ public class AuraSpell : Spell {
                 {
                     // The team's other auras are turned off first so that only one stays active.
                     SpellManager.instance.disableAllAuraSpellBut(team, spellName);
-                    if ((int)team == 0)
+                    if (team == TeamLayerManager.Hostility.Friendly)
                     {
                         buttonAssociated.activeAura.SetActive(true);
                         onCooldown = true;
@@ -82,7 +82,7 @@ public class AuraSpell : Spell {
             }
             else
             {
-                if ((int)team == 0)
+                if (team == TeamLayerManager.Hostility.Friendly)
                 {
                     buttonAssociated.activeAura.SetActive(false);
                     onCooldown = false;

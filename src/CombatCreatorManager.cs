@@ -403,7 +403,7 @@ public class CombatCreatorManager : MonoBehaviour
         // This edits the caller's list. Dead non-heroes are dropped, dead heroes stay, and any
         // position of 90 or more is dropped.
         ships.RemoveAll(c => (!c.alive && c.type != Ship.ShipType.hero));
-        ships.RemoveAll(c => c.position >= 90);
+        ships.RemoveAll(c => c.position >= Player.firstParkingPosition);
 
         foreach (Ship s in ships)
         {

@@ -84,7 +84,7 @@ public class SelectOpponentUI : MonoBehaviour
 	void showFleet()
 	{
 		int index = 0;
-		foreach (Ship ship in opponent.boats.ships.FindAll(s => (s.alive || s.type == Ship.ShipType.hero) && s.position < 90)) {
+		foreach (Ship ship in opponent.boats.ships.FindAll(s => (s.alive || s.type == Ship.ShipType.hero) && s.position < Player.firstParkingPosition)) {
 			GameObject model = ship.type == Ship.ShipType.hero ? CombatCreatorManager.instance.standardBadHero : BoatsManager.instance.getGameboatByType(ship.type);
 			GameObject boat = Instantiate(model, fleetRoot.position + Vector3.right * shipSpacing * index++, Quaternion.identity) as GameObject;
 			boat.GetComponent<ShipData>().ship = ship;

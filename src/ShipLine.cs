@@ -167,7 +167,7 @@ public class ShipLine : MonoBehaviour
 			{
 				// Slots 90 and above are special parking spots and get their own label instead of
 				// "no effect".
-				if (shipUnit.ship.position >= 90) {
+				if (shipUnit.ship.position >= Player.firstParkingPosition) {
 					noEffect.enabled = true;
 					goodEffect.enabled = false;
 					badEffect.enabled = false;

@@ -80,7 +80,7 @@ public class Spell : MonoBehaviour
 	/// </summary>
 	public void showError(bool cooldown, bool mana)
 	{
-		if ((int)team != 0 || BattleUI.instance == null)
+		if (team != TeamLayerManager.Hostility.Friendly || BattleUI.instance == null)
 			return;
 		if (mana)
 			BattleUI.instance.showError(GameLocalization.instance.Get("spellErrorMana"));

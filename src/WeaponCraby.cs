@@ -157,7 +157,7 @@ public class WeaponCraby : Weapon {
 			NavMeshHit closestHit;
 			// Snaps to the nearest NavMesh point within 300 on any area. If none is found, the
 			// clamped point is kept.
-			if(NavMesh.SamplePosition(spawnPos, out closestHit, 300, -1)){
+			if(NavMesh.SamplePosition(spawnPos, out closestHit, 300, NavMesh.AllAreas)){
 				spawnPos = closestHit.position;
 			}
 

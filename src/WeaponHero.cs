@@ -147,7 +147,7 @@ public class WeaponHero : Weapon {
 		}
 		
 		// Converts radians to degrees.
-		proj.transform.Rotate( Vector3.right * 57.29578f * rotationX );
+		proj.transform.Rotate( Vector3.right * Mathf.Rad2Deg * rotationX );
 
 		if( horizontalDispersionOnly ) {
 			proj.GetComponent<Projectile>().applyPlaneDispersion( dispersion );

@@ -122,7 +122,7 @@ public class WeaponIceCube : Weapon {
 		// Always aims along the boat's heading. Only the pitch comes from the ballistic angle.
 		proj.transform.rotation = owner.transform.rotation;
 		
-		proj.transform.Rotate( Vector3.right * 57.29578f * rotationX );
+		proj.transform.Rotate( Vector3.right * Mathf.Rad2Deg * rotationX );
 
 		if( horizontalDispersionOnly ) {
 			proj.GetComponent<Projectile>().applyPlaneDispersion( dispersion );
