@@ -861,7 +861,6 @@ public class AdministrationManager : MonoBehaviour
     {
         pioclient.BigDB.LoadSingle("Alliances", "byName", new object[] { name }, allianceDbo =>
         {
-            List<Alliance> allias = new List<Alliance>();
             if (allianceDbo != null)
             {
                 success(new Alliance(allianceDbo));
@@ -881,7 +880,6 @@ public class AdministrationManager : MonoBehaviour
     {
         pioclient.BigDB.Load("AllianceChat", id, allianceChatDbo =>
         {
-            List<Alliance> allias = new List<Alliance>();
             if (allianceChatDbo != null)
             {
                 success(allianceChatDbo);

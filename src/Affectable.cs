@@ -551,7 +551,7 @@ public class Affectable : MonoBehaviour {
     }
 
     public void displayAllianceMissionPopup() {
-        GameObject missionBoardPopup = GUIManager.instance.displayUIElement("MissionBoardPopup");
+        GUIManager.instance.displayUIElement("MissionBoardPopup");
     }
 
     public void faction( string param = "") {

@@ -45,7 +45,6 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
 
         int[] totalVictory = new int[maxHeroLevel-30];
         int[] totalDefeat =new int[maxHeroLevel-30];
-        int[] plundingForOne = new int[maxHeroLevel-30];
         int[] totalAttackForOne = new int[maxHeroLevel-30];
         int[] totalDefendForOne = new int[maxHeroLevel-30];
 

@@ -74,7 +74,6 @@ public class AnalyticDisplayCampaign : AnalyticsBoardResult
 						usersPerLevel[i]++;
 					else
 						usersPerLevel[i] = 1;
-			List<CampainResults> results = AnalyticsEngine.instance.campainResults.FindAll(c=> DateTime.Compare(c.date, campaignDate)>=0 && c.playerId==user.userId).OrderBy(x=> x.level).ToList();
 		}
 		
 

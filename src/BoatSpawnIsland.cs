@@ -166,7 +166,6 @@ public class BoatSpawnIsland : MonoBehaviour {
 		GameObject boat = BoatsManager.instance.getGameboatByType(type);
 		if(boat != null)
 		{
-			BoatUnit boatUnit = boat.GetComponent<BoatUnit>();
 			GameObject agentManager =  Instantiate<GameObject>(boat.GetComponent<BoatUnit>().agentManager.gameObject);
 			agentManager.GetComponent<NavMeshAgent>().enabled = false;
 			agentManager.GetComponent<AgentManager>().enabled = false;

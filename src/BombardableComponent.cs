@@ -35,7 +35,7 @@ public class BombardableComponent : MonoBehaviour, IPointerClickHandler {
 
 	public void initExplosion()
 	{
-		GameObject instantiateObj = Instantiate(defaultExplosionObject, transform.position, Quaternion.identity) as GameObject;
+		Instantiate(defaultExplosionObject, transform.position, Quaternion.identity);
 	}
 
 	public void explode()

@@ -55,7 +55,7 @@ public class BuffBoilingWater : Buff {
 	{
 
 		if(effectOnApply != null) {
-			GameObject instance = Instantiate(effectOnApply,newTarget.transform.position, effectOnApply.transform.rotation) as GameObject;
+			Instantiate(effectOnApply,newTarget.transform.position, effectOnApply.transform.rotation);
 		}
 
 		if(level > 2) {

@@ -106,9 +106,6 @@ public class BuildingUpgradePopup : MonoBehaviour {
             // labels keep their prefab text and no modification rows are built.
             nextUpgradeResearch = affectable.buildingResearches.Find((Research r) => { return r.id == affectable.buildingId; });
             if (nextUpgradeResearch != null) {
-                int nextlevel = Player.instance.getBuilding(affectable.buildingId).level;
-                int nextbuildingLevel = nextlevel + 1;
-
                 goldCost.text = PriceShortener.shortenPrice((int)nextUpgradeResearch.price.getGoldPrice(nextUpgradeResearch), true);
                 manaCost.text = PriceShortener.shortenPrice((int)nextUpgradeResearch.price.getManaPrice(nextUpgradeResearch), true);
 

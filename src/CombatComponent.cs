@@ -413,8 +413,7 @@ public class CombatComponent : MonoBehaviour {
 			// A second instance is added only when the buff cannot be reset but can be stacked.
 			if (!isAlreadyBuffedWithThis || (currentBuff.cantBeReset && !currentBuff.cantBeStacked))  {
 
-				float f = 0f;
-				f = Random.Range(0f,1f);
+				float f = Random.Range(0f,1f);
 
 				// chancePercent is a fraction, compared against a roll from 0 to 1, so 1 always
 				// applies.

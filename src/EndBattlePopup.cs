@@ -627,7 +627,6 @@ public class EndBattlePopup : MonoBehaviour
 		int pointWon = (int)Player.instance.currentCombat.outcome.leaguePointsWon;
 		
 		CanvasGroup textCG = leaguePointText.GetComponent<CanvasGroup> ();
-		float timeAnimCG = 0;
 		
 		yield return StartCoroutine (animCG (textCG, false));
 		

@@ -97,7 +97,6 @@ public class LevelController : MonoBehaviour {
 			// With a 10-degree angle, t is 0.04.
 			Quaternion a = Quaternion.Slerp(up1.transform.rotation, up2.transform.rotation, ((0.4f)/angle));
 			Quaternion b = Quaternion.Slerp(up1.transform.rotation, up2.transform.rotation, 1f-((0.4f)/angle));
-			Vector3 p1 = allLevels[i-1].transform.GetChild(0).position;
 			Vector3 p2 = allLevels[i].transform.GetChild(0).position;
 			// Fewer than two dots fit on a short arc, so no dots are drawn there.
 			int nbrOfPoints = (int)(Quaternion.Angle(a,b)/angleBetweenPoints);
@@ -110,8 +109,7 @@ public class LevelController : MonoBehaviour {
 						dotPointTemp.transform.rotation = Quaternion.Slerp(a,b,1f/(nbrOfPoints+1)*j);
 						dotPointTemp.SetActive(true);
 						Transform t = dotPointTemp.transform.GetChild(0).GetChild(0).transform;
-						Vector3 r = p2;
-						t.LookAt(r);
+						t.LookAt(p2);
 						// Only the yaw is kept so that the footprint lies flat and faces the next
 						// level.
 						t.localEulerAngles = t.localEulerAngles.y * Vector3.up;

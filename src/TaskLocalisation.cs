@@ -166,7 +166,6 @@ public class TaskLocalisation : LocalTask
 
 				Debug.Log ("Process IP...");
 			
-				List<string> ipErrors = new List<string>();
 				
 				int counter = 0;
 				

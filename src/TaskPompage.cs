@@ -114,7 +114,6 @@ public class TaskPompage : LocalTask
 								ExtractionUIManager.instance.extractStatus.text  = "Last extraction finished in " + this.timeTakenByPompage.ToString("0.0")+ "s at " + DateTime.Now.ToLongTimeString() + " (Local time)";
 								isPomping = false;
 								ExtractionUIManager.instance.stopExtraction();
-								DateTime now = DateTime.UtcNow;
 								
 								// Shows the start bound that the next extraction will use.
 								ExtractionUIManager.instance.startDate.Init(dateLastRefresh);

@@ -150,7 +150,6 @@ public class TaskRetroLocalisation : LocalTask
 
 				Debug.Log ("Process IP...");
 
-				float startTime = Time.time;
 			
 				// IPs that failed during this run are skipped for the rest of it. The list is
 				// rebuilt for every page.

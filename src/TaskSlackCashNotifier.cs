@@ -47,7 +47,6 @@ public class TaskSlackCashNotifier : LocalTask
 	/// </summary>
 	private string lastPayment = string.Empty; 
 	
-	private static Dictionary<string, int> bme;
 
 	// Use this for initialization
 	void Start ()
