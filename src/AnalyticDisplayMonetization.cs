@@ -557,45 +557,45 @@ public class AnalyticDisplayMonetization : AnalyticsBoardResult
                                 }
                                 break;
                             case ActionSession.Actions.ResearchResourcesBought:
-                                int a = int.Parse(ses.actionValues[1]);
-                                diamondPerAction[ses.action] += a;
+                                int resourcesCost = int.Parse(ses.actionValues[1]);
+                                diamondPerAction[ses.action] += resourcesCost;
                                 countPerAction[ses.action]++;
-                                numberOfDiamondUsed+=a;
+                                numberOfDiamondUsed+=resourcesCost;
                                 numberOfUse++;
                                 
                                 if (itemBought)
                                 {
-                                    diamondPerActionAfterBougth[ses.action] += a;
+                                    diamondPerActionAfterBougth[ses.action] += resourcesCost;
                                     countActionAfterBougth[ses.action]++;
-                                    numberOfDiamondUsedDuringPaymentSessions+=a;
+                                    numberOfDiamondUsedDuringPaymentSessions+=resourcesCost;
                                     numberOfUseDuringPaymentSession++;
                                 }
                                 break;
                             case ActionSession.Actions.ResearchBoost:
-                                int b = int.Parse(ses.actionValues[1]);
-                                diamondPerAction[ses.action] += b;
+                                int boostCost = int.Parse(ses.actionValues[1]);
+                                diamondPerAction[ses.action] += boostCost;
                                 countPerAction[ses.action]++;
-                                numberOfDiamondUsed += b;
+                                numberOfDiamondUsed += boostCost;
                                 numberOfUse++;
                                 if (itemBought)
                                 {
-                                    diamondPerActionAfterBougth[ses.action] += b;
+                                    diamondPerActionAfterBougth[ses.action] += boostCost;
                                     countActionAfterBougth[ses.action]++;
-                                    numberOfDiamondUsedDuringPaymentSessions+=b;
+                                    numberOfDiamondUsedDuringPaymentSessions+=boostCost;
                                     numberOfUseDuringPaymentSession++;
                                 }
                                 break;
                             case ActionSession.Actions.WorkerBought:
-                                int d = int.Parse(ses.actionValues[1]);
-                                diamondPerAction[ses.action] += d;
+                                int workerCost = int.Parse(ses.actionValues[1]);
+                                diamondPerAction[ses.action] += workerCost;
                                 countPerAction[ses.action]++;
-                                    numberOfDiamondUsed += d;
+                                    numberOfDiamondUsed += workerCost;
                                 numberOfUse++;
                                 if (itemBought)
                                 {
-                                    diamondPerActionAfterBougth[ses.action] += d;
+                                    diamondPerActionAfterBougth[ses.action] += workerCost;
                                     countActionAfterBougth[ses.action]++;
-                                    numberOfDiamondUsedDuringPaymentSessions += d;
+                                    numberOfDiamondUsedDuringPaymentSessions += workerCost;
                                     numberOfUseDuringPaymentSession++;
                                 }
                                 break;
@@ -614,29 +614,29 @@ public class AnalyticDisplayMonetization : AnalyticsBoardResult
                                 }
                                 break;
                             case ActionSession.Actions.CanBought:
-                                int e = int.Parse(ses.actionValues[2]);
-                                diamondPerAction[ses.action] += e;
-                                numberOfDiamondUsed += e;
+                                int cansCost = int.Parse(ses.actionValues[2]);
+                                diamondPerAction[ses.action] += cansCost;
+                                numberOfDiamondUsed += cansCost;
                                 numberOfUse++;
                                 if (itemBought)
                                 {
-                                    diamondPerActionAfterBougth[ses.action] += e;
+                                    diamondPerActionAfterBougth[ses.action] += cansCost;
                                     countActionAfterBougth[ses.action]++;
-                                    numberOfDiamondUsedDuringPaymentSessions+=e;
+                                    numberOfDiamondUsedDuringPaymentSessions+=cansCost;
                                     numberOfUseDuringPaymentSession++;
                                 }
                                 break;
                             case ActionSession.Actions.LifeguardBought:
-                                int f = int.Parse(ses.actionValues[0]);
-                                diamondPerAction[ses.action] += f;
+                                int lifeguardCost = int.Parse(ses.actionValues[0]);
+                                diamondPerAction[ses.action] += lifeguardCost;
                                 countPerAction[ses.action]++;
-                                numberOfDiamondUsed+=f;
+                                numberOfDiamondUsed+=lifeguardCost;
                                 numberOfUse++;
                                 if (itemBought)
                                 {
-                                    diamondPerActionAfterBougth[ses.action] += f;
+                                    diamondPerActionAfterBougth[ses.action] += lifeguardCost;
                                     countActionAfterBougth[ses.action]++;
-                                    numberOfDiamondUsedDuringPaymentSessions += f;
+                                    numberOfDiamondUsedDuringPaymentSessions += lifeguardCost;
                                     numberOfUseDuringPaymentSession++;
                                 }
                                 break;

@@ -372,15 +372,15 @@ public class AnalyticsBoardCohort : MonoBehaviour {
 		}
 		// A first-payment date with any part left empty is not parsed. The definition keeps its
 		// previous value for that bound, but the floor below still applies to the start.
-		bool fpMIsE = string.IsNullOrEmpty(cohortInfos.FirstPaymentMinDateDay.text) || string.IsNullOrEmpty(cohortInfos.FirstPaymentMinDateMonth.text) || string.IsNullOrEmpty(cohortInfos.FirstPaymentMinDateYear.text);
-		bool fpMaIsE = string.IsNullOrEmpty(cohortInfos.FirstPaymentMaxDateDay.text) || string.IsNullOrEmpty(cohortInfos.FirstPaymentMaxDateMonth.text) || string.IsNullOrEmpty(cohortInfos.FirstPaymentMaxDateYear.text);
-		if(!fpMIsE){
+		bool firstPaymentMinEmpty = string.IsNullOrEmpty(cohortInfos.FirstPaymentMinDateDay.text) || string.IsNullOrEmpty(cohortInfos.FirstPaymentMinDateMonth.text) || string.IsNullOrEmpty(cohortInfos.FirstPaymentMinDateYear.text);
+		bool firstPaymentMaxEmpty = string.IsNullOrEmpty(cohortInfos.FirstPaymentMaxDateDay.text) || string.IsNullOrEmpty(cohortInfos.FirstPaymentMaxDateMonth.text) || string.IsNullOrEmpty(cohortInfos.FirstPaymentMaxDateYear.text);
+		if(!firstPaymentMinEmpty){
 			AnalyticsEngine.instance.cohortDefinition.startFirstPurchase = new DateTime(int.Parse(cohortInfos.FirstPaymentMinDateYear.text), int.Parse(cohortInfos.FirstPaymentMinDateMonth.text), int.Parse(cohortInfos.FirstPaymentMinDateDay.text), 0, 0, 0);
 		}
 		if(DateTime.Compare(AnalyticsEngine.instance.cohortDefinition.startFirstPurchase, new DateTime(2014, 04, 09, 00, 00, 00)) < 0){
 			AnalyticsEngine.instance.cohortDefinition.startFirstPurchase = new DateTime(2014, 04, 09, 00, 00, 00);
 		}
-		if(!fpMaIsE){
+		if(!firstPaymentMaxEmpty){
 			AnalyticsEngine.instance.cohortDefinition.endFirstPurchase   = new DateTime(int.Parse(cohortInfos.FirstPaymentMaxDateYear.text), int.Parse(cohortInfos.FirstPaymentMaxDateMonth.text), int.Parse(cohortInfos.FirstPaymentMaxDateDay.text), 23, 59, 59);
 		}
 

@@ -41,12 +41,12 @@ public class BuildingsManager : MonoBehaviour
 			
 			DontDestroyOnLoad(this);
 			
-			Affectable[] tmpgp=transform.GetComponentsInChildren<Affectable>();
-			foreach(Affectable tmp in tmpgp){
+			Affectable[] childAffectables=transform.GetComponentsInChildren<Affectable>();
+			foreach(Affectable tmp in childAffectables){
 				affectables.Add(tmp);
 			}
-			BuildingInfosController[] tmpgp2=transform.GetComponentsInChildren<BuildingInfosController>();
-			foreach(BuildingInfosController tmp in tmpgp2){
+			BuildingInfosController[] childControllers=transform.GetComponentsInChildren<BuildingInfosController>();
+			foreach(BuildingInfosController tmp in childControllers){
 				controllers.Add(tmp);
 			}
 		}

@@ -118,15 +118,15 @@ public class CSVBDDParser : MonoBehaviour
         IdRessearches.AddRange(Enum.GetNames(typeof(AnalyticsEngine.laboratoryResearchId)).ToList());
         IdRessearches.AddRange(Enum.GetNames(typeof(AnalyticsEngine.townHallResearchId)).ToList());
 
-        foreach (var UI in AnalyticsEngine.instance.userIslands)
+        foreach (var island in AnalyticsEngine.instance.userIslands)
         {
             foreach (var idResearch in IdRessearches)
             {
-                var R = UI.researches.FirstOrDefault(c => { return c.id == idResearch; });
+                var R = island.researches.FirstOrDefault(c => { return c.id == idResearch; });
                 if (R != null)
                 {
                     // The type column is always written empty.
-                    this.addCSVLine(UI.userId, idResearch, string.Empty, R.researchLevel, R.started, R.progression);
+                    this.addCSVLine(island.userId, idResearch, string.Empty, R.researchLevel, R.started, R.progression);
                 }
             }
         }
@@ -135,22 +135,22 @@ public class CSVBDDParser : MonoBehaviour
         this.createFile("Peasants");
         this.addCSVLine("user", "id", "energy", "energyBonus", "affectation", "last affectation");
 
-        foreach (var UI in AnalyticsEngine.instance.userIslands)
+        foreach (var island in AnalyticsEngine.instance.userIslands)
         {
-            foreach (var peasant in UI.peasants)
+            foreach (var peasant in island.peasants)
             {
-                this.addCSVLine(UI.userId, peasant.id, peasant.energy, peasant.energyBonus, peasant.affectation, peasant.lastAffectation);
+                this.addCSVLine(island.userId, peasant.id, peasant.energy, peasant.energyBonus, peasant.affectation, peasant.lastAffectation);
             }
         }
         this.closeFile();
 
         this.createFile("Resources");
         this.addCSVLine("user","gold","mana","diamond");
-        foreach (var UI in AnalyticsEngine.instance.userIslands)
+        foreach (var island in AnalyticsEngine.instance.userIslands)
         {
             // Every island must have gold, mana and diamond entries, because First throws when one
             // is missing.
-            this.addCSVLine(UI.userId, UI.resources.First(c => { return c.id == "gold"; }).quantity, UI.resources.First(c => { return c.id == "mana"; }).quantity, UI.resources.First(c => { return c.id == "diamond"; }).quantity);
+            this.addCSVLine(island.userId, island.resources.First(c => { return c.id == "gold"; }).quantity, island.resources.First(c => { return c.id == "mana"; }).quantity, island.resources.First(c => { return c.id == "diamond"; }).quantity);
         }
         this.closeFile();
     }

@@ -114,20 +114,20 @@ public class LeagueRewardPopup : MonoBehaviour {
 				participationReward.sprite = GUIContentManager.instance.getRewardSprite("iconmissions_gold");
 				// Gold is a percentage of the current max gold: a max of 20000 with a value of 5
 				// gives 1000.
-				int a = (int)(Player.instance.getCurrentMaxGold() * Player.instance.currentLeagueReward.valuePReward/100f);
-				participationText.text = GameLocalization.instance.Get("Popup_LeagueReward_Rewardgold").Replace("_VALUE",a.ToString("### ### ##0").Trim(' '));
+				int participationAmount = (int)(Player.instance.getCurrentMaxGold() * Player.instance.currentLeagueReward.valuePReward/100f);
+				participationText.text = GameLocalization.instance.Get("Popup_LeagueReward_Rewardgold").Replace("_VALUE",participationAmount.ToString("### ### ##0").Trim(' '));
 				// The participation amounts are written first and the rank reward adds to them, so
 				// the same resource is animated once as a sum.
-				ressourcesAnim["gold"] = a;
+				ressourcesAnim["gold"] = participationAmount;
 				break;
 
 			case "goldAndMana" :
 				participationReward.sprite = GUIContentManager.instance.getRewardSprite("iconmissions_goldAndMana");
-				a = (int)(Player.instance.getCurrentMaxGold() * Player.instance.currentLeagueReward.valuePReward/100f);
-				participationText.text = GameLocalization.instance.Get("Popup_LeagueReward_RewardgoldAndMana").Replace("_VALUE",a.ToString("### ### ##0").Trim(' '));
-				ressourcesAnim["gold"] = a;
+				participationAmount = (int)(Player.instance.getCurrentMaxGold() * Player.instance.currentLeagueReward.valuePReward/100f);
+				participationText.text = GameLocalization.instance.Get("Popup_LeagueReward_RewardgoldAndMana").Replace("_VALUE",participationAmount.ToString("### ### ##0").Trim(' '));
+				ressourcesAnim["gold"] = participationAmount;
 				// Gold and mana both receive the same amount.
-				ressourcesAnim["mana"] = a;
+				ressourcesAnim["mana"] = participationAmount;
 				break;
 
 			case "diamond" :
@@ -148,31 +148,31 @@ public class LeagueRewardPopup : MonoBehaviour {
 			
 		case "gold" :
 			rankReward.sprite = GUIContentManager.instance.getRewardSprite("iconmissions_gold");
-			int a2 = (int)(Player.instance.getCurrentMaxGold() * Player.instance.currentLeagueReward.valueRReward/100f);
-			rankText.text = GameLocalization.instance.Get("Popup_LeagueReward_Rewardgold").Replace("_VALUE",a2.ToString("### ### ##0").Trim(' '));
+			int rankAmount = (int)(Player.instance.getCurrentMaxGold() * Player.instance.currentLeagueReward.valueRReward/100f);
+			rankText.text = GameLocalization.instance.Get("Popup_LeagueReward_Rewardgold").Replace("_VALUE",rankAmount.ToString("### ### ##0").Trim(' '));
 			if(ressourcesAnim.ContainsKey("gold")){
-				ressourcesAnim["gold"]+=a2;
+				ressourcesAnim["gold"]+=rankAmount;
 			}
 			else{
-				ressourcesAnim["gold"] = a2;
+				ressourcesAnim["gold"] = rankAmount;
 			}
 			break;
 			
 		case "goldAndMana" :
 			rankReward.sprite = GUIContentManager.instance.getRewardSprite("iconmissions_goldAndMana");
-			a2 = (int)(Player.instance.getCurrentMaxGold() * Player.instance.currentLeagueReward.valueRReward/100f);
-			rankText.text = GameLocalization.instance.Get("Popup_LeagueReward_RewardgoldAndMana").Replace("_VALUE",a2.ToString("### ### ##0").Trim(' '));
+			rankAmount = (int)(Player.instance.getCurrentMaxGold() * Player.instance.currentLeagueReward.valueRReward/100f);
+			rankText.text = GameLocalization.instance.Get("Popup_LeagueReward_RewardgoldAndMana").Replace("_VALUE",rankAmount.ToString("### ### ##0").Trim(' '));
 			if(ressourcesAnim.ContainsKey("gold")){
-				ressourcesAnim["gold"]+=a2;
+				ressourcesAnim["gold"]+=rankAmount;
 			}
 			else{
-				ressourcesAnim["gold"] = a2;
+				ressourcesAnim["gold"] = rankAmount;
 			}
 			if(ressourcesAnim.ContainsKey("mana")){
-				ressourcesAnim["mana"]+=a2;
+				ressourcesAnim["mana"]+=rankAmount;
 			}
 			else{
-				ressourcesAnim["mana"] = a2;
+				ressourcesAnim["mana"] = rankAmount;
 			}
 			break;
 			

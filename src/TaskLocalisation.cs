@@ -192,23 +192,23 @@ public class TaskLocalisation : LocalTask
 						}
 						else
 						{
-							string post_url = "http://geoip.nekudo.com/api/"+ses.ipAdress;
+							string geoIpUrl = "http://geoip.nekudo.com/api/"+ses.ipAdress;
 						
-					    	WWW hs_get = new WWW(post_url);
-							yield return hs_get; // Wait until the download is done)
+					    	WWW geoIpLookup = new WWW(geoIpUrl);
+							yield return geoIpLookup; // Wait until the download is done)
 						
 							// A failed lookup is not cached, so that IP is retried for each of its
 							// other sessions.
-							if(hs_get.error != null)
+							if(geoIpLookup.error != null)
 							{
-								Debug.Log(hs_get.error + " : " + ses.ipAdress);
+								Debug.Log(geoIpLookup.error + " : " + ses.ipAdress);
 							}
 							else
 							{
-								IPInfos request = new IPInfos();
-								request.setIPInfo(hs_get.text, IPInfos.IPProvider.nekudo);
+								IPInfos location = new IPInfos();
+								location.setIPInfo(geoIpLookup.text, IPInfos.IPProvider.nekudo);
 								
-								this.ipAdressRecall.Add(ses.ipAdress, request.countryCode + ";" + request.country + ";" + request.city + ";" + request.timezone + ";" + request.longitude + ";" + request.latitude);
+								this.ipAdressRecall.Add(ses.ipAdress, location.countryCode + ";" + location.country + ";" + location.city + ";" + location.timezone + ";" + location.longitude + ";" + location.latitude);
 								fileToSend.Add(ses.sessionId + ";" + this.ipAdressRecall[ses.ipAdress]);
 							}
 						}

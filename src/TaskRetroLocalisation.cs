@@ -169,22 +169,22 @@ public class TaskRetroLocalisation : LocalTask
 						}
 						else
 						{
-							string post_url = "http://geoip.nekudo.com/api/"+ses.ipAdress;
+							string geoIpUrl = "http://geoip.nekudo.com/api/"+ses.ipAdress;
 						
-					    	WWW hs_get = new WWW(post_url);
-							yield return hs_get; // Wait until the download is done)
+					    	WWW geoIpLookup = new WWW(geoIpUrl);
+							yield return geoIpLookup; // Wait until the download is done)
 							
-							if(hs_get.error != null)
+							if(geoIpLookup.error != null)
 							{
-								Debug.Log(hs_get.error + " : " + ses.ipAdress);
+								Debug.Log(geoIpLookup.error + " : " + ses.ipAdress);
 								ipErrors.Add(ses.ipAdress);
 							}
 							else
 							{
-								IPInfos request = new IPInfos();
-								request.setIPInfo(hs_get.text, IPInfos.IPProvider.nekudo);
+								IPInfos location = new IPInfos();
+								location.setIPInfo(geoIpLookup.text, IPInfos.IPProvider.nekudo);
 								
-								this.ipAdressRecall.Add(ses.ipAdress, request.countryCode + ";" + request.country + ";" + request.city + ";" + request.timezone + ";" + request.longitude + ";" + request.latitude);
+								this.ipAdressRecall.Add(ses.ipAdress, location.countryCode + ";" + location.country + ";" + location.city + ";" + location.timezone + ";" + location.longitude + ";" + location.latitude);
 								fileToSend.Add(ses.sessionId + ";" + this.ipAdressRecall[ses.ipAdress]);
 							}
 						}

@@ -174,19 +174,19 @@ public class TaskSlackCashNotifier : LocalTask
 			int counterCash = 0;
 			foreach(Session ses in sessionsList)
 			{
-						List<ActionSession> asses = ses.actionsSession.FindAll(c => c.action==ActionSession.Actions.ItemBought);
+						List<ActionSession> purchases = ses.actionsSession.FindAll(c => c.action==ActionSession.Actions.ItemBought);
 						
-							if(asses.Count>0)	
+							if(purchases.Count>0)	
 							{
-									foreach(ActionSession payses in asses)
+									foreach(ActionSession purchase in purchases)
 									{
 											// The lastPayment check skips every purchase in a
 											// session that was already announced.
-											if(payses!=null && ses.sessionId!=this.lastPayment)
+											if(purchase!=null && ses.sessionId!=this.lastPayment)
 											{
 												// Only the first action value is used to identify
 												// the purchased item.
-												sendNotif(diamondPackDesc[getIndex(payses.actionValues[0])], ses.userId, ses.ipAdress);
+												sendNotif(diamondPackDesc[getIndex(purchase.actionValues[0])], ses.userId, ses.ipAdress);
 												counterCash++;
 											}
 								  	}
@@ -286,32 +286,32 @@ public class TaskSlackCashNotifier : LocalTask
 			else
 			{
 				
-						string post_url = "http://geoip.nekudo.com/api/"+ip;
+						string geoIpUrl = "http://geoip.nekudo.com/api/"+ip;
 					
-				    	WWW hs_get = new WWW(post_url);
-						yield return hs_get; // Wait until the download is done)
+				    	WWW geoIpLookup = new WWW(geoIpUrl);
+						yield return geoIpLookup; // Wait until the download is done)
 					
-						if(hs_get.error != null)
+						if(geoIpLookup.error != null)
 						{
-							Debug.Log(hs_get.error + " : " + ip);
+							Debug.Log(geoIpLookup.error + " : " + ip);
 							SlackPoster.instance.postOnSlack("TW Shop", "*" + userName + "* has purchased his " + englishCount(buyCount) + " item :\n" + diamondPackDesc + " during his " + englishCount(hourOfPlay) + " hour somewhere in the world :earth_americas:",":moneybag:");
 						}
 						else
 						{
 							string emote = string.Empty;
 							
-							IPInfos request = new IPInfos();
-							request.setIPInfo(hs_get.text, IPInfos.IPProvider.nekudo);
+							IPInfos location = new IPInfos();
+							location.setIPInfo(geoIpLookup.text, IPInfos.IPProvider.nekudo);
 							
 							string city = string.Empty;
-							if(!string.IsNullOrEmpty(request.city))
+							if(!string.IsNullOrEmpty(location.city))
 							{
-								city = request.city;
+								city = location.city;
 							}
 							string country = string.Empty;
-							if(!string.IsNullOrEmpty(request.country))
+							if(!string.IsNullOrEmpty(location.country))
 							{
-								country = request.country;
+								country = location.country;
 							}
 
 								
@@ -334,7 +334,7 @@ public class TaskSlackCashNotifier : LocalTask
 								if(!string.IsNullOrEmpty(country))
 								{
 									fcountry = fcountry.Replace("unk. country",country);
-									emote = ":flag-"+request.countryCode.ToLower()+":";
+									emote = ":flag-"+location.countryCode.ToLower()+":";
 									
 									if(!string.IsNullOrEmpty(city))
 									{
