@@ -161,7 +161,7 @@ public class BoatSpawnIsland : MonoBehaviour {
 	/// weapon are turned off, and taps go to TapToBreak instead. Returns null when no boat exists
 	/// for the type.
 	/// </summary>
-	public TapToBreak instanceABoat(GameObject moverParent, Ship.ShipType type, int pictoIndex, Color sailIndex, int indexPlacement, TapToBreak hudCaptain = null)
+	public TapToBreak instanceABoat(GameObject moverParent, Ship.ShipType type, int pictoIndex, Color sailColor, int indexPlacement, TapToBreak hudCaptain = null)
 	{
 		GameObject boat = BoatsManager.instance.getGameboatByType(type);
 		if(boat != null)
@@ -196,7 +196,7 @@ public class BoatSpawnIsland : MonoBehaviour {
 			tapTobreak.type = type;
 			tapTobreak.hudAnchor = hudAnchor;
 			tapTobreak.pictoIndex = pictoIndex;
-			tapTobreak.colorIndex = sailIndex;
+			tapTobreak.colorIndex = sailColor;
 			tapTobreak.hudOthers = new List<GameObject>();
 			tapTobreak.destroyingTime = destroyTime;
 			// Escorts link to the captain's anchor here. The captain collects the escorts' anchors
@@ -205,7 +205,7 @@ public class BoatSpawnIsland : MonoBehaviour {
 				tapTobreak.hudOthers.Add(hudCaptain.hudAnchor);
 			}
 
-			agentManager.GetComponentInChildren<BoatModel>().setForceSails(sailIndex, pictoIndex, true);
+			agentManager.GetComponentInChildren<BoatModel>().setForceSails(sailColor, pictoIndex, true);
 
 			agentManager.transform.SetParent(moverParent.transform);
 			agentManager.transform.localRotation = Quaternion.identity;

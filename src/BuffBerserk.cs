@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class BuffBerserk : Buff {
 
-	private int malusDef;
-	private int bonusIndex;
+	private int bonusIndexDef;
+	private int bonusIndexAtkSpeed;
 	private int bonusIndexAtk;
 	private int bonusIndexAtkMax;
 	private bool hasBonusAtkMax;
@@ -28,9 +28,9 @@ public class BuffBerserk : Buff {
 	public override void applyBuff(CombatComponent newTarget)
 	{
 		base.applyBuff(newTarget);
-		bonusIndex = newTarget.GetComponent<StatsManager>().addBonus(StatsManager.StatType.AtkSpeedPercent, percentAtkSpeedUp);
+		bonusIndexAtkSpeed = newTarget.GetComponent<StatsManager>().addBonus(StatsManager.StatType.AtkSpeedPercent, percentAtkSpeedUp);
 		// The negative value turns the bonus into a defence malus.
-		malusDef = newTarget.GetComponent<StatsManager>().addBonus(StatsManager.StatType.ShieldPercent, -percentDefMalus);
+		bonusIndexDef = newTarget.GetComponent<StatsManager>().addBonus(StatsManager.StatType.ShieldPercent, -percentDefMalus);
 
 		// Level 2 and up adds attack. Level 3 and up adds more only if health at apply time is at
 		// or below defLowLife percent. With defLowLife 30, 300/1000 = 0.3 qualifies.
@@ -47,8 +47,8 @@ public class BuffBerserk : Buff {
 	
 	public override void removeBuff()
 	{
-		target.GetComponent<StatsManager>().deleteBonus(StatsManager.StatType.AtkSpeedPercent, bonusIndex);
-		target.GetComponent<StatsManager>().deleteBonus(StatsManager.StatType.ShieldPercent, malusDef);
+		target.GetComponent<StatsManager>().deleteBonus(StatsManager.StatType.AtkSpeedPercent, bonusIndexAtkSpeed);
+		target.GetComponent<StatsManager>().deleteBonus(StatsManager.StatType.ShieldPercent, bonusIndexDef);
 
 		if(level > 1) {
 			target.GetComponent<StatsManager>().deleteBonus(StatsManager.StatType.AtkPercent, bonusIndexAtk);

@@ -230,9 +230,9 @@ public class BuildingInfosPopup : MonoBehaviour {
 
 	public void showRayUpdate(bool show){
 		
-		Research researchResearch = Player.instance.getResearch("townHall");
+		Research townHall = Player.instance.getResearch("townHall");
 		// The upgrade ray is hidden until the townHall research reaches level 2.
-		if(researchResearch.researchLevel<2){
+		if(townHall.researchLevel<2){
 			show = false;
 		}
 		

@@ -282,8 +282,8 @@ public class BuildingUpgradePopup : MonoBehaviour {
                 specialHarbor.SetActive(true);
 
                 // The ratio is alive ships over the boat cap at the current research level.
-                int restSpot = Player.instance.ships.FindAll((Ship c) => c.alive).Count;
-                specialHarborText.text = GameLocalization.instance.Get("Popup_UpgradePopup_PlaceTaken").Replace("_RATIO", restSpot.ToString() + "/" + Player.instance.getMaxBoatsForLevel(res.researchLevel));
+                int takenSpots = Player.instance.ships.FindAll((Ship c) => c.alive).Count;
+                specialHarborText.text = GameLocalization.instance.Get("Popup_UpgradePopup_PlaceTaken").Replace("_RATIO", takenSpots.ToString() + "/" + Player.instance.getMaxBoatsForLevel(res.researchLevel));
 
             }
 
@@ -338,8 +338,8 @@ public class BuildingUpgradePopup : MonoBehaviour {
                 }
                 specialHarbor.SetActive(true);
 
-                int restSpot = Player.instance.ships.FindAll((Ship c) => c.alive).Count;
-                specialHarborText.text = GameLocalization.instance.Get("Popup_UpgradePopup_PlaceTaken").Replace("_RATIO", restSpot.ToString() + "/" + Player.instance.getMaxBoatsForLevel(res.researchLevel));
+                int takenSpots = Player.instance.ships.FindAll((Ship c) => c.alive).Count;
+                specialHarborText.text = GameLocalization.instance.Get("Popup_UpgradePopup_PlaceTaken").Replace("_RATIO", takenSpots.ToString() + "/" + Player.instance.getMaxBoatsForLevel(res.researchLevel));
 
             }
 

@@ -611,8 +611,8 @@ public class EndBattlePopup : MonoBehaviour
 	
 	public void refreshAllDeadButtons()
 	{
-		foreach (EndBattleBoatObject cityObject in boatObjects) {
-			cityObject.refreshDeadButton ();
+		foreach (EndBattleBoatObject boatObject in boatObjects) {
+			boatObject.refreshDeadButton ();
 		}
 	}
 	

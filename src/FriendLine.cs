@@ -423,7 +423,7 @@ public class FriendLine : MonoBehaviour
             }
             friendship = current;
 
-            double secondConnected = (Player.instance.getServerTime() - friendship.lastDeconnection).TotalSeconds;
+            double secondsSinceDisconnection = (Player.instance.getServerTime() - friendship.lastDeconnection).TotalSeconds;
 
             // A last disconnection in 2013 or earlier shows no status at all.
             if (friendship.lastDeconnection.Year <= 2013)
@@ -434,20 +434,20 @@ public class FriendLine : MonoBehaviour
             {
 
                 //Connected
-                if ((DateTime.Compare(friendship.lastConnection, friendship.lastDeconnection) > 0 || secondConnected <= 0))
+                if ((DateTime.Compare(friendship.lastConnection, friendship.lastDeconnection) > 0 || secondsSinceDisconnection <= 0))
                 {
                     lastConnection.text = GameLocalization.instance.Get("friendConnected");
                     lastConnection.color = colorForAFK[0];
                 }
-                else if (secondConnected / 3600 <= afkStepInHours[1])
+                else if (secondsSinceDisconnection / 3600 <= afkStepInHours[1])
                 {
-                    lastConnection.text = GameLocalization.instance.Get("friendDisconnected").Replace("_TIME", TimeFormatter.formatTimeTruncatedLongString(secondConnected, true, true, true, true, true));
-                    lastConnection.color = Color.Lerp(colorForAFK[0], colorForAFK[1], Mathf.Clamp((float)(secondConnected / 3600 - afkStepInHours[0]) / afkStepInHours[1], 0, 1));
+                    lastConnection.text = GameLocalization.instance.Get("friendDisconnected").Replace("_TIME", TimeFormatter.formatTimeTruncatedLongString(secondsSinceDisconnection, true, true, true, true, true));
+                    lastConnection.color = Color.Lerp(colorForAFK[0], colorForAFK[1], Mathf.Clamp((float)(secondsSinceDisconnection / 3600 - afkStepInHours[0]) / afkStepInHours[1], 0, 1));
                 }
                 else
                 {
-                    lastConnection.text = GameLocalization.instance.Get("friendLongDisconnected").Replace("_TIME", TimeFormatter.formatTimeTruncatedLongString(secondConnected, true, true, true, true, true));
-                    lastConnection.color = Color.Lerp(colorForAFK[1], colorForAFK[2], Mathf.Clamp((float)(secondConnected / 3600 - afkStepInHours[2]) / afkStepInHours[3], 0, 1));
+                    lastConnection.text = GameLocalization.instance.Get("friendLongDisconnected").Replace("_TIME", TimeFormatter.formatTimeTruncatedLongString(secondsSinceDisconnection, true, true, true, true, true));
+                    lastConnection.color = Color.Lerp(colorForAFK[1], colorForAFK[2], Mathf.Clamp((float)(secondsSinceDisconnection / 3600 - afkStepInHours[2]) / afkStepInHours[3], 0, 1));
                 }
             }
         }
@@ -500,7 +500,7 @@ public class FriendLine : MonoBehaviour
     {
         if (friendship != null)
         {
-            double secondConnected = (Player.instance.getServerTime() - friendship.lastDeconnection).TotalSeconds;
+            double secondsSinceDisconnection = (Player.instance.getServerTime() - friendship.lastDeconnection).TotalSeconds;
 
             if (friendship.lastDeconnection.Year <= 2013)
             {
@@ -510,20 +510,20 @@ public class FriendLine : MonoBehaviour
             {
 
                 //Connected
-                if ((DateTime.Compare(friendship.lastConnection, friendship.lastDeconnection) > 0 || secondConnected <= 0))
+                if ((DateTime.Compare(friendship.lastConnection, friendship.lastDeconnection) > 0 || secondsSinceDisconnection <= 0))
                 {
                     lastConnection.text = GameLocalization.instance.Get("friendConnected");
                     lastConnection.color = colorForAFK[0];
                 }
-                else if (secondConnected / 3600 <= afkStepInHours[1])
+                else if (secondsSinceDisconnection / 3600 <= afkStepInHours[1])
                 {
-                    lastConnection.text = GameLocalization.instance.Get("friendDisconnected").Replace("_TIME", TimeFormatter.formatTimeTruncatedLongString(secondConnected, true, true, true, true, true));
-                    lastConnection.color = Color.Lerp(colorForAFK[0], colorForAFK[1], Mathf.Clamp((float)(secondConnected / 3600 - afkStepInHours[0]) / afkStepInHours[1], 0, 1));
+                    lastConnection.text = GameLocalization.instance.Get("friendDisconnected").Replace("_TIME", TimeFormatter.formatTimeTruncatedLongString(secondsSinceDisconnection, true, true, true, true, true));
+                    lastConnection.color = Color.Lerp(colorForAFK[0], colorForAFK[1], Mathf.Clamp((float)(secondsSinceDisconnection / 3600 - afkStepInHours[0]) / afkStepInHours[1], 0, 1));
                 }
                 else
                 {
-                    lastConnection.text = GameLocalization.instance.Get("friendLongDisconnected").Replace("_TIME", TimeFormatter.formatTimeTruncatedLongString(secondConnected, true, true, true, true, true));
-                    lastConnection.color = Color.Lerp(colorForAFK[1], colorForAFK[2], Mathf.Clamp((float)(secondConnected / 3600 - afkStepInHours[2]) / afkStepInHours[3], 0, 1));
+                    lastConnection.text = GameLocalization.instance.Get("friendLongDisconnected").Replace("_TIME", TimeFormatter.formatTimeTruncatedLongString(secondsSinceDisconnection, true, true, true, true, true));
+                    lastConnection.color = Color.Lerp(colorForAFK[1], colorForAFK[2], Mathf.Clamp((float)(secondsSinceDisconnection / 3600 - afkStepInHours[2]) / afkStepInHours[3], 0, 1));
                 }
             }
         }

@@ -138,16 +138,16 @@ public class LevelController : MonoBehaviour {
 		Destroy(up1);
 		Destroy(up2);
 
-		List<string> friendsLevelOfFriends = new List<string>();
+		List<string> friendIds = new List<string>();
 		foreach (Friendship f in SocialManager.instance.friendships) {
-			friendsLevelOfFriends.Add(f.friendId);
+			friendIds.Add(f.friendId);
 		}
 		// The player's own id is removed so they are not placed among friends.
-		if(friendsLevelOfFriends.Contains(Player.instance.userData.userId)){
-			friendsLevelOfFriends.Remove(Player.instance.userData.userId);
+		if(friendIds.Contains(Player.instance.userData.userId)){
+			friendIds.Remove(Player.instance.userData.userId);
 		}
 
-		ServerManager.instance.getFriendshipUsers(friendsLevelOfFriends, delegate(List<User> userList) {
+		ServerManager.instance.getFriendshipUsers(friendIds, delegate(List<User> userList) {
 			// A friend with maxCampainLevel i appears on allLevels[i], the level after their last
 			// cleared one. Starting at 1, friends with nothing cleared are not shown.
 			for (int i = 1; i < allLevels.Count; i++) {

@@ -84,8 +84,8 @@ public class RezBoatPopup : UnityEngine.MonoBehaviour
 		// Unused digit groups leave literal spaces, which Trim removes. E.g. 1500 shows as "1
 		// 500".
 		diamondPrice.text = ship.rezCost.ToString("### ### ### ### ##0").Trim(new char[] { ' ' });
-		var goldPriceFloat = RescueManager.getGoldCostForRez(ship);
-		goldPrice.text = goldPriceFloat.ToString("### ### ### ### ##0").Trim(new char[] { ' ' });
+		var goldCost = RescueManager.getGoldCostForRez(ship);
+		goldPrice.text = goldCost.ToString("### ### ### ### ##0").Trim(new char[] { ' ' });
 		goldPriceOff.text = goldPrice.text;
 		
 		goldButtonOff.gameObject.SetActive (false);
@@ -109,7 +109,7 @@ public class RezBoatPopup : UnityEngine.MonoBehaviour
 		}
 		
 		// This only applies when gold is offered; it swaps in the greyed gold button.
-		if (goldButton.activeInHierarchy && !TipPopupReceiver.instance.isEnoughResources(goldPriceFloat,0,0))
+		if (goldButton.activeInHierarchy && !TipPopupReceiver.instance.isEnoughResources(goldCost,0,0))
 		{
 			goldButton.gameObject.SetActive (false);
 			goldButtonOff.gameObject.SetActive (true);

@@ -100,14 +100,14 @@ public class WeaponCraby : Weapon {
 			// shorter than projsPerShot.
 			if(shootMultipleTargets){
 				for(int i=0;i<projsPerShot;i++){
-					CombatComponent nearestTargetIndex=null;
+					CombatComponent pickedTarget=null;
 					if(shootRandomInRange){
-						nearestTargetIndex = getTarget(Weapon.TargetMode.Randomize);
+						pickedTarget = getTarget(Weapon.TargetMode.Randomize);
 					}else{
-						nearestTargetIndex= getTarget(targetMode);
+						pickedTarget= getTarget(targetMode);
 					}
-					if(nearestTargetIndex!=null){
-						rocketTargets.Add(nearestTargetIndex);
+					if(pickedTarget!=null){
+						rocketTargets.Add(pickedTarget);
 					}
 				}
 			}else{
