@@ -62,23 +62,23 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
         foreach (Combat combat in AnalyticsEngine.instance.combats.Where(c => username == "General Average" || username == c.attackerName).ToList())
         {
 
-            int winnerLevel = combat.heroAttackerLevel;
+            int attackerHeroLevel = combat.heroAttackerLevel;
             // Combats with a hero level outside 30–59 are skipped, which keeps the index inside
             // the arrays.
-            if (winnerLevel >= 30 && winnerLevel < maxHeroLevel)
+            if (attackerHeroLevel >= 30 && attackerHeroLevel < maxHeroLevel)
             {
                 if (combat.isMyAttack)
                 {
-                    totalAttackForOne[winnerLevel - 30]++;
+                    totalAttackForOne[attackerHeroLevel - 30]++;
                 }
                 else
                 {
-                    totalDefendForOne[winnerLevel - 30]++;
+                    totalDefendForOne[attackerHeroLevel - 30]++;
                 }
 
                 if (combat.victory)
                 {
-                    totalVictory[winnerLevel - 30]++;
+                    totalVictory[attackerHeroLevel - 30]++;
 
                     // The hero's capacity is added and each freighter stack adds capacity ×
                     // number, whatever order the ships are listed in.
@@ -122,25 +122,25 @@ public class AnalyticDisplayBattle : AnalyticsBoardResult{
                     // Each victory adds its haul as a fraction of carry capacity: 3000 stone with
                     // capacity 12000 adds 0.25. A negative haul counts as 0, and zero capacity
                     // adds 0 instead of dividing by zero.
-                    if (stoneGraph.ContainsKey(winnerLevel))
+                    if (stoneGraph.ContainsKey(attackerHeroLevel))
                     {
-                        stoneGraph[winnerLevel] += (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceStone / carryCapacity);
-                        goldGraph[winnerLevel] += (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceGold / carryCapacity);
-                        manpowerGraph[winnerLevel] += (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceManpower / carryCapacity);
-                        GooGraph[winnerLevel] += (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceGoo / carryCapacity);
+                        stoneGraph[attackerHeroLevel] += (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceStone / carryCapacity);
+                        goldGraph[attackerHeroLevel] += (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceGold / carryCapacity);
+                        manpowerGraph[attackerHeroLevel] += (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceManpower / carryCapacity);
+                        GooGraph[attackerHeroLevel] += (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceGoo / carryCapacity);
                     }
                     else
                     {
-                        stoneGraph[winnerLevel] = (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceStone / carryCapacity);
-                        goldGraph[winnerLevel] = (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceGold / carryCapacity);
-                        manpowerGraph[winnerLevel] = (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceManpower / carryCapacity);
-                        GooGraph[winnerLevel] = (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceGoo / carryCapacity);
+                        stoneGraph[attackerHeroLevel] = (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceStone / carryCapacity);
+                        goldGraph[attackerHeroLevel] = (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceGold / carryCapacity);
+                        manpowerGraph[attackerHeroLevel] = (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceManpower / carryCapacity);
+                        GooGraph[attackerHeroLevel] = (carryCapacity == 0) ? 0 : Mathf.Max(0, (float)totalRessourceGoo / carryCapacity);
                     }
 
                 }
                 else
                 {
-                    totalDefeat[winnerLevel - 30]++;
+                    totalDefeat[attackerHeroLevel - 30]++;
                 }
             }
         }

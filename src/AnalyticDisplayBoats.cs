@@ -145,27 +145,27 @@ public class AnalyticDisplayBoats : AnalyticsBoardResult {
             List<AnalyticsBoats> listAnalyticsBoately = AnalyticsEngine.instance.boats.Where(c =>
                 AnalyticsEngine.instance.userIslands.FirstOrDefault(d => d.userId == c.user) != null &&
                 AnalyticsEngine.instance.userIslands.First(d => d.userId == c.user).researches.First(d => d.id == "harbour").researchLevel == level).ToList();
-            int playerLevel = 0;
+            int playerCount = 0;
             foreach (AnalyticsBoats analytic in listAnalyticsBoately)
             {
-                // playerLevel counts the boat records at this level and is the divisor for the
+                // playerCount counts the boat records at this level and is the divisor for the
                 // average.
-                playerLevel++;
+                playerCount++;
                 valueArmyType[level] += analytic.ships.Count(c => c.type == typeDisplayed && c.alive);
             }
 
             // A ship type whose enum value is above the harbour level reports 0 players and an
             // average of 0.
             if ((int)typeDisplayed > level)
-                playerLevel = 0;
+                playerCount = 0;
 
-            float tonnageTotal = playerLevel > 0 ? (float)valueArmyType[level] / (float)playerLevel : 0;
+            float tonnageTotal = playerCount > 0 ? (float)valueArmyType[level] / (float)playerCount : 0;
             GameObject currentGraphObject = Instantiate(graphObject, Vector3.zero, Quaternion.identity) as GameObject;
             currentGraphObject.name = (level - 1).ToString();
             currentGraphObject.transform.Find("level").GetComponent<Text>().text = level.ToString();
             // A format made only of # signs prints 0 as an empty string, so a level with no
             // players shows no count.
-            currentGraphObject.transform.Find("PlayerCount").GetComponent<Text>().text = playerLevel.ToString("### ### ### ###");
+            currentGraphObject.transform.Find("PlayerCount").GetComponent<Text>().text = playerCount.ToString("### ### ### ###");
 
             // Even levels drop their count label by 35 units, so labels alternate between two
             // heights.

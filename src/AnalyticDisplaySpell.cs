@@ -184,11 +184,11 @@ public class AnalyticDisplaySpell : AnalyticsBoardResult
                         lastRank = user.playerRank;
                     nbPlay[user.playerRank]++;
 
-                    string[] spellNames = boat.heroTemplate.Split(',');
+                    string[] spellLevels = boat.heroTemplate.Split(',');
                     int compteur = 0;
                     // Each comma-separated entry adds 1, 2 or 3 according to the first of "1",
                     // "2", "3" it contains, checked in that order. Entries containing none add 0.
-                    foreach (string s in spellNames)
+                    foreach (string s in spellLevels)
                     {
                         if (s.Contains("1"))
                         {

@@ -140,8 +140,8 @@ public class BattleBoatsManager : MonoBehaviour
 		bool campaign = level != null && !intro;
 		ResearchesEffectManager.instance.enemyResearches = campaign ? levelResearches(creator.getResearchLevelForCurrentLevel())
 			: level == null && creator.bot != null ? ServerManager.instance.opponentResearches : new List<Research>();
-		int playerLevel = campaign ? creator.getPlayerResearchForCurrentLevel() : -1;
-		ResearchesEffectManager.instance.playerResearches = playerLevel >= 0 ? levelResearches(playerLevel) : null;
+		int playerResearchLevel = campaign ? creator.getPlayerResearchForCurrentLevel() : -1;
+		ResearchesEffectManager.instance.playerResearches = playerResearchLevel >= 0 ? levelResearches(playerResearchLevel) : null;
 
 		if (level != null) {
 			creator.instantiateCampaignEnemyBoats(levelNumber, bossOf(level));
