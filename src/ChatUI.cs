@@ -207,11 +207,6 @@ public class ChatUI : MonoBehaviour
 				}
 			}
 			chatObjects=new List<GameObject>();
-			for(int i=0;i<connectedObjects.Count;i++)
-			{
-				Destroy(connectedObjects[i]);
-			}
-			connectedObjects=new List<GameObject>();
 			notifSinceOpen=0;
 			bulleNotif.SetActive(false);
 			reloadConnectedAllies();
@@ -420,6 +415,7 @@ public class ChatUI : MonoBehaviour
 		{
 			Destroy(connectedObjects[i]);
 		}
+		connectedObjects.Clear();
 
 		// On met a jour la liste des alliés
 		foreach(string s in AllianceManager.instance.connectedUsers)
