@@ -502,11 +502,7 @@ public class TipPopupManager : MonoBehaviour {
         // the method names exactly.
         if (caller.type == TypeTip.SUCCESS)
         {
-            onSuccessClosed();
-            if (pendingSuccessPopup.Count > 0)
-            {
-                displaySuccessPopup(false);
-            }
+            showNextSuccess();
             return;
         }
         Invoke(getCloseCallbackMethod(caller.type), 0f);
@@ -609,6 +605,12 @@ public class TipPopupManager : MonoBehaviour {
 
         yield return 0;
 
+        showNextSuccess();
+    }
+
+    // Drops the head of the queue and shows the next banner with the short animation.
+    private void showNextSuccess()
+    {
         onSuccessClosed();
 
         if (pendingSuccessPopup.Count > 0)
