@@ -937,8 +937,10 @@ public class AdministrationManager : MonoBehaviour
     {
         pioclient.BigDB.Load("Administration", "LastCheatDetection", dbo =>
         {
-            // If the stored document has no date field, the fixed fallback date is returned.
-            success(dbo.GetDateTime("date", new DateTime(2010, 1, 1)));
+            // Without the stored document, or without its date field, the fixed fallback date is
+            // returned.
+            DateTime fallback = new DateTime(2010, 1, 1);
+            success(dbo == null ? fallback : dbo.GetDateTime("date", fallback));
         }
         );
     }
@@ -1416,15 +1418,13 @@ public class AdministrationManager : MonoBehaviour
 
                 string firstIndex = string.Empty;
 
-                foreach (DatabaseObject dbo in results)
+                // Consecutive pages overlap, because the next range starts at or before the last
+                // object of this page. Every object up to the last one handled, in index order, is
+                // skipped so that none is passed to methodToCall twice.
+                int alreadyTreated = Array.FindIndex(results, r => lastKeyTreated.Equals(r.Key)) + 1;
+                foreach (DatabaseObject dbo in results.Skip(alreadyTreated))
                 {
-                    // Consecutive pages overlap, because the next range starts at or before the
-                    // last object of this page. The key of the last object handled is skipped so
-                    // that it is not passed to methodToCall twice.
-                    if (!lastKeyTreated.Equals(dbo.Key))
-                    {
-                        methodToCall(dbo);
-                    }
+                    methodToCall(dbo);
                 }
 
                 string last = results[results.Length - 1].GetString(indexPropertyName);

@@ -141,8 +141,9 @@ public class AnalyticDisplayAFKAdv : AnalyticsBoardResult {
             }
         }
 
-        // maxUserCount is the highest cohort index, not a number of users.
-        int maxUserCount = userCount.Keys.Max(c => c);
+        // maxUserCount is the highest cohort index, not a number of users; -1 when no user is
+        // counted, so that no row is drawn.
+        int maxUserCount = userCount.Keys.DefaultIfEmpty(-1).Max();
 
         for(int i = 0; i <= maxUserCount; i++)
         {

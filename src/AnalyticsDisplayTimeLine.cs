@@ -249,9 +249,12 @@ public class AnalyticsDisplayTimeLine : AnalyticsBoardResult
 
         connectionLine.gameObject.SetActive(true);
 
-        // lineLength must hold whole minutes, or int.Parse throws. This applies in focus mode too,
-        // even though the value is then replaced.
-        currentLineLength = int.Parse(lineLength.text);
+        // lineLength holds whole minutes. Empty or non-numeric text falls back to the focus mode's
+        // row length instead of stopping the reload.
+        if (!int.TryParse(lineLength.text, out currentLineLength))
+        {
+            currentLineLength = sessionLengthInFocus;
+        }
         if (sessionCuttedMode)
         {
             currentLineLength = this.sessionLengthInFocus;

@@ -110,12 +110,12 @@ public class AnalyticsGraphic : MonoBehaviour
 
             if (use3DCoordinates)
             {
-                // Only the dictionary is new. The value lists are the same instances as in
-                // coordinate3D.
+                // The value lists are copied too, because reduceGraph merges stacks in place and
+                // coordinate3D must stay as stored for the next construct.
                 usedcoordinate3D = new Dictionary<float, List<Vector2>>();
                 foreach (KeyValuePair<float, List<Vector2>> key in coordinate3D)
                 {
-                    usedcoordinate3D.Add(key.Key, key.Value);
+                    usedcoordinate3D.Add(key.Key, new List<Vector2>(key.Value));
                 }
             }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// One boat of the army in a defence report (CombatResumePopup): its picture and level, crossed out
+/// One boat of the army in a combat report (CombatResumePopup): its picture and level, crossed out
 /// when it was lost. ship and alive are set before its Start.
 /// </summary>
 public class BoatCombatResumeObject : MonoBehaviour

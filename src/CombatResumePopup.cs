@@ -47,7 +47,8 @@ public class CombatResumePopup : MonoBehaviour
     {
         loadingPanel.SetActive(false);
 
-        if (combat.outcome.win)
+        // victory is the result of the player who opened the report, attacker or defender.
+        if (!combat.victory)
         {
             defeatPanel.SetActive (true);
             victoryPanel.SetActive (false);

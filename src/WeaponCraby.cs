@@ -188,20 +188,28 @@ public class WeaponCraby : Weapon {
 	/// cooldown restart 1 s later.
 	/// </summary>
 	IEnumerator angryAttack(CombatComponent target){
+		// The target's last known position: a target destroyed meanwhile leaves the attack aimed
+		// where it was last seen.
+		Vector3 targetPosition = target.transform.position;
 		yield return new WaitForSeconds(1.8f);
+		if(target!=null){
+			targetPosition = target.transform.position;
+		}
 		if(owner!=null){
 
 			specialProjectileLaunched.Clear();
 
 			owner.boatUnit.agentManager.stuckBoat(true);
-			owner.boatUnit.agentManager.rotateSnapOnTarget(target.transform.position);
+			owner.boatUnit.agentManager.rotateSnapOnTarget(targetPosition);
 		}
 
 		yield return new WaitForSeconds(0.2f);
 
 
 		// A snapshot of the target position; later target movement is not followed.
-		Vector3 targetPosition = target.transform.position;
+		if(target!=null){
+			targetPosition = target.transform.position;
+		}
 
 		GameObject warning = transform.FindChild("Warning").gameObject;
 		if(owner!=null){
@@ -341,9 +349,10 @@ public class WeaponCraby : Weapon {
 				
 				displayEffectOnShoot(shootPosition.position,shootPosition.rotation,shootPosition);
 				
-				currentShot++;
 				intervalBetweenShots=initialTimeBetweenProj;
 			}
+			// A shot whose target was destroyed is skipped, so the rest of the volley still fires.
+			currentShot++;
 			yield return new WaitForSeconds(intervalBetweenShots);
 		}
 	}

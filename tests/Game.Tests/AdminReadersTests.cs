@@ -104,6 +104,7 @@ public class AdminReadersTests : Scene
 		var day = new DateTime(2016, 6, 1);
 		db.Put("Cheaters", "c1", Doc("userId", "u1", "type", 2, "date", day, "sessionId", "s1"));
 		db.Put("Cheaters", "c2", Doc("userId", "u2", "date", day.AddDays(-1), "sessionId", "s2"));
+		Assert.Equal(new DateTime(2010, 1, 1), Wait<DateTime>(admin.LoadLastCheaterCheck));
 		db.Put("Administration", "LastCheatDetection", Doc("date", day));
 		db.Put("Sessions", "s1", Doc("userId", "u1", "date", day, "actions", Actions("BirdKill", "ItemBought", "BirdKill")));
 		db.Put("Sessions", "s2", Doc("userId", "u2", "date", day.AddDays(-1), "actions", Actions("BirdKill")));
@@ -132,6 +133,7 @@ public class AdminReadersTests : Scene
 		admin.applyMehodOnAllObjectsWithStringIndex("Alliances", "name", dbo => { if (dbo == null) ended = true; else seen.Add(dbo.Key); });
 		EngineLoop.Frames(20);
 		Assert.True(ended);
+		Assert.Equal(1500, seen.Count);
 		Assert.Equal(1500, seen.Distinct().Count());
 
 		seen.Clear();

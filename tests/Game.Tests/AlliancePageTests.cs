@@ -161,7 +161,7 @@ public class AlliancePageTests : Scene
 	}
 
 	[Fact]
-	public void TheBoardListsThePlayersAttacksAndDefencesAndOpensADefencesReport() {
+	public void TheBoardListsThePlayersAttacksAndDefencesAndOpensTheirReports() {
 		CombatResumePopup resume = Prefab<CombatResumePopup>("CombatResumePopup");
 		resume.armyGrid = Fleet.Child(resume.gameObject, "Army").AddComponent<UIGrid>();
 		resume.specialAllyArmyObject = Fleet.Child(resume.gameObject, "Ally").AddComponent<BoatCombatResumeObject>();
@@ -174,6 +174,12 @@ public class AlliancePageTests : Scene
 		CombatResumePopup shown = GUIManager.instance.currentElements.Last().GetComponent<CombatResumePopup>();
 		Assert.Equal(("c1", "eve", "100"), (shown.combatID, shown.namePlayer.text, shown.gold.text));
 		Assert.True(shown.mainPanel.activeSelf && !shown.loadingPanel.activeSelf && !shown.defeatPanel.activeSelf);
+
+		// The player's own attack on bob, won: the report shows his victory.
+		combats[0].openNotif();
+		EngineLoop.Frames(3);
+		shown = GUIManager.instance.currentElements.Last().GetComponent<CombatResumePopup>();
+		Assert.Equal(("c3", true, false), (shown.combatID, shown.victoryPanel.activeSelf, shown.defeatPanel.activeSelf));
 	}
 
 	[Fact]

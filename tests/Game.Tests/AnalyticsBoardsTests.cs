@@ -165,6 +165,12 @@ public class AnalyticsBoardsTests : Scene
 		Assert.Equal(Color.green, rows[0].GetComponentsInChildren<AnalyticsRetentionObj>().Single().image.color);
 		Assert.Equal("33.3 %", board.averagePanel.GetChild(1).GetChild(0).GetComponent<Text>().text);
 		Assert.True(board.loaded);
+
+		// No user in the cohort: the board loads with no row.
+		engine.users.Clear();
+		board.reloadButton();
+		EngineLoop.Frames(10);
+		Assert.Equal((true, 1), (board.loaded, table.childCount));
 	}
 
 	// ---- battles by king level ----

@@ -241,6 +241,15 @@ public class AnalyticsChartTests : Scene
 		Assert.Equal(new[] { Color.blue }, Colours(1));
 		Assert.Equal(new[] { "", "Medals", "2;2", "1;2" }, File.ReadAllLines(file));
 		File.Delete(file);
+
+		// Reduced to one bar by addition, the stacks merge; a second construct merges them as stored.
+		(graphic.recordCSV, graphic.reduceGraphTo, graphic.reduceGraphMethod) = (false, 1, AnalyticsGraphic.GraphReductionMethod.ADDITION);
+		graphic.coordinate3D = new Dictionary<float, List<Vector2>> {
+			{ 1f, new List<Vector2> { new Vector2(1f, 1f) } },
+			{ 2f, new List<Vector2> { new Vector2(2f, 2f) } } };
+		graphic.construct();
+		graphic.construct();
+		Assert.Equal(new[] { 100f, 50f }, graphic.graph.transform.GetChild(0).GetComponentsInChildren<AnalyticsGraphicPointValue>().Select(v => v.foreground.rectTransform.sizeDelta.y));
 	}
 
 	[Theory]

@@ -578,5 +578,12 @@ public class AnalyticsPlayerBoardsTests : Scene
 		EngineLoop.Frames(4);
 		Assert.Single(Copies(board.timelineModel));
 		Assert.Empty(Debug.errors);
+
+		// A line length that is not a number: rows of the focus length, a session each.
+		board.lineLength.text = "half";
+		board.refresh();
+		EngineLoop.Frames(4);
+		Assert.Equal(2, Copies(board.timelineModel).Length);
+		Assert.False(AnalyticsBoardManager.instance.panelLoading.gameObject.activeSelf);
 	}
 }

@@ -288,6 +288,7 @@ public class BattleWeaponTests : Scene
 			craby.coolDownSpecialAttack = 3f;
 			craby.projectileTorpedoSpecial = Fleet.Shot("Torpedo");
 			craby.specialProjVelocity = 60f;
+			craby.projsPerShot = 3;
 		} else {
 			gun = Fleet.Gun<WeaponPacontan>("PacontanGun", 10f, 1f, 80f, fleet.shell);
 			WeaponPacontan pacontan = gun.GetComponent<WeaponPacontan>();
@@ -330,6 +331,18 @@ public class BattleWeaponTests : Scene
 		Assert.Contains(TestCombatLogger.instance.actions, a => a.projectile == special && a.target.EndsWith("(Friendly)"));
 		if (captain == CampaignLevelBuilder.CaptainType.CRABY) {
 			Assert.Contains(TestCombatLogger.instance.actions, a => a.projectile == "Mine(Clone)");
+			// The boat its volley of three aims at sinks after the first rocket: the volley ends, and
+			// the next one fires its three rockets alone at the king.
+			ProjectileRocket[] Rockets() => Object.FindObjectsOfType<ProjectileRocket>();
+			ProjectileRocket[] before = Rockets();
+			while (Rockets().Length <= before.Length) EngineLoop.Frame();
+			Object.Destroy(Rockets().Except(before).Single().target.boatUnit.gameObject);
+			var fired = new HashSet<ProjectileRocket>();
+			for (int frame = 0; frame < 80; frame++) {
+				EngineLoop.Frame();
+				fired.UnionWith(Rockets().Except(before));
+			}
+			Assert.Equal((1, 3), (fired.Count(r => r.target == null), fired.Count(r => r.target != null && r.target.type == Ship.ShipType.hero)));
 		}
 		Assert.Empty(Debug.errors);
 	}
